@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Evrelor.Views.Customers
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomerDetailPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Evrelor.Settings;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Evrelor.Views.Issues
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class IssueDetailPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using TinyMVVM;
+using TinyMVVM.Navigation;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Evrelor.Views.Messages
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class NewMessagePage : ContentPage
+    {
+        public NewMessagePage()
+		{
+			// Builds the XAML tree; item templates reach page commands through x:Name "this".
+			InitializeComponent();
+		}
+    }
+}

@@ -1,0 +1,17 @@
+#pragma warning disable 1591
+
+namespace Evrelor.Droid {
+	
+	
+	/// <summary>
+	/// Class containing all of the auto-generated resource IDs for your project
+	/// </summary>
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
+	public partial class Resource {
+		
+		static Resource() {
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
+#pragma warning restore 1591
