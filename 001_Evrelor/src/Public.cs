@@ -1,6 +1,5 @@
 using System;
 using Evrelor.Helpers;
-using Evrelor.Interfaces;
 using TinyMVVM;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;

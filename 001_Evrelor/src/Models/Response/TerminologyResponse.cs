@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Evrelor.Settings;
 using Newtonsoft.Json;
 
 namespace Evrelor.Models.Response
@@ -8,7 +7,7 @@ namespace Evrelor.Models.Response
     /// <summary>
     /// Holds one Terminology entry per object type, bound to the JSON keys below. The Get...
     /// properties never read these instance properties. Each one reads
-    /// Settings.Settings.Terminology instead, so every TerminologyResponse instance gives the same
+    /// Settings.Terminology instead, so every TerminologyResponse instance gives the same
     /// results, including one that was just deserialized and not yet stored.
     /// </summary>
     public class TerminologyResponse
@@ -56,7 +55,7 @@ namespace Evrelor.Models.Response
         /// </summary>
         public string GetClientName
         {
-            // Computed on every read with no caching, so replacing Settings.Settings.Terminology
+            // Computed on every read with no caching, so replacing Settings.Terminology
             // changes the result on the next access.
             get
             {
@@ -64,8 +63,8 @@ namespace Evrelor.Models.Response
                 // only dereferenced once the stored terminology is non-null, and the string only
                 // once the entry is. IsNullOrEmpty treats null and "" alike; a whitespace-only
                 // name is not empty and is returned as is.
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerClient != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerClient.Name))
-                    return Settings.Settings.Terminology.TerClient.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerClient != null && !string.IsNullOrEmpty(Settings.Terminology.TerClient.Name))
+                    return Settings.Terminology.TerClient.Name;
                 else
                 {
                     // Only a value equal to "fr_FR" selects the French default. Every other value,
@@ -87,8 +86,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerClient != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerClient.SingularName))
-                    return Settings.Settings.Terminology.TerClient.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerClient != null && !string.IsNullOrEmpty(Settings.Terminology.TerClient.SingularName))
+                    return Settings.Terminology.TerClient.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -108,8 +107,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerClient != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerClient.SearchItems))
-                    return Settings.Settings.Terminology.TerClient.SearchItems;
+                if (Settings.Terminology != null && Settings.Terminology.TerClient != null && !string.IsNullOrEmpty(Settings.Terminology.TerClient.SearchItems))
+                    return Settings.Terminology.TerClient.SearchItems;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -128,8 +127,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerClient != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerClient.EditItem))
-                    return Settings.Settings.Terminology.TerClient.EditItem;
+                if (Settings.Terminology != null && Settings.Terminology.TerClient != null && !string.IsNullOrEmpty(Settings.Terminology.TerClient.EditItem))
+                    return Settings.Terminology.TerClient.EditItem;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -148,8 +147,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerAddress != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerAddress.Name))
-                    return Settings.Settings.Terminology.TerAddress.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerAddress != null && !string.IsNullOrEmpty(Settings.Terminology.TerAddress.Name))
+                    return Settings.Terminology.TerAddress.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -164,8 +163,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerAddress != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerAddress.SingularName))
-                    return Settings.Settings.Terminology.TerAddress.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerAddress != null && !string.IsNullOrEmpty(Settings.Terminology.TerAddress.SingularName))
+                    return Settings.Terminology.TerAddress.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -180,8 +179,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerAddress != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerAddress.SearchItems))
-                    return Settings.Settings.Terminology.TerAddress.SearchItems;
+                if (Settings.Terminology != null && Settings.Terminology.TerAddress != null && !string.IsNullOrEmpty(Settings.Terminology.TerAddress.SearchItems))
+                    return Settings.Terminology.TerAddress.SearchItems;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -200,8 +199,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerAddress != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerAddress.AddNew))
-                    return Settings.Settings.Terminology.TerAddress.AddNew;
+                if (Settings.Terminology != null && Settings.Terminology.TerAddress != null && !string.IsNullOrEmpty(Settings.Terminology.TerAddress.AddNew))
+                    return Settings.Terminology.TerAddress.AddNew;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -216,8 +215,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerEquipment != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerEquipment.Name))
-                    return Settings.Settings.Terminology.TerEquipment.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerEquipment != null && !string.IsNullOrEmpty(Settings.Terminology.TerEquipment.Name))
+                    return Settings.Terminology.TerEquipment.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -232,8 +231,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerEquipment != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerEquipment.SingularName))
-                    return Settings.Settings.Terminology.TerEquipment.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerEquipment != null && !string.IsNullOrEmpty(Settings.Terminology.TerEquipment.SingularName))
+                    return Settings.Terminology.TerEquipment.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -248,8 +247,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerEquipment != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerEquipment.SearchItems))
-                    return Settings.Settings.Terminology.TerEquipment.SearchItems;
+                if (Settings.Terminology != null && Settings.Terminology.TerEquipment != null && !string.IsNullOrEmpty(Settings.Terminology.TerEquipment.SearchItems))
+                    return Settings.Terminology.TerEquipment.SearchItems;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -264,8 +263,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerEquipment != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerEquipment.AddNew))
-                    return Settings.Settings.Terminology.TerEquipment.AddNew;
+                if (Settings.Terminology != null && Settings.Terminology.TerEquipment != null && !string.IsNullOrEmpty(Settings.Terminology.TerEquipment.AddNew))
+                    return Settings.Terminology.TerEquipment.AddNew;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -280,8 +279,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerContract != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerContract.Name))
-                    return Settings.Settings.Terminology.TerContract.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerContract != null && !string.IsNullOrEmpty(Settings.Terminology.TerContract.Name))
+                    return Settings.Terminology.TerContract.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -296,8 +295,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerContract != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerContract.SingularName))
-                    return Settings.Settings.Terminology.TerContract.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerContract != null && !string.IsNullOrEmpty(Settings.Terminology.TerContract.SingularName))
+                    return Settings.Terminology.TerContract.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -316,8 +315,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerContract != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerContract.TableListCaption))
-                    return Settings.Settings.Terminology.TerContract.TableListCaption;
+                if (Settings.Terminology != null && Settings.Terminology.TerContract != null && !string.IsNullOrEmpty(Settings.Terminology.TerContract.TableListCaption))
+                    return Settings.Terminology.TerContract.TableListCaption;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -334,8 +333,8 @@ namespace Evrelor.Models.Response
             {
                 // Both language branches return the same word. For interventions, only a stored
                 // Name changes the label and AppLanguage has no visible effect.
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerIntervention.Name))
-                    return Settings.Settings.Terminology.TerIntervention.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Terminology.TerIntervention.Name))
+                    return Settings.Terminology.TerIntervention.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -350,8 +349,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerIntervention.SingularName))
-                    return Settings.Settings.Terminology.TerIntervention.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Terminology.TerIntervention.SingularName))
+                    return Settings.Terminology.TerIntervention.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -370,8 +369,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerIntervention.AddNew))
-                    return Settings.Settings.Terminology.TerIntervention.AddNew;
+                if (Settings.Terminology != null && Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Terminology.TerIntervention.AddNew))
+                    return Settings.Terminology.TerIntervention.AddNew;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -386,8 +385,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerIntervention.EditItem))
-                    return Settings.Settings.Terminology.TerIntervention.EditItem;
+                if (Settings.Terminology != null && Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Terminology.TerIntervention.EditItem))
+                    return Settings.Terminology.TerIntervention.EditItem;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -406,8 +405,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerIntervention.TableListCaption))
-                    return Settings.Settings.Terminology.TerIntervention.TableListCaption;
+                if (Settings.Terminology != null && Settings.Terminology.TerIntervention != null && !string.IsNullOrEmpty(Settings.Terminology.TerIntervention.TableListCaption))
+                    return Settings.Terminology.TerIntervention.TableListCaption;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -426,8 +425,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerInterventionGroup != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerInterventionGroup.Name))
-                    return Settings.Settings.Terminology.TerInterventionGroup.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerInterventionGroup != null && !string.IsNullOrEmpty(Settings.Terminology.TerInterventionGroup.Name))
+                    return Settings.Terminology.TerInterventionGroup.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -446,8 +445,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerInterventionGroup != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerInterventionGroup.SingularName))
-                    return Settings.Settings.Terminology.TerInterventionGroup.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerInterventionGroup != null && !string.IsNullOrEmpty(Settings.Terminology.TerInterventionGroup.SingularName))
+                    return Settings.Terminology.TerInterventionGroup.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -466,8 +465,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerIssue != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerIssue.Name))
-                    return Settings.Settings.Terminology.TerIssue.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerIssue != null && !string.IsNullOrEmpty(Settings.Terminology.TerIssue.Name))
+                    return Settings.Terminology.TerIssue.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -482,8 +481,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerIssue != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerIssue.SingularName))
-                    return Settings.Settings.Terminology.TerIssue.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerIssue != null && !string.IsNullOrEmpty(Settings.Terminology.TerIssue.SingularName))
+                    return Settings.Terminology.TerIssue.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -498,8 +497,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerIssue != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerIssue.AddNew))
-                    return Settings.Settings.Terminology.TerIssue.AddNew;
+                if (Settings.Terminology != null && Settings.Terminology.TerIssue != null && !string.IsNullOrEmpty(Settings.Terminology.TerIssue.AddNew))
+                    return Settings.Terminology.TerIssue.AddNew;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -514,8 +513,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerIssue != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerIssue.EditItem))
-                    return Settings.Settings.Terminology.TerIssue.EditItem;
+                if (Settings.Terminology != null && Settings.Terminology.TerIssue != null && !string.IsNullOrEmpty(Settings.Terminology.TerIssue.EditItem))
+                    return Settings.Terminology.TerIssue.EditItem;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -534,8 +533,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerUser != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerUser.Name))
-                    return Settings.Settings.Terminology.TerUser.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerUser != null && !string.IsNullOrEmpty(Settings.Terminology.TerUser.Name))
+                    return Settings.Terminology.TerUser.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -550,8 +549,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerUser != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerUser.SingularName))
-                    return Settings.Settings.Terminology.TerUser.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerUser != null && !string.IsNullOrEmpty(Settings.Terminology.TerUser.SingularName))
+                    return Settings.Terminology.TerUser.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -566,8 +565,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerUser != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerUser.SearchItems))
-                    return Settings.Settings.Terminology.TerUser.SearchItems;
+                if (Settings.Terminology != null && Settings.Terminology.TerUser != null && !string.IsNullOrEmpty(Settings.Terminology.TerUser.SearchItems))
+                    return Settings.Terminology.TerUser.SearchItems;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -582,8 +581,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerMedia != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerMedia.Name))
-                    return Settings.Settings.Terminology.TerMedia.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerMedia != null && !string.IsNullOrEmpty(Settings.Terminology.TerMedia.Name))
+                    return Settings.Terminology.TerMedia.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -602,8 +601,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerMedia != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerMedia.SingularName))
-                    return Settings.Settings.Terminology.TerMedia.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerMedia != null && !string.IsNullOrEmpty(Settings.Terminology.TerMedia.SingularName))
+                    return Settings.Terminology.TerMedia.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -618,8 +617,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerProduct != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerProduct.Name))
-                    return Settings.Settings.Terminology.TerProduct.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerProduct != null && !string.IsNullOrEmpty(Settings.Terminology.TerProduct.Name))
+                    return Settings.Terminology.TerProduct.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -634,8 +633,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerProduct != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerProduct.SingularName))
-                    return Settings.Settings.Terminology.TerProduct.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerProduct != null && !string.IsNullOrEmpty(Settings.Terminology.TerProduct.SingularName))
+                    return Settings.Terminology.TerProduct.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -650,8 +649,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerProduct != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerProduct.SearchItems))
-                    return Settings.Settings.Terminology.TerProduct.SearchItems;
+                if (Settings.Terminology != null && Settings.Terminology.TerProduct != null && !string.IsNullOrEmpty(Settings.Terminology.TerProduct.SearchItems))
+                    return Settings.Terminology.TerProduct.SearchItems;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -666,8 +665,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerProduct != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerProduct.AddNew))
-                    return Settings.Settings.Terminology.TerProduct.AddNew;
+                if (Settings.Terminology != null && Settings.Terminology.TerProduct != null && !string.IsNullOrEmpty(Settings.Terminology.TerProduct.AddNew))
+                    return Settings.Terminology.TerProduct.AddNew;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -682,8 +681,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerVehicle != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerVehicle.Name))
-                    return Settings.Settings.Terminology.TerVehicle.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerVehicle != null && !string.IsNullOrEmpty(Settings.Terminology.TerVehicle.Name))
+                    return Settings.Terminology.TerVehicle.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -698,8 +697,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerVehicle != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerVehicle.SingularName))
-                    return Settings.Settings.Terminology.TerVehicle.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerVehicle != null && !string.IsNullOrEmpty(Settings.Terminology.TerVehicle.SingularName))
+                    return Settings.Terminology.TerVehicle.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -714,8 +713,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerFiliale != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerFiliale.Name))
-                    return Settings.Settings.Terminology.TerFiliale.Name;
+                if (Settings.Terminology != null && Settings.Terminology.TerFiliale != null && !string.IsNullOrEmpty(Settings.Terminology.TerFiliale.Name))
+                    return Settings.Terminology.TerFiliale.Name;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))
@@ -730,8 +729,8 @@ namespace Evrelor.Models.Response
         {
             get
             {
-                if (Settings.Settings.Terminology != null && Settings.Settings.Terminology.TerFiliale != null && !string.IsNullOrEmpty(Settings.Settings.Terminology.TerFiliale.SingularName))
-                    return Settings.Settings.Terminology.TerFiliale.SingularName;
+                if (Settings.Terminology != null && Settings.Terminology.TerFiliale != null && !string.IsNullOrEmpty(Settings.Terminology.TerFiliale.SingularName))
+                    return Settings.Terminology.TerFiliale.SingularName;
                 else
                 {
                     if (AppSettings.AppLanguage.Equals("fr_FR"))

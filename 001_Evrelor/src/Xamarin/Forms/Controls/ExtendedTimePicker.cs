@@ -7,7 +7,7 @@ namespace Xamarin.Forms.Controls
     /// </summary>
     public class ExtendedTimePicker : TimePicker
     {
-        public static readonly BindableProperty DateSelectedCommandProperty = BindableProperty.Create(propertyName: nameof(DateSelectedCommand), returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(ExtendedDatePicker), defaultValue: null);
+        public static readonly BindableProperty DateSelectedCommandProperty = BindableProperty.Create(propertyName: nameof(DateSelectedCommand), returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(ExtendedTimePicker), defaultValue: null);
 
         public System.Windows.Input.ICommand DateSelectedCommand
         {
@@ -15,7 +15,7 @@ namespace Xamarin.Forms.Controls
             set { SetValue(DateSelectedCommandProperty, value); }
         }
 
-        public static readonly BindableProperty DateSelectedCommandParameterProperty = BindableProperty.Create(propertyName: nameof(DateSelectedCommandParameter), returnType: typeof(object), declaringType: typeof(ExtendedDatePicker), defaultValue: null);
+        public static readonly BindableProperty DateSelectedCommandParameterProperty = BindableProperty.Create(propertyName: nameof(DateSelectedCommandParameter), returnType: typeof(object), declaringType: typeof(ExtendedTimePicker), defaultValue: null);
 
         public object DateSelectedCommandParameter
         {
@@ -27,7 +27,7 @@ namespace Xamarin.Forms.Controls
         /// Every command property defaults to null, and a null command makes the matching event do
         /// nothing.
         /// </summary>
-        public static readonly BindableProperty FocusedCommandProperty = BindableProperty.Create(propertyName: nameof(FocusedCommand), returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(ExtendedDatePicker), defaultValue: null);
+        public static readonly BindableProperty FocusedCommandProperty = BindableProperty.Create(propertyName: nameof(FocusedCommand), returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(ExtendedTimePicker), defaultValue: null);
 
         public System.Windows.Input.ICommand FocusedCommand
         {
@@ -35,7 +35,7 @@ namespace Xamarin.Forms.Controls
             set { SetValue(FocusedCommandProperty, value); }
         }
 
-        public static readonly BindableProperty FocusedCommandParameterProperty = BindableProperty.Create(propertyName: nameof(FocusedCommandParameter), returnType: typeof(object), declaringType: typeof(ExtendedDatePicker), defaultValue: null);
+        public static readonly BindableProperty FocusedCommandParameterProperty = BindableProperty.Create(propertyName: nameof(FocusedCommandParameter), returnType: typeof(object), declaringType: typeof(ExtendedTimePicker), defaultValue: null);
 
         public object FocusedCommandParameter
         {
@@ -43,7 +43,7 @@ namespace Xamarin.Forms.Controls
             set { SetValue(FocusedCommandParameterProperty, value); }
         }
 
-        public static readonly BindableProperty UnFocusedCommandProperty = BindableProperty.Create(propertyName: nameof(UnFocusedCommand), returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(ExtendedDatePicker), defaultValue: null);
+        public static readonly BindableProperty UnFocusedCommandProperty = BindableProperty.Create(propertyName: nameof(UnFocusedCommand), returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(ExtendedTimePicker), defaultValue: null);
 
         public System.Windows.Input.ICommand UnFocusedCommand
         {
@@ -51,7 +51,7 @@ namespace Xamarin.Forms.Controls
             set { SetValue(UnFocusedCommandProperty, value); }
         }
 
-        public static readonly BindableProperty UnFocusedCommandParameterProperty = BindableProperty.Create(propertyName: nameof(UnFocusedCommandParameter), returnType: typeof(object), declaringType: typeof(ExtendedDatePicker), defaultValue: null);
+        public static readonly BindableProperty UnFocusedCommandParameterProperty = BindableProperty.Create(propertyName: nameof(UnFocusedCommandParameter), returnType: typeof(object), declaringType: typeof(ExtendedTimePicker), defaultValue: null);
 
         public object UnFocusedCommandParameter
         {
@@ -59,7 +59,7 @@ namespace Xamarin.Forms.Controls
             set { SetValue(UnFocusedCommandParameterProperty, value); }
         }
 
-        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(propertyName: nameof(BorderColor), returnType: typeof(Color), declaringType: typeof(BorderEntry), defaultValue: Color.Gray);
+        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(propertyName: nameof(BorderColor), returnType: typeof(Color), declaringType: typeof(ExtendedTimePicker), defaultValue: Color.Gray);
         public Color BorderColor
         {
             get { return (Color)GetValue(BorderColorProperty); }

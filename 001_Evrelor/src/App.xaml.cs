@@ -1,0 +1,107 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Evrelor.IServices;
+using Evrelor.Services;
+using Evrelor.ViewModels.Login;
+using Newtonsoft.Json;
+using SQLite;
+using TinyMVVM;
+using TinyMVVM.IoC;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Extensions;
+using Xamarin.Forms.Xaml;
+
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
+namespace Evrelor
+{
+    /// <summary>
+    /// The shared application: resources, language, local database, services and the first page.
+    /// </summary>
+    public partial class App : Application
+    {
+        /// <summary>
+        /// Every table of the local database; created at start and emptied by ClearAllData.
+        /// </summary>
+        static readonly Type[] Tables =
+        {
+        };
+
+        public static SQLiteConnection LocalDb { get; set; }
+
+        public static JsonSerializerSettings DefaultDeserializeSettings { get; set; }
+
+        /// <summary>
+        /// The workspace checked on the workspace page, used by the sign-in.
+        /// </summary>
+        public static string WorkspaceName { get; set; }
+
+        public App()
+        {
+            InitializeComponent();
+
+            TranslateExtension.CurrentCultureInfo = Preferences.Get("AppLanguage", "") == "en_US"
+                ? new CultureInfo("en-US")
+                : new CultureInfo("fr-FR");
+
+            DefaultDeserializeSettings = new JsonSerializerSettings
+            {
+                NullValueHandling = NullValueHandling.Ignore,
+                MissingMemberHandling = MissingMemberHandling.Ignore
+            };
+
+            LocalDb = OpenLocalDb();
+            RegisterServices();
+
+            MainPage = FirstPage();
+        }
+
+        /// <summary>
+        /// Opens the database in the app's data folder and creates the tables it lacks. FullMutex,
+        /// because services use the connection from several threads.
+        /// </summary>
+        public static SQLiteConnection OpenLocalDb()
+        {
+            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+            Directory.CreateDirectory(folder);
+            var db = new SQLiteConnection(Path.Combine(folder, "evrelor.db3"),
+                SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex);
+            foreach (var table in Tables)
+            {
+                db.CreateTable(table);
+            }
+            return db;
+        }
+
+        static void RegisterServices()
+        {
+            TinyIOC.Container.Register<ILoginService, LoginService>();
+        }
+
+        /// <summary>
+        /// The Guide until a language was chosen, then the workspace page until someone signs in.
+        /// </summary>
+        static Page FirstPage()
+        {
+            if (string.IsNullOrEmpty(Preferences.Get("AppLanguage", "")))
+            {
+                return ViewModelResolver.ResolveViewModel<GuideViewModel>();
+            }
+            return ViewModelResolver.ResolveViewModel<WorkspaceURLViewModel>();
+        }
+
+        /// <summary>
+        /// Forgets the account: every local row and every stored setting.
+        /// </summary>
+        public static void ClearAllData()
+        {
+            foreach (var table in Tables)
+            {
+                LocalDb.DeleteAll(LocalDb.GetMapping(table));
+            }
+            Settings.ClearEverything();
+            Settings.RemoveCurrentUser();
+        }
+    }
+}
