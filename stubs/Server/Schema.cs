@@ -11,7 +11,7 @@ namespace Evrelor.Server
     /// </summary>
     public sealed class Schema
     {
-        // code | list | fields | owner fields | parent "Field>code" | code field ("$" = text)
+        // code | list | fields | owner fields | parent "Field>code" ("*" = by LinkTable) | code field ("$" = text)
         //      | POST key prefix | POST aliases "key=Field;…" ("k" = app id) | links "postKey>Field>code;…" ("*" = by LinkTable)
         // Order matters for POST: parents come before the rows that point at them.
         private static readonly string[] Table =
@@ -50,8 +50,8 @@ namespace Evrelor.Server
             "un|unites|_,ServerId,Title,FieldType,LinkTableName,Position,IsActif,FkParentServerId||||||",
             "uli|unite_items|_,ServerId,UniteServerId,Value,Position,IsActif||||||",
             "med|medias|_,ServerId,FileName,FilePath,FileMime,Legend,Type,Year,Month,AddDate,EditDate,IsActif||||||",
-            "medl|media_links|_,ServerId,FkMediaServerId,FkColumnServerId,LinkTable,IsActif,AddDate,EditDate||||||FkMediaAppliId>FkMediaServerId>med;FkColumnAppliId>FkColumnServerId>*",
-            "unl|unite_links|_,ServerId,FkUniteServerId,LinkTableName,FkLinkServerId,UniteValue,UniteDisplay,IsActif,EditDate||||||FkLinkAppliId>FkLinkServerId>*",
+            "medl|media_links|_,ServerId,FkMediaServerId,FkColumnServerId,LinkTable,IsActif,AddDate,EditDate||FkColumnServerId>*||||FkMediaAppliId>FkMediaServerId>med;FkColumnAppliId>FkColumnServerId>*",
+            "unl|unite_links|_,ServerId,FkUniteServerId,LinkTableName,FkLinkServerId,UniteValue,UniteDisplay,IsActif,EditDate||FkLinkServerId>*||||FkLinkAppliId>FkLinkServerId>*",
         };
 
         /// <summary>
@@ -64,6 +64,12 @@ namespace Evrelor.Server
             ["message"] = "msg", ["client"] = "cli", ["address"] = "adr", ["category"] = "cat", ["group"] = "cat",
             ["product"] = "pro", ["absence"] = "abs",
         };
+
+        /// <summary>
+        /// Type code of the row a media link or custom-field value is attached to.
+        /// </summary>
+        public static string TableCode(JsonObject row) =>
+            LinkTables.GetValueOrDefault((row["LinkTable"] ?? row["LinkTableName"])?.ToString() ?? "");
 
         public static readonly List<Schema> All = Table.Select(Parse).ToList();
         public static readonly Dictionary<string, Schema> ByCode = All.ToDictionary(s => s.Code);
@@ -141,7 +147,8 @@ namespace Evrelor.Server
         }
 
         /// <summary>
-        /// The wire object of a stored row: numbered keys for the fields it has, "k" = app id.
+        /// The wire object of a stored row: numbered keys for the fields it has, "k" = app id
+        /// (except for exc and intc, whose existing DTOs have no K).
         /// Missing values are left out (never null), so the app's int fields keep their default.
         /// </summary>
         public JsonObject Wire(JsonObject row)
@@ -154,7 +161,7 @@ namespace Evrelor.Server
                     v[i.ToString()] = value.DeepClone();
                 }
             }
-            if (row["_k"] is JsonNode k)
+            if (row["_k"] is JsonNode k && Code != "exc" && Code != "intc")
             {
                 v["k"] = k.DeepClone();
             }

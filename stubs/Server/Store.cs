@@ -64,8 +64,15 @@ namespace Evrelor.Server
             {
                 return false;
             }
-            JsonObject parent = schema.ParentField == null ? null : Find(schema.ParentCode, Store.Int(row[schema.ParentField]));
-            return parent == null || Visible(user, Schema.ByCode[schema.ParentCode], parent);
+            if (schema.Code == "med")
+            {
+                // A media goes with what it is attached to.
+                var links = Rows["medl"].Where(l => Store.Int(l["FkMediaServerId"]) == Store.Int(row["ServerId"])).ToList();
+                return links.Count == 0 || links.Any(l => Visible(user, Schema.ByCode["medl"], l));
+            }
+            string parentCode = schema.ParentCode == "*" ? Schema.TableCode(row) : schema.ParentCode;
+            JsonObject parent = schema.ParentField == null || parentCode == null ? null : Find(parentCode, Store.Int(row[schema.ParentField]));
+            return parent == null || Visible(user, Schema.ByCode[parentCode], parent);
         }
 
         /// <summary>
@@ -141,8 +148,7 @@ namespace Evrelor.Server
                 {
                     continue;
                 }
-                string table = (fields.GetValueOrDefault("LinkTable") ?? fields.GetValueOrDefault("LinkTableName"))?.ToString();
-                string targetCode = code != "*" ? code : table != null && Schema.LinkTables.TryGetValue(table, out string c) ? c : null;
+                string targetCode = code != "*" ? code : Schema.LinkTables.GetValueOrDefault((fields.GetValueOrDefault("LinkTable") ?? fields.GetValueOrDefault("LinkTableName"))?.ToString() ?? "");
                 JsonObject target = targetCode == null ? null : FindByAppId(targetCode, appRef.ToString());
                 if (target != null)
                 {
@@ -160,7 +166,7 @@ namespace Evrelor.Server
                 Rows[schema.Code].Add(row);
                 foreach (string owner in new[] { "FkUserServerId", "FkUserId", "FkUserFromServerId" })
                 {
-                    if (schema.Has(owner) && !fields.ContainsKey(owner))
+                    if (schema.Has(owner) && Store.Int(fields.GetValueOrDefault(owner)) <= 0)
                     {
                         fields[owner] = user.Id;
                     }
