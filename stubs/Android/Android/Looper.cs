@@ -124,6 +124,9 @@ namespace Android.OS
             timer.Change(ms, Timeout.Infinite);
         }
 
+        /// <summary>Counts as activity now (a command just ran outside the queue).</summary>
+        internal void Touch() => Interlocked.Exchange(ref _lastActivity, _clock.ElapsedMilliseconds);
+
         /// <summary>Runs one queued item, waiting up to <paramref name="waitMs"/> for one.</summary>
         internal bool RunOne(int waitMs)
         {

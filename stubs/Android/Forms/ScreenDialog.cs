@@ -27,7 +27,7 @@ namespace Xamarin.Forms.Platform.Android
         public string Title { get; }
         public string Message { get; }
         public IReadOnlyList<string> Buttons { get; }
-        /// <summary>What dismissing the dialog (back) answers; null if it answers nothing.</summary>
+        /// <summary>What dismissing the dialog (back) answers.</summary>
         public string Cancel { get; }
         /// <summary>For prompts: placeholder and initial text of the input.</summary>
         public string Placeholder { get; set; }
@@ -55,7 +55,7 @@ namespace Xamarin.Forms.Platform.Android
 
         internal static ScreenDialog FromAlert(AlertArguments args)
         {
-            return new ScreenDialog("ALERT", args.Title, args.Message, new[] { args.Accept, args.Cancel }, args.Cancel ?? args.Accept,
+            return new ScreenDialog("ALERT", args.Title, args.Message, new[] { args.Accept, args.Cancel }, args.Cancel,
                 answer => args.SetResult(answer != null && answer == args.Accept && args.Cancel != answer));
         }
 

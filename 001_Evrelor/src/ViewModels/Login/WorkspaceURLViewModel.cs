@@ -22,7 +22,11 @@ namespace Evrelor.ViewModels.Login
         public string WorkspaceName
         {
             get => workspaceName;
-            set => SetProperty(ref workspaceName, value);
+            set
+            {
+                SetProperty(ref workspaceName, value);
+                (LoginCommand as Command)?.ChangeCanExecute();
+            }
         }
         private string domainName = ApiURI.APP_DOMAIN_WITH_DOT;
         public string DomainName
@@ -39,7 +43,9 @@ namespace Evrelor.ViewModels.Login
         public WorkspaceURLViewModel(ILoginService loginService)
         {
             this.loginService = loginService;
-            LoginCommand = new Command(Login);
+            // A bound command decides the button's enabled state, so an empty name must disable it
+            // here; the XAML's IsEnabled="False" alone is overridden by the binding.
+            LoginCommand = new Command(Login, _ => !string.IsNullOrEmpty(WorkspaceName));
         }
 
         // ---------------------------: Actions ------------------

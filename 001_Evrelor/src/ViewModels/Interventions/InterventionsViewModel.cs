@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Evrelor.IServices;
+using Evrelor.Models;
+using TinyMVVM;
+using Xamarin.Forms;
+using Xamarin.Forms.Extensions;
+using static Evrelor.Constants.MessageKey;
+
+namespace Evrelor.ViewModels.Interventions
+{
+    /// <summary>
+    /// The signed-in user's interventions of the chosen day, read from the local database; a sync
+    /// fetches the server's changes and reloads the day.
+    /// </summary>
+    public class InterventionsViewModel : BaseViewModel
+    {
+        private readonly IInterventionService interventionService;
+
+        private string titleIntervention;
+        public string TitleIntervention
+        {
+            get => titleIntervention;
+            set => SetProperty(ref titleIntervention, value);
+        }
+
+        private DateTime selectedDate = DateTime.Today;
+        public DateTime SelectedDate
+        {
+            get => selectedDate;
+            // Picking a date in the picker reloads that day, like the day buttons.
+            set => SetProperty(ref selectedDate, value.Date, nameof(SelectedDate), () => GetInterventions(null));
+        }
+
+        private ObservableCollection<Intervention> listIntervention = new ObservableCollection<Intervention>();
+        public ObservableCollection<Intervention> ListIntervention
+        {
+            get => listIntervention;
+            set => SetProperty(ref listIntervention, value);
+        }
+
+        private bool isRefreshingIntervention;
+        public bool IsRefreshingIntervention
+        {
+            get => isRefreshingIntervention;
+            set => SetProperty(ref isRefreshingIntervention, value);
+        }
+
+        public bool IsOnlyDisplayToday => !AppSettings.DisplayPostponeInterventions;
+
+        public bool ToDayTabVisible => true;
+
+        public Color ToDayTabBackgroundColor => Color.FromHex("#3a66c5");
+
+        public Color ToDayTabTextColor => Color.White;
+
+        public ICommand BeforeDayCommand { get; set; }
+        public ICommand NextDayCommand { get; set; }
+        public ICommand GetInterventionsCommand { get; set; }
+        public ICommand GetSyncCommand { get; set; }
+
+        public InterventionsViewModel(IInterventionService interventionService)
+        {
+            this.interventionService = interventionService;
+            BeforeDayCommand = new Command(() => SelectedDate = SelectedDate.AddDays(-1));
+            NextDayCommand = new Command(() => SelectedDate = SelectedDate.AddDays(1));
+            GetInterventionsCommand = new Command(GetInterventions);
+            GetSyncCommand = new Command(GetSync);
+        }
+
+        public override void InitAsync(NavigationParameters parameters)
+        {
+            base.InitAsync(parameters);
+            TitleIntervention = Settings.Terminology.GetInterventionName;
+            RegisterMessagingCenter<Services.SyncDataService>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
+            GetInterventions(null);
+        }
+
+        private void GetSync(object sender)
+        {
+            syncService.SyncFromServer(syncType: Common.SyncType.Intervention,
+                onSyncComplete: () => GetInterventions(null),
+                onErrorHandler: null);
+        }
+
+        private void GetInterventions(object sender)
+        {
+            IsRefreshingIntervention = true;
+            var day = SelectedDate;
+            Task.Run(() => interventionService.GetInterventions(day, AppSettings.MobileShowNotDone, 0)).ContinueWith(task =>
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    // A failed read keeps the rows shown; a stale answer for another day is dropped.
+                    if (task.Status == TaskStatus.RanToCompletion && day == SelectedDate)
+                    {
+                        ListIntervention = (task.Result ?? new List<Intervention>()).ToObservableCollection();
+                    }
+                    IsRefreshingIntervention = false;
+                });
+            });
+        }
+    }
+}

@@ -1,0 +1,378 @@
+// Stand-in for the user's touches and keys on Android: the screen's commands.
+using System;
+using System.Globalization;
+using System.Linq;
+using Android.OS;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public static partial class Screen
+    {
+        /// <summary>Runs one command (see <see cref="Help"/>) on the main thread, then settles.</summary>
+        public static void Execute(string command)
+        {
+            MainLooper();
+            command = (command ?? "").Trim();
+            var space = command.IndexOf(' ');
+            var verb = (space < 0 ? command : command.Substring(0, space)).ToLowerInvariant();
+            var rest = space < 0 ? "" : command.Substring(space + 1).Trim();
+            lock (s_gate)
+            {
+                s_notices.Clear();
+                s_newCrashes.Clear();
+            }
+            (Acr.UserDialogs.UserDialogs.Instance as Acr.UserDialogs.UserDialogsImplementation)?.ClearToasts();
+            MainThreadContext.Renew();
+            Render();
+            if (s_closed && verb != "" && verb != "help" && verb != "settle")
+            {
+                throw new ScreenException("the app is closed");
+            }
+            try
+            {
+                Run(verb, rest);
+            }
+            catch (Exception ex) when (!(ex is ScreenException))
+            {
+                // An exception out of the app's handler would crash the app on Android.
+                Crash(ex);
+            }
+            Settle();
+        }
+
+        static void Run(string verb, string rest)
+        {
+            switch (verb)
+            {
+                case "":
+                case "settle":
+                case "help":
+                    break;
+                case "wait":
+                    {
+                        var last = rest.LastIndexOf(' ');
+                        var seconds = 10;
+                        var text = rest;
+                        if (last > 0 && int.TryParse(rest.Substring(last + 1), out var s))
+                        {
+                            seconds = s;
+                            text = rest.Substring(0, last);
+                        }
+                        if (!WaitFor(Unquote(text), seconds * 1000))
+                        {
+                            throw new ScreenException("'" + text + "' did not show within " + seconds + " s");
+                        }
+                        break;
+                    }
+                case "back":
+                    if (!AnswerTop(null, true))
+                    {
+                        s_activity?.OnBackPressed();
+                    }
+                    break;
+                case "up":
+                    NoDialog();
+                    s_activity?.OnOptionsItemSelected(new global::Android.Views.MenuItem(global::Android.Resource.Id.Home));
+                    break;
+                case "answer":
+                    {
+                        var dialog = Dialogs.LastOrDefault() ?? throw new ScreenException("no dialog is open");
+                        var answer = Unquote(rest);
+                        var button = dialog.Buttons.FirstOrDefault(b => string.Equals(b, answer, StringComparison.OrdinalIgnoreCase));
+                        if (button == null && dialog.Kind != "PROMPT")
+                        {
+                            throw new ScreenException("the dialog has no button '" + answer + "'");
+                        }
+                        AnswerTop(button ?? answer, false);
+                        break;
+                    }
+                case "tap":
+                    Tap(Find(rest, null));
+                    break;
+                case "type":
+                case "type!":
+                case "clear":
+                    {
+                        var (target, text) = verb == "clear" ? (Find(rest, new[] { Kind.Entry }), "") : FindWithValue(rest, Kind.Entry);
+                        TypeText(target, text, verb == "type!");
+                        break;
+                    }
+                case "pick":
+                    {
+                        var (target, value) = FindWithValue(rest, Kind.Picker, Kind.DatePicker, Kind.TimePicker);
+                        Pick(target, value);
+                        break;
+                    }
+                case "set":
+                    {
+                        var (target, value) = FindWithValue(rest, Kind.Slider);
+                        NoDialog();
+                        EnsureEnabled(target);
+                        var number = double.Parse(value, CultureInfo.InvariantCulture);
+                        if (target.Element is Slider slider)
+                        {
+                            slider.Value = number;
+                        }
+                        else
+                        {
+                            ((Stepper)target.Element).Value = number;
+                        }
+                        break;
+                    }
+                case "toggle":
+                    Toggle(Find(rest, new[] { Kind.Switch, Kind.CheckBox, Kind.Radio }));
+                    break;
+                case "refresh":
+                    Refresh(rest);
+                    break;
+                default:
+                    throw new ScreenException("unknown command '" + verb + "' (try help)");
+            }
+        }
+
+        static string Unquote(string text)
+        {
+            text = text.Trim();
+            return text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"' ? text.Substring(1, text.Length - 2) : text;
+        }
+
+        static void NoDialog()
+        {
+            var dialog = Dialogs.LastOrDefault();
+            if (dialog != null)
+            {
+                throw new ScreenException("a dialog is open; answer it first: " + dialog);
+            }
+        }
+
+        /// <summary>Answers (or dismisses, as back does) the top dialog; false if none is open.</summary>
+        static bool AnswerTop(string answer, bool dismiss)
+        {
+            ScreenDialog dialog;
+            lock (s_gate)
+            {
+                dialog = s_dialogs.LastOrDefault();
+                if (dialog == null)
+                {
+                    return false;
+                }
+                s_dialogs.Remove(dialog);
+            }
+            dialog.Answer(dismiss ? dialog.Cancel : answer);
+            return true;
+        }
+
+        static Target Find(string arg, Kind[] kinds)
+        {
+            arg = Unquote(arg);
+            var candidates = s_targets.Where(t => kinds == null || kinds.Contains(t.Kind)).ToList();
+            if (int.TryParse(arg, out var index))
+            {
+                return candidates.FirstOrDefault(t => t.Index == index) ?? throw new ScreenException("no [" + index + "] of that kind on the screen");
+            }
+            return candidates.FirstOrDefault(t => string.Equals(t.Text, arg, StringComparison.OrdinalIgnoreCase))
+                ?? candidates.FirstOrDefault(t => t.Text.IndexOf(arg, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? throw new ScreenException("nothing matching '" + arg + "' on the screen");
+        }
+
+        /// <summary>Splits "n value" or "label value" (the longest label that starts the argument).</summary>
+        static (Target, string) FindWithValue(string arg, params Kind[] kinds)
+        {
+            var candidates = s_targets.Where(t => kinds.Contains(t.Kind)).ToList();
+            var space = arg.IndexOf(' ');
+            var first = space < 0 ? arg : arg.Substring(0, space);
+            if (int.TryParse(first, out var index))
+            {
+                var target = candidates.FirstOrDefault(t => t.Index == index) ?? throw new ScreenException("no [" + index + "] of that kind on the screen");
+                return (target, space < 0 ? "" : Unquote(arg.Substring(space + 1)));
+            }
+            foreach (var target in candidates.Where(t => t.Text.Length > 0).OrderByDescending(t => t.Text.Length))
+            {
+                foreach (var label in new[] { target.Text, Quote(target.Text) })
+                {
+                    if (arg.StartsWith(label + " ", StringComparison.OrdinalIgnoreCase) || string.Equals(arg, label, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return (target, Unquote(arg.Length > label.Length ? arg.Substring(label.Length + 1) : ""));
+                    }
+                }
+            }
+            throw new ScreenException("nothing matching '" + arg + "' on the screen");
+        }
+
+        static void EnsureEnabled(Target target)
+        {
+            if (target.Element is Element element && !Enabled(element))
+            {
+                throw new ScreenException("[" + target.Index + "] is disabled");
+            }
+            if (target.Element is MenuItem item && !item.IsEnabled)
+            {
+                throw new ScreenException("[" + target.Index + "] is disabled");
+            }
+        }
+
+        static void Tap(Target target)
+        {
+            NoDialog();
+            EnsureEnabled(target);
+            switch (target.Element)
+            {
+                case Button button:
+                    ((IButtonController)button).SendPressed();
+                    ((IButtonController)button).SendReleased();
+                    ((IButtonController)button).SendClicked();
+                    return;
+                case ImageButton imageButton:
+                    ((IButtonController)imageButton).SendPressed();
+                    ((IButtonController)imageButton).SendReleased();
+                    ((IButtonController)imageButton).SendClicked();
+                    return;
+                case MenuItem item:
+                    ((IMenuItemController)item).Activate();
+                    return;
+                case Page tab when target.Kind == Kind.Tab:
+                    ((TabbedPage)tab.Parent).CurrentPage = tab;
+                    return;
+                case NavigationPage _ when target.Kind == Kind.Up:
+                    s_activity?.OnOptionsItemSelected(new global::Android.Views.MenuItem(global::Android.Resource.Id.Home));
+                    return;
+            }
+            switch (target.Kind)
+            {
+                case Kind.Switch:
+                case Kind.CheckBox:
+                case Kind.Radio:
+                    Toggle(target);
+                    return;
+                case Kind.Entry:
+                case Kind.Picker:
+                case Kind.DatePicker:
+                case Kind.TimePicker:
+                    if (target.Element is VisualElement ve)
+                    {
+                        XFInternals.SetFocused(ve, true);
+                    }
+                    return;
+            }
+            if (target.Tap == null)
+            {
+                throw new ScreenException("[" + target.Index + "] does nothing when tapped");
+            }
+            target.Tap();
+        }
+
+        static void TypeText(Target target, string text, bool enter)
+        {
+            NoDialog();
+            EnsureEnabled(target);
+            switch (target.Element)
+            {
+                case EntryCell cell:
+                    cell.Text = text;
+                    if (enter)
+                    {
+                        ((IEntryCellController)cell).SendCompleted();
+                    }
+                    return;
+                case InputView input:
+                    if (input.IsReadOnly)
+                    {
+                        throw new ScreenException("[" + target.Index + "] is read-only");
+                    }
+                    XFInternals.SetFocused(input, true);
+                    input.Text = input.MaxLength >= 0 && text.Length > input.MaxLength ? text.Substring(0, input.MaxLength) : text;
+                    if (enter && input is Entry entry)
+                    {
+                        entry.SendCompleted();
+                    }
+                    if (enter && input is SearchBar search)
+                    {
+                        ((ISearchBarController)search).OnSearchButtonPressed();
+                    }
+                    XFInternals.SetFocused(input, false);
+                    return;
+            }
+        }
+
+        static void Pick(Target target, string value)
+        {
+            NoDialog();
+            EnsureEnabled(target);
+            var view = (VisualElement)target.Element;
+            XFInternals.SetFocused(view, true);
+            switch (view)
+            {
+                case Picker picker:
+                    var index = picker.Items.ToList().FindIndex(i => string.Equals(i, value, StringComparison.OrdinalIgnoreCase));
+                    if (index < 0)
+                    {
+                        index = picker.Items.ToList().FindIndex(i => i != null && i.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0);
+                    }
+                    if (index < 0)
+                    {
+                        XFInternals.SetFocused(view, false);
+                        throw new ScreenException("the picker has no item '" + value + "' (items: " + string.Join(", ", picker.Items) + ")");
+                    }
+                    picker.SelectedIndex = index;
+                    break;
+                case DatePicker date:
+                    date.Date = DateTime.Parse(value, CultureInfo.InvariantCulture).Date;
+                    break;
+                case TimePicker time:
+                    time.Time = TimeSpan.Parse(value, CultureInfo.InvariantCulture);
+                    break;
+            }
+            XFInternals.SetFocused(view, false);
+        }
+
+        static void Toggle(Target target)
+        {
+            NoDialog();
+            EnsureEnabled(target);
+            switch (target.Element)
+            {
+                case Switch toggle:
+                    toggle.IsToggled = !toggle.IsToggled;
+                    break;
+                case CheckBox box:
+                    box.IsChecked = !box.IsChecked;
+                    break;
+                case RadioButton radio:
+                    radio.IsChecked = true;
+                    break;
+                case SwitchCell cell:
+                    cell.On = !cell.On;
+                    break;
+            }
+        }
+
+        static void Refresh(string arg)
+        {
+            NoDialog();
+            Element refreshable;
+            if (string.IsNullOrEmpty(arg))
+            {
+                refreshable = s_refreshables.FirstOrDefault() ?? throw new ScreenException("nothing on the screen can be refreshed");
+            }
+            else
+            {
+                var target = Find(arg, null);
+                refreshable = null;
+                for (var e = target.Element as Element; e != null && refreshable == null; e = e.Parent)
+                {
+                    refreshable = s_refreshables.FirstOrDefault(r => r == e);
+                }
+                refreshable = refreshable ?? throw new ScreenException("[" + target.Index + "] is not in a list that can be refreshed");
+            }
+            switch (refreshable)
+            {
+                case ListView list:
+                    list.BeginRefresh();
+                    break;
+                case RefreshView view:
+                    view.IsRefreshing = true;
+                    break;
+            }
+        }
+    }
+}
