@@ -2,7 +2,9 @@ using System;
 using System.Globalization;
 using System.IO;
 using Evrelor.IServices;
+using Evrelor.Models;
 using Evrelor.Services;
+using Evrelor.ViewModels.Interventions;
 using Evrelor.ViewModels.Login;
 using Newtonsoft.Json;
 using SQLite;
@@ -26,6 +28,14 @@ namespace Evrelor
         /// </summary>
         static readonly Type[] Tables =
         {
+            typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497NatureR),
+            typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
+            typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
+            typeof(Intervention), typeof(Invoice), typeof(Issue), typeof(LinkEquipmentGamme),
+            typeof(LinkInterventionEquipment), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
+            typeof(Message), typeof(Product), typeof(Ratings), typeof(Setting), typeof(SettingItem),
+            typeof(Unite), typeof(UniteItem), typeof(UniteLink), typeof(UniversalMg), typeof(UniversalMi),
+            typeof(User),
         };
 
         public static SQLiteConnection LocalDb { get; set; }
@@ -77,13 +87,43 @@ namespace Evrelor
         static void RegisterServices()
         {
             TinyIOC.Container.Register<ILoginService, LoginService>();
+            TinyIOC.Container.Register<ISyncDataService, SyncDataService>();
+            TinyIOC.Container.Register<IInterventionService, InterventionService>();
+            TinyIOC.Container.Register<IGroupService, GroupService>();
+            TinyIOC.Container.Register<IProductService, ProductService>();
+            TinyIOC.Container.Register<IRatingsService, RatingsService>();
+            TinyIOC.Container.Register<IUniversalService, UniversalService>();
+            TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
+            TinyIOC.Container.Register<ISyncRatingsService, SyncRatingsService>();
+            TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
+            TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();
+            TinyIOC.Container.Register<ISyncCustomFieldValueInterventionService, SyncCustomFieldValueInterventionService>();
+            TinyIOC.Container.Register<ISyncCustomFieldValueInvoiceService, SyncCustomFieldValueInvoiceService>();
+            TinyIOC.Container.Register<ISyncCustomFieldValueIssueService, SyncCustomFieldValueIssueService>();
+            TinyIOC.Container.Register<ISyncCustomFieldValueEquipmentService, SyncCustomFieldValueEquipmentService>();
         }
 
         /// <summary>
-        /// The Guide until a language was chosen, then the workspace page until someone signs in.
+        /// The signed-in user's home: the Interventions list in its navigation bar.
+        /// </summary>
+        public static Page InterventionsPage()
+        {
+            return new NavigationContainer(ViewModelResolver.ResolveViewModel<InterventionsViewModel>())
+            {
+                BarBackgroundColor = Color.FromHex("#3a66c5"),
+                BarTextColor = Color.White
+            };
+        }
+
+        /// <summary>
+        /// The Interventions list for a signed-in user, else the Guide until a language was chosen, then the workspace page until someone signs in.
         /// </summary>
         static Page FirstPage()
         {
+            if (Settings.LoggedIn && Settings.CurrentUser.Id > 0)
+            {
+                return InterventionsPage();
+            }
             if (string.IsNullOrEmpty(Preferences.Get("AppLanguage", "")))
             {
                 return ViewModelResolver.ResolveViewModel<GuideViewModel>();

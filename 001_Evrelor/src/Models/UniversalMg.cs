@@ -1,11 +1,7 @@
 using Newtonsoft.Json;
-using Evrelor.CustomElements;
 using Evrelor.Models.Response;
-using Evrelor.Models.Resquest;
-using Evrelor.Repository;
 using Evrelor.Services;
 using Plugin.Connectivity;
-using Syncfusion.ListView.XForms;
 using System;
 using System.Linq;
 using TinyMVVM;

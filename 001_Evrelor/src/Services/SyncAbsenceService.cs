@@ -31,7 +31,7 @@ namespace Evrelor.Services
             }
             if (showOverlay)
             {
-                DependencyService.Get<IPopupService>().ShowContent(new LoadingScreen1() { Message = "content_message_synchronizing".GetValue() }, true);
+                DependencyService.Get<IPopupService>().ShowContent(new LoadingScreen() { Message = "content_message_synchronizing".GetValue() }, true);
             }
             Task.Run(async () => await SyncFromServer(method)).ContinueWith((task) =>
             {
@@ -118,13 +118,14 @@ namespace Evrelor.Services
         {
             List<Task> tasks = new List<Task> { };
 
+            // Emptied before the requests start: a fast answer may already be filling them.
+            updateObjects.Clear();
+            insertObjects.Clear();
             for (int i = page; i < page + BATCH_SIZE; i++)
             {
                 tasks.Add(buildSyncTask(i, method));
 
             }
-            updateObjects.Clear();
-            insertObjects.Clear();
 
             await Task.WhenAll(tasks.ToArray());
 

@@ -45,12 +45,13 @@ namespace Evrelor.Services
         private async Task loopSync(int page, int method)
         {
             var tasks = new List<Task>();
+            // Emptied before the requests start: a fast answer may already be filling them.
+            updateObjects.Clear();
+            insertObjects.Clear();
             for (int i = page; i < page + BATCH_SIZE; i++)
             {
                 tasks.Add(buildSyncTask(i, method));
             }
-            updateObjects.Clear();
-            insertObjects.Clear();
             await Task.WhenAll(tasks.ToArray());
             if (updateObjects.Count > 0)
             {

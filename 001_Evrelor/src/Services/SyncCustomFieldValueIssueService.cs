@@ -47,12 +47,13 @@ namespace Evrelor.Services
 		async Task loopSync(int page, int method)
 		{
 			List<Task> tasks = new List<Task>();
+			// Emptied before the requests start: a fast answer may already be filling them.
+			updateObjects.Clear();
+			insertObjects.Clear();
 			for (int i = page; i < page + BATCH_SIZE; i++)
 			{
 				tasks.Add(buildSyncTask(i, method));
 			}
-			updateObjects.Clear();
-			insertObjects.Clear();
 			await Task.WhenAll(tasks.ToArray());
 			if (updateObjects.Count > 0)
 			{

@@ -55,7 +55,7 @@ namespace Evrelor.Services
             if (showOverlay)
             {
 
-                DependencyService.Get<IPopupService>().ShowContent(new LoadingScreen1
+                DependencyService.Get<IPopupService>().ShowContent(new LoadingScreen
                 {
                     Message = TranslateExtension.GetValue("content_message_synchronizing"),
 

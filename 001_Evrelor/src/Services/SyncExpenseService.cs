@@ -45,7 +45,7 @@ namespace Evrelor.Services
 
             if (showOverlay)
             {
-                DependencyService.Get<IPopupService>().ShowContent(new LoadingScreen1() { Message = "content_message_synchronizing".GetValue() }, true);
+                DependencyService.Get<IPopupService>().ShowContent(new LoadingScreen() { Message = "content_message_synchronizing".GetValue() }, true);
             }
 
             Task.Run(async () =>

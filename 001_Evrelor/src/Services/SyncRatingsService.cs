@@ -48,12 +48,13 @@ namespace Evrelor.Services
         private async Task loopSync(int page, int method)
         {
             var listTasks = new List<Task>();
+            // Emptied before the requests start: a fast answer may already be filling them.
+            updateObjects.Clear();
+            insertObjects.Clear();
             for (var i = page; i < page + BATCH_SIZE; i++)
             {
                 listTasks.Add(buildSyncTask(i, method));
             }
-            updateObjects.Clear();
-            insertObjects.Clear();
             await Task.WhenAll(listTasks.ToArray());
 
             if (updateObjects.Count > 0)
@@ -212,12 +213,12 @@ namespace Evrelor.Services
 
             if (response.IsSuccessStatusCode)
             {
-                SetSync.SetSyncRatingsResponse syncs = JsonConvert.DeserializeObject<SetSync.SetSyncRatingsResponse>(result, App.DefaultDeserializeSettings);
+                Models.SetSync.SetSyncRatingsResponse syncs = JsonConvert.DeserializeObject<Models.SetSync.SetSyncRatingsResponse>(result, App.DefaultDeserializeSettings);
                 if (syncs != null && syncs.Success.Equals("OK"))
                 {
                     foreach (var ra in Ratings)
                     {
-                        SetSync.RatingsResponse sync = syncs.ListRatings.FirstOrDefault(a => (a.ServerId > 0 && a.ServerId == ra.ServerId) || (Guid.TryParse(a.AppId, out Guid tmp) && ra.Id == tmp));
+                        Models.SetSync.RatingsResponse sync = syncs.ListRatings.FirstOrDefault(a => (a.ServerId > 0 && a.ServerId == ra.ServerId) || (Guid.TryParse(a.AppId, out Guid tmp) && ra.Id == tmp));
                         if (sync != null && sync.ServerId > 0)
                         {
                             var ra2Copy = ra.DeepCopy();

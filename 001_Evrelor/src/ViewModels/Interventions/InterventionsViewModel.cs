@@ -53,6 +53,16 @@ namespace Evrelor.ViewModels.Interventions
 
         public bool ToDayTabVisible => true;
 
+        /// <summary>
+        /// The postponed list is not offered yet, so its tab content stays hidden.
+        /// </summary>
+        public bool PostponeTabVisible => false;
+
+        /// <summary>
+        /// Creating an intervention is not offered from this list yet.
+        /// </summary>
+        public bool AllowCreateIntervention => false;
+
         public Color ToDayTabBackgroundColor => Color.FromHex("#3a66c5");
 
         public Color ToDayTabTextColor => Color.White;

@@ -5,6 +5,7 @@ using Acr.UserDialogs;
 using Evrelor.Helpers;
 using Evrelor.IServices;
 using Evrelor.Models.Response;
+using Evrelor.Views.Popups;
 using TinyMVVM;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
@@ -14,7 +15,7 @@ namespace Evrelor.ViewModels.Login
     /// <summary>
     /// Signs the user in to the workspace chosen on the workspace page.
     /// </summary>
-    public class LoginViewModel : TinyViewModel
+    public class LoginViewModel : BaseViewModel
     {
         private readonly ILoginService loginService;
 
@@ -87,7 +88,33 @@ namespace Evrelor.ViewModels.Login
                     Settings.CurrentUserId = response.Id;
                     Settings.CurrentUser = response;
                     Settings.LoggedIn = true;
+                    FirstSync();
                 });
+            });
+        }
+
+        /// <summary>
+        /// Downloads everything for the new user under the progress screen, then opens the
+        /// Interventions list; a failed sync signs the user out again.
+        /// </summary>
+        private void FirstSync()
+        {
+            IsBusy = true;
+            var popup = DependencyService.Get<IPopupService>();
+            popup?.ShowContent(new LoadingScreen(), true);
+            syncService.SyncFromServer(1, () =>
+            {
+                popup?.HideContent();
+                IsBusy = false;
+                Application.Current.MainPage = App.InterventionsPage();
+            }, error =>
+            {
+                popup?.HideContent();
+                IsBusy = false;
+                Settings.LoggedIn = false;
+                CoreMethods.DisplayAlert(TranslateExtension.GetValue("alert_title_error"),
+                    TranslateExtension.GetValue("alert_message_sync_failed"),
+                    TranslateExtension.GetValue("alert_message_ok"));
             });
         }
     }

@@ -73,8 +73,15 @@ namespace Xamarin.Forms.Extensions
             return source == null ? new ObservableCollection<T>() : new ObservableCollection<T>(source);
         }
 
+        static readonly JsonSerializerSettings copySettings = new JsonSerializerSettings
+        {
+            ContractResolver = new AllPropertiesResolver(),
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+        };
+
         /// <summary>
-        /// Clones through JSON, so the copy shares no reference with the source.
+        /// Clones through JSON, so the copy shares no reference with the source; properties marked
+        /// [JsonIgnore] (stored columns the server never sees) are copied too.
         /// </summary>
         public static T DeepCopy<T>(this T source)
         {
@@ -82,15 +89,30 @@ namespace Xamarin.Forms.Extensions
             {
                 return default(T);
             }
-            return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(source));
+            return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(source, copySettings), copySettings);
+        }
+
+        class AllPropertiesResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
+        {
+            protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(System.Reflection.MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.Ignored = false;
+                return property;
+            }
         }
 
         /// <summary>
-        /// Drops null values, empty strings and empty arrays or objects, and the named properties.
+        /// Drops null values, empty strings and empty arrays or objects, and the properties named
+        /// in ignoreCsv (the models' PropertyIgnore text, "IsToSync,UserId").
         /// </summary>
-        public static JToken RemoveEmptyChildren(this JToken token, IEnumerable<string> ignore = null)
+        public static JToken RemoveEmptyChildren(this JToken token, string ignoreCsv = null)
         {
-            var ignored = new HashSet<string>(ignore ?? Enumerable.Empty<string>());
+            return RemoveEmptyChildren(token, new HashSet<string>((ignoreCsv ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)));
+        }
+
+        static JToken RemoveEmptyChildren(JToken token, HashSet<string> ignored)
+        {
             if (token.Type == JTokenType.Object)
             {
                 var copy = new JObject();
@@ -100,7 +122,7 @@ namespace Xamarin.Forms.Extensions
                     {
                         continue;
                     }
-                    var child = prop.Value.HasValues ? prop.Value.RemoveEmptyChildren(ignored) : prop.Value;
+                    var child = prop.Value.HasValues ? RemoveEmptyChildren(prop.Value, ignored) : prop.Value;
                     if (!IsEmpty(child))
                     {
                         copy.Add(prop.Name, child);
@@ -113,7 +135,7 @@ namespace Xamarin.Forms.Extensions
                 var copy = new JArray();
                 foreach (var item in token.Children())
                 {
-                    var child = item.HasValues ? item.RemoveEmptyChildren(ignored) : item;
+                    var child = item.HasValues ? RemoveEmptyChildren(item, ignored) : item;
                     if (!IsEmpty(child))
                     {
                         copy.Add(child);

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Evrelor.Models;
+using Evrelor.Models.Response;
+
+namespace Evrelor.IServices
+{
+    public interface IInterventionService
+    {
+        Task<List<Intervention>> GetInterventions(DateTime day, bool showNotDone, int limit);
+
+        Task<List<Intervention>> GetInterventionsByWeek(DateTime start, DateTime end, bool showNotDone, int limit);
+
+        Task<List<Intervention>> SearchInterventions(string searchKey, bool showNotDone, int limit);
+
+        Task<Intervention> GetIntervention(Guid id);
+
+        Category GetCategoryRelation(Category category);
+
+        Task<InterventionGroupResponse> GetInterventionByGroupId(int groupId, int page);
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using SQLite;
+
+namespace Evrelor.Models
+{
+    /// <summary>
+    /// A message of the signed-in user; only its keys so far, no sync fills it yet.
+    /// </summary>
+    [Table("Message")]
+    public class Message : BaseModel
+    {
+        [PrimaryKey]
+        public Guid Id { get; set; }
+
+        public int ServerId { get; set; }
+
+        public int UserId { get; set; }
+
+        public int IsActif { get; set; } = 1;
+    }
+}
