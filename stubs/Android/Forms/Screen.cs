@@ -91,7 +91,7 @@ namespace Xamarin.Forms.Platform.Android
                 s_newCrashes.Clear();
             }
             s_realized = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
-            s_appeared = new ConditionalWeakTable<Cell, object>();
+            s_appeared = new ConditionalWeakTable<object, object>();
             s_shown = new List<Page>();
             s_targets = new List<Target>();
             s_refreshables = new List<Element>();

@@ -458,7 +458,7 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        static ConditionalWeakTable<Cell, object> s_appeared = new ConditionalWeakTable<Cell, object>();
+        static ConditionalWeakTable<object, object> s_appeared = new ConditionalWeakTable<object, object>();
 
         /// <summary>
         /// List rows drawn for the first time raise ItemAppearing (after the render, on the main queue):
@@ -466,14 +466,18 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         static void SendCellsAppearing(Writer w)
         {
-            var fresh = w.Cells.Where(c => !s_appeared.TryGetValue(c, out _)).ToList();
+            // A recycling list makes new cells at each look, so a row is known by its item.
+            var fresh = w.Cells.Where(c => !s_appeared.TryGetValue(c.BindingContext ?? c, out _)).ToList();
             if (fresh.Count == 0 || Looper.MainLooper == null)
             {
                 return;
             }
             foreach (var cell in fresh)
             {
-                s_appeared.Add(cell, null);
+                if (!s_appeared.TryGetValue(cell.BindingContext ?? cell, out _))
+                {
+                    s_appeared.Add(cell.BindingContext ?? cell, null);
+                }
             }
             Looper.MainLooper.Post(() =>
             {
