@@ -132,7 +132,7 @@ namespace Evrelor
         }
 
         /// <summary>
-        /// Forgets the account: every local row and every stored setting.
+        /// Forgets the account: every local row, every stored setting and the menu.
         /// </summary>
         public static void ClearAllData()
         {
@@ -142,6 +142,7 @@ namespace Evrelor
             }
             Settings.ClearEverything();
             Settings.RemoveCurrentUser();
+            MenuUtils.Forget();
         }
     }
 }

@@ -39,13 +39,13 @@ namespace Evrelor
         public static bool MobileShowNumberTitle => Flag("MOBILE_V3_SHOW_INTERVENTION_NUMBER", true);
 
         /// <summary>
-        /// Today's list also shows the interventions of earlier days that are not done yet.
-        /// </summary>
-        /// <summary>
         /// Whether the device's position is recorded while the app is used.
         /// </summary>
         public static bool MobileLocationIsActive => Flag("MOBILE_EDIT_LOCATION_STATUS", false);
 
+        /// <summary>
+        /// Today's list also shows the interventions of earlier days that are not done yet.
+        /// </summary>
         public static bool MobileShowNotDone => Flag("MOBILE_V3_POSTPONE_DISPLAY_INTERVENTION", false);
 
         /// <summary>
@@ -68,6 +68,68 @@ namespace Evrelor
         /// ACCOUNT_TYPE is "3" (Pro).
         /// </summary>
         public static bool IsAccountPro => Value("ACCOUNT_TYPE") == ACCOUNT_TYPE.Pro;
+
+        /// <summary>
+        /// ACCOUNT_TYPE "5": a clock-in account, whose menu keeps only expenses, tracking and About.
+        /// </summary>
+        public static bool IsPointage => Value("ACCOUNT_TYPE") == ACCOUNT_TYPE.Qrcode;
+
+        public static bool InterventionIsActive => ModuleIsActive("intervention");
+
+        public static bool IssueIsActive => ModuleIsActive("issue");
+
+        public static bool InvoiceIsActive => ModuleIsActive("invoice");
+
+        public static bool EquipementIsActive => ModuleIsActive("equipment");
+
+        public static bool ProductIsActive => ModuleIsActive("product");
+
+        public static bool MessagerieIsActive => ModuleIsActive("message");
+
+        public static bool ExpenseIsActive => ModuleIsActive("expense");
+
+        public static bool TrackingQrcodeIsActive => ModuleIsActive("tracking");
+
+        // Rang "1" admin, "2" moderator, "3" user, "14" a custom role limited by its restrictions.
+
+        public static bool IsAdmin => Settings.CurrentUser?.Rang == "1";
+
+        public static bool IsModerator => Settings.CurrentUser?.Rang == "2";
+
+        public static bool IsUser => Settings.CurrentUser?.Rang == "3";
+
+        public static bool IsCustomRole => Settings.CurrentUser?.Rang == "14";
+
+        public static bool UserHasPermissionOnIntervention => CanRead(MODULE_ROLE.Intervention);
+
+        public static bool UserHasPermissionOnIssue => CanRead(MODULE_ROLE.Issue);
+
+        public static bool UserHasPermissionOnQuote => CanRead(MODULE_ROLE.Quote);
+
+        public static bool UserHasPermissionOnInvoice => CanRead(MODULE_ROLE.Invoice);
+
+        public static bool UserHasPermissionOnClient => CanRead(MODULE_ROLE.Client);
+
+        public static bool UserHasPermissionOnEquipment => CanRead(MODULE_ROLE.Equipment);
+
+        public static bool UserHasPermissionOnProduct => CanRead(MODULE_ROLE.Product);
+
+        public static bool UserHasPermissionOnTracking => CanRead(MODULE_ROLE.Tracking);
+
+        /// <summary>
+        /// Plain users also get the unassigned interventions in the menu.
+        /// </summary>
+        public static bool MenuShowNonAssignedIntervention => Flag("MOBILE_V3_SHOW_UNASSIGN_INTERVENTION_IN_LIST", false);
+
+        /// <summary>
+        /// Plain users also get the customers and addresses in the menu.
+        /// </summary>
+        public static bool MenuShowClientAddress => Flag("MOBILE_DISPLAY_CLIENT_ADDRESS", false);
+
+        /// <summary>
+        /// The menu counts the unassigned interventions.
+        /// </summary>
+        public static bool IsvisibleUnassignIntervention => Flag("MOBILE_ISVISIBLE_UNASSIGN_INTERVENTION", true);
 
         public static bool UserCanReadAllProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_All);
 
@@ -109,6 +171,22 @@ namespace Evrelor
                 ReloadSetting();
             }
             return values.TryGetValue(name, out var value) ? value : null;
+        }
+
+        /// <summary>
+        /// MODULES_ACTIVE lists the workspace's modules ("intervention,issue,…"); without it all are on.
+        /// </summary>
+        static bool ModuleIsActive(string module)
+        {
+            var modules = Value("MODULES_ACTIVE");
+            return modules == null || modules.Split(',').Any(m => m.Trim() == module);
+        }
+
+        static bool CanRead(string module)
+        {
+            return Settings.HasPermission(module, USER_PERMISSION.Read_All)
+                || Settings.HasPermission(module, USER_PERMISSION.Read_Created)
+                || Settings.HasPermission(module, USER_PERMISSION.Read_Assigned);
         }
 
         /// <summary>

@@ -84,6 +84,21 @@ namespace Evrelor
                 OnInterventionChanged(null);
             });
 
+            MessagingCenter.Unsubscribe<Views.SystemSettings.MenuOrderingPage>(this, MessageKey.SETTINGS_CHANGED);
+            MessagingCenter.Subscribe<Views.SystemSettings.MenuOrderingPage>(this, MessageKey.SETTINGS_CHANGED, (sender) =>
+            {
+                try
+                {
+                    InitMenu();
+                }
+                catch (Exception ex)
+                {
+                    StorageHelper.SaveLogToDevice("CRASH MenuNewPage:" + ex.StackTrace);
+                }
+
+                OnInterventionChanged(null);
+            });
+
             MessagingCenter.Unsubscribe<SyncDataService>(this, MessageKey.SETTINGS_CHANGED);
             // Both SettingDetailViewModel and SyncDataService send SETTINGS_CHANGED. The two are
             // subscribed separately because MessagingCenter matches a subscription on the sender
@@ -132,8 +147,10 @@ namespace Evrelor
             MessagingCenter.Unsubscribe<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED);
             MessagingCenter.Subscribe<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED, OnInterventionChanged);
 
+#if MODULE_INTERVENTION_DETAIL
             MessagingCenter.Unsubscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED);
             MessagingCenter.Subscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED, OnInterventionChanged);
+#endif
         }
 
         void ImageButton_Clicked(object sender, EventArgs e)
@@ -352,6 +369,16 @@ namespace Evrelor
                 Title = TranslateExtension.GetValue("home_menu_title_log_out", null),
                 Icon = "menu_logout.png"
             });
+
+            // The order saved by MenuOrderingPage; entries it does not know (a module turned on
+            // since) go last. The list is kept for that page with each entry's place.
+            var saved = Settings.MenuItems;
+            menuItems = menuItems.OrderBy(m => saved.Find(s => s.Id == m.Id)?.Order ?? int.MaxValue).ToList();
+            for (int i = 0; i < menuItems.Count; i++)
+            {
+                menuItems[i].Order = i;
+            }
+            Settings.MenuItems = new List<HomeMenuItem>(menuItems);
 
             // ItemsSource is cleared before it is reassigned, so the ListView drops its old cells
             // even if the same reference type is bound again.

@@ -59,66 +59,96 @@ namespace Evrelor
                         Settings.SendTrackingEvent("Module Intervention Clicked");
                         page = ViewModelResolver.ResolveViewModel<InterventionsViewModel>();
                         break;
+#if MODULE_MAP
                     case 1: //Intervention Map View
                         page = ViewModelResolver.ResolveViewModel<InterventionMapViewViewModel>();
                         break;
+#endif
+#if MODULE_NOT_ASSIGNED
                     case 2: //Interventions not assigned
                         page = ViewModelResolver.ResolveViewModel<InterventionsNotAssignedViewModel>();
                         break;
+#endif
+#if MODULE_CALENDAR
                     case 3: //Calendar
                         page = ViewModelResolver.ResolveViewModel<CalendarViewModel>();
                         break;
+#endif
+#if MODULE_QUOTES
                     case 5: //Quotes
                         Settings.SendTrackingEvent("Module Quote Clicked");
                         page = ViewModelResolver.ResolveViewModel<QuotesViewModel>();
                         break;
+#endif
+#if MODULE_INVOICES
                     case 6: //Invoice
                         Settings.SendTrackingEvent("Module Invoice Clicked");
                         page = ViewModelResolver.ResolveViewModel<InvoicesViewModel>();
                         break;
+#endif
+#if MODULE_ISSUES
                     case 7: //Issues
                         Settings.SendTrackingEvent("Module Issue Clicked");
                         page = ViewModelResolver.ResolveViewModel<IssuesViewModel>();
                         break;
+#endif
+#if MODULE_MESSAGES
                     case 4: //Messages
                         Settings.SendTrackingEvent("Module Messages Clicked");
                         page = ViewModelResolver.ResolveViewModel<MessagesViewModel>();
                         break;
+#endif
+#if MODULE_CUSTOMERS
                     case 8: //Customers
                         Settings.SendTrackingEvent("Module Customers Clicked");
                         page = ViewModelResolver.ResolveViewModel<CustomersViewModel>();
                         break;
+#endif
+#if MODULE_ADDRESSES
                     case 9: //Addresses
                         Settings.SendTrackingEvent("Module Addresses Clicked");
                         page = ViewModelResolver.ResolveViewModel<AddressesViewModel>();
                         break;
+#endif
+#if MODULE_EQUIPMENTS
                     case 10: //Equipments
                         Settings.SendTrackingEvent("Module Equipment Clicked");
                         page = ViewModelResolver.ResolveViewModel<EquipmentsViewModel>();
                         break;
+#endif
+#if MODULE_PRODUCTS
                     case 11: //Products
                         Settings.SendTrackingEvent("Module Products Clicked");
                         page = ViewModelResolver.ResolveViewModel<ProductsViewModel>();
                         break;
+#endif
+#if MODULE_TRACKING
                     case 12: //Track
                         Settings.SendTrackingEvent("Module Tracking Clicked");
                         page = ViewModelResolver.ResolveViewModel<TrackingViewModel>();
                         break;
+#endif
                     case 13: //Settings
                         page = ViewModelResolver.ResolveViewModel<SettingsViewModel>();
                         break;
                     case 14: //About
                         page = ViewModelResolver.ResolveViewModel<AboutViewModel>();
                         break;
+#if MODULE_ABSENCES
                     case 15: //Absences
                         page = ViewModelResolver.ResolveViewModel<AbsencesViewModel>();
                         break;
+#endif
+#if MODULE_ABSENCES
                     case 16: //Absences Requests
                         page = ViewModelResolver.ResolveViewModel<AbsenceRequestsViewModel>();
                         break;
+#endif
+#if MODULE_EXPENSES
                     case 17: //Expenses
                         page = ViewModelResolver.ResolveViewModel<ExpensesViewModel>();
                         break;
+#endif
                     // Log out leaves page null, so the current page is kept and lastPageId is
                     // unchanged; LogOut runs without being awaited.
                     case 18: //Log out
@@ -128,7 +158,8 @@ namespace Evrelor
                         break;
                 }
 
-                // Unknown ids also leave page null and do nothing.
+                // Unknown ids also leave page null and do nothing; so do the modules whose view
+                // model has not landed yet (#if MODULE_…).
                 if (page != null)
                 {
                     // Before replacing the root, tell the outgoing page's stack that its children
@@ -184,11 +215,25 @@ namespace Evrelor
         }
 
         /// <summary>
-        /// The same menu page instance is reused on every open.
+        /// The same menu page instance is reused on every open; after a module switch it is still
+        /// the child of the dropped container, so it is detached before the push.
         /// </summary>
         public static void OpenMenu()
         {
+            menuPage = menuPage ?? new MenuNewPage();
+            menuPage.Parent = null;
             Application.Current.MainPage.Navigation.PushAsync(menuPage, false); ;
+        }
+
+        /// <summary>
+        /// Forgets the signed-out user's module and menu (App.ClearAllData); the next OpenMenu
+        /// builds the menu of whoever signs in then.
+        /// </summary>
+        public static void Forget()
+        {
+            lastPageId = 0;
+            menuPage = null;
+            Settings.MenuItems = new System.Collections.Generic.List<Models.HomeMenuItem>();
         }
 
         /// <summary>

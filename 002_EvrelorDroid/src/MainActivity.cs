@@ -290,6 +290,12 @@ namespace Evrelor.Droid
                     // Returning false after the custom action skips the default up navigation.
                     return false;
                 }
+                else if (Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Count == 1 && _page?.IconImageSource != null)
+                {
+                    // A module's root page shows its menu icon in place of the up arrow.
+                    Evrelor.MenuUtils.OpenMenu();
+                    return true;
+                }
                 else
                 {
                     return base.OnOptionsItemSelected(item);

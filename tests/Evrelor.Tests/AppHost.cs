@@ -22,6 +22,8 @@ namespace Evrelor.Tests
                 typeof(Evrelor.Settings).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
             }
             Phone.Start(DataDir, apiRoot);
+            typeof(MenuUtils).GetField("menuPage", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            MenuUtils.lastPageId = 0;
         }
 
         public string Screen => Xamarin.Forms.Platform.Android.Screen.Render();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using Xamarin.Forms.Extensions;
 
 namespace Evrelor.Models
 {
@@ -14,6 +15,12 @@ namespace Evrelor.Models
         /// </summary>
         [JsonProperty("items")]
         public Dictionary<string, LocalSetting> Items { get; set; }
+
+        /// <summary>
+        /// The translated name, shown in the settings list.
+        /// </summary>
+        [JsonIgnore]
+        public string Detail => TranslateExtension.GetValue(Name);
     }
 
     public class LocalSetting

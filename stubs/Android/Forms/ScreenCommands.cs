@@ -22,6 +22,10 @@ namespace Xamarin.Forms.Platform.Android
                 s_newCrashes.Clear();
             }
             (Acr.UserDialogs.UserDialogs.Instance as Acr.UserDialogs.UserDialogsImplementation)?.ClearToasts();
+            lock (Xamarin.Essentials.Launcher.Opened)
+            {
+                s_openedSeen = Xamarin.Essentials.Launcher.Opened.Count;
+            }
             MainThreadContext.Renew();
             Render();
             if (s_closed && verb != "" && verb != "help" && verb != "settle")
@@ -124,6 +128,9 @@ namespace Xamarin.Forms.Platform.Android
                     break;
                 case "refresh":
                     Refresh(rest);
+                    break;
+                case "drag":
+                    Drag(rest);
                     break;
                 default:
                     throw new ScreenException("unknown command '" + verb + "' (try help)");
@@ -343,6 +350,32 @@ namespace Xamarin.Forms.Platform.Android
                 case SwitchCell cell:
                     cell.On = !cell.On;
                     break;
+            }
+        }
+
+        /// <summary>"drag &lt;row&gt; &lt;N&gt;": drags a row of an SfListView so that it becomes row number N (1-based).</summary>
+        static void Drag(string arg)
+        {
+            var last = arg.TrimEnd().LastIndexOf(' ');
+            if (last <= 0 || !int.TryParse(arg.Substring(last + 1).Trim(), out var position))
+            {
+                throw new ScreenException("usage: drag <n|text> <row number>");
+            }
+            var target = Find(arg.Substring(0, last), new[] { Kind.Row });
+            NoDialog();
+            EnsureEnabled(target);
+            var cell = target.Element as Cell;
+            var list = cell?.Parent as Syncfusion.ListView.XForms.SfListView
+                ?? throw new ScreenException("[" + target.Index + "] is not a row of a list whose rows can be dragged");
+            var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            var from = rows.IndexOf(cell);
+            if (position < 1 || position > rows.Count)
+            {
+                throw new ScreenException("the list has rows 1 to " + rows.Count);
+            }
+            if (from < 0 || (!list.MoveItem(from, position - 1) && from != position - 1))
+            {
+                throw new ScreenException("the list did not move [" + target.Index + "]");
             }
         }
 

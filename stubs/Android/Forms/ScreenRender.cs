@@ -85,7 +85,7 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     w.Line("LOADING: " + loading);
                 }
-                foreach (var notice in s_notices.Concat(UserDialogToasts().Select(t => "TOAST: " + t)))
+                foreach (var notice in s_notices.Concat(UserDialogToasts().Select(t => "TOAST: " + t)).Concat(OpenedByCommand()))
                 {
                     w.Line(notice);
                 }
@@ -113,6 +113,12 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     var up = w.Add(Kind.Up, nav, "up");
                     w.Line("[" + up.Index + "] up");
+                }
+                else if (nav.Navigation.NavigationStack.Count == 1 && inNav.IconImageSource != null)
+                {
+                    // A root page's icon sits where the up arrow would and sends the same Home item.
+                    var up = w.Add(Kind.Up, nav, "up");
+                    w.Line("[" + up.Index + "] up " + Quote(ImageName(inNav.IconImageSource)));
                 }
                 var titleView = NavigationPage.GetTitleView(inNav);
                 if (titleView != null)
@@ -725,6 +731,17 @@ namespace Xamarin.Forms.Platform.Android
             var dialogs = Acr.UserDialogs.UserDialogs.Instance as Acr.UserDialogs.UserDialogsImplementation;
             return dialogs?.LoadingTitle;
         }
+
+        /// <summary>The URIs the app opened (browser, mail, maps, dialer) during the last command.</summary>
+        static IEnumerable<string> OpenedByCommand()
+        {
+            lock (Xamarin.Essentials.Launcher.Opened)
+            {
+                return Xamarin.Essentials.Launcher.Opened.Skip(s_openedSeen).Select(u => "OPENED: " + u).ToList();
+            }
+        }
+
+        static int s_openedSeen;
 
         static IEnumerable<string> UserDialogToasts()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Newtonsoft.Json;
 
 namespace Evrelor.Models.Response
@@ -26,5 +27,11 @@ namespace Evrelor.Models.Response
 
         [JsonProperty("full_name")]
         public string FullName { get; set; }
+
+        /// <summary>
+        /// What a custom role may do, e.g. "invoice_read_all" (Settings.RolRestrictions).
+        /// </summary>
+        [JsonProperty("role_restrictions")]
+        public List<string> RoleRestrictions { get; set; }
     }
 }

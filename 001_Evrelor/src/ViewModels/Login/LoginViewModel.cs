@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
@@ -87,6 +88,7 @@ namespace Evrelor.ViewModels.Login
                     Settings.CurrentPassword = pwd;
                     Settings.CurrentUserId = response.Id;
                     Settings.CurrentUser = response;
+                    Settings.RolRestrictions = response.RoleRestrictions ?? new List<string>();
                     Settings.LoggedIn = true;
                     FirstSync();
                 });

@@ -1,7 +1,5 @@
-using Evrelor.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Evrelor.Tools;
 using System.Runtime.CompilerServices;
 using TinyMvvm;
 using Evrelor.ViewModels;

@@ -1,0 +1,62 @@
+// Namespaces that MenuUtils imports: Reminders and Works have no view model, and the other modules'
+// view models land with their screens.
+
+namespace Evrelor.ViewModels.Reminders
+{
+}
+
+namespace Evrelor.ViewModels.Works
+{
+}
+
+namespace Evrelor.ViewModels.Absences
+{
+}
+
+namespace Evrelor.ViewModels.Addresses
+{
+}
+
+namespace Evrelor.ViewModels.Calendar
+{
+}
+
+namespace Evrelor.ViewModels.Customers
+{
+}
+
+namespace Evrelor.ViewModels.Equipments
+{
+}
+
+namespace Evrelor.ViewModels.Expenses
+{
+}
+
+namespace Evrelor.ViewModels.InterventionsNotAssigned
+{
+}
+
+namespace Evrelor.ViewModels.Invoices
+{
+}
+
+namespace Evrelor.ViewModels.Issues
+{
+}
+
+namespace Evrelor.ViewModels.Messages
+{
+}
+
+namespace Evrelor.ViewModels.Products
+{
+}
+
+namespace Evrelor.ViewModels.Quotes
+{
+}
+
+namespace Evrelor.ViewModels.Tracking
+{
+}
