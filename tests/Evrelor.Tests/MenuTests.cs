@@ -135,6 +135,10 @@ namespace Evrelor.Tests
                 app.Do("tap Number of interventions");
                 Assert.Contains("TOAST: Value copied!", app.Screen);
                 Assert.Equal(interventions.ToString(), Xamarin.Essentials.Clipboard.GetTextAsync().Result);
+                // A tap on the value itself copies it too.
+                var clients = Regex.Match(app.Screen, @"row: Number of clients \| (\d+)\n  \[(\d+)\] tap:");
+                app.Do("tap " + clients.Groups[2].Value);
+                Assert.Equal(clients.Groups[1].Value, Xamarin.Essentials.Clipboard.GetTextAsync().Result);
 
                 app.Do("toggle " + Regex.Match(app.Screen, @"\[(\d+)\] checkbox").Groups[1].Value);
                 Assert.True(Settings.SaveDeviceLog);

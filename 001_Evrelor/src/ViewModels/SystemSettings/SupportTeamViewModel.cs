@@ -72,6 +72,15 @@ namespace Evrelor.ViewModels.SystemSettings
 
         public ICommand SwitchModeCommand { get; private set; }
 
+        /// <summary>
+        /// A tap on a row's value copies it, as a tap on the row does (SupportTeamPage).
+        /// </summary>
+        public ICommand TapToCopyCommand { get; } = new Command<AppDBApiInfomation>(async row =>
+        {
+            await Clipboard.SetTextAsync(row.info);
+            Acr.UserDialogs.UserDialogs.Instance.Toast(new Acr.UserDialogs.ToastConfig("Value copied!"));
+        });
+
         #endregion
 
         #region Methods
