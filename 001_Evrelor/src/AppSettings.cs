@@ -195,12 +195,16 @@ namespace Evrelor
         static bool Flag(string name, bool fallback)
         {
             var value = Value(name);
-            if (value == null)
-            {
-                return fallback;
-            }
-            value = value.Trim();
-            return value == "1" || value.Equals("true", StringComparison.OrdinalIgnoreCase);
+            return value == null ? fallback : IsOn(value);
+        }
+
+        /// <summary>
+        /// Whether a setting's value is on: "1" or "true".
+        /// </summary>
+        public static bool IsOn(string value)
+        {
+            value = value?.Trim();
+            return value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -69,8 +69,8 @@ namespace Evrelor
             // Unsubscribing before subscribing keeps at most one handler per sender type and
             // message for this page. Without it, building the page again could rebuild the menu
             // once per stale subscription.
-            MessagingCenter.Unsubscribe<ViewModels.SystemSettings.SettingDetailViewModel>(this, MessageKey.SETTINGS_CHANGED);
-            MessagingCenter.Subscribe<ViewModels.SystemSettings.SettingDetailViewModel>(this, MessageKey.SETTINGS_CHANGED, (sender) =>
+            // A changed setting and a saved menu order both rebuild the menu.
+            Action<object> rebuildMenu = (sender) =>
             {
                 try
                 {
@@ -82,22 +82,12 @@ namespace Evrelor
                 }
 
                 OnInterventionChanged(null);
-            });
+            };
+            MessagingCenter.Unsubscribe<ViewModels.SystemSettings.SettingDetailViewModel>(this, MessageKey.SETTINGS_CHANGED);
+            MessagingCenter.Subscribe<ViewModels.SystemSettings.SettingDetailViewModel>(this, MessageKey.SETTINGS_CHANGED, rebuildMenu);
 
             MessagingCenter.Unsubscribe<Views.SystemSettings.MenuOrderingPage>(this, MessageKey.SETTINGS_CHANGED);
-            MessagingCenter.Subscribe<Views.SystemSettings.MenuOrderingPage>(this, MessageKey.SETTINGS_CHANGED, (sender) =>
-            {
-                try
-                {
-                    InitMenu();
-                }
-                catch (Exception ex)
-                {
-                    StorageHelper.SaveLogToDevice("CRASH MenuNewPage:" + ex.StackTrace);
-                }
-
-                OnInterventionChanged(null);
-            });
+            MessagingCenter.Subscribe<Views.SystemSettings.MenuOrderingPage>(this, MessageKey.SETTINGS_CHANGED, rebuildMenu);
 
             MessagingCenter.Unsubscribe<SyncDataService>(this, MessageKey.SETTINGS_CHANGED);
             // Both SettingDetailViewModel and SyncDataService send SETTINGS_CHANGED. The two are

@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 using Xamarin.Forms;
 
@@ -69,7 +68,7 @@ namespace Syncfusion.ListView.XForms
 
         public new static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(
             nameof(ItemsSource), typeof(IEnumerable), typeof(SfListView), null,
-            propertyChanged: (b, o, n) => ((SfListView)b).OnSourceChanged((IEnumerable)o, (IEnumerable)n));
+            propertyChanged: (b, o, n) => ((SfListView)b).CopySource());
 
         public static readonly BindableProperty ItemSizeProperty = BindableProperty.Create(
             nameof(ItemSize), typeof(double), typeof(SfListView), 40d);
@@ -143,22 +142,6 @@ namespace Syncfusion.ListView.XForms
             items.Move(oldIndex, newIndex);
             return true;
         }
-
-        void OnSourceChanged(IEnumerable oldSource, IEnumerable newSource)
-        {
-            if (oldSource is INotifyCollectionChanged oldNotify)
-            {
-                oldNotify.CollectionChanged -= OnSourceCollectionChanged;
-            }
-            if (newSource is INotifyCollectionChanged newNotify)
-            {
-                newNotify.CollectionChanged += OnSourceCollectionChanged;
-            }
-            CopySource();
-        }
-
-        /// <summary>A change of an observable source is shown, in the source's order.</summary>
-        void OnSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => CopySource();
 
         void CopySource()
         {

@@ -30,7 +30,7 @@ namespace Evrelor.Views.SystemSettings
             toggle.Toggled += (sender, e) =>
             {
                 var setting = Setting;
-                if (setting != null && IsOn(setting.Value) != e.Value)
+                if (setting != null && AppSettings.IsOn(setting.Value) != e.Value)
                 {
                     setting.Value = e.Value ? "1" : "0";
                     setting.OnPropertyChanged(nameof(Setting.Value));
@@ -41,18 +41,9 @@ namespace Evrelor.Views.SystemSettings
         void Show(Setting setting)
         {
             name.Text = setting?.Name?.GetValue();
-            toggle.IsToggled = setting != null && IsOn(setting.Value);
+            toggle.IsToggled = setting != null && AppSettings.IsOn(setting.Value);
             toggle.IsEnabled = setting != null && !Settings.LIST_SETTING_ALWAYS_DISABLE.Contains(setting.Name)
                 && !Settings.LIST_SETTING_NEED_DISABLE_FOLLOW_WEB.Contains(setting.Name);
-        }
-
-        /// <summary>
-        /// "1" or "true" is on, as AppSettings reads it.
-        /// </summary>
-        static bool IsOn(string value)
-        {
-            value = value?.Trim();
-            return value == "1" || string.Equals(value, "true", System.StringComparison.OrdinalIgnoreCase);
         }
     }
 }
