@@ -32,7 +32,7 @@ namespace Evrelor
             typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
             typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
             typeof(Intervention), typeof(Invoice), typeof(Issue), typeof(LinkEquipmentGamme),
-            typeof(LinkInterventionEquipment), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
+            typeof(LinkInterventionEquipment), typeof(LinkInterventionProduct), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
             typeof(Message), typeof(Product), typeof(Ratings), typeof(Setting), typeof(SettingItem),
             typeof(Unite), typeof(UniteItem), typeof(UniteLink), typeof(UniversalMg), typeof(UniversalMi),
             typeof(User),

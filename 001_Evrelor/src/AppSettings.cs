@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Evrelor.Models;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 
 namespace Evrelor
 {
@@ -61,6 +62,21 @@ namespace Evrelor
         /// A linked equipment opens through a "detail" button instead of its row.
         /// </summary>
         public static bool DetailInterventionShowEquipmentDetailButton => Flag("MOBILE_V3_SHOW_EQUIPMENT_DETAIL_BUTTON", false);
+
+        /// <summary>
+        /// The detail shows the intervention's products with their tax and total.
+        /// </summary>
+        public static bool MobileEnableProduct => ProductIsActive && Flag("MOBILE_V3_SHOW_PRODUCT_PRICE", true);
+
+        /// <summary>
+        /// The colour of the detail's product totals.
+        /// </summary>
+        public static Color MobileProductPriceColor => Color.Black;
+
+        /// <summary>
+        /// The detail offers "see details" of the intervention's group.
+        /// </summary>
+        public static bool MobileDisplayInterventionGroup => Flag("MOBILE_V3_SHOW_INTERVENTION_GROUP", true);
 
         // Account and user
 

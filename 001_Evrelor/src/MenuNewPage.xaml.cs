@@ -137,10 +137,8 @@ namespace Evrelor
             MessagingCenter.Unsubscribe<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED);
             MessagingCenter.Subscribe<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED, OnInterventionChanged);
 
-#if MODULE_INTERVENTION_DETAIL
             MessagingCenter.Unsubscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED);
             MessagingCenter.Subscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED, OnInterventionChanged);
-#endif
         }
 
         void ImageButton_Clicked(object sender, EventArgs e)

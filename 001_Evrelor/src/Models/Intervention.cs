@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using Evrelor.Models.Response;
@@ -121,6 +122,19 @@ namespace Evrelor.Models
 
         [Ignore, JsonIgnore]
         public ObservableCollection<MediaLink> MediaLinks { get; set; } = new ObservableCollection<MediaLink>();
+
+        /// <summary>
+        /// The custom field values, equipment and products shown by the detail; filled by
+        /// InterventionService.GetIntervention.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public List<UniteLink> UniteLinks { get; set; }
+
+        [Ignore, JsonIgnore]
+        public List<LinkInterventionEquipment> LinkInterventionEquipments { get; set; }
+
+        [Ignore, JsonIgnore]
+        public List<LinkInterventionProduct> LinkInterventionProducts { get; set; }
 
         /// <summary>
         /// Colour of the intervention's category; none is kept on the device yet.

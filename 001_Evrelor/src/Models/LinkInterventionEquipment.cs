@@ -1,5 +1,6 @@
 using System;
 using Evrelor.Models.Response;
+using Newtonsoft.Json;
 using SQLite;
 
 namespace Evrelor.Models
@@ -33,6 +34,28 @@ namespace Evrelor.Models
         public DateTime? EditDate { get; set; }
 
         public bool IsToSync { get; set; }
+
+        [Ignore, JsonIgnore]
+        public Equipment Equipment { get; set; }
+
+        [Ignore, JsonIgnore]
+        public string EquipmentName => Equipment?.Title ?? "";
+
+        [Ignore, JsonIgnore]
+        public string EquipmentCode => Equipment?.Code ?? "";
+
+        [Ignore, JsonIgnore]
+        public string EquipmentDateInstall => Equipment?.DateInstall?.ToString("dd/MM/yyyy") ?? "";
+
+        /// <summary>
+        /// The equipment opens through its name, or through a "detail" button when the workspace
+        /// asks for one.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool IsShowEquipmentDetailButton => AppSettings.DetailInterventionShowEquipmentDetailButton;
+
+        [Ignore, JsonIgnore]
+        public bool IsShowLinkEquipment => !AppSettings.DetailInterventionShowEquipmentDetailButton;
 
         public LinkInterventionEquipment()
         {

@@ -81,7 +81,39 @@ namespace Evrelor.Services
         {
             var userId = CurrentUser.Id;
             var intervention = App.LocalDb.Table<Intervention>().FirstOrDefault(i => i.Id == id && i.UserId == userId);
-            return Task.FromResult(intervention == null ? null : Fill(new List<Intervention> { intervention })[0]);
+            return Task.FromResult(intervention == null ? null : FillDetail(Fill(new List<Intervention> { intervention })[0]));
+        }
+
+        /// <summary>
+        /// Sets the intervention's active custom field values (with their field, in field order),
+        /// linked equipment and products; gives the same object.
+        /// </summary>
+        Intervention FillDetail(Intervention i)
+        {
+            var userId = CurrentUser.Id;
+            var unites = App.LocalDb.Table<Unite>().Where(u => u.UserId == userId).ToList();
+            i.UniteLinks = App.LocalDb.Table<UniteLink>().Where(l => l.UserId == userId && l.IsActif == 1 && l.LinkTableName == "intervention").ToList()
+                .Where(l => (i.ServerId > 0 && l.FkLinkServerId == i.ServerId) || l.FkLinkAppliId == i.Id)
+                .Select(l =>
+                {
+                    l.Unite = unites.FirstOrDefault(u => u.ServerId == l.FkUniteServerId);
+                    return l;
+                })
+                .OrderBy(l => l.Unite?.Position ?? int.MaxValue)
+                .ToList();
+            var equipments = App.LocalDb.Table<Equipment>().Where(e => e.UserId == userId).ToList();
+            i.LinkInterventionEquipments = App.LocalDb.Table<LinkInterventionEquipment>().Where(l => l.UserId == userId && l.IsActif == 1).ToList()
+                .Where(l => (i.ServerId > 0 && l.FkInterventionServerId == i.ServerId) || l.FkInterventionAppliId == i.Id)
+                .Select(l =>
+                {
+                    l.Equipment = equipments.FirstOrDefault(e => l.FkEquipmentServerId > 0 ? e.ServerId == l.FkEquipmentServerId : e.Id == l.FkEquipmentAppliId);
+                    return l;
+                })
+                .ToList();
+            i.LinkInterventionProducts = i.ServerId > 0
+                ? App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.UserId == userId && l.IsActif == 1 && l.FkInterventionServerId == i.ServerId).ToList()
+                : new List<LinkInterventionProduct>();
+            return i;
         }
 
         /// <summary>

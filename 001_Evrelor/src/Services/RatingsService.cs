@@ -9,9 +9,13 @@ namespace Evrelor.Services
     {
         public Task<Ratings> GetRatingsByIntervention(Guid id)
         {
-            var ratings = App.LocalDb.Table<Ratings>().ToList().Find(i => !i.Id.Equals(Guid.Empty) && !id.Equals(Guid.Empty) && i.Id.Equals(id));
+            // A rating belongs to the intervention by its Guid (made on the device) or by its server id.
+            var serverId = App.LocalDb.Table<Intervention>().FirstOrDefault(i => i.Id == id)?.ServerId ?? 0;
+            var userId = CurrentUser.Id;
+            var ratings = App.LocalDb.Table<Ratings>().Where(r => r.UserId == userId && r.IsActif == 1).ToList()
+                .Find(i => !id.Equals(Guid.Empty) && (i.FkInterventionAppliId.Equals(id) || (serverId > 0 && i.FkInterventionId == serverId)));
 
-            return ratings != null ? Task.FromResult(ratings) : null;
+            return Task.FromResult(ratings);
         }
     }
 }

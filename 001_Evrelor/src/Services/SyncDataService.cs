@@ -245,6 +245,9 @@ namespace Evrelor.Services
                     case "lie":
                         Save<LinkInterventionEquipmentResponse, LinkInterventionEquipment>(item.V, r => r.ServerId, r => new LinkInterventionEquipment(r), (m, r) => m.UpdateFromResponse(r));
                         break;
+                    case "lip":
+                        Save<LinkInterventionProductResponse, LinkInterventionProduct>(item.V, r => r.ServerId, r => new LinkInterventionProduct(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
                     case "med":
                         Save<MediaResponse, Media>(item.V, r => r.ServerId, r => new Media(r), (m, r) =>
                         {

@@ -71,6 +71,7 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand NextDayCommand { get; set; }
         public ICommand GetInterventionsCommand { get; set; }
         public ICommand GetSyncCommand { get; set; }
+        public ICommand EditInterventionCommand { get; set; }
 
         public InterventionsViewModel(IInterventionService interventionService)
         {
@@ -79,6 +80,7 @@ namespace Evrelor.ViewModels.Interventions
             NextDayCommand = new Command(() => SelectedDate = SelectedDate.AddDays(1));
             GetInterventionsCommand = new Command(GetInterventions);
             GetSyncCommand = new Command(GetSync);
+            EditInterventionCommand = new AwaitCommand<Intervention>(EditIntervention);
         }
 
         public override void InitAsync(NavigationParameters parameters)
@@ -94,6 +96,19 @@ namespace Evrelor.ViewModels.Interventions
             syncService.SyncFromServer(syncType: Common.SyncType.Intervention,
                 onSyncComplete: () => GetInterventions(null),
                 onErrorHandler: null);
+        }
+
+        /// <summary>
+        /// A tapped row opens its intervention's detail, read again with all its relations.
+        /// </summary>
+        private async void EditIntervention(Intervention sender, TaskCompletionSource<bool> tcs)
+        {
+            var intervention = await interventionService.GetIntervention(sender.Id);
+            if (intervention != null)
+            {
+                await CoreMethods.PushViewModel<InterventionDetailViewModel>(new NavigationParameters { { Constants.ContentKey.SELECTED_INTERVENTION, intervention } });
+            }
+            tcs.SetResult(true);
         }
 
         private void GetInterventions(object sender)

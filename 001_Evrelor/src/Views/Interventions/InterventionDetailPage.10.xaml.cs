@@ -1,12 +1,6 @@
-using Evrelor.ViewModels.Interventions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Extensions;
-using System.Net.Http.Headers;
-using System.Net.Http;
-using Plugin.Settings.Abstractions;
-using Plugin.Connectivity;
-using System.Net.NetworkInformation;
 
 namespace Evrelor.Views.Interventions
 {
@@ -174,16 +168,5 @@ namespace Evrelor.Views.Interventions
             return gesture;
         }
 
-        private static string Translate(string key)
-        {
-            // Builds the markup extension by hand so translated text can be used from code;
-            // ProvideValue gets a null service provider, so this only works while the extension
-            // does not read it.
-            var extension = new TranslateExtension();
-            extension.SetValue(TranslateExtension.KeyProperty, key);
-            // Label texts are resolved once per template instantiation, so a language change
-            // applies only to items created afterwards.
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
-        }
     }
 }

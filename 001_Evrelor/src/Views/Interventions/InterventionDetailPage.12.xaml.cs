@@ -1,23 +1,9 @@
-using System;
-using Newtonsoft.Json;
-using Evrelor.Api;
-using Evrelor.CheckList;
-using Evrelor.LinkDevisProducts;
-using Evrelor.Views.Appointments;
-using Plugin.Media;
-using Plugin.Media.Abstractions;
-using Plugin.Messaging;
-using SQLite;
-using XamStorage;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    // Learn more about making custom code visible in the Xamarin.Forms previewer
-    // by visiting https://aka.ms/xamarinforms-previewer
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionDetailPage : ContentPage
     {
         /// <summary>
@@ -61,7 +47,7 @@ namespace Evrelor.Views.Interventions
                 products.SetBinding(ExtendedStackLayout.ItemsSourceProperty, new Binding("Intervention.LinkInterventionProducts"));
                 products.SetValue(StackLayout.SpacingProperty, 0d);
                 // Every product in the list is rendered by this item template.
-                products.SetValue(ExtendedStackLayout.ItemTemplateProperty, CreateLinkProductItemTemplate());
+                products.SetValue(ExtendedStackLayout.ItemTemplateProperty, CreateQuantityItemTemplate());
                 content.Children.Add(products);
 
                 content.Children.Add(CreateTotalRow("TVA", "Intervention.TotalAmountOfTax"));

@@ -1,19 +1,7 @@
-using Acr.UserDialogs;
-using Newtonsoft.Json;
-using Belteria.Models.Api;
-using Belteria.Models.Api.V1;
-using Evrelor;
-using Evrelor.Utils;
-using Evrelor.ViewModels.Interventions;
-using Evrelor.Views.Installations;
-using Rg.Plugins.Popup.Services;
-using Syncfusion.SfListView.XForms;
-using Syncfusion.SfSchedule.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
 using Xamarin.Forms.Xaml;
 using Application = Xamarin.Forms.Application;
-using DetailsButton = Belteria.Models.Api.V1.DetailsButton;
 
 namespace Evrelor.Views.Interventions
 {

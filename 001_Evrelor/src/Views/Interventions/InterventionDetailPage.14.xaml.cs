@@ -1,16 +1,7 @@
-using Evrelor;
+using System;
+using Evrelor.ViewModels.Interventions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Evrelor.Views.Formulaires;
-using Plugin.Media.Abstractions;
-using Evrelor.ViewModels.Interventions;
-using Evrelor.Helpers;
-using Syncfusion.SfSchedule.XForms;
-using Evrelor.Services;
-using Syncfusion.SfListView.XForms;
-using FFImageLoading.Forms;
-using Evrelor.ViewModels.Settings;
-using Rg.Plugins.Popup.Services;
 
 namespace Evrelor.Views.Interventions
 {
@@ -18,12 +9,31 @@ namespace Evrelor.Views.Interventions
 	public partial class InterventionDetailPage : ContentPage
 	{
 		/// <summary>
-		/// Code-behind only loads the XAML; the toolbar's Edit_Clicked handler and the
-		/// HasDataConverter resource must exist elsewhere, or loading fails.
+		/// Loads the XAML, then gives each section the templates its pieces build (XAML cannot
+		/// call them); the HasDataConverter resource comes from App.xaml.
 		/// </summary>
 		public InterventionDetailPage()
 		{
 			InitializeComponent();
+			categoryView.HeaderTemplate = new DataTemplate(CreateCategoryHeaderView);
+			categoryView.ContentTemplate = new DataTemplate(LoadCategoryTemplate);
+			unitesView.HeaderTemplate = CreateFurtherInformationsHeaderTemplate();
+			vehicleView.HeaderTemplate = CreateVehicleHeaderTemplate();
+			vehicleView.ContentTemplate = CreateVehicleLinksTemplate();
+			equipmentsView.HeaderTemplate = CreateEquipmentsHeaderTemplate();
+			equipmentsView.ContentTemplate = new DataTemplate(LoadLinkedEquipmentsTemplate);
+			productsView.ContentTemplate = CreateLinkProductsTemplate();
+			issueView.HeaderTemplate = IssueHeaderTemplate;
+			issueView.ContentTemplate = CreateIssuesTemplate();
+			cerfaView.HeaderTemplate = new DataTemplate(new CerfaHeaderTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+			cerfaView.ContentTemplate = CreateCerfa15497Template();
+			cerfa1301View.HeaderTemplate = CreateCerfa1301HeaderTemplate();
+			historyView.ContentTemplate = new DataTemplate(new hj { parentValues = new object[] { this } }.LoadDataTemplate);
+		}
+
+		void Edit_Clicked(object sender, EventArgs e)
+		{
+			(BindingContext as InterventionDetailViewModel)?.Edit();
 		}
 	}
 }

@@ -9,6 +9,8 @@ namespace Evrelor.Views.Interventions
     {
         private sealed partial class CerfaHeaderTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var header = new StackLayout

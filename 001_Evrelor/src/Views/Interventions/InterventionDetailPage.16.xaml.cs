@@ -1,11 +1,3 @@
-using Messier16.Forms.Controls;
-using Evrelor.Helpers;
-using Evrelor.Models;
-using Evrelor.Resources;
-using Evrelor.ViewModels;
-using Rg.Plugins.Popup.Extensions;
-using Rg.Plugins.Popup.Services;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Internals;
@@ -62,14 +54,14 @@ namespace Evrelor.Views.Interventions
                 // A separate name scope per section keeps the registered "section" name unique to
                 // this row instead of clashing across rows.
                 NameScope.SetNameScope(section, scope);
-                scope.RegisterName("section", section);
+                ((INameScope)scope).RegisterName("section", section);
                 // Sets StyleId only when none exists, so an id assigned elsewhere is kept.
                 if (section.StyleId == null)
                 {
                     section.StyleId = "section";
                 }
 
-                section.SetValue(Layout.PaddingProperty, new Thickness(0));
+                section.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
                 section.SetValue(Frame.CornerRadiusProperty, 0f);
                 // Binds to the entry's own IsExpanded, so each section opens or closes on its own
                 // state.
@@ -77,8 +69,10 @@ namespace Evrelor.Views.Interventions
                 section.SetValue(Frame.HasShadowProperty, false);
                 section.SetValue(ExpandableView.SpacingProperty, 0d);
                 section.SetValue(View.VerticalOptionsProperty, LayoutOptions.Start);
-                section.SetValue(ExpandableView.HeaderTemplateProperty, CreateCerfa15497SectionHeaderTemplate());
+                section.SetValue(ExpandableView.HeaderTemplateProperty, CreateSectionHeaderTemplate());
+#if MODULE_CERFA
                 section.SetValue(ExpandableView.ContentTemplateProperty, CreateCerfa15497SectionContentTemplate());
+#endif
 
                 return section;
             });

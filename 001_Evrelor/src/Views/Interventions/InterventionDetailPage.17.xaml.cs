@@ -1,17 +1,12 @@
-using Evrelor.Entities;
 using Xamarin.Forms;
+using Xamarin.Forms.Controls;
 using Xamarin.Forms.Extensions;
 using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionDetailPage : ContentPage
     {
-        public InterventionDetailPage()
-        {
-            InitializeComponent();
-        }
 
         private DataTemplate CreateSectionHeaderTemplate()
         {
@@ -68,7 +63,7 @@ namespace Evrelor.Views.Interventions
                 // Both arrows bind to the same Expanded value and the down arrow's binding goes
                 // through ReverseBoolConverter. Exactly one arrow is visible at a time: up when
                 // expanded, down when collapsed.
-                collapseButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("Expanded", source: section));
+                collapseButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("Expanded", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ExpandableView))));
                 header.Children.Add(collapseButton);
 
                 var expandButton = new ImageButton
@@ -81,7 +76,7 @@ namespace Evrelor.Views.Interventions
                     VerticalOptions = LayoutOptions.CenterAndExpand
                 };
                 expandButton.SetBinding(VisualElement.IsVisibleProperty,
-                    new Binding("Expanded", converter: (IValueConverter)FindResource("ReverseBoolConverter"), source: section));
+                    new Binding("Expanded", converter: (IValueConverter)FindResource("ReverseBoolConverter"), source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ExpandableView))));
                 header.Children.Add(expandButton);
 
                 container.Children.Add(header);
@@ -106,15 +101,5 @@ namespace Evrelor.Views.Interventions
             return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
         }
 
-        private object FindResource(string key)
-        {
-            // Page resources are checked before application resources, so an entry defined on the
-            // page takes precedence over an application-wide one with the same key.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
-        }
     }
 }

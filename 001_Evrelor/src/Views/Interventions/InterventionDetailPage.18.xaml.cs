@@ -1,18 +1,9 @@
-using Microsoft.AppCenter.Analytics;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using Evrelor.Helpers;
-using Evrelor.Models;
-using Evrelor.Services;
-using Evrelor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
 using Xamarin.Forms.Xaml;
-using static Newtonsoft.Json.JsonConvert;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionDetailPage : ContentPage
     {
         private DataTemplate CreateCerfa1301HeaderTemplate()

@@ -1,34 +1,12 @@
-using System;
-using org.altervista.lorvaria.mylib.io;
-using org.altervista.lorvaria.mylog_xamarin.controllers;
-using org.altervista.lorvaria.mylog_xamarin.model;
-using org.altervista.lorvaria.mylog_xamarin.model.enums;
-using Evrelor;
-using Evrelor.Model;
-using Evrelor.Resources.Localization;
-using Evrelor.Services;
-using Evrelor.Utility;
-using Evrelor.ViewModels.Interventions;
-using Evrelor.Views.Setup;
-using Rg.Plugins.Popup.Extensions;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using Intervention = Evrelor.Model.Intervention;
 
 namespace Evrelor.Views.Interventions
 {
-#pragma warning disable XAOBS001 // Element is obsolete
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionDetailPage : ContentPage
-#pragma warning restore XAOBS001 // Element is obsolete
     {
-        public InterventionDetailPage()
-        {
-            InitializeComponent();
-        }
 
         private DataTemplate CreateIssuesTemplate()
         {
@@ -57,7 +35,7 @@ namespace Evrelor.Views.Interventions
                 // well.
                 container.Children.Add(CreateIssueSeparator());
 
-                listview.SetValue(Layout.PaddingProperty, new Thickness(8));
+                listview.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(8));
                 // Both bindings resolve against the page's binding context, which must expose
                 // Intervention.IssuesList and ViewIssueCommand; a missing path leaves the list
                 // empty or taps doing nothing, without an exception.

@@ -3,14 +3,12 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.PlatformConfiguration;
-using FFImageLoading.Forms;
+//TMPFF using FFImageLoading.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Extensions;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
-    [XamlFilePath ("Views\\Interventions\\InterventionDetailPage.xaml")]
     public partial class InterventionDetailPage : ContentPage
     {
         private object LoadCategoryTemplate()

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionDetailPage : ContentPage
     {
         private DataTemplate CreateVehicleHeaderTemplate()

@@ -1,11 +1,5 @@
-using Evrelor.DataBase;
-using Evrelor.Helpers;
-using Evrelor.Models;
-using Evrelor.ViewModels;
-using Evrelor.Helpers.Constants;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
-using Xamarin.Essentials;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
@@ -42,7 +36,7 @@ namespace Evrelor.Views.Interventions
 					StyleId = "listview",
 					HorizontalOptions = LayoutOptions.FillAndExpand
 				};
-				listview.SetValue(Layout.PaddingProperty, new Thickness(8));
+				listview.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(8));
 				// The path is resolved against the binding context the template's root receives,
 				// so that context must expose an Intervention with a VehicleLinks collection.
 				listview.SetBinding(ExtendedStackLayout.ItemsSourceProperty, new Binding("Intervention.VehicleLinks"));

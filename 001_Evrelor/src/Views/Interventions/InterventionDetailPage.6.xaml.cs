@@ -1,12 +1,9 @@
-using Evrelor.Region;
-using Evrelor.ViewModels.Interventions;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
 using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionDetailPage : ContentPage
     { 
         /// <summary>
@@ -75,22 +72,6 @@ namespace Evrelor.Views.Interventions
             return (string)((IMarkupExtension)translate).ProvideValue(null);
         }
 
-        private static ImageSource LoadImageResource(string key)
-        {
-            var image = new ImageResourceExtension();
-            image.SetValue(ImageResourceExtension.KeyProperty, key);
-            return (ImageSource)((IMarkupExtension)image).ProvideValue(null);
-        }
 
-        private IValueConverter FindConverter(string key)
-        {
-            // The page's own resources are checked first, so a page-level converter overrides an
-            // application-level one with the same key.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return (IValueConverter)value;
-            // A key missing from both dictionaries throws here, as does a value that is not an
-            // IValueConverter.
-            return (IValueConverter)Application.Current.Resources[key];
-        }
     }
 }

@@ -1,11 +1,3 @@
-using Evrelor.Common;
-using Evrelor.Helpers;
-using Evrelor.Interfaces;
-using Evrelor.ViewModels;
-using Evrelor.Views.HelpSupport;
-using Plugin.Messaging;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
 using Xamarin.Forms.Xaml;
@@ -75,14 +67,6 @@ namespace Evrelor.Views.Interventions
             });
         }
 
-        private static ImageSource LoadImageResource(string key)
-        {
-            var extension = new ImageResourceExtension();
-            extension.SetValue(ImageResourceExtension.KeyProperty, key);
-            // ProvideValue is given no service provider, so this works only while the extension
-            // does not need one.
-            return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
-        }
 
         /// <summary>
         /// Looks in the page resources first, then the application resources, so a page entry

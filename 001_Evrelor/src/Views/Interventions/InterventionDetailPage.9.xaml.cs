@@ -1,17 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
-using Plugin.Media;
-using Syncfusion.ListView.XForms;
-using Evrelor.Models;
-using TinyMvvm;
-using Evrelor.ViewModels;
-using static Xamarin.Essentials.Permissions;
 using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\Interventions\\InterventionDetailPage.xaml")]
     public partial class InterventionDetailPage : ContentPage
     {
         /// <summary>
@@ -50,8 +42,8 @@ namespace Evrelor.Views.Interventions
             // Relative binding path, so the list only fills once the inherited BindingContext
             // exposes Intervention.LinkInterventionEquipments; until then it stays empty.
             equipments.SetBinding(ExtendedStackLayout.ItemsSourceProperty, new Binding("Intervention.LinkInterventionEquipments"));
-            // Each equipment entry gets its own view from LoadLinkedEquipmentItemTemplate.
-            equipments.SetValue(ExtendedStackLayout.ItemTemplateProperty, new DataTemplate(LoadLinkedEquipmentItemTemplate));
+            // Each equipment entry gets its own view from CreateEquipmentTemplate.
+            equipments.SetValue(ExtendedStackLayout.ItemTemplateProperty, CreateEquipmentTemplate());
             content.Children.Add(equipments);
 
             container.Children.Add(content);

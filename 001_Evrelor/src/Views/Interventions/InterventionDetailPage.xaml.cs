@@ -1,32 +1,12 @@
-using System;
-using Evrelor.HttpRequests;
-using Evrelor.Models;
-using Evrelor.Resources;
-using Evrelor.Resources.Converter;
-using Evrelor.Services.Interventions;
-using Evrelor.Services.Tools;
-using Evrelor.ViewModels.Interventions;
-using Evrelor.Models.ApiResponses;
 using Xamarin.Forms;
-using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Extensions;
 using Xamarin.Forms.Converters;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionDetailPage : ContentPage
     {
-        /// <summary>
-        /// The optional action is handed to the view model unchanged; it defaults to null when the
-        /// caller has none.
-        /// </summary>
-        public InterventionDetailPage(Intervention intervention, Action action = null)
-        {
-            InitializeComponent();
-            this.BindingContext = new InterventionDetailViewModel(intervention, action);
-        }
 
         // Template of a group member: full name, followed by the leader marker when the member leads the group
         DataTemplate CreateGroupMemberTemplate()

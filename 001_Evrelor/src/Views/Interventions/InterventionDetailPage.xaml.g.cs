@@ -15,6 +15,8 @@ namespace Evrelor.Views.Interventions {
 
         private sealed partial class hj {
 
+            internal object[] parentValues;
+
             private static readonly Color ActionColor = Color.FromRgb(35, 62, 119);
 
             internal object LoadDataTemplate() {

@@ -1,0 +1,59 @@
+using System;
+using Evrelor.Models.Response;
+using SQLite;
+
+namespace Evrelor.Models
+{
+    /// <summary>
+    /// A product used on an intervention: its quantity, a free text and its price.
+    /// </summary>
+    [Table("LinkInterventionProduct")]
+    public class LinkInterventionProduct : BaseModel
+    {
+        [PrimaryKey]
+        public Guid Id { get; set; }
+
+        public int ServerId { get; set; }
+
+        public int UserId { get; set; }
+
+        public int FkInterventionServerId { get; set; }
+
+        public int FkProductServerId { get; set; }
+
+        public decimal Quantity { get; set; }
+
+        public string MoreInfo { get; set; }
+
+        public decimal PriceUnit { get; set; }
+
+        public decimal RateOfTax { get; set; }
+
+        public int IsActif { get; set; } = 1;
+
+        public DateTime? EditDate { get; set; }
+
+        public LinkInterventionProduct()
+        {
+        }
+
+        public LinkInterventionProduct(LinkInterventionProductResponse response)
+        {
+            Id = Guid.TryParse(response.K, out var guid) ? guid : Guid.NewGuid();
+            UpdateFromResponse(response);
+        }
+
+        public void UpdateFromResponse(LinkInterventionProductResponse response)
+        {
+            ServerId = response.ServerId;
+            FkInterventionServerId = response.FkInterventionServerId;
+            FkProductServerId = response.FkProductServerId;
+            Quantity = response.Quantity;
+            MoreInfo = response.MoreInfo;
+            PriceUnit = response.PriceUnit;
+            RateOfTax = response.RateOfTax;
+            IsActif = response.IsActif;
+            EditDate = response.EditDate;
+        }
+    }
+}

@@ -1,0 +1,230 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Evrelor.Constants;
+using Evrelor.IServices;
+using Evrelor.Models;
+using Evrelor.Services;
+using Evrelor.Views.Popups;
+using Rg.Plugins.Popup.Services;
+using TinyMVVM;
+using Xamarin.Forms;
+using Xamarin.Forms.Extensions;
+
+namespace Evrelor.ViewModels.Interventions
+{
+    /// <summary>
+    /// One intervention read from the local database with its relations and its rating. A rating
+    /// given here is stored for the next sync; the pages of the "More" block open with this
+    /// intervention.
+    /// </summary>
+    public class InterventionDetailViewModel : BaseViewModel
+    {
+        private readonly IInterventionService interventionService;
+        private readonly IRatingsService ratingsService;
+
+        private Intervention intervention;
+        public Intervention Intervention
+        {
+            get => intervention;
+            set => SetProperty(ref intervention, value);
+        }
+
+        private Ratings rating = new Ratings();
+        public Ratings Rating
+        {
+            get => rating;
+            set => SetProperty(ref rating, value);
+        }
+
+        private ObservableCollection<MediaLink> mediaLinks = new ObservableCollection<MediaLink>();
+        public ObservableCollection<MediaLink> MediaLinks
+        {
+            get => mediaLinks;
+            set => SetProperty(ref mediaLinks, value);
+        }
+
+        public bool CanCreateIntervention => Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Create);
+
+        public bool CanCreateInvoice => AppSettings.InvoiceIsActive && Settings.HasPermission(MODULE_ROLE.Invoice, USER_PERMISSION.Create);
+
+        public string ButtonTextAddQuickIntervention => TranslateExtension.GetValue("button_text_add_quick_intervention");
+
+        public string TextVehicle => Settings.Terminology.GetVehicleName;
+
+        public string TextEquipment => Settings.Terminology.GetEquipmentName;
+
+        public string TextProducts => Settings.Terminology.GetProductName;
+
+        public string TextMedia => Settings.Terminology.GetMediaName;
+
+        public string LabelTextInterventionGroup => Settings.Terminology.GetInterventionGroupSingularName;
+
+        public ICommand ViewHistoryCommand { get; }
+        public ICommand CreateDuplicateInterventionCommand { get; }
+        public ICommand CreateInterventionFromOldInterventionCommand { get; }
+        public ICommand GenarateCommand { get; }
+        public ICommand RatingInterventionCommand { get; }
+        public ICommand ViewInterventionGroupCommand { get; }
+        public ICommand OpenEquipmentDetail { get; }
+        public ICommand ViewIssueCommand { get; }
+        public ICommand ViewMediaCommand { get; }
+
+        public InterventionDetailViewModel(IInterventionService interventionService, IRatingsService ratingsService)
+        {
+            this.interventionService = interventionService;
+            this.ratingsService = ratingsService;
+            ViewHistoryCommand = new AwaitCommand(ViewHistory);
+            CreateDuplicateInterventionCommand = new AwaitCommand(CreateDuplicate);
+            CreateInterventionFromOldInterventionCommand = new AwaitCommand(CreateFromOld);
+            GenarateCommand = new AwaitCommand(GenerateInvoice);
+            RatingInterventionCommand = new AwaitCommand(RateIntervention);
+            ViewInterventionGroupCommand = new AwaitCommand(ViewInterventionGroup);
+            OpenEquipmentDetail = new AwaitCommand<LinkInterventionEquipment>(ViewEquipment);
+            ViewIssueCommand = new AwaitCommand(ViewIssue);
+            ViewMediaCommand = new AwaitCommand<MediaLink>(ViewMedia);
+        }
+
+        public override void InitAsync(NavigationParameters parameters)
+        {
+            base.InitAsync(parameters);
+            Show(parameters.GetValue<Intervention>(ContentKey.SELECTED_INTERVENTION));
+            RegisterMessagingCenter<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED, sender => Reload());
+        }
+
+        public override void OnPopped()
+        {
+            base.OnPopped();
+            MessagingCenter.Unsubscribe<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED);
+        }
+
+        private void Show(Intervention item)
+        {
+            Intervention = item;
+            MediaLinks = item?.MediaLinks ?? new ObservableCollection<MediaLink>();
+            Rating = (item == null ? null : ratingsService.GetRatingsByIntervention(item.Id).Result) ?? new Ratings();
+        }
+
+        /// <summary>
+        /// Reads the intervention again after a sync or a change elsewhere.
+        /// </summary>
+        private void Reload()
+        {
+            if (Intervention == null)
+            {
+                return;
+            }
+            var id = Intervention.Id;
+            Task.Run(() => interventionService.GetIntervention(id)).ContinueWith(task =>
+            {
+                if (task.Status == TaskStatus.RanToCompletion && task.Result != null)
+                {
+                    Device.BeginInvokeOnMainThread(() => Show(task.Result));
+                }
+            });
+        }
+
+        private NavigationParameters WithIntervention()
+        {
+            return new NavigationParameters { { ContentKey.SELECTED_INTERVENTION, Intervention } };
+        }
+
+        private async void ViewInterventionGroup(object sender, TaskCompletionSource<bool> tcs)
+        {
+            await CoreMethods.PushViewModel<InterventionGroupViewModel>(WithIntervention());
+            tcs.SetResult(true);
+        }
+
+        /// <summary>
+        /// The popup's Save stores the stars and comment as this intervention's rating, flagged
+        /// for the next sync, and closes the popup.
+        /// </summary>
+        private async void RateIntervention(object sender, TaskCompletionSource<bool> tcs)
+        {
+            var popup = new RatingInterventionPopup(new Ratings());
+            popup.OnSaveButton += async (s, e) =>
+            {
+                var given = (Ratings)s;
+                given.Id = Guid.NewGuid();
+                given.FkInterventionId = Intervention.ServerId;
+                given.FkInterventionAppliId = Intervention.Id;
+                given.UserId = CurrentUser.Id;
+                given.EditDate = DateTime.Now;
+                given.IsToSync = true;
+                App.LocalDb.InsertOrReplace(given);
+                Rating = given;
+                MessagingCenter.Send(this, MessageKey.INTERVENTION_CHANGED);
+                await PopupNavigation.Instance.PopAsync();
+            };
+            await PopupNavigation.Instance.PushAsync(popup);
+            tcs.SetResult(true);
+        }
+
+        private async void ViewHistory(object sender, TaskCompletionSource<bool> tcs)
+        {
+#if MODULE_HISTORY
+            await CoreMethods.PushViewModel<InterventionHistoryViewModel>(WithIntervention());
+#endif
+            tcs.SetResult(true);
+        }
+
+        /// <summary>
+        /// The toolbar's Edit: the intervention's form in edit mode.
+        /// </summary>
+        public async void Edit()
+        {
+#if MODULE_NEW_INTERVENTION
+            await CoreMethods.PushViewModel<NewInterventionViewModel>(WithIntervention());
+#endif
+        }
+
+        private async void CreateDuplicate(object sender, TaskCompletionSource<bool> tcs)
+        {
+#if MODULE_NEW_INTERVENTION
+            await CoreMethods.PushViewModel<NewInterventionViewModel>(WithIntervention());
+#endif
+            tcs.SetResult(true);
+        }
+
+        private async void CreateFromOld(object sender, TaskCompletionSource<bool> tcs)
+        {
+#if MODULE_NEW_INTERVENTION
+            await CoreMethods.PushViewModel<NewInterventionViewModel>(WithIntervention());
+#endif
+            tcs.SetResult(true);
+        }
+
+        private async void GenerateInvoice(object sender, TaskCompletionSource<bool> tcs)
+        {
+#if MODULE_INVOICES
+            await CoreMethods.PushViewModel<Invoices.NewInvoiceViewModel>(WithIntervention());
+#endif
+            tcs.SetResult(true);
+        }
+
+        private async void ViewEquipment(LinkInterventionEquipment link, TaskCompletionSource<bool> tcs)
+        {
+#if MODULE_EQUIPMENTS
+            await CoreMethods.PushViewModel<Equipments.EquipmentDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_EQUIPMENT, link.Equipment } });
+#endif
+            tcs.SetResult(true);
+        }
+
+        private async void ViewIssue(object issue, TaskCompletionSource<bool> tcs)
+        {
+#if MODULE_ISSUES
+            await CoreMethods.PushViewModel<Issues.IssueDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_ISSUE, issue } });
+#endif
+            tcs.SetResult(true);
+        }
+
+        private async void ViewMedia(MediaLink link, TaskCompletionSource<bool> tcs)
+        {
+#if MODULE_MEDIA_DETAIL
+            await CoreMethods.PushViewModel<Shared.MediaDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_MEDIA, link } });
+#endif
+            tcs.SetResult(true);
+        }
+    }
+}
