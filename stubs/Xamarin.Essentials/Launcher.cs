@@ -44,7 +44,8 @@ namespace Xamarin.Essentials
     public static class PhoneDialer
     {
         /// <summary>
-        /// Every number handed to the dialer, oldest first.
+        /// Every number handed to the dialer, oldest first; each also shows among the opened URIs
+        /// as "tel:number".
         /// </summary>
         public static readonly List<string> Dialed = new List<string>();
 
@@ -57,6 +58,10 @@ namespace Xamarin.Essentials
             lock (Dialed)
             {
                 Dialed.Add(number);
+            }
+            lock (Launcher.Opened)
+            {
+                Launcher.Opened.Add("tel:" + number);
             }
         }
     }

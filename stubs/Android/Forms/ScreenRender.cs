@@ -209,6 +209,13 @@ namespace Xamarin.Forms.Platform.Android
             switch (view)
             {
                 case Label label:
+                    // A link inside the text (a span with its own tap) makes the label tappable.
+                    var spanTap = label.FormattedText?.Spans.SelectMany(s => s.GestureRecognizers.OfType<TapGestureRecognizer>()).FirstOrDefault();
+                    if (spanTap != null && !inRow)
+                    {
+                        RenderRow(w, label, Kind.Tap, "tap", () => spanTap.SendTapped(label), label);
+                        return;
+                    }
                     var text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
                     if (!string.IsNullOrWhiteSpace(text) && !inRow)
                     {
