@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.Essentials AppInfo, DeviceInfo, Connectivity, FileSystem, MainThread and
 // Permissions (the served netstandard build throws): only the members Evrelor calls. The device is an
-// Android 13 phone; Internet is on unless EVRELOR_OFFLINE=1; permissions are granted.
+// Android 13 phone; Internet (on Wi-Fi) is on unless EVRELOR_OFFLINE=1; permissions are granted.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -115,6 +116,15 @@ namespace Xamarin.Essentials
         Internet
     }
 
+    public enum ConnectionProfile
+    {
+        Unknown,
+        Bluetooth,
+        Cellular,
+        Ethernet,
+        WiFi
+    }
+
     public static class Connectivity
     {
         /// <summary>
@@ -122,6 +132,12 @@ namespace Xamarin.Essentials
         /// </summary>
         public static NetworkAccess NetworkAccess =>
             Environment.GetEnvironmentVariable("EVRELOR_OFFLINE") == "1" ? NetworkAccess.None : NetworkAccess.Internet;
+
+        /// <summary>
+        /// The networks the device is on: Wi-Fi while it has Internet, none offline.
+        /// </summary>
+        public static IEnumerable<ConnectionProfile> ConnectionProfiles =>
+            NetworkAccess == NetworkAccess.None ? new ConnectionProfile[0] : new[] { ConnectionProfile.WiFi };
     }
 
     public static class FileSystem
