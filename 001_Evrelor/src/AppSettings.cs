@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Evrelor.Models;
 using Xamarin.Essentials;
+using Xamarin.Forms.Extensions;
 
 namespace Evrelor
 {
@@ -61,6 +62,16 @@ namespace Evrelor
         /// A linked equipment opens through a "detail" button instead of its row.
         /// </summary>
         public static bool DetailInterventionShowEquipmentDetailButton => Flag("MOBILE_V3_SHOW_EQUIPMENT_DETAIL_BUTTON", false);
+
+        /// <summary>
+        /// Files are downloaded before they are shown only on Wi-Fi.
+        /// </summary>
+        public static bool PhotoLimitProtection => Flag("MOBILE_PHOTO_LIMIT_PROTECTION", false);
+
+        /// <summary>
+        /// Caption of an address's company name.
+        /// </summary>
+        public static string AddressSocieteName => TranslateExtension.GetValue("label_text_societe");
 
         // Account and user
 

@@ -9,7 +9,9 @@ using Evrelor.Constants;
 using Evrelor.Helpers;
 using Evrelor.IServices;
 using Evrelor.Models;
+#if MODULE_MEDIA_DETAIL
 using Evrelor.ViewModels.Shared;
+#endif
 using Plugin.Connectivity.Abstractions;
 using Plugin.Messaging;
 using TinyMVVM;
@@ -157,7 +159,7 @@ namespace Evrelor.ViewModels.Interventions
             // A missing navigation parameter falls back to a new Intervention rather than leaving
             // the property null.
             Intervention = parameters?.GetValue<Intervention>(ContentKey.SELECTED_INTERVENTION) ?? new Intervention();
-            interventionGroupId = intervention?.Category.ServerId ?? 0;
+            interventionGroupId = intervention?.Category?.ServerId ?? 0;
             InterventionGroupTitle = intervention?.Category?.Title ?? "";
             // The first page is loaded as soon as the screen is initialised, with an empty list.
             ReloadGroup(null);
@@ -283,6 +285,7 @@ namespace Evrelor.ViewModels.Interventions
                     return;
                 }
 
+#if MODULE_MEDIA_DETAIL
                 // On Android, the order is: local file, then remote FilePath (needs network), then
                 // ImageUri in the external launcher (needs network). If none is set, nothing
                 // opens. Media with FileCanOpen false, or any other platform, goes straight to the
@@ -332,6 +335,7 @@ namespace Evrelor.ViewModels.Interventions
                 }
                 else
                     await CoreMethods.PushViewModel<MediaDetailViewModel>(navigationParameters);
+#endif
             }
             catch (Exception ex)
             {
@@ -364,6 +368,9 @@ namespace Evrelor.ViewModels.Interventions
 
         private void GetInterventionGroup(object sender = null)
         {
+            // Without a group there is nothing to ask for: group 0 would list the interventions
+            // that have none.
+            if (interventionGroupId == 0) return;
             // When offline, nothing is requested, no dialog appears and CanLoadMore keeps its
             // value.
             if (!ConnectivityHelper.IsNetworkAvailable(true)) return;
@@ -422,7 +429,9 @@ namespace Evrelor.ViewModels.Interventions
                                 foreach (var mediaLink in MediaLinks)
                                     if (mediaLink != null && mediaLink.Media != null)
                                         mediaLink.OnPropertyChanged("IsSynchronized", "IsLoading");
-                                OnPropertyChanged("InterventionInGroups", "MediaLinks");
+                                // Intervention too: the group's client and site were filled in
+                                // after the page bound them.
+                                OnPropertyChanged("InterventionInGroups", "MediaLinks", "Intervention");
                                 // A full page implies more may follow. For example, a Limit of 20
                                 // with 20 items returned enables LoadMore.
                                 if (task.Result.Items.Length >= task.Result.Limit) CanLoadMore = true;

@@ -10,14 +10,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionGroupPage : ContentPage
     {
-        public InterventionGroupPage()
-        {
-            InitializeComponent();            
-        }
-
         private DataTemplate CreateContactHeaderTemplate()
         {
             // The factory runs each time the template is instantiated, so every header gets its
@@ -75,17 +69,6 @@ namespace Evrelor.Views.Interventions
 
                 return header;
             });
-        }
-
-        private IValueConverter FindConverter(string key)
-        {
-            object converter;
-            // Page resources take precedence; application resources are consulted only when the
-            // page lacks the key and an application exists.
-            if (!Resources.TryGetValue(key, out converter) && Application.Current != null)
-                Application.Current.Resources.TryGetValue(key, out converter);
-            // Yields null when the key is missing or the resource is not an IValueConverter.
-            return converter as IValueConverter;
         }
 
         private static ImageSource LoadImage(string key)

@@ -6,17 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionGroupPage : ContentPage
     {
-        public InterventionGroupPage()
-        {
-            InitializeComponent();
-            // Binding paths below resolve against this view model, e.g.
-            // Intervention.Category.ContactName.
-            BindingContext = new InterventionGroupViewModel();
-        }
-
         /// <summary>
         /// Builds a separator line above a white box holding the name, email and phone lines in
         /// that order.

@@ -3,7 +3,6 @@ using Plugin.Messaging;
 using Xamarin.Forms;
 
 using Evrelor.ViewModels.Interventions;
-using Xamarin.Forms.Maps;
 using Plugin.Geolocator.Abstractions;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Controls;
@@ -11,14 +10,8 @@ using Xamarin.Forms.Extensions;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionGroupPage : ContentPage
     {
-        public InterventionGroupPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each use of the template calls CreateAddressDetailsView again, so every item gets its
         /// own view tree and its own spans and bindings rather than sharing one instance.
@@ -183,24 +176,6 @@ namespace Evrelor.Views.Interventions
             tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding(path));
             span.GestureRecognizers.Add(tap);
             return span;
-        }
-
-        private static string Translate(string key)
-        {
-            var extension = new TranslateExtension();
-            extension.SetValue(TranslateExtension.KeyProperty, key);
-            // The extension is called without a service provider, so it must resolve the key from
-            // KeyProperty alone.
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
-        }
-
-        private object GetResource(string key)
-        {
-            // Page resources win over application resources; Application.Current must be set when
-            // falling back.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
     }
 }

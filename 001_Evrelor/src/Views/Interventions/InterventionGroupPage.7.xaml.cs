@@ -1,8 +1,6 @@
-using Evrelor.Services.Startup.Description;
 using Xamarin.Forms;
 
 using Xamarin.Forms.Xaml;
-using Evrelor.Services.Interventions;
 
 namespace Evrelor.Views.Interventions
 {
@@ -17,6 +15,13 @@ namespace Evrelor.Views.Interventions
             // Builds the XAML-declared page. Row bindings only resolve once a binding context is
             // assigned.
             InitializeComponent();
+            // The three panels' templates are methods of the page, which XAML cannot call.
+            clientView.HeaderTemplate = ClientHeaderTemplate;
+            clientView.ContentTemplate = new DataTemplate(new hp().LoadDataTemplate);
+            contactView.HeaderTemplate = CreateContactHeaderTemplate();
+            contactView.ContentTemplate = new DataTemplate(CreateContactView);
+            siteView.HeaderTemplate = CreateSiteHeaderTemplate();
+            siteView.ContentTemplate = CreateAddressDetailsTemplate();
         }
     }
 }

@@ -1,32 +1,13 @@
 using System;
-using Evrelor.ViewModel;
 using TinyMVVM;
-using Evrelor.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Extensions;
-using Evrelor.CustomRenderer;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionGroupPage : ContentPage
     {
-        public InterventionGroupPage()
-        {
-            // Any failure while building the page or its view model is logged and swallowed, so
-            // the page may open without content or without a binding context.
-            try
-            {
-                InitializeComponent();
-                BindingContext = new InterventionGroupViewModel();
-            }
-            catch (Exception ex)
-            {
-                new LogService().WriteLog(ex);
-            }
-        }
-
         /// <summary>
         /// Each read builds a new template, and each use of it builds a fresh header.
         /// </summary>
