@@ -4,6 +4,7 @@ using System.Linq;
 using Evrelor.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Extensions;
 
 namespace Evrelor
 {
@@ -77,6 +78,16 @@ namespace Evrelor
         /// The detail offers "see details" of the intervention's group.
         /// </summary>
         public static bool MobileDisplayInterventionGroup => Flag("MOBILE_V3_SHOW_INTERVENTION_GROUP", true);
+
+        /// <summary>
+        /// Files are downloaded before they are shown only on Wi-Fi.
+        /// </summary>
+        public static bool PhotoLimitProtection => Flag("MOBILE_PHOTO_LIMIT_PROTECTION", false);
+
+        /// <summary>
+        /// Caption of an address's company name.
+        /// </summary>
+        public static string AddressSocieteName => TranslateExtension.GetValue("label_text_societe");
 
         // Account and user
 

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.PlatformConfiguration;
-//TMPFF using FFImageLoading.Forms;
+using FFImageLoading.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Extensions;
 

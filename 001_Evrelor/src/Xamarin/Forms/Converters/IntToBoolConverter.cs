@@ -5,7 +5,7 @@ namespace Xamarin.Forms.Converters
 {
     /// <summary>
     /// A flag stored as a number: 1 maps to true, every other number to false (the inverse of
-    /// IntToBoolZeroConverter).
+    /// IntToBoolZeroConverter). A value that cannot be converted gives false.
     /// </summary>
     public class IntToBoolConverter : IValueConverter
     {
