@@ -1,6 +1,6 @@
 // Stand-in for namespaces of packages not served here that Evrelor's files name in a `using` but
 // take nothing from (Acr infrastructure, DLToolkit, AppCenter Crashes, Plugin.Geolocator,
-// Plugin.LocalNotification(s), Plugin.SimpleAudioPlayer, Rg.Plugins.Popup.Services, TinyMessenger, XamStorage, ZXing.Net.Mobile
+// Plugin.LocalNotification(s), Plugin.SimpleAudioPlayer, TinyMessenger, XamStorage, ZXing.Net.Mobile
 // Forms, Syncfusion's C#-only libraries): each namespace exists through one internal marker type, so
 // nothing becomes visible to the importing files.
 
@@ -54,13 +54,6 @@ namespace Plugin.LocalNotifications
 }
 
 namespace Plugin.SimpleAudioPlayer
-{
-    static class NamespaceMarker
-    {
-    }
-}
-
-namespace Rg.Plugins.Popup.Services
 {
     static class NamespaceMarker
     {

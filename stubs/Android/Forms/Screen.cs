@@ -1,13 +1,12 @@
 // Stand-in for the Android display of a Xamarin.Forms app (renderers, dialogs, touch): a text screen
 // that shows the current page and runs the user's commands on the main thread.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using Android.OS;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
@@ -39,7 +38,7 @@ namespace Xamarin.Forms.Platform.Android
             "clear <n|placeholder>   empty an entry/editor/search box\n" +
             "pick <n|title> <item>   choose a picker item (dates yyyy-MM-dd, times HH:mm)\n" +
             "toggle <n|text>         flip a switch or checkbox, choose a radio button\n" +
-            "set <n> <number>        set a slider or stepper\n" +
+            "set <n> <number>        set a slider, stepper or rating bar\n" +
             "answer <button|text>    answer the alert / action sheet / prompt (prompt: the text to enter)\n" +
             "refresh [n|text]        pull to refresh (the list containing [n], else the first one)\n" +
             "drag <n|text> <row>     drag a row of a sortable list to row number <row> (1 = top)\n" +
@@ -84,6 +83,7 @@ namespace Xamarin.Forms.Platform.Android
         public static void Reset()
         {
             XFInternals.Reset();
+            PopupNavigation.Reset();
             lock (s_gate)
             {
                 s_dialogs.Clear();
@@ -188,22 +188,8 @@ namespace Xamarin.Forms.Platform.Android
             return chain;
         }
 
-        /// <summary>Rg.Plugins.Popup pages on top of everything, bottom first (found by name: it is another stand-in).</summary>
-        static IEnumerable<Page> PopupPages()
-        {
-            if (s_popupInstance == null)
-            {
-                var type = Type.GetType("Rg.Plugins.Popup.Services.PopupNavigation, Rg.Plugins.Popup", false);
-                s_popupInstance = type?.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static) ?? (object)false;
-                s_popupStack = (s_popupInstance as PropertyInfo)?.PropertyType.GetProperty("PopupStack");
-            }
-            var instance = (s_popupInstance as PropertyInfo)?.GetValue(null);
-            var stack = instance == null ? null : (s_popupStack ?? instance.GetType().GetProperty("PopupStack"))?.GetValue(instance) as IEnumerable;
-            return stack?.OfType<Page>().ToList() ?? Enumerable.Empty<Page>();
-        }
-
-        static object s_popupInstance;
-        static PropertyInfo s_popupStack;
+        /// <summary>Rg.Plugins.Popup pages on top of everything, bottom first.</summary>
+        static List<Page> PopupPages() => PopupNavigation.Instance.PopupStack.Cast<Page>().ToList();
 
         /// <summary>
         /// Sends Disappearing to pages that left the screen and Appearing to those now on it. Popup pages

@@ -3,6 +3,8 @@ using System;
 using System.Globalization;
 using System.Linq;
 using Android.OS;
+using Messier16.Forms.Controls;
+using Rg.Plugins.Popup.Services;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -69,7 +71,7 @@ namespace Xamarin.Forms.Platform.Android
                         break;
                     }
                 case "back":
-                    if (!AnswerTop(null, true))
+                    if (!AnswerTop(null, true) && !PopupBack())
                     {
                         s_activity?.OnBackPressed();
                     }
@@ -116,6 +118,15 @@ namespace Xamarin.Forms.Platform.Android
                         if (target.Element is Slider slider)
                         {
                             slider.Value = number;
+                        }
+                        else if (target.Element is RatingBar bar)
+                        {
+                            // As a tap on the n-th star.
+                            if (number != Math.Floor(number) || number < 1 || number > bar.MaxRating)
+                            {
+                                throw new ScreenException("the rating bar takes 1 to " + bar.MaxRating + " stars");
+                            }
+                            bar.Rating = (int)number;
                         }
                         else
                         {
@@ -166,6 +177,24 @@ namespace Xamarin.Forms.Platform.Android
                 s_dialogs.Remove(dialog);
             }
             dialog.Answer(dismiss ? dialog.Cancel : answer);
+            return true;
+        }
+
+        /// <summary>
+        /// Back reaches the top popup first, its window being in front: unless the popup handles it, the
+        /// popup closes. False if no popup is open.
+        /// </summary>
+        static bool PopupBack()
+        {
+            var popup = PopupPages().LastOrDefault();
+            if (popup == null)
+            {
+                return false;
+            }
+            if (!popup.SendBackButtonPressed())
+            {
+                PopupNavigation.Instance.PopAsync();
+            }
             return true;
         }
 

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Android.OS;
+using Messier16.Forms.Controls;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -289,6 +290,12 @@ namespace Xamarin.Forms.Platform.Android
                     {
                         var t = w.Add(Kind.Slider, stepper, "stepper");
                         w.Line("[" + t.Index + "] stepper: " + stepper.Value.ToString(CultureInfo.InvariantCulture) + Disabled(stepper));
+                        return;
+                    }
+                case RatingBar rating:
+                    {
+                        var t = w.Add(Kind.Slider, rating, "rating");
+                        w.Line("[" + t.Index + "] rating " + rating.Rating + "/" + rating.MaxRating + Disabled(rating));
                         return;
                     }
                 case ActivityIndicator spinner:
