@@ -228,7 +228,7 @@ namespace Evrelor.ViewModels.Interventions
         private async void ViewMedias(object sender, TaskCompletionSource<bool> tcs)
         {
             var tasks = new List<Task>();
-            foreach (var mediaLink in Intervention.MediaLinks)
+            foreach (var mediaLink in MediaLinks)
                 if (mediaLink.Media != null
                     && string.IsNullOrEmpty(mediaLink.Media.FilePathStorage)
                     && !string.IsNullOrEmpty(mediaLink.Media.FileName))
@@ -368,9 +368,6 @@ namespace Evrelor.ViewModels.Interventions
 
         private void GetInterventionGroup(object sender = null)
         {
-            // Without a group there is nothing to ask for: group 0 would list the interventions
-            // that have none.
-            if (interventionGroupId == 0) return;
             // When offline, nothing is requested, no dialog appears and CanLoadMore keeps its
             // value.
             if (!ConnectivityHelper.IsNetworkAvailable(true)) return;
