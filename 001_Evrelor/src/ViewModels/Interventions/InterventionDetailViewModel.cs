@@ -76,8 +76,8 @@ namespace Evrelor.ViewModels.Interventions
             this.interventionService = interventionService;
             this.ratingsService = ratingsService;
             ViewHistoryCommand = new AwaitCommand(ViewHistory);
-            CreateDuplicateInterventionCommand = new AwaitCommand(CreateDuplicate);
-            CreateInterventionFromOldInterventionCommand = new AwaitCommand(CreateFromOld);
+            CreateDuplicateInterventionCommand = new AwaitCommand(OpenNewIntervention);
+            CreateInterventionFromOldInterventionCommand = new AwaitCommand(OpenNewIntervention);
             GenarateCommand = new AwaitCommand(GenerateInvoice);
             RatingInterventionCommand = new AwaitCommand(RateIntervention);
             ViewInterventionGroupCommand = new AwaitCommand(ViewInterventionGroup);
@@ -172,22 +172,15 @@ namespace Evrelor.ViewModels.Interventions
         /// <summary>
         /// The toolbar's Edit: the intervention's form in edit mode.
         /// </summary>
-        public async void Edit()
+        public void Edit()
         {
-#if MODULE_NEW_INTERVENTION
-            await CoreMethods.PushViewModel<NewInterventionViewModel>(WithIntervention());
-#endif
+            OpenNewIntervention(null, new TaskCompletionSource<bool>());
         }
 
-        private async void CreateDuplicate(object sender, TaskCompletionSource<bool> tcs)
-        {
-#if MODULE_NEW_INTERVENTION
-            await CoreMethods.PushViewModel<NewInterventionViewModel>(WithIntervention());
-#endif
-            tcs.SetResult(true);
-        }
-
-        private async void CreateFromOld(object sender, TaskCompletionSource<bool> tcs)
+        /// <summary>
+        /// The intervention form with this intervention (edit, duplicate and quick new).
+        /// </summary>
+        private async void OpenNewIntervention(object sender, TaskCompletionSource<bool> tcs)
         {
 #if MODULE_NEW_INTERVENTION
             await CoreMethods.PushViewModel<NewInterventionViewModel>(WithIntervention());

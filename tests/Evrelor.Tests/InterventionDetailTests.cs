@@ -1,0 +1,130 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Evrelor.Tests
+{
+    public class InterventionDetailTests
+    {
+        static void OpenIntervention(AppHost app, ServerHost server, string row)
+        {
+            LoginTests.SignIn(app, server, "tech1", "secret1");
+            app.WaitFor("N° 501 - Entretien chaudière");
+            app.Do("tap " + row);
+            app.WaitFor("[InterventionDetailPage]");
+        }
+
+        /// <summary>
+        /// The number of the button right after a label, e.g. the transparent button over "Vote".
+        /// </summary>
+        static string ButtonAfter(AppHost app, string label)
+        {
+            return Regex.Match(app.Screen, "\n" + label + "\n\\[(\\d+)\\] button").Groups[1].Value;
+        }
+
+        [Fact]
+        public void TheDetailShowsEachSectionThatHasDataAndHidesTheOthers()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenIntervention(app, server, "N° 501");
+                var screen = app.Screen;
+                Assert.Contains("- Contrat maintenance Hôtel du Parc", screen);
+                Assert.Contains("button \"See details\"", screen);
+                Assert.Contains("Type de gaz | : | Gaz naturel", screen);
+                Assert.Contains("Chaudière gaz Viessmann Vitodens", screen);
+                Assert.Contains("1 | Filtre de rechange", screen);
+                Assert.Contains("4.9€", screen);
+                Assert.Contains("29.4€", screen);
+                Assert.Contains("Compteur gaz", screen);
+                Assert.Contains("Vote", screen);
+                // No vehicles, issues or Cerfa for this intervention.
+                Assert.DoesNotContain("Véhicules", screen);
+                Assert.DoesNotContain("Issues", screen);
+                Assert.DoesNotContain("Cerfa", screen);
+
+                // 503 (tomorrow) has no group, no custom field, equipment, product or file.
+                app.Do("back", "tap 7", "tap N° 503");
+                app.WaitFor("N° 503 - Installation climatisation");
+                screen = app.Screen;
+                Assert.DoesNotContain("See details", screen);
+                Assert.DoesNotContain("Category", screen);
+                Assert.DoesNotContain("Produits", screen);
+                Assert.DoesNotContain("Équipements", screen);
+                Assert.Contains("History", screen);
+            }
+        }
+
+        [Fact]
+        public void ARatingNeedsAStarAndIsShownThenSentAtTheNextSync()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenIntervention(app, server, "N° 501");
+                app.Do("tap " + ButtonAfter(app, "Vote"));
+                Assert.Contains("[RatingInterventionPopup] (popup)", app.Screen);
+                Assert.Contains("button \"Enregistrer\" (disabled)", app.Screen);
+
+                app.Do("set 1 3", "type Comment Travail soigné", "tap Enregistrer");
+                var screen = app.Screen;
+                Assert.DoesNotContain("(popup)", screen);
+                Assert.Contains("3/5", screen);
+                Assert.Contains("Travail soigné", screen);
+                Assert.DoesNotContain("Vote", screen);
+
+                app.Do("back", "tap ic_sync_white.png");
+                var ratings = server.Get("/demo/api/get-ratings?login=tech1&password=secret1&method=1&last_sync=0");
+                Assert.Contains("Travail soigné", ratings);
+            }
+        }
+
+        [Fact]
+        public void ARatingFromTheServerShowsOnItsIntervention()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                // 504 was rated on the web: it is yesterday's and done.
+                LoginTests.SignIn(app, server, "tech1", "secret1");
+                app.WaitFor("N° 501 - Entretien chaudière");
+                app.Do("tap 5", "tap N° 504");
+                app.WaitFor("[InterventionDetailPage]");
+                Assert.Contains("5/5", app.Screen);
+                Assert.Contains("Très bon travail, rapide.", app.Screen);
+                Assert.DoesNotContain("Vote", app.Screen);
+            }
+        }
+
+        [Fact]
+        public void TheGroupPageListsItsInterventionsPageByPageAndOpensMailAndPhone()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                // Eight more interventions in group 1 make twelve: one full page and two more.
+                var rows = string.Join(",", Enumerable.Range(1, 8).Select(i => "{\"Nom\":\"Visite " + i + "\",\"FkCategoryServerId\":1,\"IsActif\":1}"));
+                server.Post("/demo/api/set-data?login=manager&password=secret3&method=2", "{\"interventions\":[" + rows + "]}");
+
+                OpenIntervention(app, server, "N° 501");
+                app.Do("tap See details");
+                app.WaitFor("[InterventionGroupPage]");
+                app.WaitFor("Load more");
+                Assert.Equal(10, Regex.Matches(app.Screen, "tap: View").Count);
+                app.Do("tap Load more");
+                app.WaitFor("512");
+                Assert.Equal(12, Regex.Matches(app.Screen, "tap: View").Count);
+                // Paging stops at the first empty page.
+                app.Do("tap Load more");
+                Assert.Equal(12, Regex.Matches(app.Screen, "tap: View").Count);
+                Assert.DoesNotContain("Load more", app.Screen);
+
+                app.Do("tap Email: technique@hotelduparc.example");
+                Assert.Contains("OPENED: mailto:technique@hotelduparc.example", app.Screen);
+                app.Do("tap Phone: 01 45 00 00 02");
+                Assert.Contains("OPENED: tel:0145000002", app.Screen);
+            }
+        }
+    }
+}
