@@ -88,6 +88,7 @@ namespace Evrelor.ViewModels.Interventions
             base.InitAsync(parameters);
             TitleIntervention = Settings.Terminology.GetInterventionName;
             RegisterMessagingCenter<Services.SyncDataService>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
+            RegisterMessagingCenter<InterventionDetailViewModel>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
             GetInterventions(null);
         }
 
