@@ -98,6 +98,27 @@ namespace Evrelor.Tests
         }
 
         [Fact]
+        public void TheHistoryListsTheDoneInterventionsAtTheSameAddressFromTheServer()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenIntervention(app, server, "N° 501");
+                app.Do("tap " + ButtonAfter(app, "History"));
+                app.WaitFor("[InterventionHistoryPage]");
+                app.WaitFor("Chaudière conforme, filtre remplacé.");
+                Assert.Contains("512", app.Screen);
+                Assert.DoesNotContain("\n502\n", app.Screen);
+
+                // A visit done meanwhile at the same address shows at the sync button.
+                server.Post("/demo/api/set-data?login=tech2&password=secret2&method=2",
+                    "{\"interventions\":[{\"Nom\":\"Ramonage\",\"FkAddressServerId\":3,\"IsDone\":1,\"DoneComment\":\"Conduit ramoné.\",\"IsActif\":1}]}");
+                app.Do("tap ic_sync_white.png");
+                app.WaitFor("Conduit ramoné.");
+            }
+        }
+
+        [Fact]
         public void TheGroupPageListsItsInterventionsPageByPageAndOpensMailAndPhone()
         {
             using (var server = new ServerHost())

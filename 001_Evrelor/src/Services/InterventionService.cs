@@ -159,6 +159,27 @@ namespace Evrelor.Services
         }
 
         /// <summary>
+        /// The done interventions at the intervention's address, from the server; null offline or
+        /// on failure.
+        /// </summary>
+        public async Task<InterventionHistoryRespone> GetInterventionHistory(int interventionServerId)
+        {
+            if (!ConnectivityHelper.IsNetworkAvailable(false))
+            {
+                return null;
+            }
+            try
+            {
+                return await restClient.GetStringAsync<InterventionHistoryRespone>(ApiURI.URL_BASE(CurrentAccount) + ApiURI.URL_GET_INTERVENTION_HISTORY(CurrentUserName, CurrentPassword, interventionServerId));
+            }
+            catch (Exception ex)
+            {
+                StorageHelper.SaveLogToDevice("CRASH get-intervention-history:" + ex);
+                return null;
+            }
+        }
+
+        /// <summary>
         /// The user's active interventions assigned to them.
         /// </summary>
         List<Intervention> Assigned()

@@ -163,9 +163,7 @@ namespace Evrelor.ViewModels.Interventions
 
         private async void ViewHistory(object sender, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_HISTORY
             await CoreMethods.PushViewModel<InterventionHistoryViewModel>(WithIntervention());
-#endif
             tcs.SetResult(true);
         }
 

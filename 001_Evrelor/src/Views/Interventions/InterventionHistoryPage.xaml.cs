@@ -1,12 +1,5 @@
-using Evrelor.BO;
-using Plugin.LocalNotification;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Evrelor.Handler;
-using Plugin.Settings;
-using Acr.UserDialogs;
-using Evrelor.ModeleMetier;
-using Evrelor.Languages;
 
 namespace Evrelor.Views.Interventions
 {
@@ -14,7 +7,8 @@ namespace Evrelor.Views.Interventions
     public partial class InterventionHistoryPage : ContentPage
     {
         /// <summary>
-        /// Sets no BindingContext; the page's bindings show nothing until one is assigned.
+        /// Sets no BindingContext: InterventionHistoryViewModel is given to the page when it is
+        /// pushed.
         /// </summary>
         public InterventionHistoryPage()
         {
