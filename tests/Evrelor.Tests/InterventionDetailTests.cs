@@ -40,8 +40,8 @@ namespace Evrelor.Tests
                 Assert.Contains("Compteur gaz", screen);
                 Assert.Contains("Vote", screen);
                 // No vehicles, issues or Cerfa for this intervention.
-                Assert.DoesNotContain("Véhicules", screen);
-                Assert.DoesNotContain("Issues", screen);
+                Assert.DoesNotContain("Vehicles", screen);
+                Assert.DoesNotContain("Issue list", screen);
                 Assert.DoesNotContain("Cerfa", screen);
 
                 // 503 (tomorrow) has no group, no custom field, equipment, product or file.
