@@ -158,6 +158,12 @@ namespace Evrelor
         /// </summary>
         public static bool IsvisibleUnassignIntervention => Flag("MOBILE_ISVISIBLE_UNASSIGN_INTERVENTION", true);
 
+        /// <summary>
+        /// The unassigned list shows one day at a time, with the day buttons; off, it shows them
+        /// all, as the menu counts them.
+        /// </summary>
+        public static bool MobileShowNumberCalendarOnNonAssigned => Flag("MOBILE_SHOW_NUMBER_CALENDAR_ON_NON_ASSIGNED", false);
+
         public static bool UserCanReadAllProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_All);
 
         public static bool UserCanReadCreatedProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_Created);

@@ -64,11 +64,9 @@ namespace Evrelor
                         page = ViewModelResolver.ResolveViewModel<InterventionMapViewViewModel>();
                         break;
 #endif
-#if MODULE_NOT_ASSIGNED
                     case 2: //Interventions not assigned
                         page = ViewModelResolver.ResolveViewModel<InterventionsNotAssignedViewModel>();
                         break;
-#endif
 #if MODULE_CALENDAR
                     case 3: //Calendar
                         page = ViewModelResolver.ResolveViewModel<CalendarViewModel>();

@@ -33,8 +33,8 @@ namespace Evrelor.Tests
                 app.Do("up");
                 Assert.Contains("[MenuNewPage]", app.Screen);
                 Assert.Contains("Thomas Martin", app.Screen);
-                // An admin sees every active module; two of today's interventions have nobody.
-                Assert.Contains("row: Unassigned Interventions | 2", app.Screen);
+                // An admin sees every active module; twelve interventions have nobody.
+                Assert.Contains("row: Unassigned Interventions | 12", app.Screen);
                 Assert.Contains("Quotes", Rows(app));
 
                 app.Do("tap About");

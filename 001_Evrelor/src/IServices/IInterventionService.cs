@@ -19,5 +19,7 @@ namespace Evrelor.IServices
         Category GetCategoryRelation(Category category);
 
         Task<InterventionGroupResponse> GetInterventionByGroupId(int groupId, int page);
+
+        Task<List<Intervention>> GetInterventionsNotAssigned(DateTime? day, int offset, int limit);
     }
 }

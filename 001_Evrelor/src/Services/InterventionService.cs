@@ -12,8 +12,9 @@ using Xamarin.Forms.Extensions;
 namespace Evrelor.Services
 {
     /// <summary>
-    /// The signed-in user's interventions from the local database, with their customer, address,
-    /// group and files filled in; the group history comes from the server.
+    /// The signed-in user's interventions and the unassigned ones from the local database, with
+    /// their customer, address, group and files filled in; the group history comes from the
+    /// server.
     /// An intervention's day is its done day once done, else its planned day (as the calendar
     /// shows it); "late" means not done and planned before today.
     /// </summary>
@@ -156,6 +157,27 @@ namespace Evrelor.Services
                 StorageHelper.SaveLogToDevice("CRASH get-intervention-group:" + ex);
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The interventions nobody is assigned to that have a customer (those the menu's badge
+        /// counts), of that day only when one is given; by day (undated last), hour and number,
+        /// from offset. limit 0 = all.
+        /// </summary>
+        public Task<List<Intervention>> GetInterventionsNotAssigned(DateTime? day, int offset, int limit)
+        {
+            var userId = CurrentUser.Id;
+            var list = App.LocalDb.Table<Intervention>()
+                .Where(i => i.UserId == userId && i.FkUserAppId.Equals(Guid.Empty) && i.FkUserServerlId == 0
+                    && (!i.FkClientAppId.Equals(Guid.Empty) || i.FkClientServerId != 0) && i.IsActif == 1)
+                .ToList()
+                .Where(i => !day.HasValue || Covers(i, day.Value.Date, day.Value.Date))
+                .OrderBy(i => Start(i) ?? DateTime.MaxValue)
+                .ThenBy(i => i.PlanningHourStart)
+                .ThenBy(i => i.Code)
+                .Skip(offset)
+                .ToList();
+            return Task.FromResult(Fill(Take(list, limit)));
         }
 
         /// <summary>

@@ -33,10 +33,6 @@ namespace Evrelor.ViewModels.Expenses
 {
 }
 
-namespace Evrelor.ViewModels.InterventionsNotAssigned
-{
-}
-
 namespace Evrelor.ViewModels.Invoices
 {
 }
