@@ -21,5 +21,7 @@ namespace Evrelor.IServices
         Task<InterventionGroupResponse> GetInterventionByGroupId(int groupId, int page);
 
         Task<List<Intervention>> GetInterventionsNotAssigned(DateTime? day, int offset, int limit);
+
+        Task<string> SetInterventionAssignation(int interventionServerId);
     }
 }

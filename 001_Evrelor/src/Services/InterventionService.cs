@@ -7,14 +7,16 @@ using Evrelor.Helpers;
 using Evrelor.IServices;
 using Evrelor.Models;
 using Evrelor.Models.Response;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms.Extensions;
 
 namespace Evrelor.Services
 {
     /// <summary>
     /// The signed-in user's interventions and the unassigned ones from the local database, with
-    /// their customer, address, group and files filled in; the group history comes from the
-    /// server.
+    /// their customer, address, group and files filled in; the group history and taking an
+    /// unassigned one go through the server.
     /// An intervention's day is its done day once done, else its planned day (as the calendar
     /// shows it); "late" means not done and planned before today.
     /// </summary>
@@ -178,6 +180,34 @@ namespace Evrelor.Services
                 .Skip(offset)
                 .ToList();
             return Task.FromResult(Fill(Take(list, limit)));
+        }
+
+        /// <summary>
+        /// Asks the server to assign the intervention to the signed-in user: "OK", else the
+        /// server's error ("already_assigned" once another user took it); null offline or on a
+        /// fault.
+        /// </summary>
+        public async Task<string> SetInterventionAssignation(int interventionServerId)
+        {
+            if (!ConnectivityHelper.IsNetworkAvailable(false))
+            {
+                return null;
+            }
+            try
+            {
+                using (var response = await restClient.PostAsync(ApiURI.URL_BASE(CurrentAccount) + ApiURI.URL_SET_INTERVENTION_ASSIGNATION(CurrentUserName, CurrentPassword, interventionServerId), new JObject()))
+                {
+                    var content = await response.Content.ReadAsStringAsync();
+                    StorageHelper.SaveLogToDevice("set-intervention-assignation response:" + content);
+                    var reply = JsonConvert.DeserializeObject<JObject>(content);
+                    return (string)reply?["success"] == "OK" ? "OK" : (string)reply?["error"];
+                }
+            }
+            catch (Exception ex)
+            {
+                StorageHelper.SaveLogToDevice("CRASH set-intervention-assignation:" + ex);
+                return null;
+            }
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Acr.UserDialogs;
 using Evrelor.Constants;
 using Evrelor.IServices;
 using Evrelor.Models;
@@ -28,8 +29,13 @@ namespace Evrelor.ViewModels.Interventions
         public Intervention Intervention
         {
             get => intervention;
-            set => SetProperty(ref intervention, value);
+            set => SetProperty(ref intervention, value, nameof(Intervention), () => OnPropertyChanged(nameof(CanAssignToMe)));
         }
+
+        /// <summary>
+        /// Nobody is assigned to the intervention yet, so the user can take it.
+        /// </summary>
+        public bool CanAssignToMe => Intervention != null && Intervention.FkUserServerlId == 0 && Intervention.FkUserAppId == Guid.Empty;
 
         private Ratings rating = new Ratings();
         public Ratings Rating
@@ -70,6 +76,7 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand OpenEquipmentDetail { get; }
         public ICommand ViewIssueCommand { get; }
         public ICommand ViewMediaCommand { get; }
+        public ICommand AssignToMeCommand { get; }
 
         public InterventionDetailViewModel(IInterventionService interventionService, IRatingsService ratingsService)
         {
@@ -84,6 +91,7 @@ namespace Evrelor.ViewModels.Interventions
             OpenEquipmentDetail = new AwaitCommand<LinkInterventionEquipment>(ViewEquipment);
             ViewIssueCommand = new AwaitCommand(ViewIssue);
             ViewMediaCommand = new AwaitCommand<MediaLink>(ViewMedia);
+            AssignToMeCommand = new AwaitCommand(AssignToMe);
         }
 
         public override void InitAsync(NavigationParameters parameters)
@@ -218,6 +226,39 @@ namespace Evrelor.ViewModels.Interventions
             await CoreMethods.PushViewModel<Shared.MediaDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_MEDIA, link } });
 #endif
             tcs.SetResult(true);
+        }
+
+        /// <summary>
+        /// Asks the server for the intervention; once it is the user's, a sync brings it into the
+        /// user's own list (and out of the unassigned one). Taken by another user meanwhile, or
+        /// not sent: the matching message.
+        /// </summary>
+        private async void AssignToMe(object sender, TaskCompletionSource<bool> tcs)
+        {
+            UserDialogs.Instance.Loading(TranslateExtension.GetValue("alert_message_assigning")).Show();
+            var result = await interventionService.SetInterventionAssignation(Intervention.ServerId);
+            if (result != "OK")
+            {
+                UserDialogs.Instance.Loading().Hide();
+                await CoreMethods.DisplayAlert(TranslateExtension.GetValue("alert_title_error"),
+                    TranslateExtension.GetValue(result == "already_assigned" ? "alert_message_intervention_already_assigned" : "alert_message_intervention_assign_error"),
+                    TranslateExtension.GetValue("alert_message_ok"));
+                tcs.SetResult(true);
+                return;
+            }
+            // The server has it either way; a failed sync only delays the local change.
+            Action assigned = async () =>
+            {
+                UserDialogs.Instance.Loading().Hide();
+                Reload();
+                MessagingCenter.Send(this, MessageKey.INTERVENTION_CHANGED);
+                await CoreMethods.DisplayAlert(TranslateExtension.GetValue("alert_title_messages"),
+                    TranslateExtension.GetValue("alert_message_intervention_assigned"), TranslateExtension.GetValue("alert_message_ok"));
+                tcs.SetResult(true);
+            };
+            syncService.SyncFromServer(syncType: Common.SyncType.Intervention,
+                onSyncComplete: assigned,
+                onErrorHandler: error => assigned());
         }
     }
 }
