@@ -21,5 +21,9 @@ namespace Evrelor.IServices
         Task<InterventionGroupResponse> GetInterventionByGroupId(int groupId, int page);
 
         Task<InterventionHistoryRespone> GetInterventionHistory(int interventionServerId);
+
+        Task<List<Intervention>> GetInterventionsNotAssigned(DateTime? day, int offset, int limit);
+
+        Task<string> SetInterventionAssignation(int interventionServerId);
     }
 }
