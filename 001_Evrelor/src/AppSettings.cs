@@ -41,6 +41,11 @@ namespace Evrelor
         public static bool MobileShowNumberTitle => Flag("MOBILE_V3_SHOW_INTERVENTION_NUMBER", true);
 
         /// <summary>
+        /// An intervention's status also shows "in progress", besides done and not done.
+        /// </summary>
+        public static bool MobileShowToggleProgress => Flag("MOBILE_V3_SHOW_IN_PROCESS_STATUT", false);
+
+        /// <summary>
         /// Whether the device's position is recorded while the app is used.
         /// </summary>
         public static bool MobileLocationIsActive => Flag("MOBILE_EDIT_LOCATION_STATUS", false);

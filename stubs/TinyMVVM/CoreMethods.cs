@@ -30,10 +30,21 @@ namespace TinyMVVM
     {
         private readonly Page page;
 
+        /// <summary>The navigation stack the page was popped from, if it was.</summary>
+        private NavigationPage left;
+
         public PageCoreMethods(Page page)
         {
             this.page = page ?? throw new ArgumentNullException(nameof(page));
         }
+
+        /// <summary>
+        /// The navigation page the page is in or, once popped, the one it left: a view model may pop
+        /// its page and then push the next one there, as the navigation container does.
+        /// </summary>
+        private NavigationPage Container => page.Parent as NavigationPage ?? left;
+
+        private INavigation Navigation => Container?.Navigation ?? page.Navigation;
 
         public Task DisplayAlert(string title, string message, string cancel)
         {
@@ -54,8 +65,8 @@ namespace TinyMVVM
             }
             else
             {
-                Lifecycle.Track(page.Parent as NavigationPage);
-                await page.Navigation.PushAsync(next, animate);
+                Lifecycle.Track(Container);
+                await Navigation.PushAsync(next, animate);
             }
 
             ViewModelResolver.ViewModelOf(next)?.OnPushed(parameters);
@@ -77,8 +88,9 @@ namespace TinyMVVM
             else
             {
                 // The NavigationPage's Popped event reports it (see Lifecycle.Track).
-                Lifecycle.Track(page.Parent as NavigationPage);
-                await page.Navigation.PopAsync(animate);
+                left = page.Parent as NavigationPage ?? left;
+                Lifecycle.Track(left);
+                await Navigation.PopAsync(animate);
             }
         }
 

@@ -80,7 +80,12 @@ namespace TinyMVVM
 
         public static void NotifyPopped(Page page)
         {
-            ViewModelResolver.ViewModelOf(page)?.OnPopped();
+            var viewModel = ViewModelResolver.ViewModelOf(page);
+            if (viewModel != null)
+            {
+                viewModel.IsDisposing = true;
+                viewModel.OnPopped();
+            }
         }
     }
 }

@@ -32,6 +32,9 @@ namespace TinyMVVM
         /// <summary>The page this view model was resolved with.</summary>
         public Page CurrentPage { get; set; }
 
+        /// <summary>Set once the page has left its navigation stack, just before OnPopped.</summary>
+        public bool IsDisposing { get; internal set; }
+
         /// <summary>Runs before the page is bound; parameters may be null.</summary>
         public virtual void InitAsync(NavigationParameters parameters)
         {

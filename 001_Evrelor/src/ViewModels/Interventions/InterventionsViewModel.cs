@@ -72,6 +72,7 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand GetInterventionsCommand { get; set; }
         public ICommand GetSyncCommand { get; set; }
         public ICommand EditInterventionCommand { get; set; }
+        public ICommand SearchInterventionCommand { get; set; }
 
         public InterventionsViewModel(IInterventionService interventionService)
         {
@@ -81,6 +82,7 @@ namespace Evrelor.ViewModels.Interventions
             GetInterventionsCommand = new Command(GetInterventions);
             GetSyncCommand = new Command(GetSync);
             EditInterventionCommand = new AwaitCommand<Intervention>(EditIntervention);
+            SearchInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<SearchInterventionViewModel>());
         }
 
         public override void InitAsync(NavigationParameters parameters)

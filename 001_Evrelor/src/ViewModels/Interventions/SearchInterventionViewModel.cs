@@ -11,7 +11,7 @@ using Evrelor.IServices;
 using Evrelor.Models;
 using Evrelor.Services;
 using TinyMVVM;
-using Settings;
+using static Evrelor.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
 using System.ComponentModel;
@@ -69,7 +69,9 @@ namespace Evrelor.ViewModels.Interventions
             base.OnPageCreated();
 
             MessagingCenter.Subscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED, this.OnInterventionChanged);
+#if MODULE_NEW_INTERVENTION
             MessagingCenter.Subscribe<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED, this.OnInterventionChanged);
+#endif
             // Unsubscribing first keeps a repeated OnPageCreated from registering the settings
             // handler twice.
             MessagingCenter.Unsubscribe<SyncDataService>(this, MessageKey.SETTINGS_CHANGED);
@@ -86,7 +88,9 @@ namespace Evrelor.ViewModels.Interventions
         {
             base.OnPopped();
             MessagingCenter.Unsubscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED);
+#if MODULE_NEW_INTERVENTION
             MessagingCenter.Unsubscribe<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED);
+#endif
         }
 
         private void OnInterventionChanged(Object sender)
@@ -120,6 +124,7 @@ namespace Evrelor.ViewModels.Interventions
             // Completed at once so the command is released before the permission check and scan.
             tcs.TrySetResult(true);
 
+#if MODULE_SCAN
             var result = await CameraHelper.CheckCameraPermission();
 
             if (result)
@@ -133,6 +138,7 @@ namespace Evrelor.ViewModels.Interventions
                     SearchKey = text; ;
                 }
             }
+#endif
 
         }
 
