@@ -305,6 +305,21 @@ namespace Xamarin.Forms.Platform.Android
                         w.Line("[" + t.Index + "] rating " + rating.Rating + "/" + rating.MaxRating + Disabled(rating));
                         return;
                     }
+                case Maps.Map map:
+                    {
+                        // A map shows as its pins, each a line that a tap raises Clicked on.
+                        var region = map.VisibleRegion;
+                        w.Line("map: " + map.Pins.Count + " pin(s)" + (map.IsShowingUser ? ", showing you" : "")
+                            + (region == null ? "" : ", around " + region.Center.Latitude.ToString(CultureInfo.InvariantCulture) + ","
+                                + region.Center.Longitude.ToString(CultureInfo.InvariantCulture) + " (" + region.Radius.Kilometers.ToString(CultureInfo.InvariantCulture) + " km)"));
+                        foreach (var pin in map.Pins.ToList())
+                        {
+                            var line = string.Join(" | ", new[] { pin.Label, pin.Address }.Where(s => !string.IsNullOrEmpty(s)));
+                            var t = w.Add(Kind.Tap, pin, line, () => pin.SendTap());
+                            w.Line("[" + t.Index + "] pin: " + line);
+                        }
+                        return;
+                    }
                 case ActivityIndicator spinner:
                     if (spinner.IsRunning)
                     {
