@@ -59,11 +59,9 @@ namespace Evrelor
                         Settings.SendTrackingEvent("Module Intervention Clicked");
                         page = ViewModelResolver.ResolveViewModel<InterventionsViewModel>();
                         break;
-#if MODULE_MAP
                     case 1: //Intervention Map View
                         page = ViewModelResolver.ResolveViewModel<InterventionMapViewViewModel>();
                         break;
-#endif
 #if MODULE_NOT_ASSIGNED
                     case 2: //Interventions not assigned
                         page = ViewModelResolver.ResolveViewModel<InterventionsNotAssignedViewModel>();

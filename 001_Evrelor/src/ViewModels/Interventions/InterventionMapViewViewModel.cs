@@ -4,7 +4,6 @@ using Evrelor.Helpers;
 using Evrelor.IServices;
 using Evrelor.Models;
 using Evrelor.Services;
-using Syncfusion.DataSource.Extensions;
 using System;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
@@ -37,16 +36,20 @@ namespace Evrelor.ViewModels.Interventions
         public override void InitAsync(TinyMVVM.NavigationParameters parameters)
         {
             base.InitAsync(parameters);
-            // The map works on a deep copy, so edits here do not touch the caller's list; a
-            // missing parameter leaves the list null.
-            this.Interventions = parameters.GetValue<ObservableCollection<Intervention>>(ContentKey.LIST_INTERVENTION)?.DeepCopy();
+            // The map works on a deep copy, so edits here do not touch the caller's list; opened
+            // without a list (from the menu, or for the widget's intervention), it shows the user's
+            // interventions of today, as the list does.
+            this.Interventions = parameters?.GetValue<ObservableCollection<Intervention>>(ContentKey.LIST_INTERVENTION)?.DeepCopy()
+                ?? interventionService.GetInterventions(DateTime.Today, AppSettings.MobileShowNotDone, 0).Result.ToObservableCollection();
         }
 
         public override void OnPageCreated() {
             base.OnPageCreated();
             // Permet de surveiller les changements dans la page detail
             MessagingCenter.Subscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED, OnInterventionChanged);
+#if MODULE_NEW_INTERVENTION
             MessagingCenter.Subscribe<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED, OnInterventionChanged);
+#endif
             MessagingCenter.Subscribe<App>(this, MessageKey.INTERVENTION_DETAIL, OnOpenInterventionDetail);
             // Removing first keeps a single settings handler even if the page is created more than
             // once.
@@ -70,7 +73,9 @@ namespace Evrelor.ViewModels.Interventions
         {
             base.OnPopped();
             MessagingCenter.Unsubscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED);
+#if MODULE_NEW_INTERVENTION
             MessagingCenter.Unsubscribe<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED);
+#endif
             MessagingCenter.Unsubscribe<App>(this, MessageKey.INTERVENTION_DETAIL);
         }
 

@@ -73,6 +73,7 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand GetSyncCommand { get; set; }
         public ICommand EditInterventionCommand { get; set; }
         public ICommand SearchInterventionCommand { get; set; }
+        public ICommand MapInterventionCommand { get; set; }
 
         public InterventionsViewModel(IInterventionService interventionService)
         {
@@ -83,6 +84,7 @@ namespace Evrelor.ViewModels.Interventions
             GetSyncCommand = new Command(GetSync);
             EditInterventionCommand = new AwaitCommand<Intervention>(EditIntervention);
             SearchInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<SearchInterventionViewModel>());
+            MapInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<InterventionMapViewViewModel>(new NavigationParameters { { Constants.ContentKey.LIST_INTERVENTION, ListIntervention } }));
         }
 
         public override void InitAsync(NavigationParameters parameters)

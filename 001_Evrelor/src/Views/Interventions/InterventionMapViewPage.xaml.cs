@@ -10,8 +10,6 @@ namespace Evrelor.Views.Interventions
     using System.Threading.Tasks;
 
     using static Settings;
-    using static ViewModelBase;
-    using static DialogHelper;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InterventionMapViewPage : ContentPage
@@ -40,7 +38,7 @@ namespace Evrelor.Views.Interventions
             // Not awaited, so the detail call below runs while permission and position are still
             // pending.
             this.moveToCurrentLocationAsync();
-            this.viewModel.OnOpenInterventionDetail();
+            this.viewModel.OnOpenInterventionDetail(null);
         }
 
         /// <summary>
