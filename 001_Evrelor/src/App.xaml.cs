@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Evrelor.IServices;
 using Evrelor.Models;
 using Evrelor.Services;
@@ -129,6 +130,39 @@ namespace Evrelor
                 return ViewModelResolver.ResolveViewModel<GuideViewModel>();
             }
             return ViewModelResolver.ResolveViewModel<WorkspaceURLViewModel>();
+        }
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+            OpenWidgetIntervention();
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            OpenWidgetIntervention();
+        }
+
+        /// <summary>
+        /// The home-screen widget stores the tapped intervention's id and starts the app; the map's
+        /// view model opens it, on INTERVENTION_DETAIL or when the map appears, so the map is pushed
+        /// when none is open.
+        /// </summary>
+        void OpenWidgetIntervention()
+        {
+            if (!Settings.LoggedIn || Settings.CurrentUser.Id <= 0 || string.IsNullOrWhiteSpace(Preferences.Get("interventionId", "")))
+            {
+                return;
+            }
+            if (MainPage.Navigation.NavigationStack.Any(p => p.BindingContext is InterventionMapViewViewModel))
+            {
+                MessagingCenter.Send(this, Constants.MessageKey.INTERVENTION_DETAIL);
+            }
+            else
+            {
+                MainPage.Navigation.PushAsync(ViewModelResolver.ResolveViewModel<InterventionMapViewViewModel>());
+            }
         }
 
         /// <summary>
