@@ -72,6 +72,8 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand GetInterventionsCommand { get; set; }
         public ICommand GetSyncCommand { get; set; }
         public ICommand EditInterventionCommand { get; set; }
+        public ICommand SearchInterventionCommand { get; set; }
+        public ICommand MapInterventionCommand { get; set; }
 
         public InterventionsViewModel(IInterventionService interventionService)
         {
@@ -81,6 +83,8 @@ namespace Evrelor.ViewModels.Interventions
             GetInterventionsCommand = new Command(GetInterventions);
             GetSyncCommand = new Command(GetSync);
             EditInterventionCommand = new AwaitCommand<Intervention>(EditIntervention);
+            SearchInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<SearchInterventionViewModel>());
+            MapInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<InterventionMapViewViewModel>(new NavigationParameters { { Constants.ContentKey.LIST_INTERVENTION, ListIntervention } }));
         }
 
         public override void InitAsync(NavigationParameters parameters)

@@ -97,9 +97,7 @@ namespace Evrelor.ViewModels.InterventionsNotAssigned
 
         private async void MapIntervention(object sender, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_MAP
             await CoreMethods.PushViewModel<InterventionMapViewViewModel>(new NavigationParameters { { Constants.ContentKey.LIST_INTERVENTION, ListIntervention } });
-#endif
             tcs.SetResult(true);
         }
 
