@@ -5,7 +5,7 @@ namespace Xamarin.Forms.Converters
 {
     /// <summary>
     /// An intervention's priority (1 low … 5 immediate) as its colour, as the home-screen widget
-    /// shows it; Transparent for any other value.
+    /// shows it; LightGray, as for Normal, for any other value.
     /// </summary>
     public class PriorityToColorConverter : IValueConverter
     {
@@ -24,7 +24,7 @@ namespace Xamarin.Forms.Converters
                 case 5:
                     return Color.FromHex("#d9534f");
                 default:
-                    return Color.Transparent;
+                    return Color.LightGray;
             }
         }
 
