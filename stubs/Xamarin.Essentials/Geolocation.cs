@@ -1,9 +1,13 @@
 // Stand-in for Xamarin.Essentials Geolocation and Geocoding (the served netstandard build throws): the
-// device location comes from EVRELOR_LOCATION=lat,lon (unset → no location); only called members.
+// device location comes from EVRELOR_LOCATION=lat,lon (unset → no location); the geocoder answers from
+// geocoding.txt, a table of streets and towns with their coordinates (the demo data's addresses, a few
+// more streets, and town centres) embedded in this assembly; only called members.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -55,9 +59,12 @@ namespace Xamarin.Essentials
 
     public static class Geocoding
     {
+        static List<Place> places;
+
         /// <summary>
-        /// No geocoder runs here: a non-blank address resolves to the device's own location (none
-        /// when it has no location); without Internet access the lookup fails like the platform's.
+        /// The table's places the address names, best first: a known street of the address's postal
+        /// code or town, then the town's centre; none for an address the table does not know.
+        /// Without Internet access the lookup fails like the platform's.
         /// </summary>
         public static Task<IEnumerable<Location>> GetLocationsAsync(string address)
         {
@@ -69,13 +76,90 @@ namespace Xamarin.Essentials
             {
                 throw new IOException("The geocoding service needs Internet access.");
             }
-            var results = new List<Location>();
-            var location = Location.FromDevice();
-            if (location != null && address.Trim().Length > 0)
+            var words = " " + Words(address) + " ";
+            var found = Places()
+                .Select(p => new { Place = p, Score = Score(p, words) })
+                .Where(m => m.Score > 0)
+                .OrderByDescending(m => m.Score)
+                .Select(m => new Location(m.Place.Latitude, m.Place.Longitude))
+                .ToList();
+            return Task.FromResult<IEnumerable<Location>>(found);
+        }
+
+        /// <summary>
+        /// 0 when the place is not in the address: its town or postal code must be there, and its
+        /// street too for a street; a street counts more than a town.
+        /// </summary>
+        static int Score(Place place, string words)
+        {
+            var postal = place.PostalCode.Length > 0 && words.Contains(" " + place.PostalCode + " ");
+            var town = words.Contains(" " + place.Town + " ");
+            if (!postal && !town)
             {
-                results.Add(location);
+                return 0;
             }
-            return Task.FromResult<IEnumerable<Location>>(results);
+            if (place.Street.Length == 0)
+            {
+                return 1;
+            }
+            return words.Contains(" " + place.Street + " ") ? 2 + (postal ? 1 : 0) + (town ? 1 : 0) : 0;
+        }
+
+        static List<Place> Places()
+        {
+            if (places != null)
+            {
+                return places;
+            }
+            var list = new List<Place>();
+            using (var stream = typeof(Geocoding).Assembly.GetManifestResourceStream("Xamarin.Essentials.geocoding.txt"))
+            using (var reader = new StreamReader(stream))
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    var cells = line.Split('|').Select(c => c.Trim()).ToArray();
+                    if (line.TrimStart().StartsWith("#") || cells.Length != 5)
+                    {
+                        continue;
+                    }
+                    list.Add(new Place
+                    {
+                        Street = Words(cells[0]),
+                        PostalCode = Words(cells[1]),
+                        Town = Words(cells[2]),
+                        Latitude = double.Parse(cells[3], CultureInfo.InvariantCulture),
+                        Longitude = double.Parse(cells[4], CultureInfo.InvariantCulture),
+                    });
+                }
+            }
+            return places = list;
+        }
+
+        /// <summary>
+        /// Lower case without accents, words split by single spaces ("Saône," → "saone").
+        /// </summary>
+        static string Words(string text)
+        {
+            var builder = new StringBuilder();
+            foreach (var c in text.Normalize(NormalizationForm.FormD))
+            {
+                if (CharUnicodeInfo.GetUnicodeCategory(c) == UnicodeCategory.NonSpacingMark)
+                {
+                    continue;
+                }
+                builder.Append(char.IsLetterOrDigit(c) ? char.ToLowerInvariant(c) : ' ');
+            }
+            return string.Join(" ", builder.ToString().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        sealed class Place
+        {
+            public string Street;
+            public string PostalCode;
+            public string Town;
+            public double Latitude;
+            public double Longitude;
         }
     }
 

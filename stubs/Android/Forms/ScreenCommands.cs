@@ -286,6 +286,8 @@ namespace Xamarin.Forms.Platform.Android
                 case Kind.TimePicker:
                     if (target.Element is VisualElement ve)
                     {
+                        ve.FocusChangeRequested -= GrantFocus;
+                        ve.FocusChangeRequested += GrantFocus;
                         XFInternals.SetFocused(ve, true);
                     }
                     return;
@@ -295,6 +297,16 @@ namespace Xamarin.Forms.Platform.Android
                 throw new ScreenException("[" + target.Index + "] does nothing when tapped");
             }
             target.Tap();
+        }
+
+        /// <summary>
+        /// A tapped view's own Focus() or Unfocus() (e.g. an entry that gives the focus back) is
+        /// granted, as the native view does.
+        /// </summary>
+        static void GrantFocus(object sender, VisualElement.FocusRequestArgs e)
+        {
+            XFInternals.SetFocused((VisualElement)sender, e.Focus);
+            e.Result = true;
         }
 
         static void TypeText(Target target, string text, bool enter)
