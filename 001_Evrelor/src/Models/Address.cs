@@ -72,6 +72,25 @@ namespace Evrelor.Models
         [Ignore, JsonIgnore]
         public string FullAddressNoCode => Join(Adresse, Ville, ", ");
 
+        /// <summary>
+        /// Street, postal code and town with spaces, as a geocoder takes them: "12 rue de la Paix
+        /// 75002 Paris".
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string AddressWithPostalAndVille => Join(Adresse, Join(CodePostal, Ville, " "), " ");
+
+        /// <summary>
+        /// Both coordinates are known (0 means none, as the geocoding rule of the form has it).
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool IsLocationSet => Latitude != 0 && Longitude != 0;
+
+        /// <summary>
+        /// The street is a required field of the form, marked with a red star.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool RequiredAddressName => true;
+
         public Address()
         {
         }

@@ -1,0 +1,41 @@
+using System.Windows.Input;
+
+namespace Xamarin.Forms.Controls
+{
+    /// <summary>
+    /// An entry that runs OnFocusedCommand when it gets the focus; with CanFocus off it gives the
+    /// focus straight back, so it only opens what the command opens (a look-up) and takes no typing.
+    /// </summary>
+    public class ExtendedEntry : Entry
+    {
+        public static readonly BindableProperty CanFocusProperty = BindableProperty.Create(nameof(CanFocus), typeof(bool), typeof(ExtendedEntry), true);
+        public static readonly BindableProperty OnFocusedCommandProperty = BindableProperty.Create(nameof(OnFocusedCommand), typeof(ICommand), typeof(ExtendedEntry), null);
+
+        public bool CanFocus
+        {
+            get => (bool)GetValue(CanFocusProperty);
+            set => SetValue(CanFocusProperty, value);
+        }
+
+        public ICommand OnFocusedCommand
+        {
+            get => (ICommand)GetValue(OnFocusedCommandProperty);
+            set => SetValue(OnFocusedCommandProperty, value);
+        }
+
+        public ExtendedEntry()
+        {
+            Focused += (s, e) =>
+            {
+                if (!CanFocus)
+                {
+                    Unfocus();
+                }
+                if (OnFocusedCommand?.CanExecute(null) == true)
+                {
+                    OnFocusedCommand.Execute(null);
+                }
+            };
+        }
+    }
+}
