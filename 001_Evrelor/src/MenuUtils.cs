@@ -100,12 +100,10 @@ namespace Evrelor
                         page = ViewModelResolver.ResolveViewModel<CustomersViewModel>();
                         break;
 #endif
-#if MODULE_ADDRESSES
                     case 9: //Addresses
                         Settings.SendTrackingEvent("Module Addresses Clicked");
                         page = ViewModelResolver.ResolveViewModel<AddressesViewModel>();
                         break;
-#endif
 #if MODULE_EQUIPMENTS
                     case 10: //Equipments
                         Settings.SendTrackingEvent("Module Equipment Clicked");

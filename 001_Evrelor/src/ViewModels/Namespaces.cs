@@ -13,10 +13,6 @@ namespace Evrelor.ViewModels.Absences
 {
 }
 
-namespace Evrelor.ViewModels.Addresses
-{
-}
-
 namespace Evrelor.ViewModels.Calendar
 {
 }

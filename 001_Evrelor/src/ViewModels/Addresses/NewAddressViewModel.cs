@@ -143,6 +143,8 @@ namespace Evrelor.ViewModels.Addresses
                 // if the parameter is missing, the next line throws on the null Address.
                 Address = parameters?.GetValue<Address>(Constants.ContentKey.SELECTED_ADDRESS)?.DeepCopy();
                 Title = Settings.Terminology.GetAddressSingularName + " #" + Address.Code;
+                Latitude = $"{Address.Latitude}";
+                Longitude = $"{Address.Longitude}";
 
                 // A client matches on the local Guid only when both Guids are non-empty, otherwise
                 // on a positive server id, so records synced from the server and records made

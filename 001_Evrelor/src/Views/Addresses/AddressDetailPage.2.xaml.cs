@@ -124,7 +124,7 @@ namespace Evrelor.Views.Addresses
 
         ExpandableView CreateExpandableView() {
             var view = new ExpandableView();
-            view.SetValue(Layout.PaddingProperty, new Thickness(0));
+            view.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
             view.SetValue(Frame.BorderColorProperty, Color.Transparent);
             view.SetValue(Frame.CornerRadiusProperty, 0f);
             // Sections start expanded.

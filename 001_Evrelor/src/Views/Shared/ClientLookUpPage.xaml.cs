@@ -1,4 +1,3 @@
-using Evrelor.Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
