@@ -127,6 +127,12 @@ namespace Evrelor.Models
         /// The custom field values, equipment and products shown by the detail; filled by
         /// InterventionService.GetIntervention.
         /// </summary>
+        /// <summary>
+        /// "Yes" once done, else "No", in the app's language.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string IsDoneText => Xamarin.Forms.Extensions.TranslateExtension.GetValue(IsDone == (int)TodoItemStatus.Done ? "yes" : "no");
+
         [Ignore, JsonIgnore]
         public List<UniteLink> UniteLinks { get; set; }
 

@@ -1,5 +1,3 @@
-using Xamarin.Forms.Extensions;
-
 namespace Evrelor.Models
 {
     /// <summary>
@@ -19,7 +17,7 @@ namespace Evrelor.Models
         {
             var done = intervention.IsDone == (int)TodoItemStatus.Done;
             Code = intervention.Code;
-            IsDone = (done ? "yes" : "no").GetValue();
+            IsDone = intervention.IsDoneText;
             Date = done ? intervention.DoneDates : intervention.PlanningDates;
             Comment = done ? intervention.DoneComment : intervention.PlanningComment;
         }
