@@ -90,6 +90,7 @@ namespace Evrelor
             TinyIOC.Container.Register<ILoginService, LoginService>();
             TinyIOC.Container.Register<ISyncDataService, SyncDataService>();
             TinyIOC.Container.Register<IInterventionService, InterventionService>();
+            TinyIOC.Container.Register<IClientService, ClientService>();
             TinyIOC.Container.Register<IGroupService, GroupService>();
             TinyIOC.Container.Register<IProductService, ProductService>();
             TinyIOC.Container.Register<IRatingsService, RatingsService>();

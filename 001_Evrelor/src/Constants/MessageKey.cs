@@ -21,5 +21,6 @@ namespace Evrelor.Constants
         public const string ADDRESS_CHANGED = "ADDRESS_CHANGED";
         public const string REPLY_CHANGED = "REPLY_CHANGED";
         public const string MEDIA_SAVED = "MEDIA_SAVED";
+        public const string CLIENT_CHANGED = "CLIENT_CHANGED";
     }
 }

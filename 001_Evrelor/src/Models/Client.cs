@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using Evrelor.Models.Response;
 using Newtonsoft.Json;
 using SQLite;
@@ -24,7 +25,15 @@ namespace Evrelor.Models
 
         public string Code { get; set; }
 
-        public string Title { get; set; }
+        private string title;
+        /// <summary>
+        /// The customer's name; a change also tells the form's red star and Save button.
+        /// </summary>
+        public string Title
+        {
+            get => title;
+            set => SetProperty(ref title, value, nameof(Title), nameof(RequiredClientName), nameof(EnableSaveButton));
+        }
 
         public string Societe { get; set; }
 
@@ -57,6 +66,36 @@ namespace Evrelor.Models
         /// </summary>
         [Ignore, JsonIgnore]
         public string FullName => string.Join(" ", new[] { Prenom, Nom }).Trim();
+
+        /// <summary>
+        /// The customer's active addresses, filled by the client service.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public ObservableCollection<Address> Addresses { get; set; }
+
+        /// <summary>
+        /// The addresses the customer form edits (copies), saved with the customer.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public ObservableCollection<Address> Addressesclone { get; set; }
+
+        /// <summary>
+        /// "(2 Sites)" after the name in the list; empty until the addresses are filled.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string AddressesCountTitle => Addresses == null ? "" : "(" + Addresses.Count + " " + (Addresses.Count == 1 ? Settings.Terminology.GetAddressSingularName : Settings.Terminology.GetAddressName) + ")";
+
+        /// <summary>
+        /// The name is required: the form's red star shows while it is blank.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool RequiredClientName => string.IsNullOrWhiteSpace(Title);
+
+        /// <summary>
+        /// The form saves only a customer with a name.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool EnableSaveButton => !RequiredClientName;
 
         public Client()
         {
