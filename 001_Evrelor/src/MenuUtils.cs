@@ -94,12 +94,10 @@ namespace Evrelor
                         page = ViewModelResolver.ResolveViewModel<MessagesViewModel>();
                         break;
 #endif
-#if MODULE_CUSTOMERS
                     case 8: //Customers
                         Settings.SendTrackingEvent("Module Customers Clicked");
                         page = ViewModelResolver.ResolveViewModel<CustomersViewModel>();
                         break;
-#endif
 #if MODULE_ADDRESSES
                     case 9: //Addresses
                         Settings.SendTrackingEvent("Module Addresses Clicked");

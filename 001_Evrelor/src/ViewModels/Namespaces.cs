@@ -21,10 +21,6 @@ namespace Evrelor.ViewModels.Calendar
 {
 }
 
-namespace Evrelor.ViewModels.Customers
-{
-}
-
 namespace Evrelor.ViewModels.Equipments
 {
 }

@@ -7,14 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Customers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerDetailPage : ContentPage
     {
-        public CustomerDetailPage()
-        {
-            InitializeComponent();
-        }
-
         private static DataTemplate CreateCustomerRowTemplate()
         {
             // The factory runs once per displayed row, so each row gets its own labels and

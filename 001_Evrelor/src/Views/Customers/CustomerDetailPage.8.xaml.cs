@@ -2,11 +2,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Extensions;
 using Evrelor.ViewModels;
-using Evrelor.ViewModels.Base;
 using Syncfusion.XForms.DataForm;
 using Evrelor.Models;
-using Syncfusion.SfSchedule.XForms;
-using Evrelor.Views.Equipment;
 using Syncfusion.XForms.ComboBox;
 using Evrelor.Helpers;
 using TinyMVVM;
@@ -89,15 +86,6 @@ namespace Evrelor.Views.Customers
 
                 return header;
             });
-        }
-
-        private static ImageSource GetImageResource(string key)
-        {
-            var extension = new ImageResourceExtension();
-            extension.SetValue(ImageResourceExtension.KeyProperty, key);
-            // ProvideValue is called with a null service provider, so the extension must not need
-            // one.
-            return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
         }
 
         #endregion

@@ -1,17 +1,14 @@
-using Syncfusion.SfSchedule.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Extensions;
 using Evrelor.Helpers;
 using Evrelor.Models;
-using Evrelor.Data;
 using Syncfusion.DataSource.Extensions;
 using Xamarin.Forms.Internals;
 
 namespace Evrelor.Views.Customers
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CustomerDetailPage : ContentPage
 	{
 		/// <summary>

@@ -1,4 +1,3 @@
-using Evrelor.Enums;
 using Evrelor.Helpers;
 using Evrelor.Services;
 using Evrelor.ViewModels;
@@ -31,6 +30,14 @@ namespace Evrelor.Views.Customers
             foreach (var item in templist)
                 if (!((HideableToolbarItem)item).IsVisible)
                     ToolbarItems.Remove(item);
+
+            // The sections' templates are methods of the page, which XAML cannot call; the
+            // XAML's own headers are copies of the contact block.
+            addressView.HeaderTemplate = AddressHeaderTemplate;
+            addressView.ContentTemplate = new DataTemplate(CreateAddressesView);
+            interventionView.HeaderTemplate = new DataTemplate(CreateInterventionsHeaderView);
+            interventionView.ContentTemplate = new DataTemplate(CreateInterventionsContentView);
+            messInterventionView.HeaderTemplate = CreateMesInterventionsHeaderTemplate();
         }
     }
 }

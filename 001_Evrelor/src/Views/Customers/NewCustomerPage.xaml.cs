@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using Evrelor.CustomClasses;
-using Evrelor.DAO;
 using Evrelor.Models;
 using Plugin.Messaging;
 using Rg.Plugins.Popup.Services;
