@@ -91,6 +91,7 @@ namespace Evrelor
             TinyIOC.Container.Register<ISyncDataService, SyncDataService>();
             TinyIOC.Container.Register<IInterventionService, InterventionService>();
             TinyIOC.Container.Register<IAddressService, AddressService>();
+            TinyIOC.Container.Register<IClientService, ClientService>();
             TinyIOC.Container.Register<IGroupService, GroupService>();
             TinyIOC.Container.Register<IProductService, ProductService>();
             TinyIOC.Container.Register<IRatingsService, RatingsService>();

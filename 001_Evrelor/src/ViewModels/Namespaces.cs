@@ -17,10 +17,6 @@ namespace Evrelor.ViewModels.Calendar
 {
 }
 
-namespace Evrelor.ViewModels.Customers
-{
-}
-
 namespace Evrelor.ViewModels.Equipments
 {
 }

@@ -7,9 +7,7 @@ using Acr.UserDialogs;
 using Evrelor.Helpers;
 using Evrelor.IServices;
 using Evrelor.Models;
-#if MODULE_CUSTOMERS
 using Evrelor.ViewModels.Customers;
-#endif
 using Evrelor.ViewModels.Interventions;
 using TinyMVVM;
 using Xamarin.Forms;
@@ -238,9 +236,7 @@ namespace Evrelor.ViewModels.Addresses
 
         private async void ViewClient(Client client, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_CUSTOMERS
             await CoreMethods.PushViewModel<CustomerDetailViewModel>(new NavigationParameters { { Constants.ContentKey.SELECTED_CUSTOMER, client } });
-#endif
             tcs.SetResult(true);
         }
 

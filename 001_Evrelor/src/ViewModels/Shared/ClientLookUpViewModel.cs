@@ -4,9 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Evrelor.IServices;
 using Evrelor.Models;
-#if MODULE_CUSTOMERS
 using Evrelor.ViewModels.Customers;
-#endif
 using TinyMVVM;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
@@ -106,9 +104,7 @@ namespace Evrelor.ViewModels.Shared
 
         private async void AddClient(object sender, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_CUSTOMERS
             await CoreMethods.PushViewModel<NewCustomerViewModel>(new NavigationParameters { { Constants.ContentKey.NEW_CUSTOMER_MODE, (int)Common.EditMode.New } });
-#endif
             tcs.TrySetResult(true);
         }
     }
