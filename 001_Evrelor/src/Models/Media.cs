@@ -88,6 +88,91 @@ namespace Evrelor.Models
             : null;
 
         /// <summary>
+        /// IsImage under the name the media page binds.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool isImage => IsImage;
+
+        /// <summary>
+        /// A PDF whose file is on the device opens in the media page's PDF viewer.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool isOpenPDFOfline => isPDF && HasLocalFile;
+
+        /// <summary>
+        /// Any other file shows from the server in the media page's web view.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool FileOpenOnline => !IsImage && !isOpenPDFOfline && ImageUri != null;
+
+        /// <summary>
+        /// Size of the device copy ("12.5 KB"), else nothing.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string FileSize
+        {
+            get
+            {
+                if (!HasLocalFile)
+                {
+                    return null;
+                }
+                double size = new FileInfo(FilePathStorage).Length;
+                return size < 1024 ? size + " B" : size < 1024 * 1024 ? (size / 1024).ToString("0.#") + " KB" : (size / 1024 / 1024).ToString("0.#") + " MB";
+            }
+        }
+
+        /// <summary>
+        /// Pixel height of the device copy of a PNG or JPEG image, else nothing.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public int? ImageHeight => ImageSize()?.Height;
+
+        /// <summary>
+        /// Pixel width of the device copy of a PNG or JPEG image, else nothing.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public int? ImageWidth => ImageSize()?.Width;
+
+        bool HasLocalFile => !string.IsNullOrEmpty(FilePathStorage) && File.Exists(FilePathStorage);
+
+        /// <summary>
+        /// Reads the size from the file's header: PNG's IHDR, or a JPEG's start-of-frame segment.
+        /// </summary>
+        (int Width, int Height)? ImageSize()
+        {
+            if (!IsImage || !HasLocalFile)
+            {
+                return null;
+            }
+            var data = File.ReadAllBytes(FilePathStorage);
+            if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                return (BigEndian(data, 16, 4), BigEndian(data, 20, 4));
+            }
+            // JPEG: segments FF xx with a 2-byte length, up to a SOFn (C0-CF but C4, C8 and CC).
+            for (var i = 2; data.Length > 1 && data[0] == 0xFF && data[1] == 0xD8 && i + 9 < data.Length && data[i] == 0xFF; i += 2 + BigEndian(data, i + 2, 2))
+            {
+                var marker = data[i + 1];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    return (BigEndian(data, i + 7, 2), BigEndian(data, i + 5, 2));
+                }
+            }
+            return null;
+        }
+
+        static int BigEndian(byte[] data, int start, int length)
+        {
+            var value = 0;
+            for (var i = start; i < start + length; i++)
+            {
+                value = (value << 8) | data[i];
+            }
+            return value;
+        }
+
+        /// <summary>
         /// The file name cut to 20 characters.
         /// </summary>
         [Ignore, JsonIgnore]

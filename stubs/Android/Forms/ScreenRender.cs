@@ -320,6 +320,15 @@ namespace Xamarin.Forms.Platform.Android
                         }
                         return;
                     }
+                case Image image when !inRow && image.Source != null:
+                    w.Line("image: " + System.IO.Path.GetFileName(ImageName(image.Source)));
+                    return;
+                case WebView web:
+                    w.Line("web: " + (web.Source as UrlWebViewSource)?.Url);
+                    return;
+                case Syncfusion.SfPdfViewer.XForms.SfPdfViewer pdf:
+                    w.Line("pdf: " + pdf.PageCount + " page(s)");
+                    return;
                 case ActivityIndicator spinner:
                     if (spinner.IsRunning)
                     {

@@ -1,12 +1,15 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using Evrelor.Constants;
+using Evrelor.Helpers;
 using Evrelor.IServices;
 using Evrelor.Models;
 using Evrelor.Services;
+using Evrelor.ViewModels.Shared;
 using Evrelor.Views.Popups;
 using Rg.Plugins.Popup.Services;
 using TinyMVVM;
@@ -99,12 +102,14 @@ namespace Evrelor.ViewModels.Interventions
             base.InitAsync(parameters);
             Show(parameters.GetValue<Intervention>(ContentKey.SELECTED_INTERVENTION));
             RegisterMessagingCenter<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED, sender => Reload());
+            RegisterMessagingCenter<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED, OnMediaSaved);
         }
 
         public override void OnPopped()
         {
             base.OnPopped();
             MessagingCenter.Unsubscribe<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED);
+            MessagingCenter.Unsubscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED);
         }
 
         private void Show(Intervention item)
@@ -220,10 +225,31 @@ namespace Evrelor.ViewModels.Interventions
 
         private async void ViewMedia(MediaLink link, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_MEDIA_DETAIL
-            await CoreMethods.PushViewModel<Shared.MediaDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_MEDIA, link } });
-#endif
+            await CoreMethods.PushViewModel<MediaDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_MEDIA, link } });
             tcs.SetResult(true);
+        }
+
+        /// <summary>
+        /// A file of this intervention saved or deleted in the media page: stored for the next
+        /// sync, and its tile shows the change.
+        /// </summary>
+        private void OnMediaSaved(MediaDetailViewModel sender, MediaLink mediaLink)
+        {
+            var match = MediaLinks.FirstOrDefault(m => m.Id == mediaLink.Id);
+            if (match == null)
+            {
+                return;
+            }
+            MediaHelper.SaveMediaChange(mediaLink);
+            if (mediaLink.IsDelete)
+            {
+                MediaLinks.Remove(match);
+            }
+            else
+            {
+                MediaLinks[MediaLinks.IndexOf(match)] = mediaLink;
+            }
+            OnPropertyChanged(nameof(MediaLinks));
         }
 
         /// <summary>

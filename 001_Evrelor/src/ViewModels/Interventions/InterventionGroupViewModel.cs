@@ -9,9 +9,7 @@ using Evrelor.Constants;
 using Evrelor.Helpers;
 using Evrelor.IServices;
 using Evrelor.Models;
-#if MODULE_MEDIA_DETAIL
 using Evrelor.ViewModels.Shared;
-#endif
 using Plugin.Connectivity.Abstractions;
 using Plugin.Messaging;
 using TinyMVVM;
@@ -163,6 +161,36 @@ namespace Evrelor.ViewModels.Interventions
             InterventionGroupTitle = intervention?.Category?.Title ?? "";
             // The first page is loaded as soon as the screen is initialised, with an empty list.
             ReloadGroup(null);
+            RegisterMessagingCenter<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED, OnMediaSaved);
+        }
+
+        public override void OnPopped()
+        {
+            base.OnPopped();
+            MessagingCenter.Unsubscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED);
+        }
+
+        /// <summary>
+        /// A file of the group saved or deleted in the media page: stored for the next sync, and
+        /// its tile shows the change.
+        /// </summary>
+        private void OnMediaSaved(MediaDetailViewModel sender, MediaLink mediaLink)
+        {
+            var match = MediaLinks.FirstOrDefault(m => m.Id == mediaLink.Id);
+            if (match == null)
+            {
+                return;
+            }
+            MediaHelper.SaveMediaChange(mediaLink);
+            if (mediaLink.IsDelete)
+            {
+                MediaLinks.Remove(match);
+            }
+            else
+            {
+                MediaLinks[MediaLinks.IndexOf(match)] = mediaLink;
+            }
+            OnPropertyChanged(nameof(MediaLinks));
         }
 
         private void OnPhoneCall(object arg1, TaskCompletionSource<bool> arg2)
@@ -285,7 +313,6 @@ namespace Evrelor.ViewModels.Interventions
                     return;
                 }
 
-#if MODULE_MEDIA_DETAIL
                 // On Android, the order is: local file, then remote FilePath (needs network), then
                 // ImageUri in the external launcher (needs network). If none is set, nothing
                 // opens. Media with FileCanOpen false, or any other platform, goes straight to the
@@ -335,7 +362,6 @@ namespace Evrelor.ViewModels.Interventions
                 }
                 else
                     await CoreMethods.PushViewModel<MediaDetailViewModel>(navigationParameters);
-#endif
             }
             catch (Exception ex)
             {

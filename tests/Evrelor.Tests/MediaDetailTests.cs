@@ -1,0 +1,37 @@
+using System.Linq;
+using Evrelor.Models;
+using Xunit;
+
+namespace Evrelor.Tests
+{
+    public class MediaDetailTests
+    {
+        [Fact]
+        public void ANewLegendSavedInTheMediaPageShowsOnTheInterventionAndGoesWithTheNextSync()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                LoginTests.SignIn(app, server, "tech1", "secret1");
+                app.WaitFor("N° 501 - Entretien chaudière");
+                app.Do("tap N° 501");
+                app.WaitFor("[InterventionDetailPage]");
+                app.Do("tap Compteur gaz");
+                // The file is downloaded, then shown with its details.
+                app.WaitFor("image: 5-compteur-gaz.png");
+                Assert.Contains("compteur-gaz.png [MediaDetailPage]", app.Screen);
+                Assert.Contains("editor \"\": Compteur gaz", app.Screen);
+
+                app.Do("type 3 Compteur gaz relevé 4521", "tap Save");
+                Assert.Contains("[InterventionDetailPage]", app.Screen);
+                Assert.Contains("tap: Compteur gaz relevé 4521", app.Screen);
+                var media = App.LocalDb.Table<Media>().ToList().Single(m => m.ServerId == 5);
+                Assert.Equal("Compteur gaz relevé 4521", media.Legend);
+                Assert.True(media.IsToSync);
+
+                app.Do("back", "tap ic_sync_white.png");
+                Assert.Contains("Compteur gaz relevé 4521", server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0"));
+            }
+        }
+    }
+}
