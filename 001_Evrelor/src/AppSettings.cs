@@ -65,6 +65,11 @@ namespace Evrelor
         public static bool MobileDisplayInterventionProductPrice => Flag("MOBILE_V3_SHOW_PRODUCT_PRICE_IN_LIST", true);
 
         /// <summary>
+        /// The product look-up offers to create a product.
+        /// </summary>
+        public static bool AllowAddProductInsideEditIntervention => Flag("MOBILE_V3_ALLOW_ADD_PRODUCT_INTERVENTION", false);
+
+        /// <summary>
         /// A linked equipment opens through a "detail" button instead of its row.
         /// </summary>
         public static bool DetailInterventionShowEquipmentDetailButton => Flag("MOBILE_V3_SHOW_EQUIPMENT_DETAIL_BUTTON", false);

@@ -21,5 +21,8 @@ namespace Evrelor.Constants
         public const string ADDRESS_CHANGED = "ADDRESS_CHANGED";
         public const string REPLY_CHANGED = "REPLY_CHANGED";
         public const string MEDIA_SAVED = "MEDIA_SAVED";
+        public const string GROUP_SELECTED = "GROUP_SELECTED";
+        public const string PRODUCT_SELECTED = "PRODUCT_SELECTED";
+        public const string USER_SELECTED = "USER_SELECTED";
     }
 }

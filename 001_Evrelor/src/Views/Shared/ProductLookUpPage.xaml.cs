@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using Newtonsoft.Json;
 using Evrelor.Effects;
 using Evrelor.Models;
-using Evrelor.Resx;
 using Evrelor.ViewModels.Shared;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
