@@ -97,6 +97,7 @@ namespace Evrelor
             TinyIOC.Container.Register<IRatingsService, RatingsService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
+            TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
             TinyIOC.Container.Register<ISyncRatingsService, SyncRatingsService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
             TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();
