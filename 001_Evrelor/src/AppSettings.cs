@@ -181,6 +181,11 @@ namespace Evrelor
         public static bool UserCanReadAssignedProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_Assigned);
 
         /// <summary>
+        /// The product's page offers to edit and delete it.
+        /// </summary>
+        public static bool UserCanEditAllProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Edit_All);
+
+        /// <summary>
         /// Reads the signed-in user's Setting rows again (after a sync).
         /// </summary>
         public static void ReloadSetting()

@@ -108,12 +108,10 @@ namespace Evrelor
                         page = ViewModelResolver.ResolveViewModel<EquipmentsViewModel>();
                         break;
 #endif
-#if MODULE_PRODUCTS
                     case 11: //Products
                         Settings.SendTrackingEvent("Module Products Clicked");
                         page = ViewModelResolver.ResolveViewModel<ProductsViewModel>();
                         break;
-#endif
 #if MODULE_TRACKING
                     case 12: //Track
                         Settings.SendTrackingEvent("Module Tracking Clicked");

@@ -24,6 +24,7 @@ namespace Evrelor.Constants
         public const string CLIENT_CHANGED = "CLIENT_CHANGED";
         public const string GROUP_SELECTED = "GROUP_SELECTED";
         public const string PRODUCT_SELECTED = "PRODUCT_SELECTED";
+        public const string PRODUCT_CHANGED = "PRODUCT_CHANGED";
         public const string USER_SELECTED = "USER_SELECTED";
     }
 }

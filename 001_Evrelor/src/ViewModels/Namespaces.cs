@@ -37,10 +37,6 @@ namespace Evrelor.ViewModels.Messages
 {
 }
 
-namespace Evrelor.ViewModels.Products
-{
-}
-
 namespace Evrelor.ViewModels.Quotes
 {
 }

@@ -118,9 +118,7 @@ namespace Evrelor.ViewModels.Shared
         /// </summary>
         private async void CreateNewProduct(object sender, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_PRODUCTS
             await CoreMethods.PushViewModel<Products.NewProductViewModel>();
-#endif
             tcs.SetResult(true);
         }
 

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Evrelor.ViewModels.Products;
-using Evrelor.Services.Navigation;
 
 namespace Evrelor.Views.Products
 {

@@ -3,13 +3,15 @@ using System.Windows.Input;
 namespace Xamarin.Forms.Controls
 {
     /// <summary>
-    /// An entry that runs OnFocusedCommand when it gets the focus; with CanFocus off it gives the
-    /// focus straight back, so it only opens what the command opens (a look-up) and takes no typing.
+    /// An entry that runs OnFocusedCommand when it gets the focus and OnUnFocusedCommand when it
+    /// loses it; with CanFocus off it gives the focus straight back, so it only opens what the
+    /// command opens (a look-up) and takes no typing.
     /// </summary>
     public class ExtendedEntry : Entry
     {
         public static readonly BindableProperty CanFocusProperty = BindableProperty.Create(nameof(CanFocus), typeof(bool), typeof(ExtendedEntry), true);
         public static readonly BindableProperty OnFocusedCommandProperty = BindableProperty.Create(nameof(OnFocusedCommand), typeof(ICommand), typeof(ExtendedEntry), null);
+        public static readonly BindableProperty OnUnFocusedCommandProperty = BindableProperty.Create(nameof(OnUnFocusedCommand), typeof(ICommand), typeof(ExtendedEntry), null);
 
         public bool CanFocus
         {
@@ -23,6 +25,12 @@ namespace Xamarin.Forms.Controls
             set => SetValue(OnFocusedCommandProperty, value);
         }
 
+        public ICommand OnUnFocusedCommand
+        {
+            get => (ICommand)GetValue(OnUnFocusedCommandProperty);
+            set => SetValue(OnUnFocusedCommandProperty, value);
+        }
+
         public ExtendedEntry()
         {
             Focused += (s, e) =>
@@ -34,6 +42,13 @@ namespace Xamarin.Forms.Controls
                 if (OnFocusedCommand?.CanExecute(null) == true)
                 {
                     OnFocusedCommand.Execute(null);
+                }
+            };
+            Unfocused += (s, e) =>
+            {
+                if (OnUnFocusedCommand?.CanExecute(null) == true)
+                {
+                    OnUnFocusedCommand.Execute(null);
                 }
             };
         }
