@@ -66,7 +66,7 @@ namespace Evrelor.Tests
                 Assert.Contains("Tickets", rows);
                 Assert.Contains("Invoices", rows);
                 Assert.DoesNotContain("Clients", rows);
-                Assert.DoesNotContain("Produits", rows);
+                Assert.Contains("Produits", rows);
                 Assert.DoesNotContain("Tracking", rows);
             }
         }
