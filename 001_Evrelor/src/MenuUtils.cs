@@ -70,18 +70,14 @@ namespace Evrelor
                         page = ViewModelResolver.ResolveViewModel<CalendarViewModel>();
                         break;
 #endif
-#if MODULE_QUOTES
                     case 5: //Quotes
                         Settings.SendTrackingEvent("Module Quote Clicked");
                         page = ViewModelResolver.ResolveViewModel<QuotesViewModel>();
                         break;
-#endif
-#if MODULE_INVOICES
                     case 6: //Invoice
                         Settings.SendTrackingEvent("Module Invoice Clicked");
                         page = ViewModelResolver.ResolveViewModel<InvoicesViewModel>();
                         break;
-#endif
 #if MODULE_ISSUES
                     case 7: //Issues
                         Settings.SendTrackingEvent("Module Issue Clicked");

@@ -81,6 +81,9 @@ namespace Syncfusion.ListView.XForms
 
         ObservableCollection<object> _items = new ObservableCollection<object>();
 
+        /// <summary>How the list scrolls while a row is dragged near its edges.</summary>
+        public AutoScroller AutoScroller { get; } = new AutoScroller();
+
         /// <summary>Raised at each stage of a row drag.</summary>
         public event EventHandler<ItemDraggingEventArgs> ItemDragging;
 
@@ -149,6 +152,18 @@ namespace Syncfusion.ListView.XForms
             _items = new ObservableCollection<object>(source?.Cast<object>() ?? Enumerable.Empty<object>());
             base.ItemsSource = source == null ? null : _items;
         }
+    }
+
+    /// <summary>
+    /// Scrolling while a row is dragged: whether a drag past the list's bounds scrolls it, and how
+    /// near its edges a drag starts scrolling. The text screen has no scrolling, so it only keeps
+    /// the values.
+    /// </summary>
+    public class AutoScroller
+    {
+        public bool AllowOutsideScroll { get; set; } = true;
+
+        public double ScrollMargin { get; set; }
     }
 
     /// <summary>The handle a row is dragged by.</summary>

@@ -16,8 +16,11 @@ namespace Evrelor.Constants
         public const string SELECTED_EQUIPMENT = "SELECTED_EQUIPMENT";
         public const string SELECTED_EXPENSE = "SELECTED_EXPENSE";
         public const string SELECTED_GAMME = "SELECTED_GAMME";
+        public const string SELECTED_INVOICE = "SELECTED_INVOICE";
         public const string SELECTED_INTERVENTION = "SELECTED_INTERVENTION";
         public const string SELECTED_MEDIA = "SELECTED_MEDIA";
+        public const string SELECTED_PRODUCT = "SELECTED_PRODUCT";
         public const string SELECTED_UNIVERSAL = "SELECTED_UNIVERSAL";
+        public const string SHOW_PRODUCT_EXIT = "SHOW_PRODUCT_EXIT";
     }
 }

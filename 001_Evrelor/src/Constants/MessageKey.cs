@@ -25,5 +25,7 @@ namespace Evrelor.Constants
         public const string GROUP_SELECTED = "GROUP_SELECTED";
         public const string PRODUCT_SELECTED = "PRODUCT_SELECTED";
         public const string USER_SELECTED = "USER_SELECTED";
+        public const string INVOICE_CHANGED = "INVOICE_CHANGED";
+        public const string PRODUCT_LINE_SAVED = "PRODUCT_LINE_SAVED";
     }
 }

@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
-using Evrelor.Interface;
 using Evrelor.Models;
-using Evrelor.Repository;
 using Evrelor.ViewModels.Quotes;
 using System;
 using Xamarin.Essentials;

@@ -2,7 +2,6 @@ namespace Evrelor.Views.Quotes
 {
 	using FFImageLoading.Forms;
 	using Evrelor.ViewModels.Quotes;
-	using Rg.Plugins.Popup.Extensions;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Controls;
 	using Xamarin.Forms.Extensions;

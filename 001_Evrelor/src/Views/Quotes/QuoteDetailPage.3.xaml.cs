@@ -1,11 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Evrelor.DataObjects;
 using Evrelor.ViewModels.Quotes;
 using Evrelor.Views.Shared;
 using Evrelor.Views.Interventions;
-using Evrelor.Templates;
 using Evrelor.Helpers;
 
 namespace Evrelor.Views.Quotes
@@ -13,11 +11,6 @@ namespace Evrelor.Views.Quotes
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class QuoteDetailPage : ContentPage
 	{
-		public QuoteDetailPage()
-		{
-			InitializeComponent();
-		}
-
 		private DataTemplate CreateUniteTemplate()
 		{
 			return new DataTemplate(() =>

@@ -1,6 +1,5 @@
 using Evrelor.Models;
 using Evrelor.Services;
-using Evrelor.Views.Items;
 using Evrelor.Views.Quotes;
 using FFImageLoading.Forms;
 using Xamarin.Forms;

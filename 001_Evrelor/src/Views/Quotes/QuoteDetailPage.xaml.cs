@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using Evrelor.Controls;
-using Evrelor.Converters;
 using Evrelor.Models;
-using Evrelor.Properties;
-using Evrelor.Web.RestServices;
 using TinyMvvm;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
@@ -11,13 +7,16 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Quotes
 {
-	[XamlFilePath("Views\\Quotes\\QuoteDetailPage.xaml")]
 	public partial class QuoteDetailPage : ContentPage
 	{
 		public QuoteDetailPage()
 		{
 			// The toolbar items come from the XAML, so this must run before filtering.
 			InitializeComponent();
+			// The pieces build the custom fields' section and the file tiles (XAML cannot call them).
+			unitesView.HeaderTemplate = CreateUnitesHeaderTemplate();
+			unitesView.ContentTemplate = CreateUnitesContentTemplate();
+			mediaView.ItemTemplate = CreateMediaTemplate();
 			// Hidden items are gathered first because removing from ToolbarItems while enumerating
 			// it would throw.
 			var itemTodelete = new List<ToolbarItem>();

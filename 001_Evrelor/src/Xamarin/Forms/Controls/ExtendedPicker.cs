@@ -1,0 +1,42 @@
+using System.Windows.Input;
+
+namespace Xamarin.Forms.Controls
+{
+    /// <summary>
+    /// A picker that runs Command with the picked item at each change of selection (also when
+    /// the binding sets it, or sets the command after it, so the row learns its current item);
+    /// DisableEditStatus turns it off.
+    /// </summary>
+    public class ExtendedPicker : Picker
+    {
+        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(ExtendedPicker), null,
+            propertyChanged: (b, o, n) => ((ExtendedPicker)b).RunCommand());
+        public static readonly BindableProperty DisableEditStatusProperty = BindableProperty.Create(nameof(DisableEditStatus), typeof(bool), typeof(ExtendedPicker), false,
+            propertyChanged: (b, o, n) => ((ExtendedPicker)b).IsEnabled = !(bool)n);
+
+        public ICommand Command
+        {
+            get => (ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        public bool DisableEditStatus
+        {
+            get => (bool)GetValue(DisableEditStatusProperty);
+            set => SetValue(DisableEditStatusProperty, value);
+        }
+
+        public ExtendedPicker()
+        {
+            SelectedIndexChanged += (s, e) => RunCommand();
+        }
+
+        private void RunCommand()
+        {
+            if (SelectedItem != null && Command?.CanExecute(SelectedItem) == true)
+            {
+                Command.Execute(SelectedItem);
+            }
+        }
+    }
+}
