@@ -199,11 +199,14 @@ namespace Evrelor.ViewModels.Interventions
             tcs.SetResult(true);
         }
 
+        /// <summary>
+        /// An invoice of today for the intervention's customer and site, whose lines are its
+        /// products, stored for the next sync (which gives its number); its page opens.
+        /// </summary>
         private async void GenerateInvoice(object sender, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_INVOICES
-            await CoreMethods.PushViewModel<Invoices.NewInvoiceViewModel>(WithIntervention());
-#endif
+            var invoice = await TinyMVVM.IoC.TinyIOC.Container.Resolve<IInvoiceService>().CreateInvoiceFromIntervention(Intervention);
+            await CoreMethods.PushViewModel<Quotes.QuoteDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_INVOICE, invoice } });
             tcs.SetResult(true);
         }
 
