@@ -26,5 +26,7 @@ namespace Evrelor.Constants
         public const string PRODUCT_SELECTED = "PRODUCT_SELECTED";
         public const string PRODUCT_CHANGED = "PRODUCT_CHANGED";
         public const string USER_SELECTED = "USER_SELECTED";
+        public const string INVOICE_CHANGED = "INVOICE_CHANGED";
+        public const string PRODUCT_LINE_SAVED = "PRODUCT_LINE_SAVED";
     }
 }
