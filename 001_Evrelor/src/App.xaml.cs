@@ -94,6 +94,7 @@ namespace Evrelor
             TinyIOC.Container.Register<IClientService, ClientService>();
             TinyIOC.Container.Register<IGroupService, GroupService>();
             TinyIOC.Container.Register<IProductService, ProductService>();
+            TinyIOC.Container.Register<IEquipmentService, EquipmentService>();
             TinyIOC.Container.Register<IRatingsService, RatingsService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();

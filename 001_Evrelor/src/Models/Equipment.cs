@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Evrelor.Models.Response;
 using Newtonsoft.Json;
 using SQLite;
@@ -47,6 +48,18 @@ namespace Evrelor.Models
         public DateTime? EditDate { get; set; }
 
         public bool IsToSync { get; set; }
+
+        [Ignore, JsonIgnore]
+        public Client Client { get; set; }
+
+        [Ignore, JsonIgnore]
+        public Address Address { get; set; }
+
+        /// <summary>
+        /// The equipment's custom field values, filled by the equipment service's detail.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public List<UniteLink> UniteLinks { get; set; }
 
         /// <summary>
         /// Names left out of the rows posted to set-equipements.

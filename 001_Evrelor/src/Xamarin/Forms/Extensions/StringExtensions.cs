@@ -73,6 +73,17 @@ namespace Xamarin.Forms.Extensions
             return source == null ? new ObservableCollection<T>() : new ObservableCollection<T>(source);
         }
 
+        /// <summary>
+        /// Adds the items at the end, one by one, so a bound list shows each new row.
+        /// </summary>
+        public static void AddRange<T>(this ObservableCollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                collection.Add(item);
+            }
+        }
+
         static readonly JsonSerializerSettings copySettings = new JsonSerializerSettings
         {
             ContractResolver = new AllPropertiesResolver(),
