@@ -1,7 +1,7 @@
 // Stand-in for namespaces of packages not served here that Evrelor's files name in a `using` but
 // take nothing from (Acr infrastructure, DLToolkit, AppCenter Crashes, Plugin.Geolocator,
-// Plugin.LocalNotification(s), Plugin.SimpleAudioPlayer, TinyMessenger, XamStorage, ZXing.Net.Mobile
-// Forms, Syncfusion's C#-only libraries): each namespace exists through one internal marker type, so
+// Plugin.LocalNotification(s), Plugin.SimpleAudioPlayer, TinyMessenger, XamStorage, Syncfusion's
+// C#-only libraries): each namespace exists through one internal marker type, so
 // nothing becomes visible to the importing files.
 
 namespace Acr.UserDialogs.Infrastructure
@@ -75,13 +75,6 @@ namespace XamStorage
 }
 
 namespace XamStorage.FileSystem
-{
-    static class NamespaceMarker
-    {
-    }
-}
-
-namespace ZXing.Net.Mobile.Forms
 {
     static class NamespaceMarker
     {

@@ -42,6 +42,7 @@ namespace Xamarin.Forms.Platform.Android
             "answer <button|text>    answer the alert / action sheet / prompt (prompt: the text to enter)\n" +
             "refresh [n|text]        pull to refresh (the list containing [n], else the first one)\n" +
             "drag <n|text> <row>     drag a row of a sortable list to row number <row> (1 = top)\n" +
+            "scan <text>             the open scanner reads a code with that text\n" +
             "back                    the back button;  up: the toolbar's back arrow (or a root page's icon)\n" +
             "wait <text> [seconds]   wait until the screen shows text\n" +
             "help, quit";
@@ -244,12 +245,13 @@ namespace Xamarin.Forms.Platform.Android
                     continue;
                 }
                 SyncPages();
-                // Async work waiting on a dialog waits for the user, so it does not keep the screen busy.
+                // Async work waiting on a dialog or a scanner waits for the user, so it does not keep
+                // the screen busy.
                 if (clock.ElapsedMilliseconds > SettleTimeoutMs)
                 {
                     return;
                 }
-                var busy = (SynchronizationContextOperations() > 0 || Loading() != null) && Dialogs.Count == 0 && clock.ElapsedMilliseconds < BusyTimeoutMs;
+                var busy = (SynchronizationContextOperations() > 0 || Loading() != null) && Dialogs.Count == 0 && !Scanning() && clock.ElapsedMilliseconds < BusyTimeoutMs;
                 if (looper.Pending == 0 && looper.IdleMs >= quietMs && !busy)
                 {
                     // Draw the screen once more: rows drawn for the first time may make the app load more.
@@ -261,6 +263,8 @@ namespace Xamarin.Forms.Platform.Android
                 }
             }
         }
+
+        static bool Scanning() => Chain().OfType<ZXing.Net.Mobile.Forms.ZXingScannerPage>().Any(p => p.IsScanning);
 
         static int SynchronizationContextOperations() => (System.Threading.SynchronizationContext.Current as MainThreadContext)?.Operations ?? 0;
 

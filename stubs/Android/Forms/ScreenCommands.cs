@@ -143,6 +143,9 @@ namespace Xamarin.Forms.Platform.Android
                 case "drag":
                     Drag(rest);
                     break;
+                case "scan":
+                    Scan(Unquote(rest));
+                    break;
                 default:
                     throw new ScreenException("unknown command '" + verb + "' (try help)");
             }
@@ -417,6 +420,18 @@ namespace Xamarin.Forms.Platform.Android
             if (from < 0 || (!list.MoveItem(from, position - 1) && from != position - 1))
             {
                 throw new ScreenException("the list did not move [" + target.Index + "]");
+            }
+        }
+
+        /// <summary>"scan &lt;text&gt;": the open scanner's camera reads a code with that text.</summary>
+        static void Scan(string text)
+        {
+            NoDialog();
+            var scanner = Chain().OfType<ZXing.Net.Mobile.Forms.ZXingScannerPage>().LastOrDefault()
+                ?? throw new ScreenException("no scanner is open");
+            if (!scanner.Read(text))
+            {
+                throw new ScreenException("the scanner is not scanning");
             }
         }
 

@@ -124,7 +124,6 @@ namespace Evrelor.ViewModels.Interventions
             // Completed at once so the command is released before the permission check and scan.
             tcs.TrySetResult(true);
 
-#if MODULE_SCAN
             var result = await CameraHelper.CheckCameraPermission();
 
             if (result)
@@ -138,7 +137,6 @@ namespace Evrelor.ViewModels.Interventions
                     SearchKey = text; ;
                 }
             }
-#endif
 
         }
 
