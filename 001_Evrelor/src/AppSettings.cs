@@ -174,6 +174,13 @@ namespace Evrelor
         /// </summary>
         public static bool MobileShowNumberCalendarOnNonAssigned => Flag("MOBILE_SHOW_NUMBER_CALENDAR_ON_NON_ASSIGNED", false);
 
+        public static bool UserCanCreateEquipment => Settings.HasPermission(MODULE_ROLE.Equipment, USER_PERMISSION.Create);
+
+        /// <summary>
+        /// The equipment search offers the QR scan while the workspace allows the camera.
+        /// </summary>
+        public static bool UserCanScanEquipment => Flag("MOBILE_V3_ALLOW_CAMERA", true);
+
         public static bool UserCanReadAllProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_All);
 
         public static bool UserCanReadCreatedProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_Created);

@@ -102,12 +102,10 @@ namespace Evrelor
                         Settings.SendTrackingEvent("Module Addresses Clicked");
                         page = ViewModelResolver.ResolveViewModel<AddressesViewModel>();
                         break;
-#if MODULE_EQUIPMENTS
                     case 10: //Equipments
                         Settings.SendTrackingEvent("Module Equipment Clicked");
                         page = ViewModelResolver.ResolveViewModel<EquipmentsViewModel>();
                         break;
-#endif
 #if MODULE_PRODUCTS
                     case 11: //Products
                         Settings.SendTrackingEvent("Module Products Clicked");

@@ -144,7 +144,9 @@ namespace Evrelor.ViewModels.Equipments
             base.OnPageCreated();
             this.RegisterMessagingCenter<ClientLookUpViewModel, Client>(this, MessageKey.CLIENT_SELECTED, OnClientSelected);
             this.RegisterMessagingCenter<AddressLookUpViewModel, Address>(this, MessageKey.ADDRESS_SELECTED, OnAddressSelected);
+#if MODULE_NEW_EQUIPMENT
             this.RegisterMessagingCenter<NewEquipmentViewModel>(this, MessageKey.EQUIPMENT_CHANGED, OnEquipmentChanged);
+#endif
             this.RegisterMessagingCenter<EquipmentDetailViewModel>(this, MessageKey.EQUIPMENT_CHANGED, OnEquipmentChanged);
 
             // Unsubscribing first keeps a repeated OnPageCreated from registering the settings
@@ -165,9 +167,11 @@ namespace Evrelor.ViewModels.Equipments
             base.OnPopped();
             // These unsubscribes pair with the registrations in OnPageCreated. Without them, a
             // popped page would keep receiving selections and edit notices.
-            MessagingCenter.Unsubscribe<ClientLookUpViewModel>(this, MessageKey.CLIENT_SELECTED);
-            MessagingCenter.Unsubscribe<AddressLookUpViewModel>(this, MessageKey.ADDRESS_SELECTED);
+            MessagingCenter.Unsubscribe<ClientLookUpViewModel, Client>(this, MessageKey.CLIENT_SELECTED);
+            MessagingCenter.Unsubscribe<AddressLookUpViewModel, Address>(this, MessageKey.ADDRESS_SELECTED);
+#if MODULE_NEW_EQUIPMENT
             MessagingCenter.Unsubscribe<NewEquipmentViewModel>(this, MessageKey.EQUIPMENT_CHANGED);
+#endif
             MessagingCenter.Unsubscribe<EquipmentDetailViewModel>(this, MessageKey.EQUIPMENT_CHANGED);
         }
 

@@ -209,9 +209,7 @@ namespace Evrelor.ViewModels.Interventions
 
         private async void ViewEquipment(LinkInterventionEquipment link, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_EQUIPMENTS
             await CoreMethods.PushViewModel<Equipments.EquipmentDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_EQUIPMENT, link.Equipment } });
-#endif
             tcs.SetResult(true);
         }
 

@@ -9,9 +9,20 @@ namespace Evrelor.Views.Equipments
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EquipmentDetailPage : ContentPage
     {
+        /// <summary>
+        /// Loads the XAML, then gives each section the templates its pieces build (XAML cannot
+        /// call them).
+        /// </summary>
         public EquipmentDetailPage()
         {
             InitializeComponent();
+            clientView.ContentTemplate = new DataTemplate(CreateClientTemplate);
+            addressView.HeaderTemplate = new DataTemplate(new AddressHeaderTemplate { root = this }.LoadDataTemplate);
+            addressView.ContentTemplate = new DataTemplate(new AddressDataTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+            gameView.HeaderTemplate = new DataTemplate(new li { root = this }.LoadDataTemplate);
+            unitesView.HeaderTemplate = CreateFurtherInformationsHeaderTemplate();
+            unitesView.ContentTemplate = CreateUniteLinksTemplate();
+            mediaView.ItemTemplate = new DataTemplate(new MediaTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
         }
 
         /// <summary>
@@ -39,7 +50,7 @@ namespace Evrelor.Views.Equipments
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.StartAndExpand
                 };
-                listview.SetValue(Layout.PaddingProperty, new Thickness(8));
+                listview.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(8));
                 // The list rebuilds its rows from this source, using the row template set below.
                 listview.SetBinding(ExtendedStackLayout.ItemsSourceProperty, "Equipment.UniteLinks");
                 listview.SetValue(StackLayout.SpacingProperty, 0d);
