@@ -165,8 +165,8 @@ namespace Evrelor.ViewModels.Equipments
             base.OnPopped();
             // These unsubscribes pair with the registrations in OnPageCreated. Without them, a
             // popped page would keep receiving selections and edit notices.
-            MessagingCenter.Unsubscribe<ClientLookUpViewModel>(this, MessageKey.CLIENT_SELECTED);
-            MessagingCenter.Unsubscribe<AddressLookUpViewModel>(this, MessageKey.ADDRESS_SELECTED);
+            MessagingCenter.Unsubscribe<ClientLookUpViewModel, Client>(this, MessageKey.CLIENT_SELECTED);
+            MessagingCenter.Unsubscribe<AddressLookUpViewModel, Address>(this, MessageKey.ADDRESS_SELECTED);
             MessagingCenter.Unsubscribe<NewEquipmentViewModel>(this, MessageKey.EQUIPMENT_CHANGED);
             MessagingCenter.Unsubscribe<EquipmentDetailViewModel>(this, MessageKey.EQUIPMENT_CHANGED);
         }
