@@ -221,10 +221,10 @@ namespace Evrelor.Tests
                 app.WaitFor("[InterventionDetailPage]");
                 app.Do("tap " + Regex.Match(app.Screen, "\nGenerate invoice\n\\[(\\d+)\\] button").Groups[1].Value);
                 app.WaitFor("Invoice detail [QuoteDetailPage]");
-                // Its customer, site and product (named by the link's note: no local products).
+                // Its customer, site and product (named as the local product).
                 var screen = app.Screen;
                 Assert.Contains("Hôtel du Parc\n18 boulevard Haussmann, 75009 Paris\nStatus Draft", screen);
-                Assert.Contains("tap: Filtre de rechange | 1 x 24.5€", screen);
+                Assert.Contains("tap: Filtre à air F7 | 1 x 24.5€", screen);
                 Assert.Contains("Total ht\n24.5€\nVat\n4.9€\nTotal ttc\n29.4€", screen);
 
                 app.Do("back", "back", "up", "tap Invoices");
@@ -244,7 +244,7 @@ namespace Evrelor.Tests
                 Assert.Equal(0, invoice.GetProperty("4").GetInt32());
                 Assert.Equal(1, invoice.GetProperty("8").GetInt32());
                 Assert.Equal(3, invoice.GetProperty("7").GetInt32());
-                Assert.Equal("Filtre de rechange", lines.Single().GetProperty("4").GetString());
+                Assert.Equal("Filtre à air F7", lines.Single().GetProperty("4").GetString());
                 Assert.Equal(1, lines.Single().GetProperty("3").GetInt32());
             }
         }
