@@ -32,7 +32,7 @@ namespace Evrelor
             typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497NatureR),
             typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
             typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
-            typeof(Intervention), typeof(Invoice), typeof(Issue), typeof(LinkEquipmentGamme),
+            typeof(Intervention), typeof(Invoice), typeof(Issue), typeof(IssueReply), typeof(LinkEquipmentGamme),
             typeof(LinkInterventionEquipment), typeof(LinkInterventionProduct), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
             typeof(Message), typeof(Product), typeof(Ratings), typeof(Setting), typeof(SettingItem),
             typeof(Unite), typeof(UniteItem), typeof(UniteLink), typeof(UniversalMg), typeof(UniversalMi),
@@ -95,9 +95,11 @@ namespace Evrelor
             TinyIOC.Container.Register<IGroupService, GroupService>();
             TinyIOC.Container.Register<IProductService, ProductService>();
             TinyIOC.Container.Register<IRatingsService, RatingsService>();
+            TinyIOC.Container.Register<IIssueService, IssueService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
             TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
+            TinyIOC.Container.Register<ISyncIssueService, SyncIssueService>();
             TinyIOC.Container.Register<ISyncRatingsService, SyncRatingsService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
             TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();

@@ -37,6 +37,7 @@ namespace Evrelor.Services
         {
             typeof(ISyncEquipmentService),
             typeof(ISyncProductService),
+            typeof(ISyncIssueService),
             typeof(ISyncAbsenceService),
             typeof(ISyncExpenseService),
             typeof(ISyncRatingsService),
@@ -56,7 +57,7 @@ namespace Evrelor.Services
             "APP_LAST_SYNCHRO", "APP_LAST_SYNCHRO_ABSENCE", "APP_LAST_SYNCHRO_CUSTOMFIELD",
             "APP_LAST_SYNCHRO_CUSTOMFIELD_VALUE_INTERVENTION", "APP_LAST_SYNCHRO_CUSTOMFIELD_VALUE_INVOICE",
             "APP_LAST_SYNCHRO_CUSTOMFIELD_VALUE_ISSUE", "APP_LAST_SYNCHRO_CUSTOMFIELD_VALUE_EQUIPMENT",
-            "APP_LAST_SYNCHRO_EQUIPMENT", "APP_LAST_SYNCHRO_EXPENSE", "APP_LAST_SYNCHRO_PRODUCT", "APP_LAST_SYNCHRO_RATINGS", "APP_LAST_SYNCHRO_UNIVERSAL",
+            "APP_LAST_SYNCHRO_EQUIPMENT", "APP_LAST_SYNCHRO_EXPENSE", "APP_LAST_SYNCHRO_ISSUE", "APP_LAST_SYNCHRO_PRODUCT", "APP_LAST_SYNCHRO_RATINGS", "APP_LAST_SYNCHRO_UNIVERSAL",
         };
 
         /// <summary>
