@@ -174,6 +174,8 @@ namespace Evrelor
         /// </summary>
         public static bool MobileShowNumberCalendarOnNonAssigned => Flag("MOBILE_SHOW_NUMBER_CALENDAR_ON_NON_ASSIGNED", false);
 
+        public static bool UserCanCreateIssue => Settings.HasPermission(MODULE_ROLE.Issue, USER_PERMISSION.Create);
+
         public static bool UserCanReadAllProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_All);
 
         public static bool UserCanReadCreatedProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_Created);

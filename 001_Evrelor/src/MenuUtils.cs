@@ -82,12 +82,10 @@ namespace Evrelor
                         page = ViewModelResolver.ResolveViewModel<InvoicesViewModel>();
                         break;
 #endif
-#if MODULE_ISSUES
                     case 7: //Issues
                         Settings.SendTrackingEvent("Module Issue Clicked");
                         page = ViewModelResolver.ResolveViewModel<IssuesViewModel>();
                         break;
-#endif
 #if MODULE_MESSAGES
                     case 4: //Messages
                         Settings.SendTrackingEvent("Module Messages Clicked");

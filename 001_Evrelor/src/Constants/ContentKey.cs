@@ -17,6 +17,7 @@ namespace Evrelor.Constants
         public const string SELECTED_EXPENSE = "SELECTED_EXPENSE";
         public const string SELECTED_GAMME = "SELECTED_GAMME";
         public const string SELECTED_INTERVENTION = "SELECTED_INTERVENTION";
+        public const string SELECTED_ISSUE = "SELECTED_ISSUE";
         public const string SELECTED_MEDIA = "SELECTED_MEDIA";
         public const string SELECTED_PRODUCT = "SELECTED_PRODUCT";
         public const string SELECTED_UNIVERSAL = "SELECTED_UNIVERSAL";

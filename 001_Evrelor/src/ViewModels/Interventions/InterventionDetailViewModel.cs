@@ -217,9 +217,7 @@ namespace Evrelor.ViewModels.Interventions
 
         private async void ViewIssue(object issue, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_ISSUES
             await CoreMethods.PushViewModel<Issues.IssueDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_ISSUE, issue } });
-#endif
             tcs.SetResult(true);
         }
 

@@ -1,4 +1,3 @@
-using Evrelor.Managers;
 using TinyMvvm;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

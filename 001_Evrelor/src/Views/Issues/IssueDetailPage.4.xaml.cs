@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Controls;
 using Evrelor.Views.Interventions;
 using FFImageLoading.Forms;
-using Evrelor.Views.Plans;
 using Evrelor.Helpers;
 using Evrelor.Views.Equipments;
 
@@ -14,11 +13,6 @@ namespace Evrelor.Views.Issues
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class IssueDetailPage : ContentPage
     {
-        public IssueDetailPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the header of the collapsible equipment section; each inflation creates a fresh
         /// view tree, so no view instance is shared between uses of the template.
@@ -115,21 +109,6 @@ namespace Evrelor.Views.Issues
 
                 return content;
             });
-        }
-
-        /// <summary>
-        /// Page resources win over application resources for the same key. A resource that is found
-        /// but is not an IValueConverter yields null and does not fall through to the application
-        /// lookup.
-        /// </summary>
-        private IValueConverter FindConverter(string key)
-        {
-            object value;
-            if (Resources != null && Resources.TryGetValue(key, out value))
-                return value as IValueConverter;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value as IValueConverter;
-            return null;
         }
     }
 }

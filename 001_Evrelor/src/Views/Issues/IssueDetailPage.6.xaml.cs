@@ -1,8 +1,4 @@
-using Evrelor.Cache;
-using Evrelor.Entities;
 using Evrelor.Services;
-using Evrelor.Services.DataAccess;
-using Evrelor.Services.ScreenServices;
 using Evrelor.ViewModels.Issues;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -21,6 +17,17 @@ namespace Evrelor.Views.Issues
             // Keeps content clear of the notch and home indicator on iOS.
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetModalPresentationStyle(UIModalPresentationStyle.FullScreen);
+
+            // The sections' templates are methods of the page, which XAML cannot call.
+            clientView.HeaderTemplate = CreateClientHeaderTemplate();
+            addressView.HeaderTemplate = CreateAddressHeaderTemplate();
+            addressView.ContentTemplate = new DataTemplate(new fh { parentValues = new object[] { addressView, this } }.LoadDataTemplate);
+            equipmentsView.HeaderTemplate = CreateEquipmentsHeaderTemplate();
+            equipmentsView.ContentTemplate = CreateEquipmentsContentTemplate();
+            unitesView.HeaderTemplate = new DataTemplate(LoadFurtherInformationsHeader);
+            unitesView.ContentTemplate = new DataTemplate(LoadUniteLinksList);
+            repliesList.ItemTemplate = CreateMessageItemTemplate();
+            mediaList.ItemTemplate = CreateMediaItemTemplate();
         }
 
         private View LoadFurtherInformationsHeader()
@@ -88,21 +95,8 @@ namespace Evrelor.Views.Issues
             // Relative to the page's BindingContext, so the list refreshes whenever Issue or its
             // UniteLinks changes.
             listview.SetBinding(ExtendedStackLayout.ItemsSourceProperty, new Binding("Issue.UniteLinks"));
-            listview.SetValue(ExtendedStackLayout.ItemTemplateProperty, new DataTemplate(LoadUniteLinkItem));
+            listview.SetValue(ExtendedStackLayout.ItemTemplateProperty, new DataTemplate(LoadUniteTemplate));
             return listview;
-        }
-
-        private IValueConverter FindConverter(string key)
-        {
-            // The page's own resources take precedence; only a missing key falls through to the
-            // application-wide dictionary.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return (IValueConverter)value;
-            }
-            // The indexer throws when the key is absent here as well, and the cast throws if the
-            // resource is not a converter.
-            return (IValueConverter)Application.Current.Resources[key];
         }
     }
 }

@@ -1,15 +1,12 @@
 using Evrelor.Helpers;
 using Evrelor.Models;
-using Evrelor.Service.Api;
 using Evrelor.Views.Interventions;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Issues
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class IssueDetailPage : ContentPage
     {
         private DataTemplate CreateMessageItemTemplate()
@@ -90,20 +87,6 @@ namespace Evrelor.Views.Issues
 
                 return grid;
             });
-        }
-
-        /// <summary>
-        /// Looks the key up in the page's own resources first, so a page-level entry wins over an
-        /// application-level one with the same key. Returns null when neither has it, or when the
-        /// entry is not an IValueConverter.
-        /// </summary>
-        private IValueConverter FindConverter(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out object value))
-                return value as IValueConverter;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value as IValueConverter;
-            return null;
         }
     }
 }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Issues
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class IssueDetailPage : ContentPage
     {
         /// <summary>

@@ -64,22 +64,5 @@ namespace Evrelor.Views.Issues
 			grid.Children.Add(tableOrTextRenderer);
 			return grid;
 		}
-
-		private IValueConverter FindConverter (string key)
-		{
-			object value;
-			// Page resources are searched before application resources, so a page-level converter
-			// with the same key takes precedence.
-			if (Resources != null && Resources.TryGetValue(key, out value))
-			{
-				// A resource stored under this key that is not an IValueConverter yields null.
-				return value as IValueConverter;
-			}
-			if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-			{
-				return value as IValueConverter;
-			}
-			return null;
-		}
 	}
 }

@@ -7,7 +7,6 @@ namespace Evrelor.Views.Issues
     /// <summary>
     /// Erfassen eines neuen Mangels
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewIssuePage : Xamarin.Forms.Controls.ExtendContentPage
     {
         private DataTemplate CreateTypeOfActivityHeaderTemplate()
@@ -102,19 +101,6 @@ namespace Evrelor.Views.Issues
             // ProvideValue is called with a null service provider, so this only works while the
             // extension does not need one for plain key lookup.
             return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
-        }
-
-        /// <summary>
-        /// Looks in the page's resources first, then the application's, so a page-level entry
-        /// overrides an app-wide one; returns null when neither has the key.
-        /// </summary>
-        private IValueConverter FindConverter(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var converter))
-                return (IValueConverter)converter;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out converter))
-                return (IValueConverter)converter;
-            return null;
         }
     }
 }

@@ -4,27 +4,17 @@ using Xamarin.Forms.Controls;
 using Xamarin.Forms.Extensions;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using Evrelor.Enums;
 using Evrelor.Effects;
 using TinyMvvm;
-using Evrelor.ViewModels.Intervention;
 using Evrelor.ViewModels.Issues;
-using Evrelor.ViewModels.Workflow;
 using Evrelor.Models;
-using Evrelor.Models.Common;
 using Evrelor.Helpers;
 using Evrelor.ViewModels;
 using Acr.UserDialogs.Infrastructure;
-using Evrelor.CustomBinding;
-using Evrelor.Renderers;
 using Evrelor.Services;
 using Plugin.Geolocator;
-using Evrelor.Services.Interface;
 using Newtonsoft.Json;
-using Evrelor.Models.Output;
 using Plugin.Media.Abstractions;
-using Evrelor.Models.Input;
-using Evrelor.Models.Input.Equipment;
 using Plugin.Media;
 
 namespace Evrelor.Views.Issues

@@ -6,11 +6,6 @@ namespace Evrelor.Views.Issues
 {
 	public partial class NewIssuePage : Xamarin.Forms.Controls.ExtendContentPage
 	{
-		public NewIssuePage()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Builds the equipment section: the bound list of linked equipment above a tappable card
 		/// that adds equipment. All bindings resolve against the page's BindingContext, so they
@@ -24,10 +19,10 @@ namespace Evrelor.Views.Issues
 				HorizontalOptions = LayoutOptions.FillAndExpand
 			};
 			// The list renders one item per entry in Issue.LinkIssueEquipments, each built by
-			// CreateEquipmentItem.
+			// CreateEquipmentTemplate.
 			equipmentList.SetBinding(ExtendedStackLayout.ItemsSourceProperty, "Issue.LinkIssueEquipments");
 			equipmentList.SetValue(StackLayout.SpacingProperty, 0d);
-			equipmentList.SetValue(ExtendedStackLayout.ItemTemplateProperty, new DataTemplate(CreateEquipmentItem));
+			equipmentList.SetValue(ExtendedStackLayout.ItemTemplateProperty, CreateEquipmentTemplate());
 
 			var addEquipmentTap = new TapGestureRecognizer();
 			// The tap is attached to the whole frame, so taps anywhere on the card run

@@ -1,11 +1,8 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Evrelor.Helpers;
-using Evrelor.Interfaces;
-using Evrelor.Logs;
 using Evrelor.Models;
 using Evrelor.Services;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using TinyMvvm;
 using Xamarin.Essentials;
@@ -15,19 +12,12 @@ using Xamarin.Forms.Extensions;
 using Xamarin.Forms.Xaml;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
-using Evrelor.Result;
 using FFImageLoading.Forms;
 
 namespace Evrelor.Views.Issues
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewIssuePage : ExtendContentPage
     {
-        public NewIssuePage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateMediaItemTemplate()
         {
             // The factory runs once per item, so each tile gets its own views, bound to that item
@@ -187,20 +177,6 @@ namespace Evrelor.Views.Issues
                 frame.Content = content;
                 return frame;
             });
-        }
-
-        /// <summary>
-        /// Looks in the page's resources first, so a page entry overrides an application-wide one
-        /// with the same key. Returns null if the key is absent in both places or the value is not
-        /// an IValueConverter.
-        /// </summary>
-        private IValueConverter FindConverter(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var local))
-                return local as IValueConverter;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out var shared))
-                return shared as IValueConverter;
-            return null;
         }
     }
 }

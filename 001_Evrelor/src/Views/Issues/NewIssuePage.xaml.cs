@@ -23,6 +23,14 @@ namespace Evrelor.Views.Issues
         {
             InitializeComponent();
 
+            // The sections' templates are methods of the page, which XAML cannot call.
+            TypeOfActivityV.HeaderTemplate = CreateTypeOfActivityHeaderTemplate();
+            TypeOfActivityV.ContentTemplate = new DataTemplate(CreateFilialePickerTemplate);
+            EquipmentV.HeaderTemplate = new DataTemplate(new EquipmentHeaderTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
+            EquipmentV.ContentTemplate = new DataTemplate(CreateEquipmentSection);
+            UnitesLayout.ItemTemplate = CreateUniteTemplate();
+            MediaLayout.ItemTemplate = CreateMediaItemTemplate();
+
             // Only when this flag is set does the on-screen back button also ask before leaving.
             if (EnableBackButtonOverride)
             {
