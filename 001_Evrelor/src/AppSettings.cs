@@ -185,6 +185,8 @@ namespace Evrelor
         /// </summary>
         public static bool UserCanScanEquipment => Flag("MOBILE_V3_ALLOW_CAMERA", true);
 
+        public static bool UserCanCreateIssue => Settings.HasPermission(MODULE_ROLE.Issue, USER_PERMISSION.Create);
+
         public static bool UserCanReadAllProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_All);
 
         public static bool UserCanReadCreatedProduct => Settings.HasPermission(MODULE_ROLE.Product, USER_PERMISSION.Read_Created);

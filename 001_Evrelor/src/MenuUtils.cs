@@ -78,12 +78,10 @@ namespace Evrelor
                         Settings.SendTrackingEvent("Module Invoice Clicked");
                         page = ViewModelResolver.ResolveViewModel<InvoicesViewModel>();
                         break;
-#if MODULE_ISSUES
                     case 7: //Issues
                         Settings.SendTrackingEvent("Module Issue Clicked");
                         page = ViewModelResolver.ResolveViewModel<IssuesViewModel>();
                         break;
-#endif
 #if MODULE_MESSAGES
                     case 4: //Messages
                         Settings.SendTrackingEvent("Module Messages Clicked");

@@ -5,7 +5,8 @@ namespace Xamarin.Forms.Controls
     /// <summary>
     /// A picker that runs Command with the picked item at each change of selection (also when
     /// the binding sets it, or sets the command after it, so the row learns its current item);
-    /// DisableEditStatus turns it off.
+    /// DisableEditStatus turns it off. RightImage (an image name) and BorderColor are for the
+    /// platform's renderer.
     /// </summary>
     public class ExtendedPicker : Picker
     {
@@ -13,6 +14,8 @@ namespace Xamarin.Forms.Controls
             propertyChanged: (b, o, n) => ((ExtendedPicker)b).RunCommand());
         public static readonly BindableProperty DisableEditStatusProperty = BindableProperty.Create(nameof(DisableEditStatus), typeof(bool), typeof(ExtendedPicker), false,
             propertyChanged: (b, o, n) => ((ExtendedPicker)b).IsEnabled = !(bool)n);
+        public static readonly BindableProperty RightImageProperty = BindableProperty.Create(nameof(RightImage), typeof(string), typeof(ExtendedPicker), null);
+        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(ExtendedPicker), Color.Default);
 
         public ICommand Command
         {
@@ -24,6 +27,18 @@ namespace Xamarin.Forms.Controls
         {
             get => (bool)GetValue(DisableEditStatusProperty);
             set => SetValue(DisableEditStatusProperty, value);
+        }
+
+        public string RightImage
+        {
+            get => (string)GetValue(RightImageProperty);
+            set => SetValue(RightImageProperty, value);
+        }
+
+        public Color BorderColor
+        {
+            get => (Color)GetValue(BorderColorProperty);
+            set => SetValue(BorderColorProperty, value);
         }
 
         public ExtendedPicker()
