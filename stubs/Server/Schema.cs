@@ -42,7 +42,7 @@ namespace Evrelor.Server
             "iss|issues|_,ServerId,CodeId,Title,Description,FkClientServerId,FkAddressServerId,FkUserServerId,FkFilialeServerId,Priority,DateStart,IsClosed,IsActif,EditDate|FkUserServerId||CodeId|||FkClientAppliId>FkClientServerId>cli;FkAddressAppliId>FkAddressServerId>adr",
             "isr|issue_replies|_,ServerId,FkIssueServerId,FkUserServerId,OwnerName,Message,IsInternalUser,AddDate,IsActif,EditDate||FkIssueServerId>iss||||FkIssueAppliId>FkIssueServerId>iss",
             "lise|link_issue_equipments|_,ServerId,FkEquipementServerId,FkIssueServerId,IsActif,AddDate,EditDate||FkIssueServerId>iss||lise|liseId=k;liseIdServer=ServerId;liseEquipmentId=FkEquipementServerId;liseIssId=FkIssueServerId;liseLinkIsActive=IsActif|liseEquipmentUuid>FkEquipementServerId>equ;liseIssUuid>FkIssueServerId>iss",
-            "msg|messages|_,ServerId,FkUserFromServerId,FkUserToServerId,Content,AddDate,IsRead,IsActif,EditDate|FkUserFromServerId,FkUserToServerId|||||",
+            "msg|messages|_,ServerId,FkUserFromServerId,FkUserToServerId,Content,AddDate,IsRead,IsActif,EditDate,Title|FkUserFromServerId,FkUserToServerId|||||",
             "trc|tracking_categories|AddDate,ServerId,Code,Title,IsActif,SynchronizationDate,Sort||||||",
             "tra|trackings|_,ServerId,Nonce,Date,FkUserServerId,FkCategoryServerId,Comment,IsActif,EditDate|FkUserServerId|||||",
             "mg|universal_modules|_,ServerId,CodeId,Title,HasUser,HasClient,HasPortailClient,HasDate,HasPeriod,HasLocation,HasPublicPage,HasRss,HasICal,OnPlanning,OnMap,Comment,IsFavorite,LastModifDate,IsActif||||||",
