@@ -143,6 +143,17 @@ namespace Xamarin.Forms.Platform.Android
                 case "drag":
                     Drag(rest);
                     break;
+                case "pickfile":
+                    {
+                        // The device's file chooser: the file the app's next FilePicker.PickAsync gets.
+                        var path = Unquote(rest);
+                        if (path.Length > 0 && !System.IO.File.Exists(path))
+                        {
+                            throw new ScreenException("no file '" + path + "'");
+                        }
+                        Xamarin.Essentials.FilePicker.NextFile = path.Length > 0 ? System.IO.Path.GetFullPath(path) : null;
+                        break;
+                    }
                 default:
                     throw new ScreenException("unknown command '" + verb + "' (try help)");
             }

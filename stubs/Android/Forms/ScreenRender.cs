@@ -210,9 +210,10 @@ namespace Xamarin.Forms.Platform.Android
             switch (view)
             {
                 case Label label:
-                    // A link inside the text (a span with its own tap) makes the label tappable.
+                    // A link inside the text (a span with its own tap) makes the label tappable, also
+                    // inside a tappable row (a line of its own there).
                     var spanTap = label.FormattedText?.Spans.SelectMany(s => s.GestureRecognizers.OfType<TapGestureRecognizer>()).FirstOrDefault();
-                    if (spanTap != null && !inRow)
+                    if (spanTap != null)
                     {
                         RenderRow(w, label, Kind.Tap, "tap", () => spanTap.SendTapped(label), label);
                         return;
