@@ -95,10 +95,12 @@ namespace Evrelor
             TinyIOC.Container.Register<IGroupService, GroupService>();
             TinyIOC.Container.Register<IProductService, ProductService>();
             TinyIOC.Container.Register<IRatingsService, RatingsService>();
+            TinyIOC.Container.Register<IMessageService, MessageService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
             TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
             TinyIOC.Container.Register<ISyncRatingsService, SyncRatingsService>();
+            TinyIOC.Container.Register<ISyncMessageService, SyncMessageService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
             TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInterventionService, SyncCustomFieldValueInterventionService>();

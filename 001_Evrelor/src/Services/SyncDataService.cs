@@ -40,6 +40,7 @@ namespace Evrelor.Services
             typeof(ISyncAbsenceService),
             typeof(ISyncExpenseService),
             typeof(ISyncRatingsService),
+            typeof(ISyncMessageService),
             typeof(ISyncUniversalService),
             typeof(ISyncCustomFieldService),
             typeof(ISyncCustomFieldValueInterventionService),
