@@ -88,12 +88,10 @@ namespace Evrelor
                         page = ViewModelResolver.ResolveViewModel<IssuesViewModel>();
                         break;
 #endif
-#if MODULE_MESSAGES
                     case 4: //Messages
                         Settings.SendTrackingEvent("Module Messages Clicked");
                         page = ViewModelResolver.ResolveViewModel<MessagesViewModel>();
                         break;
-#endif
                     case 8: //Customers
                         Settings.SendTrackingEvent("Module Customers Clicked");
                         page = ViewModelResolver.ResolveViewModel<CustomersViewModel>();

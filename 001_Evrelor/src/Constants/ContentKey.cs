@@ -12,6 +12,7 @@ namespace Evrelor.Constants
         public const string NEW_CUSTOMER_MODE = "NEW_CUSTOMER_MODE";
         public const string SELECTED_ABSENCE = "SELECTED_ABSENCE";
         public const string SELECTED_ADDRESS = "SELECTED_ADDRESS";
+        public const string SELECTED_CONVERSATION = "SELECTED_CONVERSATION";
         public const string SELECTED_CUSTOMER = "SELECTED_CUSTOMER";
         public const string SELECTED_EQUIPMENT = "SELECTED_EQUIPMENT";
         public const string SELECTED_EXPENSE = "SELECTED_EXPENSE";

@@ -33,10 +33,6 @@ namespace Evrelor.ViewModels.Issues
 {
 }
 
-namespace Evrelor.ViewModels.Messages
-{
-}
-
 namespace Evrelor.ViewModels.Quotes
 {
 }

@@ -13,24 +13,24 @@ namespace Evrelor.Views.Messages
         public MessageDetailPage()
         {
             InitializeComponent();
-
-            // Raised by the view model after a send; the handler scrolls so the newly sent message
-            // is visible.
-            MessagingCenter.Subscribe<MessageDetailViewModel>(this, MessageKey.MESSAGE_CHANGED, OnSendMessage);
         }
 
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
 
-            // Removes the subscription made in the constructor so the view model can no longer
-            // reach this page.
+            // Removes the subscription made in OnAppearing so the view model can no longer reach
+            // this page while it is hidden.
             MessagingCenter.Unsubscribe<MessageDetailViewModel>(this, MessageKey.MESSAGE_CHANGED);
         }
 
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+
+            // Raised by the view model after a send; the handler scrolls so the newly sent message
+            // is visible. Made on every appearance, as OnDisappearing removes it.
+            MessagingCenter.Subscribe<MessageDetailViewModel>(this, MessageKey.MESSAGE_CHANGED, OnSendMessage);
 
             // Scrolls the list's end into view without animation so the newest message shows as
             // soon as the page opens.

@@ -1,5 +1,4 @@
 using TinyMVVM;
-using TinyMVVM.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
