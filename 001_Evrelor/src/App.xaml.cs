@@ -98,12 +98,14 @@ namespace Evrelor
             TinyIOC.Container.Register<IRatingsService, RatingsService>();
             TinyIOC.Container.Register<IInvoiceService, InvoiceService>();
             TinyIOC.Container.Register<IIssueService, IssueService>();
+            TinyIOC.Container.Register<IMessageService, MessageService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
             TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
             TinyIOC.Container.Register<ISyncIssueService, SyncIssueService>();
             TinyIOC.Container.Register<ISyncRatingsService, SyncRatingsService>();
             TinyIOC.Container.Register<ISyncInvoiceService, SyncInvoiceService>();
+            TinyIOC.Container.Register<ISyncMessageService, SyncMessageService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
             TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInterventionService, SyncCustomFieldValueInterventionService>();

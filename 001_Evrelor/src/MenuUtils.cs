@@ -82,12 +82,10 @@ namespace Evrelor
                         Settings.SendTrackingEvent("Module Issue Clicked");
                         page = ViewModelResolver.ResolveViewModel<IssuesViewModel>();
                         break;
-#if MODULE_MESSAGES
                     case 4: //Messages
                         Settings.SendTrackingEvent("Module Messages Clicked");
                         page = ViewModelResolver.ResolveViewModel<MessagesViewModel>();
                         break;
-#endif
                     case 8: //Customers
                         Settings.SendTrackingEvent("Module Customers Clicked");
                         page = ViewModelResolver.ResolveViewModel<CustomersViewModel>();

@@ -42,6 +42,7 @@ namespace Evrelor.Services
             typeof(ISyncExpenseService),
             typeof(ISyncRatingsService),
             typeof(ISyncInvoiceService),
+            typeof(ISyncMessageService),
             typeof(ISyncUniversalService),
             typeof(ISyncCustomFieldService),
             typeof(ISyncCustomFieldValueInterventionService),
