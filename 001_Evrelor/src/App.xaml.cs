@@ -35,6 +35,7 @@ namespace Evrelor
             typeof(Intervention), typeof(Invoice), typeof(InvoiceLine), typeof(Issue), typeof(LinkEquipmentGamme),
             typeof(LinkInterventionEquipment), typeof(LinkInterventionProduct), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
             typeof(Message), typeof(Product), typeof(Ratings), typeof(Setting), typeof(SettingItem),
+            typeof(Tracking), typeof(TrackingCategory),
             typeof(Unite), typeof(UniteItem), typeof(UniteLink), typeof(UniversalMg), typeof(UniversalMi),
             typeof(User),
         };
@@ -98,11 +99,13 @@ namespace Evrelor
             TinyIOC.Container.Register<IRatingsService, RatingsService>();
             TinyIOC.Container.Register<IInvoiceService, InvoiceService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
+            TinyIOC.Container.Register<ITrackingService, TrackingService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
             TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
             TinyIOC.Container.Register<ISyncRatingsService, SyncRatingsService>();
             TinyIOC.Container.Register<ISyncInvoiceService, SyncInvoiceService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
+            TinyIOC.Container.Register<ISyncTrackingService, SyncTrackingService>();
             TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInterventionService, SyncCustomFieldValueInterventionService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInvoiceService, SyncCustomFieldValueInvoiceService>();

@@ -180,6 +180,8 @@ namespace Evrelor
 
         public static bool UserCanCreateEquipment => Settings.HasPermission(MODULE_ROLE.Equipment, USER_PERMISSION.Create);
 
+        public static bool UserCanCreateTracking => Settings.HasPermission(MODULE_ROLE.Tracking, USER_PERMISSION.Create);
+
         /// <summary>
         /// The equipment search offers the QR scan while the workspace allows the camera.
         /// </summary>

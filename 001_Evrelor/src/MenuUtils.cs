@@ -106,12 +106,10 @@ namespace Evrelor
                         Settings.SendTrackingEvent("Module Products Clicked");
                         page = ViewModelResolver.ResolveViewModel<ProductsViewModel>();
                         break;
-#if MODULE_TRACKING
                     case 12: //Track
                         Settings.SendTrackingEvent("Module Tracking Clicked");
                         page = ViewModelResolver.ResolveViewModel<TrackingViewModel>();
                         break;
-#endif
                     case 13: //Settings
                         page = ViewModelResolver.ResolveViewModel<SettingsViewModel>();
                         break;

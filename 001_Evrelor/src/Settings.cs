@@ -536,6 +536,7 @@ namespace Evrelor
             AppSettings.Remove("LastSyncAbsence");
             AppSettings.Remove("LastSyncExpense");
             AppSettings.Remove("LastSyncRatings");
+            AppSettings.Remove("LastSyncTracking");
             AppSettings.Remove("LastSyncTerminology");
             AppSettings.Remove("LastSyncCustomField");
         }
@@ -663,6 +664,19 @@ namespace Evrelor
                 return "0";
             }
             set => AppSettings.AddOrUpdateValue("LastSyncExpense", value);
+        }
+        public static string LastSyncTracking
+        {
+            get
+            {
+                var value = AppSettings.GetValueOrDefault("LastSyncTracking", (string)null);
+                if (!string.IsNullOrWhiteSpace(value))
+                {
+                    return value;
+                }
+                return "0";
+            }
+            set => AppSettings.AddOrUpdateValue("LastSyncTracking", value);
         }
         public static string LastSyncIssue
         {

@@ -42,6 +42,7 @@ namespace Evrelor.Services
             typeof(ISyncRatingsService),
             typeof(ISyncInvoiceService),
             typeof(ISyncUniversalService),
+            typeof(ISyncTrackingService),
             typeof(ISyncCustomFieldService),
             typeof(ISyncCustomFieldValueInterventionService),
             typeof(ISyncCustomFieldValueInvoiceService),

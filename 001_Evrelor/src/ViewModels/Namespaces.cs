@@ -40,7 +40,3 @@ namespace Evrelor.ViewModels.Messages
 namespace Evrelor.ViewModels.Quotes
 {
 }
-
-namespace Evrelor.ViewModels.Tracking
-{
-}

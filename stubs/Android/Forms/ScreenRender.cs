@@ -320,7 +320,7 @@ namespace Xamarin.Forms.Platform.Android
                         }
                         return;
                     }
-                case Image image when !inRow && image.Source != null:
+                case Image image when image.Source != null:
                     w.Line("image: " + System.IO.Path.GetFileName(ImageName(image.Source)));
                     return;
                 case WebView web:

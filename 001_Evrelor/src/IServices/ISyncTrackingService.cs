@@ -1,0 +1,6 @@
+namespace Evrelor.IServices
+{
+    public interface ISyncTrackingService : ISyncService
+    {
+    }
+}
