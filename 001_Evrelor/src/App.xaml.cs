@@ -7,6 +7,7 @@ using Evrelor.Models;
 using Evrelor.Services;
 using Evrelor.ViewModels.Interventions;
 using Evrelor.ViewModels.Login;
+using Evrelor.Views.Popups;
 using Newtonsoft.Json;
 using SQLite;
 using TinyMVVM;
@@ -39,6 +40,13 @@ namespace Evrelor
             typeof(Unite), typeof(UniteItem), typeof(UniteLink), typeof(UniversalMg), typeof(UniversalMi),
             typeof(User),
         };
+
+        /// <summary>
+        /// Starts of a signed-in user before the rating prompt first shows, and the days it then
+        /// waits before showing again while the app is not rated.
+        /// </summary>
+        const int RatingStartCount = 5;
+        const int RatingDelayDays = 7;
 
         public static SQLiteConnection LocalDb { get; set; }
 
@@ -145,6 +153,7 @@ namespace Evrelor
         {
             base.OnStart();
             OpenWidgetIntervention();
+            AskForRating();
         }
 
         protected override void OnResume()
@@ -172,6 +181,25 @@ namespace Evrelor
             {
                 MainPage.Navigation.PushAsync(ViewModelResolver.ResolveViewModel<InterventionMapViewViewModel>());
             }
+        }
+
+        /// <summary>
+        /// Counts the start of a signed-in user; from the fifth on, shows the rating prompt unless
+        /// the app was rated or the prompt showed within its delay.
+        /// </summary>
+        void AskForRating()
+        {
+            if (!Settings.LoggedIn || Settings.CurrentUser.Id <= 0)
+            {
+                return;
+            }
+            Settings.LoggedInCount++;
+            if (Settings.IsRated || Settings.LoggedInCount < RatingStartCount || DateTime.Now < Settings.ShowedRatingDate.AddDays(RatingDelayDays))
+            {
+                return;
+            }
+            Settings.ShowedRatingDate = DateTime.Now;
+            DependencyService.Get<IPopupService>()?.ShowContent(new RatingPopup());
         }
 
         /// <summary>

@@ -18,6 +18,8 @@ namespace Evrelor.Views.Popups
 
         async void Button_Clicked(object sender, EventArgs e)
         {
+            // A vote, whatever its stars, ends the prompts (App.AskForRating).
+            Settings.IsRated = true;
             try
             {
                 // Only a rating of exactly 5 opens the store page. Any other value goes to the
