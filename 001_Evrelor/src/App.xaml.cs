@@ -7,6 +7,7 @@ using Evrelor.Models;
 using Evrelor.Services;
 using Evrelor.ViewModels.Interventions;
 using Evrelor.ViewModels.Login;
+using Evrelor.Views.Popups;
 using Newtonsoft.Json;
 using SQLite;
 using TinyMVVM;
@@ -35,9 +36,17 @@ namespace Evrelor
             typeof(Intervention), typeof(Invoice), typeof(InvoiceLine), typeof(Issue), typeof(IssueReply), typeof(LinkEquipmentGamme),
             typeof(LinkInterventionEquipment), typeof(LinkInterventionProduct), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
             typeof(Message), typeof(Product), typeof(Ratings), typeof(Setting), typeof(SettingItem),
+            typeof(Tracking), typeof(TrackingCategory),
             typeof(Unite), typeof(UniteItem), typeof(UniteLink), typeof(UniversalMg), typeof(UniversalMi),
             typeof(User),
         };
+
+        /// <summary>
+        /// Starts of a signed-in user before the rating prompt first shows, and the days it then
+        /// waits before showing again while the app is not rated.
+        /// </summary>
+        const int RatingStartCount = 5;
+        const int RatingDelayDays = 7;
 
         public static SQLiteConnection LocalDb { get; set; }
 
@@ -100,6 +109,7 @@ namespace Evrelor
             TinyIOC.Container.Register<IIssueService, IssueService>();
             TinyIOC.Container.Register<IMessageService, MessageService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
+            TinyIOC.Container.Register<ITrackingService, TrackingService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
             TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
             TinyIOC.Container.Register<ISyncIssueService, SyncIssueService>();
@@ -107,6 +117,7 @@ namespace Evrelor
             TinyIOC.Container.Register<ISyncInvoiceService, SyncInvoiceService>();
             TinyIOC.Container.Register<ISyncMessageService, SyncMessageService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
+            TinyIOC.Container.Register<ISyncTrackingService, SyncTrackingService>();
             TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInterventionService, SyncCustomFieldValueInterventionService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInvoiceService, SyncCustomFieldValueInvoiceService>();
@@ -146,6 +157,7 @@ namespace Evrelor
         {
             base.OnStart();
             OpenWidgetIntervention();
+            AskForRating();
         }
 
         protected override void OnResume()
@@ -173,6 +185,25 @@ namespace Evrelor
             {
                 MainPage.Navigation.PushAsync(ViewModelResolver.ResolveViewModel<InterventionMapViewViewModel>());
             }
+        }
+
+        /// <summary>
+        /// Counts the start of a signed-in user; from the fifth on, shows the rating prompt unless
+        /// the app was rated or the prompt showed within its delay.
+        /// </summary>
+        void AskForRating()
+        {
+            if (!Settings.LoggedIn || Settings.CurrentUser.Id <= 0)
+            {
+                return;
+            }
+            Settings.LoggedInCount++;
+            if (Settings.IsRated || Settings.LoggedInCount < RatingStartCount || DateTime.Now < Settings.ShowedRatingDate.AddDays(RatingDelayDays))
+            {
+                return;
+            }
+            Settings.ShowedRatingDate = DateTime.Now;
+            DependencyService.Get<IPopupService>()?.ShowContent(new RatingPopup());
         }
 
         /// <summary>

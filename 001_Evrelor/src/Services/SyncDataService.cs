@@ -44,6 +44,7 @@ namespace Evrelor.Services
             typeof(ISyncInvoiceService),
             typeof(ISyncMessageService),
             typeof(ISyncUniversalService),
+            typeof(ISyncTrackingService),
             typeof(ISyncCustomFieldService),
             typeof(ISyncCustomFieldValueInterventionService),
             typeof(ISyncCustomFieldValueInvoiceService),

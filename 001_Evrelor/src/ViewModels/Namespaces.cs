@@ -36,7 +36,3 @@ namespace Evrelor.ViewModels.Issues
 namespace Evrelor.ViewModels.Quotes
 {
 }
-
-namespace Evrelor.ViewModels.Tracking
-{
-}
