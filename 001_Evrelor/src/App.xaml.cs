@@ -31,7 +31,7 @@ namespace Evrelor
         {
             typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497NatureR),
             typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
-            typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
+            typeof(Expense), typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
             typeof(Intervention), typeof(Invoice), typeof(InvoiceLine), typeof(Issue), typeof(LinkEquipmentGamme),
             typeof(LinkInterventionEquipment), typeof(LinkInterventionProduct), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
             typeof(Message), typeof(Product), typeof(Ratings), typeof(Setting), typeof(SettingItem),
@@ -98,11 +98,13 @@ namespace Evrelor
             TinyIOC.Container.Register<IRatingsService, RatingsService>();
             TinyIOC.Container.Register<IInvoiceService, InvoiceService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
+            TinyIOC.Container.Register<IExpenseService, ExpenseService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
             TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
             TinyIOC.Container.Register<ISyncRatingsService, SyncRatingsService>();
             TinyIOC.Container.Register<ISyncInvoiceService, SyncInvoiceService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
+            TinyIOC.Container.Register<ISyncExpenseService, SyncExpenseService>();
             TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInterventionService, SyncCustomFieldValueInterventionService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInvoiceService, SyncCustomFieldValueInvoiceService>();

@@ -95,6 +95,23 @@ namespace Evrelor
         public static bool PhotoLimitProtection => Flag("MOBILE_PHOTO_LIMIT_PROTECTION", false);
 
         /// <summary>
+        /// The camera, gallery and signature buttons of the expense page.
+        /// </summary>
+        public static bool MobileActiveTakePhoto => Flag("MOBILE_V3_ALLOW_CAMERA", true);
+
+        public static bool MobileActivePickPhoto => Flag("MOBILE_V3_ALLOW_OPEN_GALERY", true);
+
+        public static bool MobileActiveSignature => Flag("MOBILE_V3_ALLOW_SIGNATURE", true);
+
+        /// <summary>
+        /// A copy of each photo taken (AllowSaveTakenPhotoToDevice) or file added (AutoSaveImage)
+        /// in the device's memory.
+        /// </summary>
+        public static bool AllowSaveTakenPhotoToDevice => Flag("MOBILE_V3_SAVE_TAKEN_PHOTO_INTO_DEVICE_MEMORY", false);
+
+        public static bool AutoSaveImage => Flag("MOBILE_V3_SAVE_FILES_INTO_DEVICE_MEMORY", false);
+
+        /// <summary>
         /// Caption of an address's company name.
         /// </summary>
         public static string AddressSocieteName => TranslateExtension.GetValue("label_text_societe");

@@ -128,11 +128,9 @@ namespace Evrelor
                         page = ViewModelResolver.ResolveViewModel<AbsenceRequestsViewModel>();
                         break;
 #endif
-#if MODULE_EXPENSES
                     case 17: //Expenses
                         page = ViewModelResolver.ResolveViewModel<ExpensesViewModel>();
                         break;
-#endif
                     // Log out leaves page null, so the current page is kept and lastPageId is
                     // unchanged; LogOut runs without being awaited.
                     case 18: //Log out

@@ -1,6 +1,6 @@
 // Stand-in for Plugin.Connectivity, Plugin.Permissions (shared part), Plugin.Media and Plugin.Messaging
 // (not served here): only the members Evrelor calls. Internet is on unless EVRELOR_OFFLINE=1; the user
-// grants every permission; the device has a mail app.
+// grants every permission; the camera takes the picture the screen names; the device has a mail app.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -90,6 +90,27 @@ namespace Plugin.Media.Abstractions
     public interface IMedia
     {
         Task<bool> Initialize();
+
+        Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options);
+    }
+
+    public class StoreCameraMediaOptions
+    {
+    }
+
+    /// <summary>
+    /// A photo the camera took: its file and its content.
+    /// </summary>
+    public class MediaFile
+    {
+        public MediaFile(string path)
+        {
+            Path = path;
+        }
+
+        public string Path { get; }
+
+        public System.IO.Stream GetStream() => System.IO.File.OpenRead(Path);
     }
 }
 
@@ -100,6 +121,12 @@ namespace Plugin.Media
     public static class CrossMedia
     {
         public static IMedia Current { get; } = new DeviceMedia();
+
+        /// <summary>
+        /// The picture the camera takes at the next capture (the screen's photo command); none: the
+        /// user cancels the camera. Used once.
+        /// </summary>
+        public static string NextPhoto { get; set; }
     }
 
     sealed class DeviceMedia : IMedia
@@ -108,6 +135,16 @@ namespace Plugin.Media
         /// Nothing to prepare here (the camera and gallery need no set-up); always ready.
         /// </summary>
         public Task<bool> Initialize() => Task.FromResult(true);
+
+        /// <summary>
+        /// The camera takes the picture named by CrossMedia.NextPhoto; null when the user cancels.
+        /// </summary>
+        public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
+        {
+            var path = CrossMedia.NextPhoto;
+            CrossMedia.NextPhoto = null;
+            return Task.FromResult(string.IsNullOrEmpty(path) ? null : new MediaFile(path));
+        }
     }
 }
 

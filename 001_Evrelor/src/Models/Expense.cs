@@ -180,11 +180,10 @@ namespace Evrelor.Models
                 // Nothing happens when the picked status equals the current one.
                 if (SelectedStatus.Id != StatusIndex)
                 {
-                    // Assumes MainPage is a MasterDetailPage whose Detail is a NavigationPage.
-                    // Only the expenses list and detail pages persist the change. Any other page
-                    // only updates the in-memory status.
-                    if (((App.Current.MainPage as MasterDetailPage).Detail as NavigationPage).CurrentPage is ExpensesPage
-                       || ((App.Current.MainPage as MasterDetailPage).Detail as NavigationPage).CurrentPage is ExpenseDetailPage)
+                    // MainPage is the module's navigation page. Only the expenses list and detail
+                    // pages persist the change. Any other page only updates the in-memory status.
+                    if ((App.Current.MainPage as NavigationPage).CurrentPage is ExpensesPage
+                       || (App.Current.MainPage as NavigationPage).CurrentPage is ExpenseDetailPage)
                     {
                         StatusIndex = SelectedStatus.Id;
                         StatusNumber = StatusIndex;
@@ -193,7 +192,7 @@ namespace Evrelor.Models
                         EditDate = DateTime.UtcNow;
                         IsToSync = true;
                         App.LocalDb.Update(this);
-                        if (((App.Current.MainPage as MasterDetailPage).Detail as NavigationPage).CurrentPage is ExpenseDetailPage)
+                        if ((App.Current.MainPage as NavigationPage).CurrentPage is ExpenseDetailPage)
                         {
                             // Only the detail page broadcasts the change; the list page relies on
                             // its own bound item.

@@ -64,7 +64,8 @@ namespace Evrelor.Models
             : null;
 
         [Ignore, JsonIgnore]
-        public bool IsImage => (FileMime ?? "").StartsWith("image/", StringComparison.OrdinalIgnoreCase);
+        public bool IsImage => (FileMime ?? "").StartsWith("image/", StringComparison.OrdinalIgnoreCase)
+            || (!(FileMime ?? "").Contains("/") && IsLocalPicture());
 
         [Ignore, JsonIgnore]
         public bool IsNotImage => !IsImage;
@@ -133,6 +134,41 @@ namespace Evrelor.Models
         /// </summary>
         [Ignore, JsonIgnore]
         public int? ImageWidth => ImageSize()?.Width;
+
+        /// <summary>
+        /// A server file that is not on the device yet.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool IsToDownload => ServerId > 0 && !HasLocalFile;
+
+        /// <summary>
+        /// Set on the files the user adds, whose whole content is on the device.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool IsDownloadFull { get; set; }
+
+        /// <summary>
+        /// A file added on the device has no MIME type (the app sets none, or its name): it is a
+        /// picture when its content starts as a PNG, JPEG or GIF does.
+        /// </summary>
+        bool IsLocalPicture()
+        {
+            if (!HasLocalFile)
+            {
+                return false;
+            }
+            var head = new byte[4];
+            using (var file = File.OpenRead(FilePathStorage))
+            {
+                if (file.Read(head, 0, 4) < 4)
+                {
+                    return false;
+                }
+            }
+            return (head[0] == 0x89 && head[1] == 'P' && head[2] == 'N' && head[3] == 'G')
+                || (head[0] == 0xFF && head[1] == 0xD8)
+                || (head[0] == 'G' && head[1] == 'I' && head[2] == 'F');
+        }
 
         bool HasLocalFile => !string.IsNullOrEmpty(FilePathStorage) && File.Exists(FilePathStorage);
 

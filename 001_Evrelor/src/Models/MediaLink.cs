@@ -47,11 +47,17 @@ namespace Evrelor.Models
         [Ignore, JsonIgnore]
         public Media Media { get; set; }
 
+        private bool? isSynchronized;
         /// <summary>
-        /// The file is on the device.
+        /// The file is on the device, unless a page set otherwise (the expense page: on the
+        /// device and neither to download nor to upload).
         /// </summary>
         [Ignore, JsonIgnore]
-        public bool IsSynchronized => !string.IsNullOrEmpty(Media?.FilePathStorage);
+        public bool IsSynchronized
+        {
+            get => isSynchronized ?? !string.IsNullOrEmpty(Media?.FilePathStorage);
+            set => isSynchronized = value;
+        }
 
         [Ignore, JsonIgnore]
         public bool IsLoading { get; set; }

@@ -94,11 +94,61 @@ namespace Evrelor.Services
                 return Task.FromResult<Expense>(null);
         }
 
+        public Task<List<ExpenseCategory>> GetCategories()
+        {
+            var userId = CurrentUser.Id;
+            return Task.FromResult(App.LocalDb.Table<ExpenseCategory>().Where(ca => ca.UserId == userId && ca.IsActif == 1).ToList().OrderBy(ca => ca.Name).ToList());
+        }
+
+        /// <summary>
+        /// The lines are stored in their order, the stored ones left out retired, and the
+        /// expense's totals are theirs; everything is flagged for the next sync.
+        /// </summary>
+        public Task<bool> SaveExpense(Expense expense, IList<ExpenseProduct> lines)
+        {
+            var userId = CurrentUser.Id;
+            var now = DateTime.Now;
+            var saved = false;
+            App.LocalDb.RunInTransaction(() =>
+            {
+                var stored = App.LocalDb.Table<ExpenseProduct>().Where(ip => ip.UserId == userId).ToList()
+                    .FindAll(ip => (ip.FkExpenseId > 0 && ip.FkExpenseId == expense.ServerId) || ip.FKExpenseAppId.Equals(expense.Id));
+                foreach (var removed in stored.Where(ip => ip.IsActif == 1 && !lines.Any(l => l.Id == ip.Id)))
+                {
+                    removed.IsActif = 0;
+                    removed.EditDate = now;
+                    removed.IsToSync = true;
+                    App.LocalDb.Update(removed);
+                }
+                for (var i = 0; i < lines.Count; i++)
+                {
+                    var line = lines[i];
+                    line.UserId = userId;
+                    line.FKExpenseAppId = expense.Id;
+                    line.FkExpenseId = expense.ServerId;
+                    line.Position = i + 1;
+                    line.IsActif = 1;
+                    line.EditDate = now;
+                    line.IsToSync = true;
+                    App.LocalDb.InsertOrReplace(line);
+                }
+                expense.UserId = userId;
+                expense.FkUserServerId = expense.FkUserServerId > 0 ? expense.FkUserServerId : userId;
+                expense.CachePrice = lines.Sum(l => l.TotalPrice);
+                expense.CacheAmountOfTax = lines.Sum(l => l.AmountOfTax);
+                expense.CachePriceWithTax = lines.Sum(l => l.TotalPriceWithTax);
+                expense.EditDate = now;
+                expense.IsToSync = true;
+                saved = App.LocalDb.InsertOrReplace(expense) > 0;
+            });
+            return Task.FromResult(saved);
+        }
+
         private void GetRelations(Expense expense)
         {
-            // Attachment links match the expense by server id or by local Guid, excluding deleted
-            // and inactive links.
-            expense.MediaLinks = App.LocalDb.Table<MediaLink>().ToList().FindAll(medl => (medl.UserId == CurrentUser.Id) && ((medl.FkColumnServerId > 0 && medl.FkColumnServerId == expense.ServerId) || (!medl.FkColumnAppliId.Equals(Guid.Empty) && medl.FkColumnAppliId.Equals(expense.Id))) && (!medl.IsDelete) && (medl.IsActif == 1)).ToObservableCollection();
+            // Attachment links of expenses match the expense by server id or by local Guid,
+            // excluding deleted and inactive links.
+            expense.MediaLinks = App.LocalDb.Table<MediaLink>().ToList().FindAll(medl => (medl.UserId == CurrentUser.Id) && medl.LinkTable == "expense" && ((medl.FkColumnServerId > 0 && medl.FkColumnServerId == expense.ServerId) || (!medl.FkColumnAppliId.Equals(Guid.Empty) && medl.FkColumnAppliId.Equals(expense.Id))) && (!medl.IsDelete) && (medl.IsActif == 1)).ToObservableCollection();
             expense.User = App.LocalDb.Table<User>().ToList().FirstOrDefault(user =>
             {
                 if (user.UserId == CurrentUser.Id && ((user.ServerId > 0 && expense.FkUserServerId > 0 && user.ServerId == expense.FkUserServerId) || (!user.Id.Equals(Guid.Empty) && !expense.FkUserUUID.Equals(Guid.Empty) && user.Id.Equals(expense.FkUserUUID))))

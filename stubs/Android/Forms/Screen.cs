@@ -42,6 +42,10 @@ namespace Xamarin.Forms.Platform.Android
             "answer <button|text>    answer the alert / action sheet / prompt (prompt: the text to enter)\n" +
             "refresh [n|text]        pull to refresh (the list containing [n], else the first one)\n" +
             "drag <n|text> <row>     drag a row of a sortable list to row number <row> (1 = top)\n" +
+            "pickfile [path]         the file the app's next file pick gets (none: the pick is cancelled)\n" +
+            "gallery <path> [path…]  the pictures the user chooses at the app's next gallery pick\n" +
+            "photo <path>            the picture the camera takes at the app's next capture\n" +
+            "sign <n>                sign on the signature pad [n]\n" +
             "scan <text>             the open scanner reads a code with that text\n" +
             "back                    the back button;  up: the toolbar's back arrow (or a root page's icon)\n" +
             "wait <text> [seconds]   wait until the screen shows text\n" +

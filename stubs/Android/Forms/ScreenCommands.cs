@@ -146,6 +146,51 @@ namespace Xamarin.Forms.Platform.Android
                 case "scan":
                     Scan(Unquote(rest));
                     break;
+                case "pickfile":
+                    {
+                        // The device's file chooser: the file the app's next FilePicker.PickAsync gets.
+                        var path = Unquote(rest);
+                        if (path.Length > 0 && !System.IO.File.Exists(path))
+                        {
+                            throw new ScreenException("no file '" + path + "'");
+                        }
+                        Xamarin.Essentials.FilePicker.NextFile = path.Length > 0 ? System.IO.Path.GetFullPath(path) : null;
+                        break;
+                    }
+                case "gallery":
+                    {
+                        // The device's photo gallery: the pictures the user chooses at the app's next gallery pick.
+                        var paths = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Unquote).ToArray();
+                        var missing = paths.FirstOrDefault(p => !System.IO.File.Exists(p));
+                        if (paths.Length == 0 || missing != null)
+                        {
+                            throw new ScreenException(paths.Length == 0 ? "gallery needs the pictures' files" : "no file '" + missing + "'");
+                        }
+                        NativeMedia.MediaGallery.Queue(paths.Select(System.IO.Path.GetFullPath).ToArray());
+                        break;
+                    }
+                case "photo":
+                    {
+                        // The device's camera: the picture it takes at the app's next capture.
+                        var path = Unquote(rest);
+                        if (!System.IO.File.Exists(path))
+                        {
+                            throw new ScreenException("no file '" + path + "'");
+                        }
+                        Plugin.Media.CrossMedia.NextPhoto = System.IO.Path.GetFullPath(path);
+                        break;
+                    }
+                case "sign":
+                    {
+                        // A finger signs on the signature pad [n] (a tap on it does the same).
+                        var target = Find(rest, new[] { Kind.Tap });
+                        if (!(target.Element is SignaturePad.Forms.SignaturePadView))
+                        {
+                            throw new ScreenException("[" + target.Index + "] is not a signature pad");
+                        }
+                        Tap(target);
+                        break;
+                    }
                 default:
                     throw new ScreenException("unknown command '" + verb + "' (try help)");
             }

@@ -305,6 +305,13 @@ namespace Xamarin.Forms.Platform.Android
                         w.Line("[" + t.Index + "] rating " + rating.Rating + "/" + rating.MaxRating + Disabled(rating));
                         return;
                     }
+                case SignaturePad.Forms.SignaturePadView pad:
+                    {
+                        // A tap signs: a line across the pad.
+                        var t = w.Add(Kind.Tap, pad, "signature", () => pad.Strokes = pad.Strokes.Append(Enumerable.Range(0, 21).Select(i => new Point(i * 10, 30 + 20 * Math.Sin(i * 0.8)))).ToList());
+                        w.Line("[" + t.Index + "] signature: " + (pad.IsBlank ? "blank" : pad.Strokes.Count() + " stroke(s)"));
+                        return;
+                    }
                 case Maps.Map map:
                     {
                         // A map shows as its pins, each a line that a tap raises Clicked on.

@@ -17,7 +17,6 @@ using Evrelor.ImagePickers;
 using Evrelor.IServices;
 using Evrelor.Models;
 using Evrelor.Services;
-using Evrelor.ViewModels.Activities;
 using Evrelor.ViewModels.Interventions;
 using Evrelor.ViewModels.Shared;
 using Evrelor.Views;
@@ -27,7 +26,6 @@ using TinyMVVM;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
 using Syncfusion.XForms.ImageEditor;
-using Syncfusion.SfSchedule.XForms;
 using Xamarin.Essentials;
 using Microsoft.AppCenter.Analytics;
 using Plugin.Media;
@@ -40,8 +38,6 @@ using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
-using static Evrelor.Constants.Properties;
-using Distribution;
 using Plugin.Messaging;
 
 namespace Evrelor.ViewModels.Expenses

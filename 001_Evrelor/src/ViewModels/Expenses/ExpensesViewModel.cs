@@ -111,9 +111,10 @@ namespace Evrelor.ViewModels.Expenses
         public override void OnPageCreated()
         {
             base.OnPageCreated();
-            // Both senders post the same key, so changes from the form and from an Expense object
-            // both flag a reload.
+            // The senders post the same key, so changes from the form, from the detail (a deletion,
+            // a file) and from an Expense object all flag a reload.
             RegisterMessagingCenter<NewExpenseViewModel>(this, MessageKey.EXPENSE_CHANGED, OnExpenseChanged);
+            RegisterMessagingCenter<ExpenseDetailViewModel>(this, MessageKey.EXPENSE_CHANGED, OnExpenseChanged);
             RegisterMessagingCenter<Expense>(this, MessageKey.EXPENSE_CHANGED, OnExpenseChanged);
         }
 
@@ -127,7 +128,7 @@ namespace Evrelor.ViewModels.Expenses
             // The list is cleared before the sync so that the RefreshExpense callback loads from
             // offset zero.
             ListExpense.Clear();
-            syncService.SyncFromServer(SyncFromServerPart.Expense,
+            syncService.SyncFromServer(SyncType.Expense,
                                         RefreshExpense,
                                         null,
                                         true);
@@ -140,6 +141,12 @@ namespace Evrelor.ViewModels.Expenses
 
         void LoadMoreExpense()
         {
+            // A search result is not a page of the list: the next page would add rows that do not
+            // match.
+            if (!string.IsNullOrWhiteSpace(SearchText))
+            {
+                return;
+            }
             Task.Run(async () =>
             {
                 // ListExpense.Count is the offset, so each call fetches the next 100 after the

@@ -24,10 +24,10 @@ namespace Evrelor.Views.Expenses
         {
             var nameScope = new Xamarin.Forms.Internals.NameScope();
             Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
-            nameScope.RegisterName("this", this);
+            ((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("this", this);
 
             SetValue(Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, true);
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
 
             var deleteItem = new HideableToolbarItem();
             deleteItem.SetBinding(MenuItem.CommandProperty, "DeleteExpenseCommand");

@@ -1,15 +1,13 @@
 using System;
 using Evrelor.Models;
 using Evrelor.Services;
-using Evrelor.Context;
-using Evrelor.Resources;
 using Evrelor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
+using Xamarin.Forms.Extensions;
 using Evrelor.Views.Interventions;
 using System.Runtime.CompilerServices;
 using Evrelor.Effects;
-using Evrelor.Cells;
 
 namespace Evrelor.Views.Expenses
 {
@@ -159,7 +157,7 @@ namespace Evrelor.Views.Expenses
                     BackgroundColor = Color.FromRgba(35, 62, 119, 255),
                     FontAttributes = FontAttributes.None,
                     FontSize = 14,
-                    Text = Translation.GetByKey("button_media_settings"),
+                    Text = "button_media_settings".GetValue(),
                     TextColor = Color.White,
                     VerticalOptions = LayoutOptions.End,
                     HeightRequest = 30,

@@ -16,6 +16,9 @@ namespace Evrelor.Views.Expenses
         public NewExpensePage()
         {
             InitializeComponent();
+            // The lines' and the files' templates are built in code (.2 and .3).
+            BindableLayout.SetItemTemplate(ProductsLayout, CreateProductTemplate());
+            LoadDataTemplate();
 
             if (EnableBackButtonOverride)
             {

@@ -5,7 +5,8 @@ namespace Xamarin.Forms.Converters
 {
     /// <summary>
     /// A quote's or invoice's status (StatusNumber) as its colour: 1 draft gray, 2 sent or unpaid
-    /// orange, 3 accepted or paid green, 4 declined red.
+    /// orange, 3 accepted or paid green, 4 declined red; an expense's (StatusNumber, key
+    /// ExpenseStatusToColor) the same way: in progress, accepted, paid, rejected.
     /// </summary>
     public class StatusToColorConverter : IValueConverter
     {
