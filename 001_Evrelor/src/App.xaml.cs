@@ -32,7 +32,7 @@ namespace Evrelor
         {
             typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497NatureR),
             typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
-            typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
+            typeof(Expense), typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
             typeof(Intervention), typeof(Invoice), typeof(InvoiceLine), typeof(Issue), typeof(IssueReply), typeof(LinkEquipmentGamme),
             typeof(LinkInterventionEquipment), typeof(LinkInterventionProduct), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
             typeof(Message), typeof(Product), typeof(Ratings), typeof(Setting), typeof(SettingItem),
@@ -110,6 +110,7 @@ namespace Evrelor
             TinyIOC.Container.Register<IMessageService, MessageService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
             TinyIOC.Container.Register<ITrackingService, TrackingService>();
+            TinyIOC.Container.Register<IExpenseService, ExpenseService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
             TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
             TinyIOC.Container.Register<ISyncIssueService, SyncIssueService>();
@@ -118,6 +119,7 @@ namespace Evrelor
             TinyIOC.Container.Register<ISyncMessageService, SyncMessageService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
             TinyIOC.Container.Register<ISyncTrackingService, SyncTrackingService>();
+            TinyIOC.Container.Register<ISyncExpenseService, SyncExpenseService>();
             TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInterventionService, SyncCustomFieldValueInterventionService>();
             TinyIOC.Container.Register<ISyncCustomFieldValueInvoiceService, SyncCustomFieldValueInvoiceService>();
