@@ -47,7 +47,6 @@ namespace Xamarin.Forms.Platform.Android
             "photo <path>            the picture the camera takes at the app's next capture\n" +
             "sign <n>                sign on the signature pad [n]\n" +
             "scan <text>             the open scanner reads a code with that text\n" +
-            "pickfile [path]         the file the app's next file pick gets (none: the pick is cancelled)\n" +
             "back                    the back button;  up: the toolbar's back arrow (or a root page's icon)\n" +
             "wait <text> [seconds]   wait until the screen shows text\n" +
             "help, quit";
