@@ -29,7 +29,7 @@ namespace Evrelor
         /// </summary>
         static readonly Type[] Tables =
         {
-            typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497NatureR),
+            typeof(Absence), typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497NatureR),
             typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
             typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
             typeof(Intervention), typeof(Invoice), typeof(InvoiceLine), typeof(Issue), typeof(IssueReply), typeof(LinkEquipmentGamme),
@@ -99,10 +99,12 @@ namespace Evrelor
             TinyIOC.Container.Register<IInvoiceService, InvoiceService>();
             TinyIOC.Container.Register<IIssueService, IssueService>();
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
+            TinyIOC.Container.Register<IAbsenceService, AbsenceService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
             TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
             TinyIOC.Container.Register<ISyncIssueService, SyncIssueService>();
             TinyIOC.Container.Register<ISyncRatingsService, SyncRatingsService>();
+            TinyIOC.Container.Register<ISyncAbsenceService, SyncAbsenceService>();
             TinyIOC.Container.Register<ISyncInvoiceService, SyncInvoiceService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();
             TinyIOC.Container.Register<ISyncCustomFieldService, SyncCustomFieldService>();

@@ -116,16 +116,12 @@ namespace Evrelor
                     case 14: //About
                         page = ViewModelResolver.ResolveViewModel<AboutViewModel>();
                         break;
-#if MODULE_ABSENCES
                     case 15: //Absences
                         page = ViewModelResolver.ResolveViewModel<AbsencesViewModel>();
                         break;
-#endif
-#if MODULE_ABSENCES
                     case 16: //Absences Requests
                         page = ViewModelResolver.ResolveViewModel<AbsenceRequestsViewModel>();
                         break;
-#endif
 #if MODULE_EXPENSES
                     case 17: //Expenses
                         page = ViewModelResolver.ResolveViewModel<ExpensesViewModel>();

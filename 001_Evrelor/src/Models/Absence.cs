@@ -297,9 +297,9 @@ namespace Evrelor.Models
         }
 
         /// <summary>
-        /// Returns "" when AbsenceType is not positive, or when no entry has an Index equal to
-        /// AbsenceIndex. ListAbsenceType must be assigned whenever AbsenceType is positive, since
-        /// FindAll is called on it directly.
+        /// Returns "" when AbsenceType is not positive, when ListAbsenceType is not assigned (a row
+        /// read straight from the table, e.g. the sync's copy), or when no entry has an Index equal
+        /// to AbsenceIndex.
         /// </summary>
         [Ignore, JsonIgnore]
         public string NameAbsenceType
@@ -309,7 +309,7 @@ namespace Evrelor.Models
                 if (AbsenceType > 0)
                 {
                     // If several types share an Index, the first match wins.
-                    var item = ListAbsenceType.FindAll(abs => abs.Index == AbsenceIndex).FirstOrDefault();
+                    var item = ListAbsenceType?.FindAll(abs => abs.Index == AbsenceIndex).FirstOrDefault();
                     return item != null ? item.TypeName : "";
                 }
 
@@ -421,10 +421,8 @@ namespace Evrelor.Models
                     IsToSync = true;
                     App.LocalDb.Update(this);
 
-                    // Assumes the main page is a MasterDetailPage whose Detail is a
-                    // NavigationPage. Any other layout throws here, after the change has already
-                    // been saved.
-                    var currentPage = ((App.Current.MainPage as MasterDetailPage).Detail as NavigationPage).CurrentPage;
+                    // The main page is the module's navigation container (MenuUtils).
+                    var currentPage = (App.Current.MainPage as NavigationPage)?.CurrentPage;
                     // Only the request page, when it is on top, is notified of the change.
                     if (currentPage is NewAbsenceRequestPage)
                         MessagingCenter.Send(this, Evrelor.Constants.MessageKey.ABSENCE_CHANGED);

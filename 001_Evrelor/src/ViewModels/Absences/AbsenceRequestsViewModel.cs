@@ -115,6 +115,9 @@ namespace Evrelor.ViewModels.Absences
             // appended using the current count as offset, e.g. 40 loaded fetches items 40 to 59.
             if(sender == null)
                 ListAbsence.Clear();
+            // The list's own load-more adds nothing to a search's results.
+            else if (!string.IsNullOrWhiteSpace(SearchText))
+                return;
 
             // Administrators page through all absences, other users only their own requests;
             // failed or cancelled loads add nothing.
@@ -173,8 +176,8 @@ namespace Evrelor.ViewModels.Absences
                 {
                     if (task.Status == TaskStatus.RanToCompletion)
                     {
-                        // Replaces the collection instead of adding, so a later scroll continues
-                        // from the search result count.
+                        // Replaces the collection instead of adding; a later scroll adds nothing
+                        // while the search text stays.
                         ListAbsence = task.Result.ToObservableCollection();
                     }
                 });

@@ -117,6 +117,10 @@ namespace Evrelor.ViewModels.Absences
         /// </summary>
         private void LoadMoreAbsence(object sender)
         {
+            // The list's own load-more (a row as sender) adds nothing to a search's results.
+            if (sender != null && !string.IsNullOrWhiteSpace(SearchText))
+                return;
+
             Task.Run(async () =>
             {
                 var result = await absenceService.GetAbsences(ListAbsence.Count, 100);

@@ -179,10 +179,8 @@ namespace Evrelor.ViewModels.SystemSettings
             ListInfo.Add(new AppDBApiInfomation("Number of products", $"" +
                             $"{App.LocalDb.Table<Product>().ToList().FindAll(c => c.UserId == CurrentUser.Id).Count}"));
 
-#if MODULE_ABSENCES
             ListInfo.Add(new AppDBApiInfomation("Number of absences", $"" +
                             $"{App.LocalDb.Table<Absence>().ToList().FindAll(c => c.UserId == CurrentUser.Id).Count}"));
-#endif
 
             ListInfo.Add(new AppDBApiInfomation("Number of messages", $"" +
                             $"{App.LocalDb.Table<Message>().ToList().FindAll(c => c.UserId == CurrentUser.Id).Count}"));
