@@ -30,7 +30,7 @@ namespace Evrelor
         /// </summary>
         static readonly Type[] Tables =
         {
-            typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497NatureR),
+            typeof(Absence), typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497NatureR),
             typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
             typeof(Expense), typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
             typeof(Intervention), typeof(Invoice), typeof(InvoiceLine), typeof(Issue), typeof(IssueReply), typeof(LinkEquipmentGamme),
@@ -111,10 +111,12 @@ namespace Evrelor
             TinyIOC.Container.Register<IUniversalService, UniversalService>();
             TinyIOC.Container.Register<ITrackingService, TrackingService>();
             TinyIOC.Container.Register<IExpenseService, ExpenseService>();
+            TinyIOC.Container.Register<IAbsenceService, AbsenceService>();
             TinyIOC.Container.Register<ISyncEquipmentService, SyncEquipmentService>();
             TinyIOC.Container.Register<ISyncProductService, SyncProductService>();
             TinyIOC.Container.Register<ISyncIssueService, SyncIssueService>();
             TinyIOC.Container.Register<ISyncRatingsService, SyncRatingsService>();
+            TinyIOC.Container.Register<ISyncAbsenceService, SyncAbsenceService>();
             TinyIOC.Container.Register<ISyncInvoiceService, SyncInvoiceService>();
             TinyIOC.Container.Register<ISyncMessageService, SyncMessageService>();
             TinyIOC.Container.Register<ISyncUniversalService, SyncUniversalService>();

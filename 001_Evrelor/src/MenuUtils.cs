@@ -112,16 +112,12 @@ namespace Evrelor
                     case 14: //About
                         page = ViewModelResolver.ResolveViewModel<AboutViewModel>();
                         break;
-#if MODULE_ABSENCES
                     case 15: //Absences
                         page = ViewModelResolver.ResolveViewModel<AbsencesViewModel>();
                         break;
-#endif
-#if MODULE_ABSENCES
                     case 16: //Absences Requests
                         page = ViewModelResolver.ResolveViewModel<AbsenceRequestsViewModel>();
                         break;
-#endif
                     case 17: //Expenses
                         page = ViewModelResolver.ResolveViewModel<ExpensesViewModel>();
                         break;
