@@ -55,6 +55,9 @@ namespace Evrelor.Tests
                 Assert.Equal("SN-100", field.UniteValue);
 
                 app.Do("tap ic_sync_white.png");
+                // The custom field values' engine runs after the equipment's, in the background.
+                var fieldId = field.Id;
+                System.Threading.SpinWait.SpinUntil(() => !App.LocalDb.Table<UniteLink>().Single(l => l.Id == fieldId).IsToSync, 20000);
                 equipment = App.LocalDb.Table<Equipment>().Single(e => e.Id == equipment.Id);
                 Assert.Equal(5, equipment.ServerId);
                 Assert.Equal(5, equipment.CodeId);
