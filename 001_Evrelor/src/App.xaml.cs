@@ -29,8 +29,8 @@ namespace Evrelor
         /// </summary>
         static readonly Type[] Tables =
         {
-            typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497NatureR),
-            typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
+            typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497), typeof(Cerfa15497New),
+            typeof(Cerfa15497NatureR), typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
             typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
             typeof(Intervention), typeof(Invoice), typeof(InvoiceLine), typeof(Issue), typeof(LinkEquipmentGamme),
             typeof(LinkInterventionEquipment), typeof(LinkInterventionProduct), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),

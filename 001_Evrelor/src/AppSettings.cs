@@ -89,6 +89,35 @@ namespace Evrelor
         /// </summary>
         public static bool MobileDisplayInterventionGroup => Flag("MOBILE_V3_SHOW_INTERVENTION_GROUP", true);
 
+        // Intervention form
+
+        /// <summary>
+        /// The form's title can be typed.
+        /// </summary>
+        public static bool MobileDisplayTitle => Flag("MOBILE_V3_ALLOW_TITLE_MODIFICATION_INTERVENTION", true);
+
+        /// <summary>
+        /// The form's camera, gallery and signature buttons work.
+        /// </summary>
+        public static bool MobileActiveTakePhoto => Flag("MOBILE_V3_ALLOW_CAMERA", true);
+
+        public static bool MobileActivePickPhoto => Flag("MOBILE_V3_ALLOW_OPEN_GALERY", true);
+
+        public static bool MobileActiveSignature => Flag("MOBILE_V3_ALLOW_SIGNATURE", true);
+
+        /// <summary>
+        /// The form offers the Cerfa 15497 sheets (refrigerant handling) and the Cerfa 1301 rows
+        /// (reduced VAT rate).
+        /// </summary>
+        public static bool MobileShowCerfa15497 => Flag("MOBILE_V3_SHOW_CERFA15497", false);
+
+        public static bool MobileShowCerfa1301 => Flag("MOBILE_V3_SHOW_CERFA1301", false);
+
+        /// <summary>
+        /// Plain users may also create interventions from the list.
+        /// </summary>
+        public static bool AllowInterventionCreationForNormalRole => Flag("MOBILE_ALLOW_INTERVENTION_CREATION_FOR_NORMAL_ROLE", false);
+
         /// <summary>
         /// Files are downloaded before they are shown only on Wi-Fi.
         /// </summary>

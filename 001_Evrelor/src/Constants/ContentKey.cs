@@ -7,6 +7,7 @@ namespace Evrelor.Constants
     {
         public const string ABSENCE_MODE = "ABSENCE_MODE";
         public const string EXPENSE_MODE = "EXPENSE_MODE";
+        public const string INTERVENTION_MODE = "INTERVENTION_MODE";
         public const string LIST_INTERVENTION = "LIST_INTERVENTION";
         public const string LOCK_MEDIA = "LOCK_MEDIA";
         public const string NEW_CUSTOMER_MODE = "NEW_CUSTOMER_MODE";

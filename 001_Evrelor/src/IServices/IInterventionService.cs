@@ -25,5 +25,15 @@ namespace Evrelor.IServices
         Task<List<Intervention>> GetInterventionsNotAssigned(DateTime? day, int offset, int limit);
 
         Task<string> SetInterventionAssignation(int interventionServerId);
+
+        /// <summary>
+        /// Sets the intervention's Cerfa 15497 sheets and Cerfa 1301 rows and check lists.
+        /// </summary>
+        Intervention FillCerfa(Intervention intervention);
+
+        /// <summary>
+        /// Gives a Cerfa 15497 sheet its choices and bottle lines.
+        /// </summary>
+        Cerfa15497New FillCerfa15497(Cerfa15497New sheet);
     }
 }

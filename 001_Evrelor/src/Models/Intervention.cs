@@ -143,6 +143,28 @@ namespace Evrelor.Models
         public List<LinkInterventionProduct> LinkInterventionProducts { get; set; }
 
         /// <summary>
+        /// The Cerfa 15497 sheets and the Cerfa 1301 rows and check lists; filled by
+        /// InterventionService.GetIntervention.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public ObservableCollection<Cerfa15497New> ListCerfa15497 { get; set; } = new ObservableCollection<Cerfa15497New>();
+
+        [Ignore, JsonIgnore]
+        public List<Cerfa15497> Cerfa1301 { get; set; } = new List<Cerfa15497>();
+
+        [Ignore, JsonIgnore]
+        public Cerfa15497 Cerfa1301_nature_travaux { get; set; }
+
+        [Ignore, JsonIgnore]
+        public Cerfa15497 Cerfa1301_nature_travaux_elements_affectes { get; set; }
+
+        /// <summary>
+        /// The assigned technician's name, as the intervention form shows it.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string FullNameDisplay { get; set; }
+
+        /// <summary>
         /// Colour of the intervention's category; none is kept on the device yet.
         /// </summary>
         [Ignore, JsonIgnore]
@@ -168,6 +190,12 @@ namespace Evrelor.Models
 
         [Ignore, JsonIgnore]
         public string DoneDates => Dates(DoneDateStart, DoneDateEnd);
+
+        /// <summary>
+        /// "Done: 15/01/2025 10:00 - 11:30" once a done day is set, else "".
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string DoneDateTime => DoneDateStart.HasValue ? Xamarin.Forms.Extensions.TranslateExtension.GetValue("label_text_done") + ": " + (DoneDates + " " + DoneTime).Trim() : "";
 
         [Ignore, JsonIgnore]
         public string DoneTime => Hours(DoneHourStart, DoneHourEnd);

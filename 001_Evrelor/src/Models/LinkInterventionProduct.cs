@@ -1,11 +1,13 @@
 using System;
 using Evrelor.Models.Response;
+using Newtonsoft.Json;
 using SQLite;
 
 namespace Evrelor.Models
 {
     /// <summary>
-    /// A product used on an intervention: its quantity, a free text and its price.
+    /// A product used on an intervention: its quantity, a free text and its price; either side
+    /// may be known only by the Guid of a row made on the device.
     /// </summary>
     [Table("LinkInterventionProduct")]
     public class LinkInterventionProduct : BaseModel
@@ -19,7 +21,14 @@ namespace Evrelor.Models
 
         public int FkInterventionServerId { get; set; }
 
+        /// <summary>
+        /// The intervention made on the device, before it has a server id.
+        /// </summary>
+        public Guid FkInterventionAppliId { get; set; }
+
         public int FkProductServerId { get; set; }
+
+        public Guid FkProductAppliId { get; set; }
 
         public decimal Quantity { get; set; }
 
@@ -32,6 +41,14 @@ namespace Evrelor.Models
         public int IsActif { get; set; } = 1;
 
         public DateTime? EditDate { get; set; }
+
+        public bool IsToSync { get; set; }
+
+        /// <summary>
+        /// The product's name (else the line's text), as the intervention form lists it.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public string FullInfo { get; set; }
 
         public LinkInterventionProduct()
         {

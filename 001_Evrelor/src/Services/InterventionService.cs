@@ -89,7 +89,7 @@ namespace Evrelor.Services
 
         /// <summary>
         /// Sets the intervention's active custom field values (with their field, in field order),
-        /// linked equipment and products; gives the same object.
+        /// linked equipment and products, and its Cerfa sheets; gives the same object.
         /// </summary>
         Intervention FillDetail(Intervention i)
         {
@@ -113,10 +113,134 @@ namespace Evrelor.Services
                     return l;
                 })
                 .ToList();
-            i.LinkInterventionProducts = i.ServerId > 0
-                ? App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.UserId == userId && l.IsActif == 1 && l.FkInterventionServerId == i.ServerId).ToList()
-                : new List<LinkInterventionProduct>();
+            var products = App.LocalDb.Table<Product>().Where(p => p.UserId == userId).ToList();
+            i.LinkInterventionProducts = App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.UserId == userId && l.IsActif == 1).ToList()
+                .Where(l => (i.ServerId > 0 && l.FkInterventionServerId == i.ServerId) || l.FkInterventionAppliId == i.Id)
+                .Select(l =>
+                {
+                    l.FullInfo = products.FirstOrDefault(p => l.FkProductServerId > 0 ? p.ServerId == l.FkProductServerId : l.FkProductAppliId != Guid.Empty && p.Id == l.FkProductAppliId)?.Nom ?? l.MoreInfo;
+                    return l;
+                })
+                .ToList();
+            return FillCerfa(i);
+        }
+
+        /// <summary>
+        /// The keys of the Cerfa 1301 rows, in the order of the form.
+        /// </summary>
+        public static readonly string[] Cerfa1301Keys =
+        {
+            "cerfa1301_nature_locaux_1", "cerfa1301_nature_locaux_autre", "cerfa1301_nature_locaux_2",
+            "cerfa1301_nature_locaux_proportion", "cerfa1301_nature_locaux_adresse", "cerfa1301_nature_locaux_codepostal",
+            "cerfa1301_nature_locaux_ville", "cerfa1301_nature_locaux_qualite", "cerfa1301_nature_locaux_qualite_autre"
+        };
+
+        /// <summary>
+        /// The two check lists of the Cerfa 1301 (its CerfaValue holds the ticked ids, "1,3"):
+        /// the nature of the works and the elements they affect, as the form words them.
+        /// </summary>
+        public const string Cerfa1301NatureTravauxKey = "cerfa1301_nature_travaux";
+
+        public const string Cerfa1301ElementsKey = "cerfa1301_nature_travaux_elements_affectes";
+
+        static readonly string[] NatureTravaux =
+        {
+            "n'affectent ni les fondations, ni les éléments hors fondations déterminant la résistance et la rigidité de l'ouvrage, ni la consolidation et l'étanchéité des charpentes, ni la façade (hors ravalement)",
+            "n'affectent pas plus de cinq des six éléments de second œuvre suivants",
+            "n'entraînent pas une augmentation de la surface de plancher de la construction existante supérieure à 10 %"
+        };
+
+        static readonly string[] ElementsAffectes =
+        {
+            "Planchers qui ne déterminent pas la résistance ou la rigidité de l'ouvrage",
+            "Huisseries extérieures",
+            "Cloisons intérieures",
+            "Installations sanitaires et de plomberie",
+            "Installations électriques",
+            "Système de chauffage"
+        };
+
+        /// <summary>
+        /// Sets the intervention's active Cerfa 15497 sheets (with their choices), its stored
+        /// Cerfa 1301 rows and both 1301 check lists (a new unticked one when none is stored);
+        /// gives the same object.
+        /// </summary>
+        public Intervention FillCerfa(Intervention i)
+        {
+            var userId = CurrentUser.Id;
+            Func<Guid, int, bool> mine = (appId, serverId) => (i.ServerId > 0 && serverId == i.ServerId) || appId == i.Id;
+            var sheets = App.LocalDb.Table<Cerfa15497New>().Where(c => c.UserId == userId && c.IsActif == 1).ToList()
+                .Where(c => mine(c.FkInterventionAppId, c.FkInterventionServerId))
+                .OrderBy(c => c.AddDate)
+                .ToList();
+            for (var n = 0; n < sheets.Count; n++)
+            {
+                sheets[n].TitleSection = "Cerfa 15497 n°" + (n + 1);
+                FillCerfa15497(sheets[n]);
+            }
+            i.ListCerfa15497 = sheets.ToObservableCollection();
+            var rows = App.LocalDb.Table<Cerfa15497>().Where(c => c.UserId == userId && c.IsActif == 1).ToList()
+                .Where(c => mine(c.FkInterventionAppId, c.FkInterventionServerId))
+                .ToList();
+            i.Cerfa1301 = rows.Where(r => Cerfa1301Keys.Contains(r.KeyName)).OrderBy(r => Array.IndexOf(Cerfa1301Keys, r.KeyName)).ToList();
+            i.Cerfa1301_nature_travaux = CheckList(i, rows, Cerfa1301NatureTravauxKey, NatureTravaux);
+            i.Cerfa1301_nature_travaux_elements_affectes = CheckList(i, rows, Cerfa1301ElementsKey, ElementsAffectes);
             return i;
+        }
+
+        /// <summary>
+        /// Gives the sheet its choices: the refrigerants (Cerfa15497NatureR), the natures of the
+        /// operation (ids 0 to 7, without "Choix": Nature holds id + 1), the picker lists, and one
+        /// bottle line per active bottle (its stored line, else a new unticked one).
+        /// </summary>
+        public Cerfa15497New FillCerfa15497(Cerfa15497New sheet)
+        {
+            var userId = CurrentUser.Id;
+            var lists = new Cerfa15497();
+            sheet.Nature = sheet.Nature ?? "";
+            sheet.ListCerfa15497_NatureR = App.LocalDb.Table<Cerfa15497NatureR>().Where(c => c.UserId == userId).ToList().OrderBy(c => c.KeyName).ToList();
+            sheet.ListCerfa15497_4_nature = lists.ListCerfa15497_4_nature.Skip(1).Select((nature, index) => new ViewModels.Issues.NewIssueViewModel.Status(index, nature.Name)).ToList();
+            sheet.ListChoixOuiNon = lists.ListChoixOuiNon;
+            sheet.ListChoixRA = lists.ListChoixRA;
+            sheet.ListCerfa15497_7_qte_fluide = lists.ListCerfa15497_7_qte_fluide;
+            sheet.ListCerfa15497_8_equipement = lists.ListCerfa15497_8_equipement;
+            sheet.ListAdrRid140601Denomination = new List<ViewModels.Issues.NewIssueViewModel.Status> { new ViewModels.Issues.NewIssueViewModel.Status(0, "Choix") };
+            sheet.ListAdrRid160504Denomination = new List<ViewModels.Issues.NewIssueViewModel.Status> { new ViewModels.Issues.NewIssueViewModel.Status(0, "Choix") };
+            var stored = App.LocalDb.Table<CerfaBottle>().Where(b => b.UserId == userId).ToList()
+                .Where(b => b.FkCerfa15497ServerUUID == sheet.Id || (sheet.ServerId > 0 && b.FkCerfa15497ServerId == sheet.ServerId))
+                .ToList();
+            sheet.ListCerfaBottles = App.LocalDb.Table<Bottle>().Where(b => b.UserId == userId && b.IsActif == 1).ToList()
+                .OrderBy(b => b.Title)
+                .Select(bottle =>
+                {
+                    var line = stored.FirstOrDefault(b => b.FkBottleServerId == bottle.ServerId)
+                        ?? new CerfaBottle { Id = Guid.NewGuid(), UserId = userId, FkBottleServerId = bottle.ServerId, FkCerfa15497ServerUUID = sheet.Id, FkCerfa15497ServerId = sheet.ServerId };
+                    line.BottleTitle = bottle.Title;
+                    return line;
+                })
+                .ToList();
+            return sheet;
+        }
+
+        /// <summary>
+        /// The stored check list row of that key (a new one when there is none), with one box per
+        /// name, ticked as its CerfaValue says.
+        /// </summary>
+        Cerfa15497 CheckList(Intervention i, List<Cerfa15497> rows, string key, string[] names)
+        {
+            var row = rows.FirstOrDefault(r => r.KeyName == key)
+                ?? new Cerfa15497 { Id = Guid.NewGuid(), UserId = CurrentUser.Id, KeyName = key, FkInterventionAppId = i.Id, FkInterventionServerId = i.ServerId, IsActif = 1 };
+            var ticked = (row.CerfaValue ?? "").Split(',');
+            var boxes = names.Select((name, index) => new Cerfa15497.CheckboxObj((index + 1).ToString(), name, ticked.Contains((index + 1).ToString()))).ToObservableCollection();
+            if (key == Cerfa1301NatureTravauxKey)
+            {
+                row.ListCerfa1301_nature_travaux = boxes;
+            }
+            else
+            {
+                row.ListCerfa1301_nature_travaux_elements_affectes = boxes;
+            }
+            return row;
         }
 
         /// <summary>

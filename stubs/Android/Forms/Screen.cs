@@ -43,6 +43,7 @@ namespace Xamarin.Forms.Platform.Android
             "refresh [n|text]        pull to refresh (the list containing [n], else the first one)\n" +
             "drag <n|text> <row>     drag a row of a sortable list to row number <row> (1 = top)\n" +
             "scan <text>             the open scanner reads a code with that text\n" +
+            "sign [n] [x,y x,y ...]  draw a stroke on the signature pad through the points (else a zigzag)\n" +
             "back                    the back button;  up: the toolbar's back arrow (or a root page's icon)\n" +
             "wait <text> [seconds]   wait until the screen shows text\n" +
             "help, quit";

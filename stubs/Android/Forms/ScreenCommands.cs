@@ -1,5 +1,6 @@
 // Stand-in for the user's touches and keys on Android: the screen's commands.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Android.OS;
@@ -146,9 +147,36 @@ namespace Xamarin.Forms.Platform.Android
                 case "scan":
                     Scan(Unquote(rest));
                     break;
+                case "sign":
+                    Sign(rest);
+                    break;
                 default:
                     throw new ScreenException("unknown command '" + verb + "' (try help)");
             }
+        }
+
+        /// <summary>
+        /// "sign [n] [x,y x,y …]": a stroke of the finger on the signature pad [n] (the first one),
+        /// through the points given, else a zigzag across the pad.
+        /// </summary>
+        static void Sign(string rest)
+        {
+            var parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            var target = parts.Count > 0 && !parts[0].Contains(",")
+                ? Find(parts[0], new[] { Kind.Signature })
+                : s_targets.FirstOrDefault(t => t.Kind == Kind.Signature) ?? throw new ScreenException("no signature pad on the screen");
+            var points = parts.Where(p => p.Contains(",")).Select(p =>
+            {
+                var xy = p.Split(',');
+                return new Point(double.Parse(xy[0], CultureInfo.InvariantCulture), double.Parse(xy[1], CultureInfo.InvariantCulture));
+            }).ToList();
+            if (points.Count < 2)
+            {
+                points = new List<Point> { new Point(10, 60), new Point(60, 10), new Point(110, 60), new Point(160, 10) };
+            }
+            NoDialog();
+            EnsureEnabled(target);
+            ((SignaturePad.Forms.SignaturePadView)target.Element).Draw(points);
         }
 
         static string Unquote(string text)

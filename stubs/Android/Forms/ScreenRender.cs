@@ -16,7 +16,7 @@ namespace Xamarin.Forms.Platform.Android
     {
         enum Kind
         {
-            Button, Toolbar, Up, Tab, Row, Tap, Entry, Picker, DatePicker, TimePicker, Switch, CheckBox, Radio, Slider, Menu,
+            Button, Toolbar, Up, Tab, Row, Tap, Entry, Picker, DatePicker, TimePicker, Switch, CheckBox, Radio, Slider, Menu, Signature,
         }
 
         sealed class Target
@@ -201,6 +201,10 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return;
             }
+            if (view is ScrollView scroll)
+            {
+                AttachScroll(scroll);
+            }
             var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
             if (tap != null && !(view is Button) && !(view is ImageButton))
             {
@@ -305,6 +309,12 @@ namespace Xamarin.Forms.Platform.Android
                         w.Line("[" + t.Index + "] rating " + rating.Rating + "/" + rating.MaxRating + Disabled(rating));
                         return;
                     }
+                case SignaturePad.Forms.SignaturePadView signature:
+                    {
+                        var t = w.Add(Kind.Signature, signature, "signature");
+                        w.Line("[" + t.Index + "] signature: " + signature.Strokes.Count() + " stroke(s)" + Disabled(signature));
+                        return;
+                    }
                 case Maps.Map map:
                     {
                         // A map shows as its pins, each a line that a tap raises Clicked on.
@@ -377,6 +387,23 @@ namespace Xamarin.Forms.Platform.Android
                     w.Line(text.Trim());
                 }
             }
+        }
+
+        static readonly ConditionalWeakTable<ScrollView, object> s_scrollViews = new ConditionalWeakTable<ScrollView, object>();
+
+        /// <summary>
+        /// As the Android scroll view does: a scroll the app asks for (ScrollToAsync) ends at once,
+        /// the text screen showing the whole page anyway.
+        /// </summary>
+        static void AttachScroll(ScrollView scroll)
+        {
+            if (s_scrollViews.TryGetValue(scroll, out _))
+            {
+                return;
+            }
+            s_scrollViews.Add(scroll, null);
+            var controller = (IScrollViewController)scroll;
+            controller.ScrollToRequested += (s, e) => controller.SendScrollFinished();
         }
 
         /// <summary>The children in reading order (grids by row, then column).</summary>

@@ -69,10 +69,7 @@ namespace Evrelor.ViewModels.Addresses
 
         public string ButtonTextAddIntervention => Settings.Terminology.GetTitleAddNewIntervention;
 
-        /// <summary>
-        /// Creating an intervention is not offered from this page yet.
-        /// </summary>
-        public bool IsVisibleButtonAddIntervention => false;
+        public bool IsVisibleButtonAddIntervention => Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Create);
 
         /// <summary>
         /// The address may be changed (the page's edit button binds this name).
@@ -99,6 +96,7 @@ namespace Evrelor.ViewModels.Addresses
         public ICommand ViewClientCommand { get; set; }
         public ICommand SendMailCommand { get; set; }
         public ICommand ViewInterventionCommand { get; set; }
+        public ICommand AddInterventionCommand { get; set; }
 
         public AddressDetailViewModel(IAddressService addressService, IInterventionService interventionService)
         {
@@ -110,6 +108,7 @@ namespace Evrelor.ViewModels.Addresses
             ViewClientCommand = new AwaitCommand<Client>(ViewClient);
             SendMailCommand = new AwaitCommand<Client>(SendMail);
             ViewInterventionCommand = new AwaitCommand<Intervention>(ViewIntervention);
+            AddInterventionCommand = new AwaitCommand(AddIntervention);
         }
 
         public override void InitAsync(NavigationParameters parameters)
@@ -270,6 +269,15 @@ namespace Evrelor.ViewModels.Addresses
             {
                 await CoreMethods.PushViewModel<InterventionDetailViewModel>(new NavigationParameters { { Constants.ContentKey.SELECTED_INTERVENTION, intervention } });
             }
+            tcs.SetResult(true);
+        }
+
+        /// <summary>
+        /// The intervention form for a new intervention at this address (for its customer).
+        /// </summary>
+        private async void AddIntervention(object sender, TaskCompletionSource<bool> tcs)
+        {
+            await CoreMethods.PushViewModel<NewInterventionViewModel>(new NavigationParameters { { Constants.ContentKey.SELECTED_ADDRESS, Address } });
             tcs.SetResult(true);
         }
     }

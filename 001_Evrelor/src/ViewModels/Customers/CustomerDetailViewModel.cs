@@ -236,9 +236,7 @@ namespace Evrelor.ViewModels.Customers
 
         private async void AddIntervention(object sender, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_NEW_INTERVENTION
             await CoreMethods.PushViewModel<NewInterventionViewModel>(new NavigationParameters { { ContentKey.SELECTED_CUSTOMER, Client } });
-#endif
             tcs.SetResult(true);
         }
     }

@@ -216,14 +216,12 @@ namespace Evrelor.ViewModels.Equipments
         /// </summary>
         private async void AddIntervention(object sender, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_NEW_INTERVENTION
             await CoreMethods.PushViewModel<NewInterventionViewModel>(new NavigationParameters
             {
                 { ContentKey.SELECTED_EQUIPMENT, Equipment },
                 { ContentKey.SELECTED_CUSTOMER, Equipment.Client },
                 { ContentKey.SELECTED_ADDRESS, Equipment.Address }
             });
-#endif
             tcs.SetResult(true);
         }
 

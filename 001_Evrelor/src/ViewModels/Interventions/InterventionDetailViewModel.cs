@@ -86,8 +86,8 @@ namespace Evrelor.ViewModels.Interventions
             this.interventionService = interventionService;
             this.ratingsService = ratingsService;
             ViewHistoryCommand = new AwaitCommand(ViewHistory);
-            CreateDuplicateInterventionCommand = new AwaitCommand(OpenNewIntervention);
-            CreateInterventionFromOldInterventionCommand = new AwaitCommand(OpenNewIntervention);
+            CreateDuplicateInterventionCommand = new AwaitCommand((sender, tcs) => OpenNewIntervention(NewInterventionViewModel.FormMode.Duplicate, tcs));
+            CreateInterventionFromOldInterventionCommand = new AwaitCommand((sender, tcs) => OpenNewIntervention(NewInterventionViewModel.FormMode.QuickNew, tcs));
             GenarateCommand = new AwaitCommand(GenerateInvoice);
             RatingInterventionCommand = new AwaitCommand(RateIntervention);
             ViewInterventionGroupCommand = new AwaitCommand(ViewInterventionGroup);
@@ -102,6 +102,7 @@ namespace Evrelor.ViewModels.Interventions
             base.InitAsync(parameters);
             Show(parameters.GetValue<Intervention>(ContentKey.SELECTED_INTERVENTION));
             RegisterMessagingCenter<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED, sender => Reload());
+            RegisterMessagingCenter<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED, sender => Reload());
             RegisterMessagingCenter<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED, OnMediaSaved);
         }
 
@@ -109,6 +110,7 @@ namespace Evrelor.ViewModels.Interventions
         {
             base.OnPopped();
             MessagingCenter.Unsubscribe<SyncDataService>(this, MessageKey.INTERVENTION_CHANGED);
+            MessagingCenter.Unsubscribe<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED);
             MessagingCenter.Unsubscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED);
         }
 
@@ -185,17 +187,18 @@ namespace Evrelor.ViewModels.Interventions
         /// </summary>
         public void Edit()
         {
-            OpenNewIntervention(null, new TaskCompletionSource<bool>());
+            OpenNewIntervention(NewInterventionViewModel.FormMode.Edit, new TaskCompletionSource<bool>());
         }
 
         /// <summary>
-        /// The intervention form with this intervention (edit, duplicate and quick new).
+        /// The intervention form with this intervention: to edit it, to duplicate it, or a quick
+        /// new one at the same place.
         /// </summary>
-        private async void OpenNewIntervention(object sender, TaskCompletionSource<bool> tcs)
+        private async void OpenNewIntervention(NewInterventionViewModel.FormMode mode, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_NEW_INTERVENTION
-            await CoreMethods.PushViewModel<NewInterventionViewModel>(WithIntervention());
-#endif
+            var parameters = WithIntervention();
+            parameters.Add(ContentKey.INTERVENTION_MODE, mode);
+            await CoreMethods.PushViewModel<NewInterventionViewModel>(parameters);
             tcs.SetResult(true);
         }
 

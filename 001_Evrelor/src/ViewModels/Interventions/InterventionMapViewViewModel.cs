@@ -47,9 +47,7 @@ namespace Evrelor.ViewModels.Interventions
             base.OnPageCreated();
             // Permet de surveiller les changements dans la page detail
             MessagingCenter.Subscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED, OnInterventionChanged);
-#if MODULE_NEW_INTERVENTION
             MessagingCenter.Subscribe<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED, OnInterventionChanged);
-#endif
             MessagingCenter.Subscribe<App>(this, MessageKey.INTERVENTION_DETAIL, OnOpenInterventionDetail);
             // Removing first keeps a single settings handler even if the page is created more than
             // once.
@@ -73,9 +71,7 @@ namespace Evrelor.ViewModels.Interventions
         {
             base.OnPopped();
             MessagingCenter.Unsubscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED);
-#if MODULE_NEW_INTERVENTION
             MessagingCenter.Unsubscribe<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED);
-#endif
             MessagingCenter.Unsubscribe<App>(this, MessageKey.INTERVENTION_DETAIL);
         }
 

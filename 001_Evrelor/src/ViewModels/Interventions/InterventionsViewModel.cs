@@ -59,9 +59,11 @@ namespace Evrelor.ViewModels.Interventions
         public bool PostponeTabVisible => false;
 
         /// <summary>
-        /// Creating an intervention is not offered from this list yet.
+        /// The "+" opens a new intervention for users who may create them (plain users only when
+        /// the workspace allows it).
         /// </summary>
-        public bool AllowCreateIntervention => false;
+        public bool AllowCreateIntervention => Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Create)
+            && (!AppSettings.IsUser || AppSettings.AllowInterventionCreationForNormalRole);
 
         public Color ToDayTabBackgroundColor => Color.FromHex("#3a66c5");
 
@@ -74,6 +76,7 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand EditInterventionCommand { get; set; }
         public ICommand SearchInterventionCommand { get; set; }
         public ICommand MapInterventionCommand { get; set; }
+        public ICommand AddInterventionCommand { get; set; }
 
         public InterventionsViewModel(IInterventionService interventionService)
         {
@@ -85,6 +88,7 @@ namespace Evrelor.ViewModels.Interventions
             EditInterventionCommand = new AwaitCommand<Intervention>(EditIntervention);
             SearchInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<SearchInterventionViewModel>());
             MapInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<InterventionMapViewViewModel>(new NavigationParameters { { Constants.ContentKey.LIST_INTERVENTION, ListIntervention } }));
+            AddInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<NewInterventionViewModel>());
         }
 
         public override void InitAsync(NavigationParameters parameters)
@@ -93,6 +97,7 @@ namespace Evrelor.ViewModels.Interventions
             TitleIntervention = Settings.Terminology.GetInterventionName;
             RegisterMessagingCenter<Services.SyncDataService>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
             RegisterMessagingCenter<InterventionDetailViewModel>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
+            RegisterMessagingCenter<NewInterventionViewModel>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
             GetInterventions(null);
         }
 

@@ -69,9 +69,7 @@ namespace Evrelor.ViewModels.Interventions
             base.OnPageCreated();
 
             MessagingCenter.Subscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED, this.OnInterventionChanged);
-#if MODULE_NEW_INTERVENTION
             MessagingCenter.Subscribe<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED, this.OnInterventionChanged);
-#endif
             // Unsubscribing first keeps a repeated OnPageCreated from registering the settings
             // handler twice.
             MessagingCenter.Unsubscribe<SyncDataService>(this, MessageKey.SETTINGS_CHANGED);
@@ -88,9 +86,7 @@ namespace Evrelor.ViewModels.Interventions
         {
             base.OnPopped();
             MessagingCenter.Unsubscribe<InterventionDetailViewModel>(this, MessageKey.INTERVENTION_CHANGED);
-#if MODULE_NEW_INTERVENTION
             MessagingCenter.Unsubscribe<NewInterventionViewModel>(this, MessageKey.INTERVENTION_CHANGED);
-#endif
         }
 
         private void OnInterventionChanged(Object sender)

@@ -3,15 +3,10 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : Xamarin.Forms.Controls.ExtendContentPage
     {
         #region Constructor
 
-        public NewInterventionPage()
-        {
-            InitializeComponent();
-        }
 
         #endregion Constructor
 
@@ -21,7 +16,7 @@ namespace Evrelor.Views.Interventions
         /// Builds the view for one item of a DataTemplate; every binding path without an explicit
         /// source is resolved against that item's BindingContext.
         /// </summary>
-        object LoadDataTemplate()
+        object LoadSpeakersContentTemplate()
         {
             var speakerName = new Span();
             // The name goes into a Span inside FormattedText, so the binding targets

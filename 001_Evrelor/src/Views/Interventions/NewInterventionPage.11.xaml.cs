@@ -13,21 +13,10 @@ using TinyMVVM;
 
 using Evrelor.Models;
 using Evrelor.Helpers;
-using Evrelor.Views.Components;
 using Evrelor.Services;
-using Evrelor.Services.Reports;
-using Evrelor.Services.Sync;
-using Evrelor.Views.Adherents;
-using Evrelor.Views.People;
-using static Evrelor.Enumerations.Enums;
-using Evrelor.Views.Components.Popup;
-using Evrelor.Views.Components.Answers;
-using Evrelor.Views.Visits;
-using Evrelor.Views.Components.Answers.Action;
 
 namespace Evrelor.Views.Interventions
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class NewInterventionPage : ExtendContentPage
 	{
 		private DataTemplate CreateSpeakerTemplate()
@@ -91,20 +80,6 @@ namespace Evrelor.Views.Interventions
 				frame.Content = layout;
 				return frame;
 			});
-		}
-
-		/// <summary>
-		/// Page resources are searched before application resources, so a page-level converter
-		/// overrides a global one; returns null when neither holds the key or the value is not a
-		/// converter.
-		/// </summary>
-		private IValueConverter FindConverter(string key)
-		{
-			if (Resources != null && Resources.TryGetValue(key, out var value))
-				return value as IValueConverter;
-			if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-				return value as IValueConverter;
-			return null;
 		}
 	}
 }

@@ -1,8 +1,6 @@
 using Acr.UserDialogs;
 using Evrelor.Helpers;
 using Evrelor.Models;
-using Evrelor.Models.Exceptions;
-using Evrelor.Services.Orders;
 using Evrelor.ViewModels;
 using Plugin.FirebasePushNotification;
 using TinyMVVM;
@@ -13,16 +11,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
-        InterventionsViewModel viewModel;
-
-        public NewInterventionPage()
-		{
-			InitializeComponent ();
-		}
-
         /// <summary>
         /// A new DataTemplate is returned on every read, and each header it inflates gets its own
         /// fresh view tree from CreateFilialeHeader.

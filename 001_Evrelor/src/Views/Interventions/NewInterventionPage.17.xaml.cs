@@ -1,17 +1,12 @@
 using TinyMVVM;
-using Rg.Plugins.Popup.Extensions;
 using Evrelor.Models;
 using Xamarin.Forms;
 using Acr.UserDialogs;
-using Evrelor.Models.WebServices.Requests;
 using Plugin.Settings;
 using static Evrelor.App;
 using FFImageLoading.Forms;
-using Evrelor.Methods;
-using Syncfusion.SfListView.XForms;
 using Evrelor.Constants;
 using Plugin.LocalNotifications;
-using Evrelor.Interfaces;
 using Xamarin.Forms.Extensions;
 using Xamarin.Forms.Xaml;
 

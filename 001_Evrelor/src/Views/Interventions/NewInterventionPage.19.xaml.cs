@@ -5,13 +5,8 @@ using Evrelor.Effects;
 
 namespace Evrelor.Views.Interventions
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class NewInterventionPage : ExtendContentPage
 	{
-        public NewInterventionPage()
-        {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(NewInterventionPage));
-        }
 
         /// <summary>
         /// Builds one planned-task row: a 30-wide checkbox column, a name column taking the
@@ -83,17 +78,6 @@ namespace Evrelor.Views.Interventions
             grid.Children.Add(timePicker);
 
             return grid;
-        }
-
-        /// <summary>
-        /// Page resources take precedence over application resources; if neither holds the key, the
-        /// application dictionary lookup throws rather than returning null.
-        /// </summary>
-        private IValueConverter FindConverter(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var resource))
-                return (IValueConverter)resource;
-            return (IValueConverter)Application.Current.Resources[key];
         }
 	}
 }

@@ -2,6 +2,7 @@ using Xamarin.Forms;
 
 
 using Xamarin.Forms.Extensions;
+using Xamarin.Forms.Internals;
 
 
 using Xamarin.Forms.Xaml;
@@ -104,31 +105,6 @@ namespace Evrelor.Views.Interventions
 
 				return pageRoot;
 			});
-		}
-
-		private static ImageSource LoadImageResource(string key)
-		{
-			ImageResourceExtension imageResourceExtension = new ImageResourceExtension();
-			imageResourceExtension.SetValue(ImageResourceExtension.KeyProperty, key);
-			return (ImageSource)((IMarkupExtension)imageResourceExtension).ProvideValue(null);
-		}
-
-		/// <summary>
-		/// Page resources win over application resources; returns null when the key is absent or
-		/// the value is not a converter.
-		/// </summary>
-		private IValueConverter FindConverter(string key)
-		{
-			object value;
-			if (Resources != null && Resources.TryGetValue(key, out value))
-			{
-				return value as IValueConverter;
-			}
-			if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-			{
-				return value as IValueConverter;
-			}
-			return null;
 		}
 	}
 }

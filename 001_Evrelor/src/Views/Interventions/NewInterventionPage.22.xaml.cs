@@ -1,25 +1,14 @@
 using Newtonsoft.Json;
-using Evrelor.Api;
-using Evrelor.BindingModels;
-using Evrelor.Dialogs;
 using Evrelor.Effects;
 using Evrelor.Models;
-using Evrelor.Popups;
-using Evrelor.Renderers;
-using Evrelor.Resources;
 using Evrelor.Services;
-using Evrelor.Settings;
-using Evrelor.Signature;
 using Plugin.Geolocator;
 using TinyMvvm;
-using TinyMvvm.Http;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Xaml;
 using ZXing.Net.Mobile.Forms;
-using Evrelor.Views.Master;
-using Accuracy = Xamarin.Essentials.Accuracy;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Acr.UserDialogs;
@@ -27,13 +16,8 @@ using Plugin.Messaging;
 
 namespace Evrelor.Views.Interventions
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class NewInterventionPage : ExtendContentPage
 	{
-		public NewInterventionPage()
-		{
-			InitializeComponent();
-		}
 
 		private DataTemplate CreatePlanningCommentTemplate()
 		{

@@ -4,11 +4,10 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : Xamarin.Forms.Controls.ExtendContentPage
     {
         // Header row of the action section, with up/down arrows following the expanded state of actionDoneV
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate CreateActionDoneHeaderTemplate()
         {
             // The factory runs for each row created from the template, so each row gets its own
             // views and bindings.

@@ -1,7 +1,5 @@
-using Evrelor.Interfaces;
 using Evrelor.Models;
 using Evrelor.Services;
-using Evrelor.Utils;
 using Evrelor.ViewModels.Interventions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
@@ -11,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
         private DataTemplate CreateTaskListTemplate()

@@ -4,20 +4,14 @@ using Xamarin.Forms.Controls;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Extensions;
 using Evrelor.Models;
-using Evrelor.Api;
 using Evrelor.Effects;
 using Plugin.Messaging;
 using Evrelor.Services;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
-        public NewInterventionPage()
-        {
-            InitializeComponent();           
-        }
         
         private void ToggleBox_Toggled(object sender, System.EventArgs e)
         {
@@ -95,17 +89,6 @@ namespace Evrelor.Views.Interventions
 
                 return grid;
             });
-        }
-
-        private object FindResource(string key)
-        {
-            // Page resources are checked before application resources, so a page-level key shadows
-            // an application-wide one of the same name.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
         }
 	}
 }

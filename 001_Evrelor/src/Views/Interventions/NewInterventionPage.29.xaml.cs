@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
         #region DATA TEMPLATES
@@ -15,7 +14,7 @@ namespace Evrelor.Views.Interventions
         /// Builds the header row for the Cerfa section. The title sits between two 1-unit
         /// separators, with an up or down arrow that follows the section's Expanded state.
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadCerfaHeaderTemplate()
         {
             // The arrows are disabled because they only indicate state; taps are meant to reach
             // the header rather than the buttons.
@@ -89,17 +88,6 @@ namespace Evrelor.Views.Interventions
                     }
                 }
             };
-        }
-
-        /// <summary>
-        /// Runs the image markup extension from code, so the arrows resolve their images the same
-        /// way a XAML reference would.
-        /// </summary>
-        private static ImageSource LoadImageResource(string key)
-        {
-            var extension = new ImageResourceExtension();
-            extension.SetValue(ImageResourceExtension.KeyProperty, key);
-            return (ImageSource)((IMarkupExtension)extension).ProvideValue(new XamlServiceProvider());
         }
 
         /// <summary>

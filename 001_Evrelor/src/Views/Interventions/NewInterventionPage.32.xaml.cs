@@ -3,8 +3,6 @@ using Xamarin.Forms.Controls;
 using Xamarin.Forms.Internals;
 using Acr.UserDialogs;
 using Evrelor.Models;
-using Evrelor.Managers;
-using Rg.Plugins.Popup.Extensions;
 
 namespace Evrelor.Views.Interventions
 {
@@ -27,7 +25,7 @@ namespace Evrelor.Views.Interventions
                     section.StyleId = "section";
                 }
 
-                section.SetValue(Layout.PaddingProperty, new Thickness(0d));
+                section.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0d));
                 section.SetValue(Frame.CornerRadiusProperty, 0f);
                 // The open state binds to IsExpanded on the item's binding context, so collapsing
                 // or expanding follows the model flag.
@@ -37,8 +35,8 @@ namespace Evrelor.Views.Interventions
                 section.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
                 section.SetValue(View.VerticalOptionsProperty, LayoutOptions.Start);
                 // Header and body templates are rebuilt for every section.
-                section.SetValue(ExpandableView.HeaderTemplateProperty, CreateSectionHeaderTemplate());
-                section.SetValue(ExpandableView.ContentTemplateProperty, CreateSectionContentTemplate());
+                section.SetValue(ExpandableView.HeaderTemplateProperty, CreateSectionTemplate(section));
+                section.SetValue(ExpandableView.ContentTemplateProperty, CreateCerfa15497Template());
 
                 return section;
             });

@@ -3,7 +3,6 @@ using Xamarin.Forms.Controls;
 using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage {
 
         /// <summary>

@@ -1,17 +1,12 @@
-using Evrelor.Repositories;
 using Evrelor.Services;
-using Evrelor.Utils;
 using Evrelor.ViewModels;
 using Plugin.Media.Abstractions;
 using Syncfusion.SfImageEditor.XForms;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Services;
 using SignaturePad.Forms;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPdfViewer.XForms;
-using Syncfusion.SfSchedule.XForms;
 using System.Collections.Concurrent;
 using System.Net.Http;
 using Xamarin.Essentials;

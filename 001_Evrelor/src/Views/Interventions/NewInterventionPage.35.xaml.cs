@@ -1,12 +1,10 @@
 using FFImageLoading.Forms;
-using Evrelor.PDF;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
         private DataTemplate CreateCerfaTemplate()

@@ -1,27 +1,10 @@
-using Evrelor.ViewModels.Common;
-using Evrelor.ViewModels.Equipments;
-using Evrelor.ViewModels.Interventions;
-using Syncfusion.XForms.Buttons;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
-using Xamarin.Forms.Maps;
-using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
-        public NewInterventionPage(NewInterventionPageModel viewModel)
-        {
-            // Padding is set before InitializeComponent so the page reserves room for the bottom
-            // tab bar from the start.
-            Padding = new Thickness(0, 0, 0, GetBottomTabBarPadding());
-            InitializeComponent();
-            BindingContext = viewModel;
-        }
-
         private DataTemplate CreateInterventionGroupTemplate()
         {
             // The factory runs once per item, so each item gets its own controls and bindings.

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Evrelor.Tools;
 using Evrelor.ViewModels.Interventions;
 using Plugin.Connectivity;
 using Plugin.Geolocator;
@@ -10,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     { 
         private DataTemplate CreateCategoryHeaderTemplate()
@@ -102,25 +100,6 @@ namespace Evrelor.Views.Interventions
             // The extension is called outside XAML with no service provider, so it must not need
             // one; the cast assumes it yields a string.
             return (string)((IMarkupExtension)extension).ProvideValue(null);
-        }
-
-        private static ImageSource LoadImageResource(string key)
-        {
-            var extension = new ImageResourceExtension();
-            extension.SetValue(ImageResourceExtension.KeyProperty, key);
-            return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
-        }
-
-        /// <summary>
-        /// Page resources take precedence over application resources. A missing key at both levels
-        /// throws from the application dictionary lookup instead of returning null.
-        /// </summary>
-        private IValueConverter FindConverter(string key)
-        {
-            object value;
-            if (Resources != null && Resources.TryGetValue(key, out value))
-                return (IValueConverter)value;
-            return (IValueConverter)Application.Current.Resources[key];
         }
     }
 }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
         /// <summary>
@@ -89,17 +88,6 @@ namespace Evrelor.Views.Interventions
             });
 
             return root;
-        }
-
-        /// <summary>
-        /// Runs the XAML translate extension from code with no service provider, so the title uses
-        /// the same translation lookup as the XAML markup.
-        /// </summary>
-        static string Translate(string key)
-        {
-            var extension = new TranslateExtension();
-            extension.SetValue(TranslateExtension.KeyProperty, key);
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
         }
 
         static ImageSource LoadImage(string key)

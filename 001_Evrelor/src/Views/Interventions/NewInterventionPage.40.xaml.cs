@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
         #region Methods
@@ -95,15 +94,6 @@ namespace Evrelor.Views.Interventions
 
                 return root;
             });
-        }
-
-        private static ImageSource GetImageResource(string key)
-        {
-            var extension = new ImageResourceExtension();
-            extension.SetValue(ImageResourceExtension.KeyProperty, key);
-            // A null service provider is passed, so the extension must resolve the image from its
-            // key alone.
-            return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
         }
 
         /// <summary>

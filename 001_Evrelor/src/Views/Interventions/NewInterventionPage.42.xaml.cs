@@ -1,52 +1,11 @@
-using System;
-using System.Collections.ObjectModel;
-using Acr.UserDialogs;
-using Evrelor.Extensions;
-using Evrelor.ViewModels.Interventions;
-using Evrelor.Models;
-using Evrelor.Utils;
-
-using TinyMVVM;
 using Xamarin.Forms;
-using Xamarin.Forms.Extensions;
-using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Controls;
-using Evrelor.Views.Contacts;
+using Xamarin.Forms.Extensions;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
-        public DateTime? Date { get; set; }
-
-
-
-
-        public string Title { get; set; }
-
-        public ObjectTypes InterventionEquipment { get; set; }
-        public long? InterventionIdEquipment { get; set; }
-        public string TextCurrentEquipment { get; set; }
-
-        public ObservableCollection<string> ConcernText { get; set; }
-
-        #region Constructors
-
-        public NewInterventionPage()
-        {
-            InitializeComponent();
-
-            Build();
-        }
-        #endregion Constructors
-
-        #region Methods
-
-        void Build()
-        {
-        }
-
         /// <summary>
         /// Builds the vehicles section header: a 1-unit grey line, a 38-high title row with two
         /// arrow icons, then another grey line. The delegate runs once for each header the template
@@ -134,7 +93,5 @@ namespace Evrelor.Views.Interventions
                 return root;
             });
         }
-
-        #endregion Methods
     }
 }

@@ -2,18 +2,12 @@ using Acr.UserDialogs;
 using TinyMVVM;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
-        public NewInterventionPage ()
-        {
-            InitializeComponent ();
-        }
 
         /// <summary>
         /// Bindings here resolve against the template's binding context, not the page.

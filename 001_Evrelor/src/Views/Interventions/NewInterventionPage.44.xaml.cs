@@ -1,11 +1,6 @@
 using Evrelor.Effects;
-using Evrelor.Logic;
 using Evrelor.Models;
-using Evrelor.Models.DTO;
 using Evrelor.Services;
-using Evrelor.Services.Images;
-using Evrelor.Services.Messages;
-using Evrelor.ViewModels.Generics;
 using Evrelor.ViewModels.Interventions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -16,13 +11,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
-        public NewInterventionPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the header for the collapsible section: a title with an up or down arrow between

@@ -1,5 +1,3 @@
-using System.Linq;
-using Evrelor.ViewModels.Interventions;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Extensions;
@@ -8,55 +6,6 @@ namespace Evrelor.Views.Interventions
 {
     public partial class NewInterventionPage : Xamarin.Forms.Controls.ExtendContentPage
     {
-        /// <summary>
-        /// Parameterless constructor wraps a fresh InterventionPageViewModel built on this page's
-        /// Navigation.
-        /// </summary>
-        public NewInterventionPage()
-        {
-            InitializeComponent();
-            BindingContext = new BindingContextPage(Navigation, new InterventionPageViewModel(Navigation));
-        }
-
-        public NewInterventionPage(InterventionPageViewModel viewModel)
-        {
-            InitializeComponent();
-            BindingContext = new BindingContextPage(Navigation, viewModel);
-        }
-
-        public NewInterventionPage(InterventionFormViewModel viewModel)
-        {
-            InitializeComponent();
-            BindingContext = new BindingContextPage(Navigation, viewModel);
-        }
-
-        void MotifPicker_Focused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
-        {
-            // Choices are loaded only while the picker is focused; the list is copied with ToList
-            // so ItemsSource keeps its own snapshot after the using block disposes bcVM.
-            using (var bcVM = new BindingContextPage(Navigation, new MotifViewModel())) MotifPicker.ItemsSource = bcVM.viewModel.CodeMotifsList.ToList();
-        }
-
-        void MotifPicker_Unfocused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
-        {
-            // Clearing ItemsSource on unfocus drops the choices again until the next focus fills
-            // them.
-            MotifPicker.ItemsSource = null;
-        }
-
-        void InterventionTypePicker_Focused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
-        {
-            // The cast assumes BindingContext is an InterventionPageViewModel; the constructors
-            // here assign a BindingContextPage, so this throws InvalidCastException unless
-            // BindingContext has been replaced by then.
-            using (var bcVM = new BindingContextPage(Navigation, (InterventionPageViewModel)BindingContext)) InterventionTypePicker.ItemsSource = bcVM.viewModel.TypeCodesList.ToList();
-        }
-
-        void InterventionTypePicker_Unfocused(System.Object sender, Xamarin.Forms.FocusEventArgs e)
-        {
-            InterventionTypePicker.ItemsSource = null;
-        }
-
         /// <summary>
         /// Bindings in this template resolve against the item's own binding context, so
         /// IsShowCustomFields, ListUnite, IsVisibleLoadMoreCustomFieldButton and

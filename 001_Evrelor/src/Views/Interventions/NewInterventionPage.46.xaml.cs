@@ -1,5 +1,3 @@
-using Evrelor.Constants.Constants;
-using Evrelor.Constants.Extentions;
 using Plugin.Messaging;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
@@ -8,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
         /// <summary>

@@ -1,40 +1,10 @@
-using Evrelor.Customs;
-using Evrelor.Models;
-using Evrelor.Services;
-using Evrelor.ViewModels;
-using Evrelor.ViewModels.Intervention;
-using Syncfusion.XForms.ComboBox;
-using System;
-using System.Linq;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Controls;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : Xamarin.Forms.Controls.ExtendContentPage
     {
-        public InterventionViewModel ThisViewModel => (InterventionViewModel)BindingContext;
-
-
-        public NewInterventionPage(long idCompanyLocalisation, bool isFromListOfIntervention, bool isAdd)
-        {
-            Console.WriteLine("xxxxxxxxxxAppuyerSurAjouterEquipementBtnxxxxxxxxxx");
-
-            InitializeComponent();
-
-            // The view model must be set before AddLineCommand runs, because ThisViewModel casts
-            // BindingContext.
-            BindingContext = new InterventionViewModel(Navigation, idCompanyLocalisation, CoreMethods.GenerateTempID(), isFromListOfIntervention);
-            Console.WriteLine("xxxxxxxxxxxxxxxxxxxPASSSSSSSS1xxxxxxxxxxxxxxxxxx");
-
-            // When isAdd is true, the page opens with one line already added.
-            if (isAdd)
-                ThisViewModel.AddLineCommand.Execute(null);
-            
-            Console.WriteLine("xxxxxxxxxxxxxxxxxxxPASSSSSSSS2xxxxxxxxxxxxxxxxxx");
-        }
-
         /// <summary>
         /// Each use builds a fresh template, and each item gets a card that is shown only while the
         /// converter turns its IsActif into true.
@@ -99,24 +69,5 @@ namespace Evrelor.Views.Interventions
             frame.Content = layout;
             return frame;
         });
-
-        /// <summary>
-        /// Keeps only one status picker open at a time. The opened picker's ClassId must name a
-        /// StackLayout on this page. Every SfComboBox directly inside it is closed except the
-        /// sender, which is matched by Id.
-        /// </summary>
-        void StateSelecion_IsOpenChanged(object sender, Syncfusion.XForms.ComboBox.IsOpenChangedEventArgs e)
-        {
-            if (e.IsOpen)
-            {
-                // If ClassId names no StackLayout, FindByName returns null and this line throws,
-                // so each picker needs a matching layout name.
-                foreach (SfComboBox child_combobox in FindByName<StackLayout>(((SfComboBox)sender).ClassId).Children.Where(v => v is SfComboBox))
-                {
-                    if (!child_combobox.Id.Equals(((SfComboBox)sender).Id))
-                        child_combobox.IsOpen = false;
-                }
-            }
-        }
     }
 }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
         private View CreateProductsHeaderView()
@@ -89,14 +88,6 @@ namespace Evrelor.Views.Interventions
             container.Children.Add(bottomSeparator);
 
             return container;
-        }
-
-        private static ImageSource LoadImageResource(string key)
-        {
-            var extension = new ImageResourceExtension();
-            extension.SetValue(ImageResourceExtension.KeyProperty, key);
-            // The extension does not use a service provider here, so null is passed.
-            return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class NewInterventionPage : Xamarin.Forms.Controls.ExtendContentPage
 	{
 		/// <summary>

@@ -94,13 +94,5 @@ namespace Evrelor.Views.Interventions
 			// provider.
 			return (ImageSource)((IMarkupExtension)new ImageResourceExtension { Key = key }).ProvideValue(null);
 		}
-
-		private IValueConverter FindConverter(string key) {
-			// Page resources take precedence; otherwise the application lookup throws if the key
-			// is absent.
-			if (Resources != null && Resources.TryGetValue(key, out object value))
-				return (IValueConverter)value;
-			return (IValueConverter)Application.Current.Resources[key];
-		}
 	}
 }

@@ -4,17 +4,14 @@ using FFImageLoading.Forms;
 using Newtonsoft.Json;
 using NativeMedia;
 using Evrelor.Effects;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Xaml;
 using Syncfusion.ListView.XForms;
-using Syncfusion.SfSchedule.XForms;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : ExtendContentPage
     {
         private DataTemplate CreateProductTemplate()

@@ -1,4 +1,3 @@
-using Evrelor.DependencyServices;
 using Evrelor.Models;
 using Evrelor.Services;
 using Xamarin.Forms;
@@ -7,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : Xamarin.Forms.Controls.ExtendContentPage
     {
         /// <summary>
@@ -94,24 +92,6 @@ namespace Evrelor.Views.Interventions
 
                 return container;
             });
-        }
-
-        private object FindResource(string key)
-        {
-            // Page resources are checked first; only then does the lookup fall back to application
-            // resources.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
-        private static ImageSource GetImageResource(string key)
-        {
-            var extension = new ImageResourceExtension();
-            extension.SetValue(ImageResourceExtension.KeyProperty, key);
-            // ProvideValue is called with a null service provider, so the extension must not need
-            // one.
-            return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
         }
     }
 }

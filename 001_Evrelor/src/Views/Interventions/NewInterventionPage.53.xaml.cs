@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewInterventionPage : Xamarin.Forms.Controls.ExtendContentPage
     {        
         /// <summary>
@@ -123,18 +122,6 @@ namespace Evrelor.Views.Interventions
 
             frame.Content = layout;
             return frame;
-        }
-
-        /// <summary>
-        /// Resolves a translation key in code by calling the same markup extension used from XAML.
-        /// </summary>
-        private static string Translate(string key)
-        {
-            var extension = new TranslateExtension();
-            extension.SetValue(TranslateExtension.KeyProperty, key);
-            // ProvideValue gets a null service provider, so this only works while the extension
-            // needs nothing from one; the result is cast straight to string.
-            return (string)((IMarkupExtension)extension).ProvideValue(null);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Evrelor.Views.Interventions
 		/// Builds one media card. The returned Frame's BindingContext is expected to be a media
 		/// entry exposing IsActif, IsSynchronized, IsLoading and a Media object.
 		/// </summary>
-		System.Object LoadDataTemplate ()
+		System.Object CreateMediaLinkView ()
 		{
 			// Each tappable child needs its own recognizer instance, so this makes a new one per
 			// call instead of sharing one.

@@ -1,5 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
+using Xamarin.Forms.Xaml;
 
 namespace Evrelor.Views.Interventions
 {

@@ -13,6 +13,21 @@ namespace Xamarin.Forms.Controls
         public static readonly BindableProperty OnFocusedCommandProperty = BindableProperty.Create(nameof(OnFocusedCommand), typeof(ICommand), typeof(ExtendedEntry), null);
         public static readonly BindableProperty OnUnFocusedCommandProperty = BindableProperty.Create(nameof(OnUnFocusedCommand), typeof(ICommand), typeof(ExtendedEntry), null);
 
+        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(ExtendedEntry), Color.Default);
+        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(ExtendedEntry), 0);
+
+        public Color BorderColor
+        {
+            get => (Color)GetValue(BorderColorProperty);
+            set => SetValue(BorderColorProperty, value);
+        }
+
+        public int CornerRadius
+        {
+            get => (int)GetValue(CornerRadiusProperty);
+            set => SetValue(CornerRadiusProperty, value);
+        }
+
         public bool CanFocus
         {
             get => (bool)GetValue(CanFocusProperty);

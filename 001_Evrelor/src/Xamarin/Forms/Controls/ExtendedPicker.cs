@@ -14,6 +14,24 @@ namespace Xamarin.Forms.Controls
         public static readonly BindableProperty DisableEditStatusProperty = BindableProperty.Create(nameof(DisableEditStatus), typeof(bool), typeof(ExtendedPicker), false,
             propertyChanged: (b, o, n) => ((ExtendedPicker)b).IsEnabled = !(bool)n);
 
+        public static readonly BindableProperty RightImageProperty = BindableProperty.Create(nameof(RightImage), typeof(string), typeof(ExtendedPicker), null);
+        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(ExtendedPicker), Color.Default);
+
+        /// <summary>
+        /// The arrow image drawn at the picker's right end.
+        /// </summary>
+        public string RightImage
+        {
+            get => (string)GetValue(RightImageProperty);
+            set => SetValue(RightImageProperty, value);
+        }
+
+        public Color BorderColor
+        {
+            get => (Color)GetValue(BorderColorProperty);
+            set => SetValue(BorderColorProperty, value);
+        }
+
         public ICommand Command
         {
             get => (ICommand)GetValue(CommandProperty);
