@@ -23,7 +23,8 @@ namespace Evrelor.Services
 {
     /// <summary>
     /// The whole sync. The main data (get-data / set-data: users, branches, groups, customers,
-    /// addresses, settings, interventions and their equipment links, media and media links) and
+    /// addresses, settings, interventions and their equipment and product links and Cerfa sheets,
+    /// the bottles and refrigerants of the Cerfa 15497, media and media links) and
     /// the terminology first, then every module's engine with the same method
     /// (1 = full, 2 = since Settings.LastSync). One sync runs at a time.
     /// </summary>
@@ -250,6 +251,21 @@ namespace Evrelor.Services
                     case "lip":
                         Save<LinkInterventionProductResponse, LinkInterventionProduct>(item.V, r => r.ServerId, r => new LinkInterventionProduct(r), (m, r) => m.UpdateFromResponse(r));
                         break;
+                    case "bo":
+                        Save<BottleResponse, Bottle>(item.V, r => r.ServerId, r => new Bottle(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "cnr":
+                        Save<Cerfa15497NatureRResponse, Cerfa15497NatureR>(item.V, r => r.ServerId, r => new Cerfa15497NatureR(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "c15497n":
+                        Save<Cerfa15497NewResponse, Cerfa15497New>(item.V, r => r.ServerId, r => new Cerfa15497New { Id = Guid.NewGuid() }, (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "c15497":
+                        Save<Cerfa15497Response, Cerfa15497>(item.V, r => r.ServerId, r => new Cerfa15497(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "cb":
+                        Save<CerfaBottleResponse, CerfaBottle>(item.V, r => r.ServerId, r => new CerfaBottle(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
                     case "med":
                         Save<MediaResponse, Media>(item.V, r => r.ServerId, r => new Media(r), (m, r) =>
                         {
@@ -317,9 +333,10 @@ namespace Evrelor.Services
         }
 
         /// <summary>
-        /// Posts the user's flagged customers, addresses, interventions, equipment links, files
-        /// and file links to set-data, then gives each its server id and number, points the rows
-        /// that referred to it by Guid at that id, and clears the flags.
+        /// Posts the user's flagged customers, addresses, interventions, equipment and product
+        /// links, Cerfa sheets, values and bottle lines, files and file links to set-data, then
+        /// gives each its server id and number, points the rows that referred to it by Guid at
+        /// that id, and clears the flags.
         /// </summary>
         async Task SyncToServer(int method)
         {
@@ -328,6 +345,10 @@ namespace Evrelor.Services
             var addresses = App.LocalDb.Table<Address>().Where(a => a.UserId == userId && a.IsToSync).ToList();
             var interventions = App.LocalDb.Table<Intervention>().Where(i => i.UserId == userId && i.IsToSync).ToList();
             var links = App.LocalDb.Table<LinkInterventionEquipment>().Where(l => l.UserId == userId && l.IsToSync).ToList();
+            var productLinks = App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.UserId == userId && l.IsToSync).ToList();
+            var sheets = App.LocalDb.Table<Cerfa15497New>().Where(c => c.UserId == userId && c.IsToSync).ToList();
+            var cerfaValues = App.LocalDb.Table<Cerfa15497>().Where(c => c.UserId == userId && c.IsToSync).ToList();
+            var cerfaBottles = App.LocalDb.Table<CerfaBottle>().Where(b => b.UserId == userId && b.IsToSync).ToList();
             var medias = App.LocalDb.Table<Media>().Where(m => m.UserId == userId && m.IsToSync && m.FilePathStorage != null && m.FilePathStorage != "").ToList();
             var mediaLinks = App.LocalDb.Table<MediaLink>().Where(l => l.UserId == userId && l.IsToSync).ToList();
             foreach (var media in medias.Where(m => File.Exists(m.FilePathStorage)))
@@ -340,6 +361,10 @@ namespace Evrelor.Services
             AddList(body, "addresses", addresses);
             AddList(body, "interventions", interventions);
             AddList(body, "link_intervention_equipments", links);
+            AddList(body, "link_intervention_products", productLinks);
+            AddList(body, "cerfa15497_sheets", sheets);
+            AddList(body, "cerfa15497_values", cerfaValues);
+            AddList(body, "cerfa_bottles", cerfaBottles);
             AddList(body, "medias", medias);
             AddList(body, "media_links", mediaLinks);
             if (body.Count == 0)
@@ -395,6 +420,10 @@ namespace Evrelor.Services
                             intervention.ServerId = row.ServerId;
                             intervention.Code = int.TryParse(row.Code, out var code) ? code : intervention.Code;
                             Execute("UPDATE \"LinkInterventionEquipment\" SET FkInterventionServerId = ? WHERE FkInterventionAppliId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
+                            Execute("UPDATE \"LinkInterventionProduct\" SET FkInterventionServerId = ? WHERE FkInterventionAppliId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
+                            Execute("UPDATE \"Cerfa15497New\" SET FkInterventionServerId = ? WHERE FkInterventionAppId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
+                            Execute("UPDATE \"Cerfa15497\" SET FkInterventionServerId = ? WHERE FkInterventionAppId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
+                            Execute("UPDATE \"CerfaBottle\" SET FkInterventionServerId = ? WHERE FkInterventionServerUUID = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
                             Execute("UPDATE \"MediaLink\" SET FkColumnServerId = ? WHERE FkColumnAppliId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
                             Execute("UPDATE \"UniteLink\" SET FkLinkServerId = ? WHERE FkLinkAppliId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
                             Execute("UPDATE \"Ratings\" SET FkInterventionId = ? WHERE FkInterventionAppliId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
@@ -402,11 +431,48 @@ namespace Evrelor.Services
                         intervention.IsToSync = false;
                         App.LocalDb.Update(intervention);
                     }
+                    // The rows read before the reply take their intervention's new server id too, or
+                    // their update would put the old one back.
+                    var interventionIds = interventions.ToDictionary(i => i.Id, i => i.ServerId);
+                    Func<Guid, int, int> interventionId = (appId, serverId) => serverId == 0 && interventionIds.TryGetValue(appId, out var id) ? id : serverId;
                     foreach (var link in links)
                     {
                         link.ServerId = Match(reply.LinkInterventionEquipments, link.Id, link.ServerId)?.ServerId ?? link.ServerId;
+                        link.FkInterventionServerId = interventionId(link.FkInterventionAppliId, link.FkInterventionServerId);
                         link.IsToSync = false;
                         App.LocalDb.Update(link);
+                    }
+                    foreach (var link in productLinks)
+                    {
+                        link.ServerId = Match(reply.LinkInterventionProducts, link.Id, link.ServerId)?.ServerId ?? link.ServerId;
+                        link.FkInterventionServerId = interventionId(link.FkInterventionAppliId, link.FkInterventionServerId);
+                        link.IsToSync = false;
+                        App.LocalDb.Update(link);
+                    }
+                    var sheetIds = new Dictionary<Guid, int>();
+                    foreach (var sheet in sheets)
+                    {
+                        sheet.ServerId = Match(reply.Cerfa15497Sheets, sheet.Id, sheet.ServerId)?.ServerId ?? sheet.ServerId;
+                        sheet.FkInterventionServerId = interventionId(sheet.FkInterventionAppId, sheet.FkInterventionServerId);
+                        sheet.IsToSync = false;
+                        App.LocalDb.Update(sheet);
+                        sheetIds[sheet.Id] = sheet.ServerId;
+                        Execute("UPDATE \"CerfaBottle\" SET FkCerfa15497ServerId = ? WHERE FkCerfa15497ServerUUID = ? AND UserId = ?", sheet.ServerId, sheet.Id, userId);
+                    }
+                    foreach (var value in cerfaValues)
+                    {
+                        value.ServerId = Match(reply.Cerfa15497Values, value.Id, value.ServerId)?.ServerId ?? value.ServerId;
+                        value.FkInterventionServerId = interventionId(value.FkInterventionAppId, value.FkInterventionServerId);
+                        value.IsToSync = false;
+                        App.LocalDb.Update(value);
+                    }
+                    foreach (var bottle in cerfaBottles)
+                    {
+                        bottle.ServerId = Match(reply.CerfaBottles, bottle.Id, bottle.ServerId)?.ServerId ?? bottle.ServerId;
+                        bottle.FkInterventionServerId = interventionId(bottle.FkInterventionServerUUID, bottle.FkInterventionServerId);
+                        bottle.FkCerfa15497ServerId = bottle.FkCerfa15497ServerId == 0 && sheetIds.TryGetValue(bottle.FkCerfa15497ServerUUID, out var sheetId) ? sheetId : bottle.FkCerfa15497ServerId;
+                        bottle.IsToSync = false;
+                        App.LocalDb.Update(bottle);
                     }
                     foreach (var media in medias)
                     {

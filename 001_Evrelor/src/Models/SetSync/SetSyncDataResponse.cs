@@ -13,6 +13,10 @@ namespace Evrelor.Models.SetSync
         [JsonProperty("addresses")] public List<SetSyncRowResponse> Addresses { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("interventions")] public List<SetSyncRowResponse> Interventions { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("link_intervention_equipments")] public List<SetSyncRowResponse> LinkInterventionEquipments { get; set; } = new List<SetSyncRowResponse>();
+        [JsonProperty("link_intervention_products")] public List<SetSyncRowResponse> LinkInterventionProducts { get; set; } = new List<SetSyncRowResponse>();
+        [JsonProperty("cerfa15497_sheets")] public List<SetSyncRowResponse> Cerfa15497Sheets { get; set; } = new List<SetSyncRowResponse>();
+        [JsonProperty("cerfa15497_values")] public List<SetSyncRowResponse> Cerfa15497Values { get; set; } = new List<SetSyncRowResponse>();
+        [JsonProperty("cerfa_bottles")] public List<SetSyncRowResponse> CerfaBottles { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("medias")] public List<SetSyncRowResponse> Medias { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("media_links")] public List<SetSyncRowResponse> MediaLinks { get; set; } = new List<SetSyncRowResponse>();
     }

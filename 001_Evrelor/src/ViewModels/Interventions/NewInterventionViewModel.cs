@@ -650,6 +650,8 @@ namespace Evrelor.ViewModels.Interventions
                 TitleSection = "Cerfa 15497 n°" + (Intervention.ListCerfa15497.Count + 1),
             };
             Intervention.ListCerfa15497.Add(interventionService.FillCerfa15497(sheet));
+            // The list shows once it has a sheet.
+            Intervention.OnPropertyChanged(nameof(Intervention.ListCerfa15497));
         }
 
         private static void SetClient(Intervention item, Client client)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Evrelor.Effects;
 using Evrelor.Helpers;
@@ -90,19 +91,19 @@ namespace Evrelor.Views.Interventions
                 var val = entry?.Text ?? "0";
                 try
                 {
-                    // The dot becomes a comma before parsing, so a value typed with either
-                    // separator parses under a comma-decimal culture. Only this entry's text is
-                    // normalised. The other two components are parsed as stored.
-                    var result = val.Replace(".", ",");
+                    // A comma becomes a dot and the text is read in the invariant culture, so a
+                    // value typed with either separator parses the same on every device. Only this
+                    // entry's text is normalised. The other two components are parsed as stored.
+                    var result = val.Replace(",", ".");
                     // The total is always rebuilt from all three loaded components: the text of
                     // the field being left plus the two stored in the model. It never adds to the
                     // previous total. For example, 2 + 1.5 + 0 gives TeChargeeTotale "3.5".
-                    var val1 = float.Parse(result);
+                    var val1 = float.Parse(result, CultureInfo.InvariantCulture);
                     // A null component counts as "0". An empty or non-numeric stored component
                     // still throws, and the catch then zeroes both totals.
-                    var val2 = float.Parse(Cerfa.QteChargeeRecyclee ?? "0");
-                    var val3 = float.Parse(Cerfa.QteChargeeRegeneree ?? "0");
-                    Cerfa.TeChargeeTotale = (val1 + val2 + val3).ToString();
+                    var val2 = float.Parse(Cerfa.QteChargeeRecyclee ?? "0", CultureInfo.InvariantCulture);
+                    var val3 = float.Parse(Cerfa.QteChargeeRegeneree ?? "0", CultureInfo.InvariantCulture);
+                    Cerfa.TeChargeeTotale = (val1 + val2 + val3).ToString(CultureInfo.InvariantCulture);
                     // The GWP total depends on the loaded total, so it is recomputed only after
                     // TeChargeeTotale has been assigned.
                     TextChargeeTotaleChanged(Cerfa.TeChargeeTotale);
@@ -130,11 +131,11 @@ namespace Evrelor.Views.Interventions
                 {
                     // Same rule as the blank-charge handler: this entry's text is normalised and
                     // placed second in the sum of blank, recycled and regenerated.
-                    var result = val.Replace(".", ",");
-                    var val1 = float.Parse(Cerfa.QteChargeeVierge ?? "0");
-                    var val2 = float.Parse(result);
-                    var val3 = float.Parse(Cerfa.QteChargeeRegeneree ?? "0");
-                    Cerfa.TeChargeeTotale = (val1 + val2 + val3).ToString();
+                    var result = val.Replace(",", ".");
+                    var val1 = float.Parse(Cerfa.QteChargeeVierge ?? "0", CultureInfo.InvariantCulture);
+                    var val2 = float.Parse(result, CultureInfo.InvariantCulture);
+                    var val3 = float.Parse(Cerfa.QteChargeeRegeneree ?? "0", CultureInfo.InvariantCulture);
+                    Cerfa.TeChargeeTotale = (val1 + val2 + val3).ToString(CultureInfo.InvariantCulture);
                     TextChargeeTotaleChanged(Cerfa.TeChargeeTotale);
                 }
                 catch (Exception ex)
@@ -157,11 +158,11 @@ namespace Evrelor.Views.Interventions
                 try
                 {
                     // Same rule again, with this entry's text as the third term of the sum.
-                    var result = val.Replace(".", ",");
-                    var val1 = float.Parse(Cerfa.QteChargeeVierge ?? "0");
-                    var val2 = float.Parse(Cerfa.QteChargeeRecyclee ?? "0");
-                    var val3 = float.Parse(result);
-                    Cerfa.TeChargeeTotale = (val1 + val2 + val3).ToString();
+                    var result = val.Replace(",", ".");
+                    var val1 = float.Parse(Cerfa.QteChargeeVierge ?? "0", CultureInfo.InvariantCulture);
+                    var val2 = float.Parse(Cerfa.QteChargeeRecyclee ?? "0", CultureInfo.InvariantCulture);
+                    var val3 = float.Parse(result, CultureInfo.InvariantCulture);
+                    Cerfa.TeChargeeTotale = (val1 + val2 + val3).ToString(CultureInfo.InvariantCulture);
                     TextChargeeTotaleChanged(Cerfa.TeChargeeTotale);
                 }
                 catch (Exception ex)
@@ -186,10 +187,10 @@ namespace Evrelor.Views.Interventions
                     // The recovered total is the sum of two parts: the treatment text typed here
                     // and the stored reuse amount. For example, 4 + 1 gives "5". On any parse
                     // failure it becomes "0".
-                    var result = val.Replace(".", ",");
-                    var val1 = float.Parse(result);
-                    var val2 = float.Parse(Cerfa.QteRecupereeReutilisation ?? "0");
-                    Cerfa.QteRecupereeTotale = (val1 + val2).ToString();
+                    var result = val.Replace(",", ".");
+                    var val1 = float.Parse(result, CultureInfo.InvariantCulture);
+                    var val2 = float.Parse(Cerfa.QteRecupereeReutilisation ?? "0", CultureInfo.InvariantCulture);
+                    Cerfa.QteRecupereeTotale = (val1 + val2).ToString(CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
@@ -210,10 +211,10 @@ namespace Evrelor.Views.Interventions
                 {
                     // Mirror of the treatment handler, with the roles of typed text and stored
                     // value swapped.
-                    var result = val.Replace(".", ",");
-                    var val1 = float.Parse(Cerfa.QteRecupereeTraitement ?? "0");
-                    var val2 = float.Parse(result);
-                    Cerfa.QteRecupereeTotale = (val1 + val2).ToString();
+                    var result = val.Replace(",", ".");
+                    var val1 = float.Parse(Cerfa.QteRecupereeTraitement ?? "0", CultureInfo.InvariantCulture);
+                    var val2 = float.Parse(result, CultureInfo.InvariantCulture);
+                    Cerfa.QteRecupereeTotale = (val1 + val2).ToString(CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
@@ -738,18 +739,18 @@ namespace Evrelor.Views.Interventions
         {
             try
             {
-                // Both strings are parsed with the current culture and are not normalised here.
+                // Both strings are read with either decimal separator, in the invariant culture.
                 // Callers pass either a stored model value or a total that float.ToString has just
                 // produced. A null, empty or unparsable input lands in the catch, and the method
                 // returns "0".
-                var cerNatureRValue = float.Parse(natureRValue);
-                var cerChargeTotaleValue = float.Parse(chargeeTotale);
+                var cerNatureRValue = float.Parse(natureRValue.Replace(",", "."), CultureInfo.InvariantCulture);
+                var cerChargeTotaleValue = float.Parse(chargeeTotale.Replace(",", "."), CultureInfo.InvariantCulture);
 
                 // The result is one thousandth of the product of the two inputs. For example, an
                 // amount of 12.5 with a factor of 2000 gives 0.001 × 12.5 × 2000 = 25. The
                 // arithmetic runs in double, but both inputs are parsed as float first.
                 double res = 0.001 * cerChargeTotaleValue * cerNatureRValue;
-                return res.ToString() ?? "";
+                return res.ToString(CultureInfo.InvariantCulture) ?? "";
             }
             catch (Exception ex)
             {

@@ -28,6 +28,7 @@ namespace Evrelor.Views.Interventions
 			cerfaView.HeaderTemplate = new DataTemplate(new CerfaHeaderTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 			cerfaView.ContentTemplate = CreateCerfa15497Template();
 			cerfa1301View.HeaderTemplate = CreateCerfa1301HeaderTemplate();
+			cerfa1301View.ContentTemplate = new DataTemplate(new he { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
 			historyView.ContentTemplate = new DataTemplate(new hj { parentValues = new object[] { this } }.LoadDataTemplate);
 		}
 

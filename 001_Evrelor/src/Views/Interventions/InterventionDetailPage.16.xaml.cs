@@ -70,9 +70,7 @@ namespace Evrelor.Views.Interventions
                 section.SetValue(ExpandableView.SpacingProperty, 0d);
                 section.SetValue(View.VerticalOptionsProperty, LayoutOptions.Start);
                 section.SetValue(ExpandableView.HeaderTemplateProperty, CreateSectionHeaderTemplate());
-#if MODULE_CERFA
                 section.SetValue(ExpandableView.ContentTemplateProperty, CreateCerfa15497SectionContentTemplate());
-#endif
 
                 return section;
             });

@@ -23,7 +23,7 @@ namespace Evrelor.Views.Interventions
         /// Reordering, adding or removing an entry changes the screen directly, and each string is
         /// handed to the renderer as its key.
         /// </summary>
-        private static readonly string[] Cerfa15497KeyNames =
+        internal static readonly string[] Cerfa15497KeyNames =
         {
             "cerfa15497_3_identification",
             "cerfa15497_3_nature_r",

@@ -4,14 +4,16 @@ using System.Globalization;
 namespace Xamarin.Forms.Converters
 {
     /// <summary>
-    /// A decimal as text and back; "," or "." is the decimal point, and blank text is 0. Text
-    /// ending in its decimal point is left alone until the next digit.
+    /// A number (or a number kept as text) as text and back to a decimal; "," or "." is the
+    /// decimal point, and blank text is 0. Text ending in its decimal point is left alone until
+    /// the next digit.
     /// </summary>
     public class DecimalConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is decimal number ? number.ToString(CultureInfo.InvariantCulture) : "";
+            // A number kept as text (the Cerfa quantities) is shown as it is.
+            return value is string text ? text : value is IFormattable number ? number.ToString(null, CultureInfo.InvariantCulture) : "";
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
