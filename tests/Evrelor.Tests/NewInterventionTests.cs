@@ -1,0 +1,322 @@
+using System;
+using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Evrelor.Models;
+using Xunit;
+
+namespace Evrelor.Tests
+{
+    public class NewInterventionTests
+    {
+        /// <summary>
+        /// The list's "+": the form for a new intervention.
+        /// </summary>
+        static void OpenForm(AppHost app, ServerHost server)
+        {
+            LoginTests.SignIn(app, server, "tech1", "secret1");
+            app.WaitFor("N° 501 - Entretien chaudière");
+            app.Do("tap ic_add_white");
+            app.WaitFor("Nouvelle intervention [NewInterventionPage]");
+        }
+
+        /// <summary>
+        /// Taps the last tappable row of that text (a section's header or a tab; the section bar
+        /// above has rows of the same names).
+        /// </summary>
+        static void TapLast(AppHost app, string text)
+        {
+            app.Do("tap " + Regex.Matches(app.Screen, "\\[(\\d+)\\] tap: " + Regex.Escape(text) + "\n").Last().Groups[1].Value);
+        }
+
+        /// <summary>
+        /// Taps the box around a look-up's editor (the customer's or the site's).
+        /// </summary>
+        static void TapBoxOf(AppHost app, string placeholder)
+        {
+            app.Do("tap " + Regex.Match(app.Screen, "\\[(\\d+)\\] tap: [^\n]*\n\\s*\\[\\d+\\] editor \"" + placeholder + "\"").Groups[1].Value);
+        }
+
+        static void PickCustomerAndSite(AppHost app)
+        {
+            TapBoxOf(app, "Client");
+            app.WaitFor("[ClientLookUpPage]");
+            app.Do("type Search garage", "tap Garage Leroy");
+            app.WaitFor("editor \"Client\": Garage Leroy");
+            TapBoxOf(app, "Adresse");
+            app.WaitFor("[AddressLookUpPage]");
+            app.Do("tap 40 rue de Paris");
+            app.WaitFor("editor \"Adresse\": 40 rue de Paris, 93100 Montreuil");
+        }
+
+        /// <summary>
+        /// A product of the look-up and its quantity, through the line form.
+        /// </summary>
+        static void AddProduct(AppHost app, string product, int quantity)
+        {
+            app.Do("tap Nouveau produit", "tap Search existing product");
+            app.WaitFor("[ProductLookUpPage]");
+            app.Do("tap " + product, "type Quantity " + quantity, "tap Add");
+            app.WaitFor("[AddProductPage]");
+            app.Do("tap Nouveau produit");
+            app.WaitFor("[NewInterventionPage]");
+        }
+
+        static JsonElement Row(string json, string list, Guid id)
+        {
+            return JsonDocument.Parse(json).RootElement.GetProperty(list).EnumerateArray()
+                .Select(item => item.GetProperty("v"))
+                .Single(v => v.TryGetProperty("k", out var k) && k.GetString() == id.ToString());
+        }
+
+        [Fact]
+        public void ANewInterventionWithEquipmentAndTwoProductsIsListedOnItsDayAndTheSyncGivesItACode()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenForm(app, server);
+                var day = DateTime.Today.AddDays(6);
+                app.Do("type Title Révision pompe à chaleur");
+                PickCustomerAndSite(app);
+                app.Do("pick date " + day.ToString("yyyy-MM-dd"));
+                TapLast(app, "Équipements");
+                app.Do("tap Add equipment");
+                app.WaitFor("[EquipmentLookUpPage]");
+                // The customer's equipment only.
+                Assert.DoesNotContain("Chaudière gaz", app.Screen);
+                app.Do("tap Porte sectionnelle atelier");
+                app.WaitFor("tap: Porte sectionnelle atelier");
+                TapLast(app, "Produits");
+                AddProduct(app, "Filtre à air F7", 2);
+                AddProduct(app, "Thermostat connecté", 1);
+                Assert.Contains("tap: Filtre à air F7 (2)", app.Screen);
+                Assert.Contains("tap: Thermostat connecté (1)", app.Screen);
+                app.Do("tap Save");
+                app.WaitFor("[InterventionsPage]");
+
+                var stored = App.LocalDb.Table<Intervention>().Single(i => i.Nom == "Révision pompe à chaleur");
+                Assert.True(stored.IsToSync);
+                Assert.Equal((4, 5, 11), (stored.FkClientServerId, stored.FkAddressServerId, stored.FkUserServerlId));
+                Assert.Equal(day, stored.PlanningDateStart);
+                // 2 × 24.50 + 149 = 198, with 20 % VAT.
+                Assert.Equal((237.6m, 39.6m), (stored.TotalTTC, stored.TotalAmountOfTax));
+                Assert.Equal(4, App.LocalDb.Table<LinkInterventionEquipment>().Single(l => l.FkInterventionAppliId == stored.Id).FkEquipmentServerId);
+                Assert.Equal(2, App.LocalDb.Table<LinkInterventionProduct>().Count(l => l.FkInterventionAppliId == stored.Id && l.IsToSync));
+
+                app.Do("pick date " + day.ToString("yyyy-MM-dd"));
+                app.WaitFor("N° 0 - Révision pompe à chaleur | 󰄰 | Garage Leroy | 40 rue de Paris, 93100 Montreuil");
+
+                app.Do("tap ic_sync_white.png");
+                app.WaitFor("N° 523 - Révision pompe à chaleur");
+                stored = App.LocalDb.Table<Intervention>().Single(i => i.Id == stored.Id);
+                Assert.Equal((23, 523, false), (stored.ServerId, stored.Code, stored.IsToSync));
+                Assert.All(App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.FkInterventionAppliId == stored.Id).ToList(),
+                    l => Assert.Equal((23, false), (l.FkInterventionServerId, l.IsToSync)));
+
+                // The server holds it with its number, customer and site, and its equipment and
+                // product links.
+                var data = server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0");
+                var row = Row(data, "interventions", stored.Id);
+                Assert.Equal((23, 523, "Révision pompe à chaleur"), (row.GetProperty("1").GetInt32(), row.GetProperty("2").GetInt32(), row.GetProperty("3").GetString()));
+                Assert.Equal((4, 5), (row.GetProperty("4").GetInt32(), row.GetProperty("5").GetInt32()));
+                var products = JsonDocument.Parse(data).RootElement.GetProperty("link_intervention_products").EnumerateArray()
+                    .Select(item => item.GetProperty("v")).Where(v => v.GetProperty("2").GetInt32() == 23)
+                    .Select(v => (v.GetProperty("3").GetInt32(), v.GetProperty("4").GetDecimal())).OrderBy(p => p).ToList();
+                Assert.Equal(new[] { (1, 2m), (2, 1m) }, products);
+                Assert.Contains(JsonDocument.Parse(data).RootElement.GetProperty("link_intervention_equipments").EnumerateArray(),
+                    item => item.GetProperty("v").GetProperty("2").GetInt32() == 23 && item.GetProperty("v").GetProperty("3").GetInt32() == 4);
+            }
+        }
+
+        [Fact]
+        public void AnEditedTitleAndDoneDateShowInTheDetail()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenForm(app, server);
+                app.Do("type Title Diagnostic chaudière");
+                PickCustomerAndSite(app);
+                app.Do("tap Save");
+                app.WaitFor("N° 0 - Diagnostic chaudière");
+                app.Do("tap N° 0 - Diagnostic chaudière");
+                app.WaitFor("[InterventionDetailPage]");
+
+                app.Do("tap icon_modif.png");
+                app.WaitFor("entry \"Title\": Diagnostic chaudière");
+                var done = DateTime.Today.AddDays(-1);
+                app.Do("type Title Diagnostic chaudière et brûleur");
+                TapLast(app, "Done");
+                app.Do("toggle switch", "pick date " + done.ToString("yyyy-MM-dd"), "tap Save");
+                app.WaitFor("[InterventionDetailPage]");
+                app.WaitFor("N° 0 - Diagnostic chaudière et brûleur");
+                Assert.Contains("Done: " + done.ToString("dd/MM/yyyy"), app.Screen);
+
+                var stored = App.LocalDb.Table<Intervention>().Single(i => i.Nom == "Diagnostic chaudière et brûleur");
+                Assert.Equal((done, (int)TodoItemStatus.Done, true), (stored.DoneDateStart, stored.IsDone, stored.IsToSync));
+            }
+        }
+
+        [Fact]
+        public void ADuplicateOfADemoInterventionIsListedWithTheSameContent()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                LoginTests.SignIn(app, server, "tech1", "secret1");
+                app.WaitFor("N° 501 - Entretien chaudière");
+                app.Do("tap N° 501");
+                app.WaitFor("[InterventionDetailPage]");
+                app.Do("tap " + Regex.Match(app.Screen, "\nDuplicate\n\\[(\\d+)\\] button").Groups[1].Value);
+                app.WaitFor("Nouvelle intervention [NewInterventionPage]");
+                Assert.Contains("entry \"Title\": Entretien chaudière", app.Screen);
+                Assert.Contains("editor \"Client\": Hôtel du Parc", app.Screen);
+                app.Do("tap Save");
+                app.WaitFor("[InterventionDetailPage]");
+                app.Do("back");
+                // The same priority, customer and site (its files stay with the original).
+                app.WaitFor("N° 0 - Entretien chaudière | 󰈻 | 󰄰 | Hôtel du Parc | 18 boulevard Haussmann, 75009 Paris");
+                Assert.Contains("N° 501 - Entretien chaudière", app.Screen);
+
+                var original = App.LocalDb.Table<Intervention>().Single(i => i.Code == 501);
+                var copy = App.LocalDb.Table<Intervention>().Single(i => i.Code == 0);
+                Assert.Equal((original.FkClientServerId, original.FkAddressServerId, original.FkCategoryServerId, original.PlanningDateStart, original.PlanningHourStart, original.PlanningComment),
+                    (copy.FkClientServerId, copy.FkAddressServerId, copy.FkCategoryServerId, copy.PlanningDateStart, copy.PlanningHourStart, copy.PlanningComment));
+                Assert.Equal(1, App.LocalDb.Table<LinkInterventionEquipment>().Single(l => l.FkInterventionAppliId == copy.Id).FkEquipmentServerId);
+                Assert.Equal((1, 1m), App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.FkInterventionAppliId == copy.Id).ToList().Select(l => (l.FkProductServerId, l.Quantity)).Single());
+            }
+        }
+
+        [Fact]
+        public void ACerfa15497SheetWithTwoBottleLinesShowsTheTotalsOfWhatIsTyped()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenForm(app, server);
+                TapLast(app, "Cerfa");
+                app.Do("tap Ajouter un Cerfa 15497");
+                app.WaitFor("tap: Cerfa 15497 n°1");
+                string Field(string title) => Regex.Match(app.Screen, title + "\n\\[(\\d+)\\]").Groups[1].Value;
+                app.Do("pick " + Field("Cerfa15497 3 nature r") + " R410A", "type " + Field("Cerfa15497 3 charge") + " 3");
+                app.Do("type " + Field("Cerfa15497 11 qte chargee vierge") + " 2", "type " + Field("Cerfa15497 11 qte chargee recycle") + " 1.5",
+                    "type " + Field("Cerfa15497 11 qte chargee regeneree") + " 0.5");
+                app.Do("type " + Field("Cerfa15497 11 qte recuperee traitement") + " 1.25", "type " + Field("Cerfa15497 11 qte recuperee reutilisation") + " 0.75");
+                // Two bottle lines: the R410A and the R32 bottles.
+                string Bottle(string title) => Regex.Match(app.Screen, "\\[(\\d+)\\] checkbox: \\[ \\]\n" + title + "\n").Groups[1].Value;
+                app.Do("toggle " + Bottle("Bouteille R410A 10 kg"), "toggle " + Bottle("Bouteille R32 9 kg"));
+                string Amount(string title) => Regex.Match(app.Screen, title + "\n\\[(\\d+)\\] entry").Groups[1].Value;
+                app.Do("type " + Amount("Bouteille R410A 10 kg") + " 2.5", "type " + Amount("Bouteille R32 9 kg") + " 1.5");
+
+                var screen = app.Screen;
+                Assert.Contains("GWP du fluide\n[" + (int.Parse(Field("Cerfa15497 3 nature r")) + 1) + "] entry \"\": 2088 (read-only)", screen);
+                // Tonnage: 3 kg × 2088 / 1000; charged: 2 + 1.5 + 0.5, so 4 × 2088 / 1000 in CO2
+                // tonnes; recovered: 1.25 + 0.75.
+                Assert.Matches("Cerfa15497 3 tonnage\n\\[\\d+\\] entry \"\": 6.264 \\(read-only\\)", screen);
+                Assert.Matches("Cerfa15497 11 qte chargee totale\n\\[\\d+\\] entry \"\": 4\n", screen);
+                Assert.Matches("Cerfa15497 11 qte chargee totale gwp\n\\[\\d+\\] entry \"\": 8.352 \\(read-only\\)", screen);
+                Assert.Matches("Cerfa15497 11 qte recuperee totale\n\\[\\d+\\] entry \"\": 2\n", screen);
+                Assert.Matches("Bouteille R410A 10 kg\n\\[\\d+\\] entry \"\": 2.5\n", screen);
+
+                PickCustomerAndSite(app);
+                app.Do("tap Save");
+                app.WaitFor("[InterventionsPage]");
+                var sheet = App.LocalDb.Table<Cerfa15497New>().Single(c => c.IsToSync);
+                Assert.Equal(("R410A", "6.264", "4", "8.352", "2", true), (sheet.NatureR, sheet.Tonnage, sheet.TeChargeeTotale, sheet.TeChargeeTotaleGwp, sheet.QteRecupereeTotale, sheet.IsToSync));
+                var bottles = App.LocalDb.Table<CerfaBottle>().ToList().Where(b => b.FkCerfa15497ServerUUID == sheet.Id).OrderBy(b => b.FkBottleServerId).ToList();
+                Assert.Equal(new[] { (1, 2.5), (2, 1.5) }, bottles.Select(b => (b.FkBottleServerId, b.AmountFluid)));
+            }
+        }
+
+        [Fact]
+        public void SavingWithoutACustomerShowsTheRequiredFieldAlert()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenForm(app, server);
+                app.Do("type Title Sans client", "tap Save");
+                Assert.Contains("The field \"Client\" is required. [OK]", app.Screen);
+                app.Do("answer OK");
+                Assert.Contains("[NewInterventionPage]", app.Screen);
+                Assert.Empty(App.LocalDb.Table<Intervention>().Where(i => i.Nom == "Sans client").ToList());
+            }
+        }
+
+        [Fact]
+        public void LeavingTheFormAsksFirstAndNoStaysOnIt()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenForm(app, server);
+                app.Do("type Title À ne pas garder", "back");
+                Assert.Contains("ALERT Message title warning / Confirm leave edit without save [Yes] [No]", app.Screen);
+                app.Do("answer No");
+                Assert.Contains("entry \"Title\": À ne pas garder", app.Screen);
+                app.Do("up", "answer Yes");
+                app.WaitFor("[InterventionsPage]");
+                Assert.Empty(App.LocalDb.Table<Intervention>().Where(i => i.Nom == "À ne pas garder").ToList());
+            }
+        }
+
+        [Fact]
+        public void ASignatureDrawnOnThePadJoinsTheFilesOfTheInterventionSaved()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenForm(app, server);
+                PickCustomerAndSite(app);
+                app.Do("tap Signature");
+                app.WaitFor("Signature [SignaturePad]");
+                // Nothing drawn: Save does nothing.
+                app.Do("tap Save");
+                Assert.Contains("signature: 0 stroke(s)", app.Screen);
+                app.Do("sign", "type Legend: Client sur place", "tap Save");
+                app.WaitFor("[NewInterventionPage]");
+                app.Do("tap Save");
+                app.WaitFor("[InterventionsPage]");
+
+                var intervention = App.LocalDb.Table<Intervention>().Single(i => i.FkClientServerId == 4 && i.Code == 0);
+                var link = App.LocalDb.Table<MediaLink>().Single(l => l.FkColumnAppliId == intervention.Id);
+                var media = App.LocalDb.Table<Media>().Single(m => m.Id == link.FkMediaAppliId);
+                Assert.Equal(("intervention", "image/png", "Client sur place", true), (link.LinkTable, media.FileMime, media.Legend, media.IsToSync));
+                Assert.Equal(new byte[] { 137, 80, 78, 71 }, System.IO.File.ReadAllBytes(media.FilePathStorage).Take(4));
+            }
+        }
+
+        [Fact]
+        public void TheDetailShowsTheCerfaSheetsAndRowsReadOnly()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                LoginTests.SignIn(app, server, "tech1", "secret1");
+                app.WaitFor("N° 501 - Entretien chaudière");
+                app.Do("tap 5", "tap N° 504");
+                app.WaitFor("[InterventionDetailPage]");
+                TapLast(app, "Cerfa 15497 n°1");
+                var screen = app.Screen;
+                // Its refrigerant with its GWP, its totals and its two bottle lines, not editable.
+                Assert.Matches("picker \"R410A\": R410A \\(disabled\\)\n\\s*\\[\\d+\\] entry \"\": 2088 \\(disabled\\) \\(read-only\\)", screen);
+                Assert.Contains("entry \"\": 3.132 (disabled) (read-only)", screen);
+                Assert.Equal(2, Regex.Matches(screen, "checkbox: \\[x\\] \\(disabled\\)").Count);
+                Assert.DoesNotContain("Cerfa1301", screen);
+
+                app.Do("back", "tap ic_search_white.png", "type Search 512");
+                app.WaitFor("N° 512");
+                app.Do("tap N° 512");
+                app.WaitFor("[InterventionDetailPage]");
+                screen = app.Screen;
+                Assert.Contains("Cerfa1301", screen);
+                Assert.Contains("18 boulevard Haussmann", screen);
+                Assert.Contains("picker \"Immeuble collectif\": Immeuble collectif (disabled)", screen);
+                Assert.Contains("entry \"\": 75009 (disabled)", screen);
+                Assert.Contains("(ic_checked_box_black) (disabled)\nInstallations sanitaires et de plomberie", screen);
+                Assert.DoesNotContain("Cerfa 15497 n°1", screen);
+            }
+        }
+    }
+}
