@@ -89,19 +89,40 @@ namespace Evrelor
         /// </summary>
         public static bool MobileDisplayInterventionGroup => Flag("MOBILE_V3_SHOW_INTERVENTION_GROUP", true);
 
-        /// <summary>
-        /// Files are downloaded before they are shown only on Wi-Fi.
-        /// </summary>
-        public static bool PhotoLimitProtection => Flag("MOBILE_PHOTO_LIMIT_PROTECTION", false);
+        // Intervention form
 
         /// <summary>
-        /// The camera, gallery and signature buttons of the expense page.
+        /// The form's title can be typed.
+        /// </summary>
+        public static bool MobileDisplayTitle => Flag("MOBILE_V3_ALLOW_TITLE_MODIFICATION_INTERVENTION", true);
+
+        /// <summary>
+        /// The camera, gallery and signature buttons of the intervention form and the expense page.
         /// </summary>
         public static bool MobileActiveTakePhoto => Flag("MOBILE_V3_ALLOW_CAMERA", true);
 
         public static bool MobileActivePickPhoto => Flag("MOBILE_V3_ALLOW_OPEN_GALERY", true);
 
         public static bool MobileActiveSignature => Flag("MOBILE_V3_ALLOW_SIGNATURE", true);
+
+        /// <summary>
+        /// The form offers the Cerfa 15497 sheets (refrigerant handling) and the Cerfa 1301 rows
+        /// (reduced VAT rate).
+        /// </summary>
+        public static bool MobileShowCerfa15497 => Flag("MOBILE_V3_SHOW_CERFA15497", false);
+
+        public static bool MobileShowCerfa1301 => Flag("MOBILE_V3_SHOW_CERFA1301", false);
+
+        /// <summary>
+        /// Plain users may also create interventions from the list.
+        /// </summary>
+        public static bool AllowInterventionCreationForNormalRole => Flag("MOBILE_ALLOW_INTERVENTION_CREATION_FOR_NORMAL_ROLE", false);
+
+        /// <summary>
+        /// Files are downloaded before they are shown only on Wi-Fi.
+        /// </summary>
+        public static bool PhotoLimitProtection => Flag("MOBILE_PHOTO_LIMIT_PROTECTION", false);
+
 
         /// <summary>
         /// A copy of each photo taken (AllowSaveTakenPhotoToDevice) or file added (AutoSaveImage)

@@ -130,9 +130,7 @@ namespace Evrelor.ViewModels.Issues
             // Subscribed on push and removed on pop so only this form reacts to its look-ups.
             MessagingCenter.Subscribe<ClientLookUpViewModel, Client>(this, MessageKey.CLIENT_SELECTED, OnClientSelected);
             MessagingCenter.Subscribe<AddressLookUpViewModel, Address>(this, MessageKey.ADDRESS_SELECTED, (sender, value) => Address = value);
-#if MODULE_EQUIPMENTS
             MessagingCenter.Subscribe<EquipmentLookUpViewModel, Equipment>(this, MessageKey.EQUIPMENT_SELECTED, (sender, value) => AddEquipment(value));
-#endif
             MessagingCenter.Subscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED, OnMediaSaved);
         }
 
@@ -141,9 +139,7 @@ namespace Evrelor.ViewModels.Issues
             base.OnPopped();
             MessagingCenter.Unsubscribe<ClientLookUpViewModel, Client>(this, MessageKey.CLIENT_SELECTED);
             MessagingCenter.Unsubscribe<AddressLookUpViewModel, Address>(this, MessageKey.ADDRESS_SELECTED);
-#if MODULE_EQUIPMENTS
             MessagingCenter.Unsubscribe<EquipmentLookUpViewModel, Equipment>(this, MessageKey.EQUIPMENT_SELECTED);
-#endif
             MessagingCenter.Unsubscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED);
         }
 
@@ -181,9 +177,7 @@ namespace Evrelor.ViewModels.Issues
         /// </summary>
         private async void OnAddEquipment(object sender, TaskCompletionSource<bool> tcs)
         {
-#if MODULE_EQUIPMENTS
             await CoreMethods.PushViewModel<EquipmentLookUpViewModel>(new NavigationParameters { { ContentKey.SELECTED_CUSTOMER, Client } });
-#endif
             tcs.TrySetResult(true);
         }
 

@@ -1,17 +1,12 @@
-using Evrelor.Repositories;
 using Evrelor.Services;
-using Evrelor.Utils;
 using Evrelor.ViewModels;
 using Plugin.Media.Abstractions;
 using Syncfusion.SfImageEditor.XForms;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Services;
 using SignaturePad.Forms;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfPdfViewer.XForms;
-using Syncfusion.SfSchedule.XForms;
 using System.Collections.Concurrent;
 using System.Net.Http;
 using Xamarin.Essentials;
@@ -28,7 +23,7 @@ namespace Evrelor.Views.Interventions
         /// Reordering, adding or removing an entry changes the screen directly, and each string is
         /// handed to the renderer as its key.
         /// </summary>
-        private static readonly string[] Cerfa15497KeyNames =
+        internal static readonly string[] Cerfa15497KeyNames =
         {
             "cerfa15497_3_identification",
             "cerfa15497_3_nature_r",

@@ -1,59 +1,49 @@
 using System;
 using System.IO;
+using SignaturePad.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
-using SignaturePadView = global::SignaturePad.Forms.SignaturePadView;
-using SignatureImageFormat = global::SignaturePad.Forms.SignatureImageFormat;
 
 namespace Evrelor.Views.Popups
 {
     /// <summary>
-    /// A page to sign on, with a legend. Save hands the signature (a picture, null when nothing is
-    /// drawn) to ContentSaved, with this page as sender for its Legend, and closes the page;
-    /// Cancel closes it.
+    /// The page to sign on: the pad, its clear button and a legend. Save gives the signature's
+    /// picture to the page that opened it (ContentSaved, with this page as sender) and goes back;
+    /// with nothing drawn it does nothing.
     /// </summary>
     public class SignaturePad : ContentPage
     {
-        readonly SignaturePadView pad;
-        readonly Entry legendEntry;
+        readonly SignaturePadView pad = new SignaturePadView { HeightRequest = 250, StrokeWidth = 3, StrokeColor = Color.Black, BackgroundColor = Color.White };
+
+        readonly Entry legend = new Entry { Placeholder = "label_text_legend_2".GetValue(), FontSize = 16 };
 
         public event EventHandler<Stream> ContentSaved;
 
-        public string Legend => legendEntry.Text;
+        public string Legend => legend.Text;
 
         public SignaturePad()
         {
-            Title = "label_text_signature".GetValue();
-            pad = new SignaturePadView
-            {
-                BackgroundColor = Color.White,
-                HeightRequest = 200,
-                HorizontalOptions = LayoutOptions.FillAndExpand,
-                StrokeColor = Color.Black,
-                StrokeWidth = 3
-            };
-            legendEntry = new Entry { FontSize = 14, Placeholder = "label_text_legend_2".GetValue() };
-            var cancelButton = new Button { Text = "label_text_cancel".GetValue(), HorizontalOptions = LayoutOptions.FillAndExpand };
-            cancelButton.Clicked += async (sender, e) => await Navigation.PopAsync();
-            var saveButton = new Button { Text = "button_text_save".GetValue(), HorizontalOptions = LayoutOptions.FillAndExpand };
-            saveButton.Clicked += Save_Clicked;
+            Title = "page_title_signature".GetValue();
+            var caption = new Label { Text = "signature_pad_caption_text".GetValue(), FontSize = 14, TextColor = Color.Gray };
+            var clear = new Button { Text = "signature_pad_clear_text".GetValue() };
+            clear.Clicked += (s, e) => pad.Clear();
+            var save = new Button { Text = "button_text_save".GetValue(), BackgroundColor = Color.FromHex("#233E77"), TextColor = Color.White };
+            save.Clicked += Save;
             Content = new StackLayout
             {
-                Padding = new Thickness(10),
-                BackgroundColor = Color.WhiteSmoke,
-                Children =
-                {
-                    new Frame { Padding = 0, BorderColor = Color.Gray, HasShadow = false, Content = pad },
-                    legendEntry,
-                    new StackLayout { Orientation = StackOrientation.Horizontal, Children = { cancelButton, saveButton } }
-                }
+                Padding = new Thickness(16),
+                Children = { pad, caption, clear, legend, save }
             };
         }
 
-        async void Save_Clicked(object sender, EventArgs e)
+        async void Save(object sender, EventArgs e)
         {
-            var content = await pad.GetImageStreamAsync(SignatureImageFormat.Png);
-            ContentSaved?.Invoke(this, content);
+            var image = await pad.GetImageStreamAsync(SignatureImageFormat.Png);
+            if (image == null)
+            {
+                return;
+            }
+            ContentSaved?.Invoke(this, image);
             await Navigation.PopAsync();
         }
     }

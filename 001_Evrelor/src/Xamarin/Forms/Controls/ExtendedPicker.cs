@@ -17,18 +17,10 @@ namespace Xamarin.Forms.Controls
         public static readonly BindableProperty RightImageProperty = BindableProperty.Create(nameof(RightImage), typeof(string), typeof(ExtendedPicker), null);
         public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(ExtendedPicker), Color.Default);
 
-        public ICommand Command
-        {
-            get => (ICommand)GetValue(CommandProperty);
-            set => SetValue(CommandProperty, value);
-        }
 
-        public bool DisableEditStatus
-        {
-            get => (bool)GetValue(DisableEditStatusProperty);
-            set => SetValue(DisableEditStatusProperty, value);
-        }
-
+        /// <summary>
+        /// The arrow image drawn at the picker's right end.
+        /// </summary>
         public string RightImage
         {
             get => (string)GetValue(RightImageProperty);
@@ -39,6 +31,18 @@ namespace Xamarin.Forms.Controls
         {
             get => (Color)GetValue(BorderColorProperty);
             set => SetValue(BorderColorProperty, value);
+        }
+
+        public ICommand Command
+        {
+            get => (ICommand)GetValue(CommandProperty);
+            set => SetValue(CommandProperty, value);
+        }
+
+        public bool DisableEditStatus
+        {
+            get => (bool)GetValue(DisableEditStatusProperty);
+            set => SetValue(DisableEditStatusProperty, value);
         }
 
         public ExtendedPicker()
