@@ -42,6 +42,7 @@ namespace Xamarin.Forms.Platform.Android
             "answer <button|text>    answer the alert / action sheet / prompt (prompt: the text to enter)\n" +
             "refresh [n|text]        pull to refresh (the list containing [n], else the first one)\n" +
             "drag <n|text> <row>     drag a row of a sortable list to row number <row> (1 = top)\n" +
+            "swipe [n|text] left|right   swipe a calendar to its next (left) or previous (right) dates\n" +
             "scan <text>             the open scanner reads a code with that text\n" +
             "pickfile [path]         the file the app's next file pick gets (none: the pick is cancelled)\n" +
             "back                    the back button;  up: the toolbar's back arrow (or a root page's icon)\n" +

@@ -143,6 +143,9 @@ namespace Xamarin.Forms.Platform.Android
                 case "drag":
                     Drag(rest);
                     break;
+                case "swipe":
+                    Swipe(rest);
+                    break;
                 case "scan":
                     Scan(Unquote(rest));
                     break;
@@ -431,6 +434,39 @@ namespace Xamarin.Forms.Platform.Android
             if (from < 0 || (!list.MoveItem(from, position - 1) && from != position - 1))
             {
                 throw new ScreenException("the list did not move [" + target.Index + "]");
+            }
+        }
+
+        /// <summary>
+        /// "swipe [n|text] left|right": a swipe across a schedule (the numbered one, else the first on
+        /// the screen) shows its next (left) or previous (right) dates.
+        /// </summary>
+        static void Swipe(string arg)
+        {
+            arg = arg.Trim();
+            var last = arg.LastIndexOf(' ');
+            var direction = (last < 0 ? arg : arg.Substring(last + 1)).ToLowerInvariant();
+            if (direction != "left" && direction != "right")
+            {
+                throw new ScreenException("usage: swipe [n|text] left|right");
+            }
+            var target = last > 0
+                ? Find(arg.Substring(0, last), new[] { Kind.Schedule })
+                : s_targets.FirstOrDefault(t => t.Kind == Kind.Schedule) ?? throw new ScreenException("nothing on the screen can be swiped");
+            NoDialog();
+            EnsureEnabled(target);
+            var schedule = (Syncfusion.SfSchedule.XForms.SfSchedule)target.Element;
+            if (!schedule.EnableNavigation)
+            {
+                throw new ScreenException("[" + target.Index + "] does not move when swiped");
+            }
+            if (direction == "left")
+            {
+                schedule.Forward();
+            }
+            else
+            {
+                schedule.Backward();
             }
         }
 

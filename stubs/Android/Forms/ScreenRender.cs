@@ -16,7 +16,7 @@ namespace Xamarin.Forms.Platform.Android
     {
         enum Kind
         {
-            Button, Toolbar, Up, Tab, Row, Tap, Entry, Picker, DatePicker, TimePicker, Switch, CheckBox, Radio, Slider, Menu,
+            Button, Toolbar, Up, Tab, Row, Tap, Entry, Picker, DatePicker, TimePicker, Switch, CheckBox, Radio, Slider, Menu, Schedule,
         }
 
         sealed class Target
@@ -327,6 +327,9 @@ namespace Xamarin.Forms.Platform.Android
                 case WebView web:
                     w.Line("web: " + (web.Source as UrlWebViewSource)?.Url);
                     return;
+                case Syncfusion.SfSchedule.XForms.SfSchedule schedule:
+                    RenderSchedule(w, schedule);
+                    return;
                 case Syncfusion.SfPdfViewer.XForms.SfPdfViewer pdf:
                     w.Line("pdf: " + pdf.PageCount + " page(s)");
                     return;
@@ -376,6 +379,41 @@ namespace Xamarin.Forms.Platform.Android
                 if (!string.IsNullOrWhiteSpace(text))
                 {
                     w.Line(text.Trim());
+                }
+            }
+        }
+
+        /// <summary>
+        /// A schedule shows its month, then each visible date with its appointments (times and
+        /// subject), each a line that a tap raises CellTapped on; `swipe` moves the dates.
+        /// </summary>
+        static void RenderSchedule(Writer w, Syncfusion.SfSchedule.XForms.SfSchedule schedule)
+        {
+            CultureInfo culture;
+            try
+            {
+                culture = string.IsNullOrEmpty(schedule.Locale) ? CultureInfo.CurrentCulture : new CultureInfo(schedule.Locale);
+            }
+            catch (CultureNotFoundException)
+            {
+                culture = CultureInfo.InvariantCulture;
+            }
+            var days = schedule.VisibleDates;
+            var t = w.Add(Kind.Schedule, schedule, "schedule");
+            w.Line("[" + t.Index + "] schedule: " + (days.Count > 0 ? days[0].ToString("MMMM yyyy", culture) : "") + Disabled(schedule));
+            foreach (var day in days)
+            {
+                w.Line(day.ToString("ddd yyyy-MM-dd", culture));
+                foreach (var appointment in schedule.AppointmentsOf(day))
+                {
+                    var start = appointment.StartTime;
+                    var end = appointment.EndTime;
+                    var times = start.Date == end.Date
+                        ? start.ToString("HH:mm", CultureInfo.InvariantCulture) + "-" + end.ToString("HH:mm", CultureInfo.InvariantCulture)
+                        : start.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) + " - " + end.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+                    var line = times + " | " + appointment.Subject;
+                    var a = w.Add(Kind.Tap, appointment, line, () => schedule.SendCellTapped(appointment));
+                    w.Line("  [" + a.Index + "] appointment: " + line + " bg=" + ColorName(appointment.Color));
                 }
             }
         }
