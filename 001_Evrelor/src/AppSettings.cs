@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Evrelor.Models;
+using Syncfusion.SfSchedule.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Extensions;
@@ -98,6 +100,51 @@ namespace Evrelor
         /// Caption of an address's company name.
         /// </summary>
         public static string AddressSocieteName => TranslateExtension.GetValue("label_text_societe");
+
+        // Calendar
+
+        /// <summary>
+        /// The calendar shows whole weeks when the workspace shows the weekend, else Monday to
+        /// Friday.
+        /// </summary>
+        public static ScheduleView scheduleView => Flag("MOBILE_SHOW_WEEKEND_ON_CALENDAR", false) ? ScheduleView.WeekView : ScheduleView.WorkWeekView;
+
+        /// <summary>
+        /// Minutes between two lines of the calendar's time ruler.
+        /// </summary>
+        public static double CalendarTimeInterval => Number("CALENDAR_TIME_INTERVAL_SETTING", 60);
+
+        /// <summary>
+        /// The user's working hours (8.5 = 08:30), which absences and interventions without hours
+        /// take.
+        /// </summary>
+        public static double StartWorkingHour => Number("START_WORKING_HOUR", 8);
+
+        public static double EndWorkingHour => Number("END_WORKING_HOUR", 18);
+
+        /// <summary>
+        /// The calendar's days run from midnight to midnight.
+        /// </summary>
+        public static double ViewStartWorkingHour => 0;
+
+        public static double ViewEndWorkingHour => 24;
+
+        /// <summary>
+        /// The working hours as "HH:mm".
+        /// </summary>
+        public static string starthourString => HourText(StartWorkingHour);
+
+        public static string endhourString => HourText(EndWorkingHour);
+
+        /// <summary>
+        /// An intervention in the calendar starts with its number.
+        /// </summary>
+        public static bool CalendarShowInterventionCode => Flag("CALENDAR_SHOW_INTERVENTION_CODE", true);
+
+        /// <summary>
+        /// An intervention in the calendar ends with its start and end.
+        /// </summary>
+        public static bool CalendarShowInterventionHour => Flag("CALENDAR_SHOW_INTERVENTION_HOUR", false);
 
         // Account and user
 
@@ -257,6 +304,20 @@ namespace Evrelor
         {
             var value = Value(name);
             return value == null ? fallback : IsOn(value);
+        }
+
+        /// <summary>
+        /// The setting's number ("8", "8.5"), the fallback without a row or with another value.
+        /// </summary>
+        static double Number(string name, double fallback)
+        {
+            return double.TryParse(Value(name)?.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : fallback;
+        }
+
+        static string HourText(double hours)
+        {
+            var minutes = (int)Math.Round(hours * 60);
+            return (minutes / 60).ToString("00", CultureInfo.InvariantCulture) + ":" + (minutes % 60).ToString("00", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -65,11 +65,9 @@ namespace Evrelor
                     case 2: //Interventions not assigned
                         page = ViewModelResolver.ResolveViewModel<InterventionsNotAssignedViewModel>();
                         break;
-#if MODULE_CALENDAR
                     case 3: //Calendar
                         page = ViewModelResolver.ResolveViewModel<CalendarViewModel>();
                         break;
-#endif
                     case 5: //Quotes
                         Settings.SendTrackingEvent("Module Quote Clicked");
                         page = ViewModelResolver.ResolveViewModel<QuotesViewModel>();

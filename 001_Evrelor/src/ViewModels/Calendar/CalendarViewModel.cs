@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using Evrelor.Extensions;
 using Evrelor.Helpers;
 using Evrelor.Models;
 using Evrelor.ViewModels.Interventions;
@@ -32,7 +31,9 @@ namespace Evrelor.ViewModels.Calendar
         public ICommand OnMonthChanged { get; set; }
 
         private readonly IServices.IInterventionService interventionService;
+#if MODULE_ABSENCES
         private readonly IServices.IAbsenceService absenceService;
+#endif
         private readonly IServices.IUniversalService universalService;
 
         private List<Intervention> listIntervention = new List<Intervention>();
@@ -51,12 +52,14 @@ namespace Evrelor.ViewModels.Calendar
             }
         }
 
+#if MODULE_ABSENCES
         private List<Absence> listAbsence = new List<Absence>();
         public List<Absence> ListAbsence
         {
             get { return listAbsence; }
             set { SetProperty(ref listAbsence, value, nameof(ListAbsence)); }
         }
+#endif
 
         private List<UniversalMi> listUniversals = new List<UniversalMi>();
         public List<UniversalMi> ListUniversals
@@ -99,10 +102,16 @@ namespace Evrelor.ViewModels.Calendar
 
         public ICommand EditInterventionCommand { get; private set; }
 
-        public CalendarViewModel(IServices.IInterventionService interventionService, IServices.IAbsenceService absenceService, IServices.IUniversalService universalService)
+        public CalendarViewModel(IServices.IInterventionService interventionService,
+#if MODULE_ABSENCES
+            IServices.IAbsenceService absenceService,
+#endif
+            IServices.IUniversalService universalService)
         {
             this.interventionService = interventionService;
+#if MODULE_ABSENCES
             this.absenceService = absenceService;
+#endif
             this.universalService = universalService;
 
             OnMonthChanged = new Command<VisibleDatesChangedEventArgs>(MonthChanged);
@@ -113,7 +122,9 @@ namespace Evrelor.ViewModels.Calendar
 
             // Absences and universals load once here, without waiting. Interventions load only on
             // a visible-range change or after a sync.
+#if MODULE_ABSENCES
             AddAbsenceToCalendar();
+#endif
             AddUniversalToCalendar();
         }
 
@@ -122,6 +133,7 @@ namespace Evrelor.ViewModels.Calendar
             base.ViewIsAppearing(sender, e);
         }
 
+#if MODULE_ABSENCES
         private void AddAbsenceToCalendar()
         {
             // This catch only sees exceptions thrown while starting the task. A failed fetch
@@ -243,6 +255,7 @@ namespace Evrelor.ViewModels.Calendar
                 StorageHelper.SaveLogToDevice("CRASH App:" + ex.StackTrace);
             }
         }
+#endif
 
         private void AddUniversalToCalendar()
         {
@@ -362,6 +375,7 @@ namespace Evrelor.ViewModels.Calendar
                         tcs.TrySetResult(true);
                     }
                 }
+#if MODULE_ABSENCES
                 else if (scheduleEventType.Equals("absence"))
                 {
                     try
@@ -382,6 +396,7 @@ namespace Evrelor.ViewModels.Calendar
                         tcs.TrySetResult(true);
                     }
                 }
+#endif
                 else if (scheduleEventType.Equals("intervention"))
                 {
                     // The intervention is fetched fresh by id rather than taken from
