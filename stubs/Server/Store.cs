@@ -255,8 +255,9 @@ namespace Evrelor.Server
         /// <summary>
         /// Reads the data file: {"workspaces":[{"name","active","accountId","users":[…],
         /// "terminology":{…},"data":{"&lt;list&gt;":[rows by field name]}}]}. In string values
-        /// "{d}", "{d+N}", "{d-N}" become the date N days from today (yyyy-MM-dd) and "{now}" the
-        /// current time, so the demo always has work today.
+        /// "{d}", "{d+N}", "{d-N}" become the date N days from today (yyyy-MM-dd), "{w+N}" the date N
+        /// days from this week's Monday (a calendar's week) and "{now}" the current time, so the
+        /// demo always has work today.
         /// </summary>
         public static Dictionary<string, Workspace> Load(string path)
         {
@@ -329,7 +330,7 @@ namespace Evrelor.Server
         private static string StableGuid(string workspace, string code, int id) =>
             new Guid(MD5.HashData(Encoding.UTF8.GetBytes($"{workspace}/{code}/{id}"))).ToString();
 
-        private static readonly Regex DateToken = new Regex(@"\{d([+-]\d+)?\}|\{now\}");
+        private static readonly Regex DateToken = new Regex(@"\{([dw])([+-]\d+)?\}|\{now\}");
 
         private static JsonNode ResolveDates(JsonNode node)
         {
@@ -341,7 +342,8 @@ namespace Evrelor.Server
                     {
                         obj[key] = DateToken.Replace(s, m => m.Value == "{now}"
                             ? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)
-                            : DateTime.Today.AddDays(m.Groups[1].Success ? int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) : 0).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+                            : (m.Groups[1].Value == "w" ? DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7)) : DateTime.Today)
+                                .AddDays(m.Groups[2].Success ? int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) : 0).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                     }
                 }
             }
