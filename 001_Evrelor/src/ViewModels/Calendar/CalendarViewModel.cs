@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using Evrelor.Extensions;
 using Evrelor.Helpers;
 using Evrelor.Models;
 using Evrelor.ViewModels.Interventions;
@@ -99,7 +98,9 @@ namespace Evrelor.ViewModels.Calendar
 
         public ICommand EditInterventionCommand { get; private set; }
 
-        public CalendarViewModel(IServices.IInterventionService interventionService, IServices.IAbsenceService absenceService, IServices.IUniversalService universalService)
+        public CalendarViewModel(IServices.IInterventionService interventionService,
+            IServices.IAbsenceService absenceService,
+            IServices.IUniversalService universalService)
         {
             this.interventionService = interventionService;
             this.absenceService = absenceService;
