@@ -20,9 +20,11 @@ namespace Evrelor.Launcher
         /// <summary>
         /// Starts the app with <paramref name="dataDir"/> as its data folder (XDG_DATA_HOME, created) and
         /// <paramref name="apiRoot"/> as EVRELOR_API_ROOT (either left as it is when null), forgetting any
-        /// previous boot, and settles. Drive it with <see cref="Screen"/> from the same thread.
+        /// previous boot, and settles. Drive it with <see cref="Screen"/> from the same thread. With
+        /// <paramref name="home"/>, the phone shows its home screen: the app's process runs (as for its
+        /// widget or the car) but not its activity, and the result is null.
         /// </summary>
-        public static MainActivity Start(string dataDir, string apiRoot)
+        public static MainActivity Start(string dataDir, string apiRoot, bool home = false)
         {
             if (dataDir != null)
             {
@@ -44,6 +46,13 @@ namespace Evrelor.Launcher
             Looper.PrepareMainLooper();
             var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             application.OnCreate();
+            if (home)
+            {
+                Activity = null;
+                Screen.ShowHome();
+                Screen.Settle();
+                return null;
+            }
             var activity = new MainActivity();
             Activity = activity;
             activity.PerformCreate(null);

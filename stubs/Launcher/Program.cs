@@ -9,12 +9,13 @@ namespace Evrelor.Launcher
 {
     public static class Program
     {
-        const string Usage = "usage: Evrelor.Launcher [--data DIR] [--server ROOT] [--offline] [--location lat,lon]";
+        const string Usage = "usage: Evrelor.Launcher [--data DIR] [--server ROOT] [--offline] [--location lat,lon] [--android VERSION] [--home]";
 
         public static int Main(string[] args)
         {
             string data = null;
             string server = null;
+            var home = false;
             for (var i = 0; i < args.Length; i++)
             {
                 string Value() => i + 1 < args.Length ? args[++i] : throw new ArgumentException(args[i] + " needs a value");
@@ -32,12 +33,18 @@ namespace Evrelor.Launcher
                     case "--location":
                         Environment.SetEnvironmentVariable("EVRELOR_LOCATION", Value());
                         break;
+                    case "--android":
+                        Environment.SetEnvironmentVariable("EVRELOR_ANDROID", Value());
+                        break;
+                    case "--home":
+                        home = true;
+                        break;
                     default:
                         Console.Error.WriteLine(Usage);
                         return 2;
                 }
             }
-            Phone.Start(data, server);
+            Phone.Start(data, server, home);
             Console.Write(Screen.Render());
             Console.Out.Flush();
             if (Screen.IsClosed)

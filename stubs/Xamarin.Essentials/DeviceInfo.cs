@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Essentials AppInfo, DeviceInfo, Connectivity, FileSystem, MainThread and
 // Permissions (the served netstandard build throws): only the members Evrelor calls. The device is an
-// Android 13 phone; Internet (on Wi-Fi) is on unless EVRELOR_OFFLINE=1; permissions are granted.
+// Android 13 phone (EVRELOR_ANDROID names another version); Internet (on Wi-Fi) is on unless EVRELOR_OFFLINE=1; permissions are granted.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,9 +42,10 @@ namespace Xamarin.Essentials
         public static DevicePlatform Platform => DevicePlatform.Android;
 
         /// <summary>
-        /// Android 13 (API 33, Tiramisu), as the Android stand-in reports.
+        /// Android 13 (API 33, Tiramisu), or the version EVRELOR_ANDROID names (the launcher's
+        /// --android), as the Android stand-in reports.
         /// </summary>
-        public static Version Version { get; } = new Version(13, 0);
+        public static Version Version => new Version(int.TryParse(Environment.GetEnvironmentVariable("EVRELOR_ANDROID"), out var major) ? major : 13, 0);
 
         public static DeviceIdiom Idiom => DeviceIdiom.Phone;
     }

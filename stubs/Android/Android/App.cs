@@ -26,13 +26,26 @@ namespace Android.App
         }
 
         /// <summary>The activity in the foreground, if any.</summary>
-        public static Activity Current { get; private set; }
+        public static Activity Current { get; internal set; }
 
         public Intent Intent { get; set; }
 
         public Application Application => Application.Context as Application;
 
         public bool IsFinishing { get; private set; }
+
+        internal enum LifecycleState
+        {
+            Initialized,
+            Created,
+            Started,
+            Resumed,
+            Paused,
+            Stopped,
+            Destroyed,
+        }
+
+        internal LifecycleState State { get; private set; }
 
         /// <summary>Raised when the activity finishes (back on the root page closes the app).</summary>
         public event EventHandler Finished;
@@ -44,8 +57,15 @@ namespace Android.App
                 return;
             }
             IsFinishing = true;
-            PerformPause();
-            PerformStop();
+            if (State == LifecycleState.Resumed)
+            {
+                PerformPause();
+            }
+            if (State != LifecycleState.Stopped)
+            {
+                PerformStop();
+            }
+            State = LifecycleState.Destroyed;
             OnDestroy();
             Finished?.Invoke(this, EventArgs.Empty);
         }
@@ -65,6 +85,9 @@ namespace Android.App
                 deliver();
             }
         }
+
+        /// <summary>Opens the activity of another app that answers in OnActivityResult (here the device's gallery).</summary>
+        public void StartActivityForResult(Intent intent, int requestCode) => ActivityTaskManager.StartForResult(this, intent, requestCode);
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -116,20 +139,34 @@ namespace Android.App
         public void PerformCreate(Bundle savedInstanceState)
         {
             Current = this;
+            State = LifecycleState.Created;
             OnCreate(savedInstanceState);
         }
 
-        public void PerformStart() => OnStart();
+        public void PerformStart()
+        {
+            State = LifecycleState.Started;
+            OnStart();
+        }
 
         public void PerformResume()
         {
             Current = this;
+            State = LifecycleState.Resumed;
             OnResume();
         }
 
-        public void PerformPause() => OnPause();
+        public void PerformPause()
+        {
+            State = LifecycleState.Paused;
+            OnPause();
+        }
 
-        public void PerformStop() => OnStop();
+        public void PerformStop()
+        {
+            State = LifecycleState.Stopped;
+            OnStop();
+        }
 
         public void PerformNewIntent(Intent intent)
         {

@@ -69,6 +69,20 @@ namespace Android.OS
 
         public static Looper MyLooper() => s_main != null && s_main.IsCurrentThread ? s_main : null;
 
+        /// <summary>Posts the action to the main queue; runs it now while there is no main thread.</summary>
+        internal static void Run(Action action)
+        {
+            var main = s_main;
+            if (main != null)
+            {
+                main.Post(action);
+            }
+            else
+            {
+                action();
+            }
+        }
+
         /// <summary>Runs the queue on the main thread until <see cref="Quit"/>.</summary>
         public static void Loop()
         {

@@ -18,6 +18,10 @@ namespace Android.OS
         public void PutString(string key, string value) => _values[key] = value;
         public void PutInt(string key, int value) => _values[key] = value;
         public void PutBoolean(string key, bool value) => _values[key] = value;
+        public int[] GetIntArray(string key) => Get(key) as int[];
+        public void PutIntArray(string key, int[] value) => _values[key] = value;
+        /// <summary>A parcelable value (an intent in a chooser).</summary>
+        internal void Put(string key, object value) => _values[key] = value;
         public void PutAll(Bundle other)
         {
             foreach (var kv in other._values)
@@ -44,11 +48,18 @@ namespace Android.OS
 
     public static class Build
     {
-        /// <summary>The device runs Android 13 (API 33).</summary>
+        /// <summary>The device runs Android 13 (API 33), or the version EVRELOR_ANDROID names (5 to 13).</summary>
         public static class VERSION
         {
-            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
-            public static string Release => "13";
+            static readonly BuildVersionCodes[] Levels =
+            {
+                BuildVersionCodes.Lollipop, BuildVersionCodes.M, BuildVersionCodes.N, BuildVersionCodes.O, BuildVersionCodes.P,
+                BuildVersionCodes.Q, BuildVersionCodes.R, BuildVersionCodes.S, BuildVersionCodes.Tiramisu,
+            };
+
+            public static BuildVersionCodes SdkInt => Levels[Math.Max(5, Math.Min(13, int.Parse(Release))) - 5];
+
+            public static string Release => int.TryParse(Environment.GetEnvironmentVariable("EVRELOR_ANDROID"), out var major) ? major.ToString() : "13";
         }
 
         public static string Manufacturer => "Evrelor";

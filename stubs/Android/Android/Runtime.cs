@@ -51,4 +51,19 @@ namespace Java.Lang
         {
         }
     }
+
+    /// <summary>A class of the app, as Java sees a managed type.</summary>
+    public sealed class Class : Object
+    {
+        Class(System.Type type)
+        {
+            Type = type;
+        }
+
+        public string Name => Type.FullName;
+
+        internal System.Type Type { get; }
+
+        public static Class FromType(System.Type type) => new Class(type);
+    }
 }

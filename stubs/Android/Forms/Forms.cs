@@ -36,7 +36,7 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlowDirection(FlowDirection.LeftToRight);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
-            Registrar.RegisterAll(new Type[0]);
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             Screen.Subscribe();
             IsInitialized = true;
         }

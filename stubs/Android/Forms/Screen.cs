@@ -45,6 +45,7 @@ namespace Xamarin.Forms.Platform.Android
             "scan <text>             the open scanner reads a code with that text\n" +
             "back                    the back button;  up: the toolbar's back arrow (or a root page's icon)\n" +
             "wait <text> [seconds]   wait until the screen shows text\n" +
+            DeviceHelp + "\n" +
             "help, quit";
 
         /// <summary>How long Settle waits for running async work and a loading indicator.</summary>
@@ -102,6 +103,7 @@ namespace Xamarin.Forms.Platform.Android
             s_closed = false;
             global::Android.Content.Context.ResetPermissions();
             global::Android.Provider.MediaStore.Reset();
+            ResetDevice();
         }
 
         /// <summary>Called by Forms.Init: listens for the alerts, action sheets and prompts pages send.</summary>

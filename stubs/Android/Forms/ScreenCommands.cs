@@ -30,7 +30,7 @@ namespace Xamarin.Forms.Platform.Android
             }
             MainThreadContext.Renew();
             Render();
-            if (s_closed && verb != "" && verb != "help" && verb != "settle")
+            if (s_closed && verb != "" && verb != "help" && verb != "settle" && !DeviceInFront && !DeviceVerbs.Contains(verb))
             {
                 throw new ScreenException("the app is closed");
             }
@@ -48,6 +48,10 @@ namespace Xamarin.Forms.Platform.Android
 
         static void Run(string verb, string rest)
         {
+            if (RunDevice(verb, rest))
+            {
+                return;
+            }
             switch (verb)
             {
                 case "":

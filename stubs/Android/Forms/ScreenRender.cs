@@ -54,7 +54,11 @@ namespace Xamarin.Forms.Platform.Android
                 SyncPages();
             }
             var w = new Writer();
-            if (s_closed)
+            if (DeviceInFront)
+            {
+                RenderDevice(w);
+            }
+            else if (s_closed)
             {
                 w.Line("(app closed)");
             }
@@ -247,7 +251,7 @@ namespace Xamarin.Forms.Platform.Android
                         var t = w.Add(Kind.Entry, input, input.Placeholder);
                         var value = input is Entry entry && entry.IsPassword ? new string('*', (input.Text ?? "").Length) : input.Text;
                         w.Line("[" + t.Index + "] " + (input is Entry ? "entry " : "editor ") + Quote(input.Placeholder) + ": " + value
-                            + Disabled(input) + (input.IsReadOnly ? " (read-only)" : ""));
+                            + Disabled(input) + (input.IsReadOnly ? " (read-only)" : "") + Rendered(input));
                         return;
                     }
                 case Picker picker:

@@ -60,8 +60,6 @@ namespace Plugin.FirebasePushNotification
         public static ActivityFlags NotificationActivityFlags { get; set; }
         public static int IconResource { get; set; }
         public static IReadOnlyList<NotificationUserCategory> Categories => s_categories;
-        /// <summary>Data of the last notification tap that opened the activity.</summary>
-        public static IDictionary<string, object> LastOpened { get; private set; }
 
         /// <summary>
         /// Registers the categories and, with auto-registration, gives the device its token (stable for
@@ -83,7 +81,10 @@ namespace Plugin.FirebasePushNotification
             }
         }
 
-        /// <summary>Reads the notification data a tapped notification put in the launch intent.</summary>
+        /// <summary>
+        /// A tapped notification's intent carries its message id and data: OnNotificationOpened gets
+        /// the data.
+        /// </summary>
         public static void ProcessIntent(Activity activity, Intent intent)
         {
             var extras = intent?.Extras;
@@ -91,22 +92,104 @@ namespace Plugin.FirebasePushNotification
             {
                 return;
             }
-            LastOpened = extras.KeySet().ToDictionary(k => k, k => extras.Get(k));
+            var data = extras.KeySet().ToDictionary(k => k, k => extras.Get(k));
+            ((FirebasePushNotificationImplementation)CrossFirebasePushNotification.Current).OpenNotification(data);
+        }
+
+        /// <summary>
+        /// The intent of a push notification the plugin shows: to NotificationActivityType (else the
+        /// launcher activity) with NotificationActivityFlags, the data and a message id as extras.
+        /// </summary>
+        internal static Intent TapIntent(IDictionary<string, string> data)
+        {
+            var context = Application.Context;
+            var intent = NotificationActivityType != null
+                ? new Intent(context, NotificationActivityType)
+                : context.PackageManager.GetLaunchIntentForPackage(context.PackageName);
+            intent.AddFlags(NotificationActivityFlags);
+            intent.PutExtra("google.message_id", "0:" + DateTime.UtcNow.Ticks);
+            foreach (var item in data)
+            {
+                intent.PutExtra(item.Key, item.Value);
+            }
+            return intent;
         }
     }
 }
 
 namespace Plugin.LocalNotification
 {
+    /// <summary>A notification the app shows; ReturningData comes back when it is tapped.</summary>
+    public class NotificationRequest
+    {
+        public int NotificationId { get; set; }
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public string ReturningData { get; set; }
+    }
+
+    public class NotificationActionEventArgs : EventArgs
+    {
+        /// <summary>ActionId of a tap on the notification itself.</summary>
+        public const int TapActionId = -1;
+
+        public int ActionId { get; set; }
+        public NotificationRequest Request { get; set; }
+        public bool IsTapped => ActionId == TapActionId;
+    }
+
+    public delegate void NotificationActionTappedEventHandler(NotificationActionEventArgs e);
+
+    public interface INotificationService
+    {
+        event NotificationActionTappedEventHandler NotificationActionTapped;
+    }
+
     public static class LocalNotificationCenter
     {
         /// <summary>Extra key a local notification puts in the intent it opens.</summary>
         public const string ReturnRequest = "Plugin.LocalNotification.RETURN_REQUEST";
+        const string NotificationId = "Plugin.LocalNotification.NOTIFICATION_ID";
 
-        /// <summary>True when the intent comes from a local notification tap.</summary>
+        public static INotificationService Current { get; } = new NotificationService();
+
+        /// <summary>
+        /// True when the intent comes from a local notification tap; NotificationActionTapped then
+        /// gets its request.
+        /// </summary>
         public static bool NotifyNotificationTapped(Intent intent)
         {
-            return intent != null && intent.HasExtra(ReturnRequest);
+            if (intent == null || !intent.HasExtra(ReturnRequest))
+            {
+                return false;
+            }
+            var request = new NotificationRequest
+            {
+                NotificationId = intent.GetIntExtra(NotificationId, 0),
+                ReturningData = intent.GetStringExtra(ReturnRequest),
+            };
+            ((NotificationService)Current).Tap(request);
+            return true;
+        }
+
+        /// <summary>The intent a shown notification opens: the launcher activity with the request.</summary>
+        internal static Intent TapIntent(NotificationRequest request)
+        {
+            var context = Application.Context;
+            var intent = context.PackageManager.GetLaunchIntentForPackage(context.PackageName);
+            intent.PutExtra(NotificationId, request.NotificationId);
+            intent.PutExtra(ReturnRequest, request.ReturningData ?? "");
+            return intent;
+        }
+
+        sealed class NotificationService : INotificationService
+        {
+            public event NotificationActionTappedEventHandler NotificationActionTapped;
+
+            public void Tap(NotificationRequest request)
+            {
+                NotificationActionTapped?.Invoke(new NotificationActionEventArgs { ActionId = NotificationActionEventArgs.TapActionId, Request = request });
+            }
         }
     }
 }
