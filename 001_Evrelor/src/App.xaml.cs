@@ -8,6 +8,7 @@ using Evrelor.Services;
 using Evrelor.ViewModels.Interventions;
 using Evrelor.ViewModels.Login;
 using Newtonsoft.Json;
+using Plugin.FirebasePushNotification;
 using SQLite;
 using TinyMVVM;
 using TinyMVVM.IoC;
@@ -143,13 +144,35 @@ namespace Evrelor
         protected override void OnStart()
         {
             base.OnStart();
+            PutPushToken();
             OpenWidgetIntervention();
         }
 
         protected override void OnResume()
         {
             base.OnResume();
+            PutPushToken();
             OpenWidgetIntervention();
+        }
+
+        /// <summary>
+        /// Gives the server the device's push token for the signed-in user, once for each token:
+        /// Settings keeps the token the server took (CurrentAppId) and that it took it (TokenPutted).
+        /// </summary>
+        async void PutPushToken()
+        {
+            var token = CrossFirebasePushNotification.Current.Token;
+            if (!Settings.LoggedIn || Settings.CurrentUser.Id <= 0 || string.IsNullOrEmpty(token)
+                || (Settings.TokenPutted && Settings.CurrentAppId == token))
+            {
+                return;
+            }
+            var response = await new NotificaionService().putToken(token);
+            if (response.ok)
+            {
+                Settings.CurrentAppId = token;
+                Settings.TokenPutted = true;
+            }
         }
 
         /// <summary>

@@ -109,7 +109,8 @@ namespace Evrelor.Droid
 
 				}).ContinueWith(task =>
 				{
-					Device.BeginInvokeOnMainThread(() =>
+					// Android's main thread: the widget also runs when the app, and so Xamarin.Forms, has not started.
+					new Handler(Looper.MainLooper).Post(() =>
 					{
 						if (task.Status == TaskStatus.RanToCompletion)
 						{

@@ -48,6 +48,22 @@ namespace Evrelor.Droid
             }, false, true, true);
             Plugin.FirebasePushNotification.FirebasePushNotificationManager.IconResource = Resource.Mipmap.ic_launcher;
             Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current.OnNotificationReceived += delegate (object s, Plugin.FirebasePushNotification.FirebasePushNotificationDataEventArgs p) { };
+            Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current.OnNotificationOpened += (s, p) =>
+                OpenIntervention(p.Data != null && p.Data.TryGetValue("interventionId", out var id) ? id?.ToString() : null);
+            Plugin.LocalNotification.LocalNotificationCenter.Current.NotificationActionTapped += e => OpenIntervention(e.Request?.ReturningData);
+        }
+
+        /// <summary>
+        /// A tapped notification that names an intervention (a push's "interventionId", a local
+        /// notification's returning data) opens it as a widget row does: the id is stored and App
+        /// opens it over the map when it starts or comes back.
+        /// </summary>
+        static void OpenIntervention(string interventionId)
+        {
+            if (!string.IsNullOrWhiteSpace(interventionId))
+            {
+                Xamarin.Essentials.Preferences.Set("interventionId", interventionId);
+            }
         }
     }
 }

@@ -116,6 +116,8 @@ namespace Evrelor.Services
                 {
                     MessagingCenter.Send(this, MessageKey.SETTINGS_CHANGED);
                     MessagingCenter.Send(this, MessageKey.INTERVENTION_CHANGED);
+                    // The home-screen widget and the Android Auto list show the new day too.
+                    DependencyService.Get<IDevice>()?.NotifyWidgetChanged();
                 });
                 return true;
             }

@@ -8,11 +8,11 @@ using Xamarin.Forms.Extensions;
 
 using AndroidX.Core.Content;
 
-using Evrelor.ImagePickers;
 using System.IO;
 using Evrelor.IServices;
 using System.Runtime;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Evrelor.Droid.ImageHelpers.MediaService))]
 namespace Evrelor.Droid.ImageHelpers
 {
     public class MediaService : Java.Lang.Object,IMediaService

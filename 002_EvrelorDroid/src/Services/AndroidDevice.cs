@@ -4,6 +4,7 @@ using Android.App;
 using Android.Provider;
 using Android.Content;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Evrelor.Droid.Services.AndroidDevice))]
 namespace Evrelor.Droid.Services
 {
     class AndroidDevice : IDevice

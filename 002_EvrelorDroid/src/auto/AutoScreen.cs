@@ -62,7 +62,8 @@ namespace Evrelor.Droid.auto
 
 			}).ContinueWith(task =>
 			{
-				Device.BeginInvokeOnMainThread(() =>
+				// Android's main thread: the car's screen also runs when the app, and so Xamarin.Forms, has not started.
+				new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
 				{
 					if (task.Status == TaskStatus.RanToCompletion)
 					{
