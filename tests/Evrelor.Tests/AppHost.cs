@@ -14,14 +14,18 @@ namespace Evrelor.Tests
     {
         public string DataDir { get; } = Path.Combine(Path.GetTempPath(), "evrelor-test-" + Guid.NewGuid().ToString("N"));
 
-        public void Start(string apiRoot = null)
+        /// <summary>
+        /// Starts the app; with <paramref name="home"/>, only its process, on the phone's home screen.
+        /// </summary>
+        public void Start(string apiRoot = null, bool home = false)
         {
-            // A restart of the app is a new process on the device: nothing Settings cached survives.
+            // A restart of the app is a new process on the device: nothing Settings or App kept survives.
             foreach (var name in new[] { "currentUser", "menuItems", "terminology", "roles" })
             {
                 typeof(Evrelor.Settings).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
             }
-            Phone.Start(DataDir, apiRoot);
+            App.LocalDb = null;
+            Phone.Start(DataDir, apiRoot, home);
             typeof(MenuUtils).GetField("menuPage", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             MenuUtils.lastPageId = 0;
         }
