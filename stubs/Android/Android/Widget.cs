@@ -99,13 +99,9 @@ namespace Android.Appwidget
             }
         }
 
-        /// <summary>A new phone: no widget, and the services of the old one's lists are gone.</summary>
+        /// <summary>A new phone: no widget; the old one's list services went with its process, unwarned.</summary>
         internal static void Reset()
         {
-            foreach (var widget in s_widgets.Values)
-            {
-                widget.Dispose();
-            }
             s_widgets.Clear();
             s_nextId = 1;
         }
@@ -191,15 +187,6 @@ namespace Android.Appwidget
             {
                 template.Send(row.FillIns.Values.First());
             }
-        }
-
-        public void Dispose()
-        {
-            foreach (var list in Lists.Values)
-            {
-                list.Dispose();
-            }
-            Lists.Clear();
         }
     }
 
