@@ -108,24 +108,24 @@ namespace Evrelor.Tests
                 app.WaitFor("N° 0 - Révision pompe à chaleur | 󰄰 | Garage Leroy | 40 rue de Paris, 93100 Montreuil");
 
                 app.Do("tap ic_sync_white.png");
-                app.WaitFor("N° 523 - Révision pompe à chaleur");
+                app.WaitFor("N° 526 - Révision pompe à chaleur");
                 stored = App.LocalDb.Table<Intervention>().Single(i => i.Id == stored.Id);
-                Assert.Equal((23, 523, false), (stored.ServerId, stored.Code, stored.IsToSync));
+                Assert.Equal((26, 526, false), (stored.ServerId, stored.Code, stored.IsToSync));
                 Assert.All(App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.FkInterventionAppliId == stored.Id).ToList(),
-                    l => Assert.Equal((23, false), (l.FkInterventionServerId, l.IsToSync)));
+                    l => Assert.Equal((26, false), (l.FkInterventionServerId, l.IsToSync)));
 
                 // The server holds it with its number, customer and site, and its equipment and
                 // product links.
                 var data = server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0");
                 var row = Row(data, "interventions", stored.Id);
-                Assert.Equal((23, 523, "Révision pompe à chaleur"), (row.GetProperty("1").GetInt32(), row.GetProperty("2").GetInt32(), row.GetProperty("3").GetString()));
+                Assert.Equal((26, 526, "Révision pompe à chaleur"), (row.GetProperty("1").GetInt32(), row.GetProperty("2").GetInt32(), row.GetProperty("3").GetString()));
                 Assert.Equal((4, 5), (row.GetProperty("4").GetInt32(), row.GetProperty("5").GetInt32()));
                 var products = JsonDocument.Parse(data).RootElement.GetProperty("link_intervention_products").EnumerateArray()
-                    .Select(item => item.GetProperty("v")).Where(v => v.GetProperty("2").GetInt32() == 23)
+                    .Select(item => item.GetProperty("v")).Where(v => v.GetProperty("2").GetInt32() == 26)
                     .Select(v => (v.GetProperty("3").GetInt32(), v.GetProperty("4").GetDecimal())).OrderBy(p => p).ToList();
                 Assert.Equal(new[] { (1, 2m), (2, 1m) }, products);
                 Assert.Contains(JsonDocument.Parse(data).RootElement.GetProperty("link_intervention_equipments").EnumerateArray(),
-                    item => item.GetProperty("v").GetProperty("2").GetInt32() == 23 && item.GetProperty("v").GetProperty("3").GetInt32() == 4);
+                    item => item.GetProperty("v").GetProperty("2").GetInt32() == 26 && item.GetProperty("v").GetProperty("3").GetInt32() == 4);
             }
         }
 
