@@ -50,6 +50,23 @@ namespace Evrelor.Tests
                 Assert.Contains("[InterventionsPage]", app.Screen);
                 app.Do("up");
                 Assert.Contains("[MenuNewPage]", app.Screen);
+
+                // Every module's page opens the menu from its icon.
+                foreach (var module in new[] { "Produits|[ProductsPage]", "Équipement|[EquipmentsPage]", "Tickets|[IssuesPage]", "Expenses|[ExpensesPage]", "Tracking|[TrackingPage]", "Calendar|[CalendarPage]", "Messages|[MessagesPage]" })
+                {
+                    var parts = module.Split('|');
+                    app.Do("tap " + parts[0]);
+                    Assert.Contains(parts[1], app.Screen);
+                    app.Do("up");
+                    Assert.Contains("[MenuNewPage]", app.Screen);
+                }
+
+                // A thread scrolls to its end as it opens, at once.
+                app.Do("tap Messages");
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                app.Do("tap Julie Bernard");
+                Assert.Contains("[MessageDetailPage]", app.Screen);
+                Assert.True(clock.ElapsedMilliseconds < 5000, clock.ElapsedMilliseconds + " ms");
             }
         }
 

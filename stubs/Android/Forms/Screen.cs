@@ -132,6 +132,17 @@ namespace Xamarin.Forms.Platform.Android
             {
                 activity.Finished += (s, e) => s_closed = true;
             }
+            if (s_app != app)
+            {
+                // A scroll asked for before the view is drawn (in OnAppearing) ends at once too.
+                app.DescendantAdded += (s, e) =>
+                {
+                    if (e.Element is Xamarin.Forms.ScrollView scroll)
+                    {
+                        AttachScroll(scroll);
+                    }
+                };
+            }
             s_activity = activity;
             s_app = app;
             s_closed = false;
