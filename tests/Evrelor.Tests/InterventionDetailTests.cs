@@ -147,5 +147,30 @@ namespace Evrelor.Tests
                 Assert.Contains("OPENED: tel:0145000002", app.Screen);
             }
         }
+
+        [Fact]
+        public void TheFileTilesOfTheGroupTheDetailAndTheEquipmentShowTheirPicturesAtTheFirstOpen()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                // The files are on the server only: each page fetches its own as it opens.
+                OpenIntervention(app, server, "N° 501");
+                app.Do("tap See details");
+                app.WaitFor("[InterventionGroupPage]");
+                app.Do("tap Media");
+                Assert.Matches(@"tap: \(.*/6-plan-chaufferie\.png\)", app.Screen);
+
+                app.Do("back", "back", "tap 5", "tap N° 504");
+                app.WaitFor("[InterventionDetailPage]");
+                Assert.Matches(@"tap: \(.*/1-plaque-chaudiere\.png\)", app.Screen);
+
+                app.Do("back", "up", "tap Équipement");
+                app.WaitFor("[EquipmentsPage]");
+                app.Do("tap Climatiseur Daikin salle du conseil");
+                app.WaitFor("[EquipmentDetailPage]");
+                Assert.Matches(@"tap: \(.*/3-climatiseur\.png\)", app.Screen);
+            }
+        }
     }
 }

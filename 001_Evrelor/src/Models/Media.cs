@@ -29,7 +29,15 @@ namespace Evrelor.Models
 
         public string FilePath { get; set; }
 
-        public string FilePathStorage { get; set; }
+        private string filePathStorage;
+        /// <summary>
+        /// Set when the file is downloaded: the tiles bound to ImageDisplay show the picture.
+        /// </summary>
+        public string FilePathStorage
+        {
+            get => filePathStorage;
+            set => SetProperty(ref filePathStorage, value, nameof(FilePathStorage), nameof(ImageDisplay));
+        }
 
         public string FileMime { get; set; }
 

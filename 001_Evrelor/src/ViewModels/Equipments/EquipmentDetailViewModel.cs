@@ -122,6 +122,12 @@ namespace Evrelor.ViewModels.Equipments
             Title = Equipment.Title;
             ListGamme = (item == null ? null : equipmentService.GetGammes(item).Result).ToObservableCollection();
             MediaLinks = (item == null ? null : equipmentService.GetMediaLinks(item).Result).ToObservableCollection();
+            // A file not on the device yet is fetched as the expense detail does; its tile shows
+            // the picture once stored.
+            foreach (var link in MediaLinks.Where(l => l.Media != null && string.IsNullOrEmpty(l.Media.FilePathStorage) && !string.IsNullOrEmpty(l.Media.FileName)))
+            {
+                syncService.SyncMediaFromServer(link.Media, false);
+            }
             ListIntervention = (item == null ? null : equipmentService.GetInterventions(item).Result).ToObservableCollection();
         }
 

@@ -118,6 +118,12 @@ namespace Evrelor.ViewModels.Interventions
         {
             Intervention = item;
             MediaLinks = item?.MediaLinks ?? new ObservableCollection<MediaLink>();
+            // A file not on the device yet is fetched as the expense detail does; its tile shows
+            // the picture once stored.
+            foreach (var link in MediaLinks.Where(l => l.Media != null && string.IsNullOrEmpty(l.Media.FilePathStorage) && !string.IsNullOrEmpty(l.Media.FileName)))
+            {
+                syncService.SyncMediaFromServer(link.Media, false);
+            }
             Rating = (item == null ? null : ratingsService.GetRatingsByIntervention(item.Id).Result) ?? new Ratings();
         }
 
