@@ -128,8 +128,7 @@ namespace Evrelor
                         break;
                 }
 
-                // Unknown ids also leave page null and do nothing; so do the modules whose view
-                // model has not landed yet (#if MODULE_…).
+                // Unknown ids also leave page null and do nothing.
                 if (page != null)
                 {
                     // Before replacing the root, tell the outgoing page's stack that its children

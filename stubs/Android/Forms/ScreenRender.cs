@@ -123,7 +123,7 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     // A root page's icon sits where the up arrow would and sends the same Home item.
                     var up = w.Add(Kind.Up, nav, "up");
-                    w.Line("[" + up.Index + "] up " + Quote(ImageName(inNav.IconImageSource)));
+                    w.Line("[" + up.Index + "] up " + Quote(ImageName(inNav.IconImageSource)) + Missing(inNav.IconImageSource));
                 }
                 var titleView = NavigationPage.GetTitleView(inNav);
                 if (titleView != null)
@@ -136,7 +136,7 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     var text = !string.IsNullOrEmpty(item.Text) ? item.Text : ImageName(item.IconImageSource);
                     var t = w.Add(Kind.Toolbar, item, text);
-                    w.Line("[" + t.Index + "] " + (item.Order == ToolbarItemOrder.Secondary ? "menu" : "toolbar") + " \"" + text + "\"" + (item.IsEnabled ? "" : " (disabled)"));
+                    w.Line("[" + t.Index + "] " + (item.Order == ToolbarItemOrder.Secondary ? "menu" : "toolbar") + " \"" + text + "\"" + (item.IsEnabled ? "" : " (disabled)") + Missing(item.IconImageSource));
                 }
             }
             foreach (var tabs in chain.OfType<TabbedPage>())
@@ -236,13 +236,13 @@ namespace Xamarin.Forms.Platform.Android
                     {
                         var name = !string.IsNullOrEmpty(button.Text) ? button.Text : ImageName(button.ImageSource);
                         var t = w.Add(Kind.Button, button, name);
-                        w.Line("[" + t.Index + "] button " + Quote(name) + Disabled(button) + Background(button));
+                        w.Line("[" + t.Index + "] button " + Quote(name) + Disabled(button) + Background(button) + Missing(button.ImageSource));
                         return;
                     }
                 case ImageButton imageButton:
                     {
                         var t = w.Add(Kind.Button, imageButton, ImageName(imageButton.Source));
-                        w.Line("[" + t.Index + "] imagebutton " + Quote(t.Text) + Disabled(imageButton) + Background(imageButton));
+                        w.Line("[" + t.Index + "] imagebutton " + Quote(t.Text) + Disabled(imageButton) + Background(imageButton) + Missing(imageButton.Source));
                         return;
                     }
                 case SearchBar search:
@@ -336,7 +336,7 @@ namespace Xamarin.Forms.Platform.Android
                         return;
                     }
                 case Image image when image.Source != null:
-                    w.Line("image: " + System.IO.Path.GetFileName(ImageName(image.Source)));
+                    w.Line("image: " + System.IO.Path.GetFileName(ImageName(image.Source)) + Missing(image.Source));
                     return;
                 case WebView web:
                     w.Line("web: " + (web.Source as UrlWebViewSource)?.Url);
@@ -800,6 +800,26 @@ namespace Xamarin.Forms.Platform.Android
                 default:
                     return "image";
             }
+        }
+
+        /// <summary>
+        /// " (missing)" after a picture the app does not hold: a file that is not there, or a name
+        /// that no drawable or mipmap of the app's Resources/ has (Android would show nothing).
+        /// </summary>
+        static string Missing(ImageSource source)
+        {
+            if (!(source is FileImageSource file) || string.IsNullOrEmpty(file.File))
+            {
+                return "";
+            }
+            if (System.IO.Path.IsPathRooted(file.File))
+            {
+                return System.IO.File.Exists(file.File) ? "" : " (missing)";
+            }
+            var name = System.IO.Path.GetFileNameWithoutExtension(file.File);
+            var resources = System.IO.Path.Combine(global::Android.Content.PM.PackageManager.AppDirectory, "Resources");
+            return new[] { "drawable", "mipmap" }.Select(d => System.IO.Path.Combine(resources, d))
+                .Any(d => System.IO.Directory.Exists(d) && System.IO.Directory.EnumerateFiles(d, name + ".*").Any()) ? "" : " (missing)";
         }
 
         static string Background(VisualElement element)
