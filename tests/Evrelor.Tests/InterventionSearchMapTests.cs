@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Evrelor.Models;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Evrelor.Tests
@@ -17,6 +19,91 @@ namespace Evrelor.Tests
         static int Count(AppHost app, string kind)
         {
             return Regex.Matches(app.Screen, "\\] " + kind + ": ").Count;
+        }
+
+        /// <summary>
+        /// Turns the workspace's settings on for tech1 on the server; the sign-in fetches them.
+        /// </summary>
+        static void TurnOn(ServerHost server, params string[] names)
+        {
+            server.Post("/demo/api/set-settings?login=tech1&password=secret1&method=2",
+                "{\"settings\":[" + string.Join(",", names.Select(n => "{\"Name\":\"" + n + "\",\"Value\":\"1\"}")) + "]}");
+        }
+
+        static IEnumerable<Element> Descendants(Element element)
+        {
+            return ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        /// <summary>
+        /// The colour of the list's shown tab with that text.
+        /// </summary>
+        static Color TabColor(string text)
+        {
+            var page = ((NavigationPage)Application.Current.MainPage).CurrentPage;
+            return Descendants(page).OfType<Label>().Where(l => l.Text == text).Select(l => (VisualElement)l.Parent).Single(t => t.IsVisible).BackgroundColor;
+        }
+
+        [Fact]
+        public void ThePostponedTabListsTheEarlierDaysInterventionsNotDoneAndARowOpensIt()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                // Today's list would carry the late ones too, but they have their own tab.
+                TurnOn(server, "MOBILE_V3_POSTPONE_DISPLAY_INTERVENTION", "MOBILE_V3_POSTPONE_SEPARATED_DISPLAY_INTERVENTION");
+                SignedIn(app, server);
+                Assert.Contains("N° 502 - Dépannage four", app.Screen);
+                Assert.DoesNotContain("N° 505", app.Screen);
+                Assert.Equal(Color.FromHex("#3a66c5"), TabColor("Interventions today"));
+
+                app.Do("tap Interventions postpone");
+                Assert.Contains("N° 505 - Remplacement filtre", app.Screen);
+                Assert.Contains("Garage Leroy | 40 rue de Paris", app.Screen);
+                Assert.DoesNotContain("N° 501", app.Screen);
+                Assert.Equal((Color.FromHex("#3a66c5"), Color.White), (TabColor("Interventions postpone"), TabColor("Interventions today")));
+                app.Do("tap N° 505");
+                app.WaitFor("[InterventionDetailPage]");
+                Assert.Contains("N° 505 - Remplacement filtre", app.Screen);
+
+                // Done on the web: after the sync the tab has nothing left.
+                app.Do("back");
+                server.Post("/demo/api/set-data?login=manager&password=secret3&method=2", "{\"interventions\":[{\"ServerId\":5,\"IsDone\":1}]}");
+                app.Do("tap ic_sync_white.png");
+                app.WaitFor("\nEmpty\n");
+                Assert.DoesNotContain("N° 505", app.Screen);
+                app.Do("tap Interventions today");
+                Assert.Contains("N° 501 - Entretien chaudière", app.Screen);
+                Assert.DoesNotContain("Empty", app.Screen);
+            }
+        }
+
+        [Fact]
+        public void ASearchRowsStatusBoxGoesThroughInProgressToDoneAndTheSyncSendsIt()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                TurnOn(server, "MOBILE_V3_SHOW_IN_PROCESS_STATUT");
+                SignedIn(app, server);
+                app.Do("tap ic_search_white.png", "type Search 502");
+                app.WaitFor("N° 502");
+                app.Do("tap ic_checkbox_unchecked");
+                Assert.Contains("tap: (ic_in_progress)", app.Screen);
+                app.Do("tap ic_in_progress");
+                Assert.Contains("tap: (ic_checkbox_checked)", app.Screen);
+                Assert.True(App.LocalDb.Table<Intervention>().ToList().Single(i => i.Code == 502).IsToSync);
+
+                // The list shows it done as well (its status glyph); its sync sends it.
+                app.Do("tap Cancel");
+                Assert.Contains("\U000F0133 | Boulangerie Dupont", app.Screen);
+                app.Do("tap ic_sync_white.png");
+                Assert.False(App.LocalDb.Table<Intervention>().ToList().Single(i => i.Code == 502).IsToSync);
+                var row = System.Text.Json.JsonDocument.Parse(server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0")).RootElement
+                    .EnumerateObject().SelectMany(list => list.Value.EnumerateArray())
+                    .Single(item => item.GetProperty("i").GetString() == "int" && item.GetProperty("v").GetProperty("2").GetInt32() == 502).GetProperty("v");
+                Assert.Equal(1, row.GetProperty("11").GetInt32());
+            }
         }
 
         [Fact]

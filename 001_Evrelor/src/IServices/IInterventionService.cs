@@ -10,6 +10,8 @@ namespace Evrelor.IServices
     {
         Task<List<Intervention>> GetInterventions(DateTime day, bool showNotDone, int limit);
 
+        Task<List<Intervention>> GetPostponeInterventions();
+
         Task<List<Intervention>> GetInterventionsByWeek(DateTime start, DateTime end, bool showNotDone, int limit);
 
         Task<List<Intervention>> SearchInterventions(string searchKey, bool showNotDone, int limit);

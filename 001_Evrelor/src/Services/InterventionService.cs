@@ -44,6 +44,15 @@ namespace Evrelor.Services
         }
 
         /// <summary>
+        /// The user's late interventions (of earlier days, not done yet), by day and start hour.
+        /// </summary>
+        public Task<List<Intervention>> GetPostponeInterventions()
+        {
+            var list = Assigned().Where(IsLate).OrderBy(i => Start(i)).ThenBy(i => i.PlanningHourStart).ToList();
+            return Task.FromResult(Fill(list));
+        }
+
+        /// <summary>
         /// The interventions assigned to the user whose day falls between start and end.
         /// </summary>
         public Task<List<Intervention>> GetInterventionsByWeek(DateTime start, DateTime end, bool showNotDone, int limit)

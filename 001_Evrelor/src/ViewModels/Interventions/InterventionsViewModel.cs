@@ -49,14 +49,34 @@ namespace Evrelor.ViewModels.Interventions
             set => SetProperty(ref isRefreshingIntervention, value);
         }
 
+        /// <summary>
+        /// The late interventions (of earlier days, not done yet), shown in the postponed tab.
+        /// </summary>
+        private ObservableCollection<Intervention> listPostponeIntervention = new ObservableCollection<Intervention>();
+        public ObservableCollection<Intervention> ListPostponeIntervention
+        {
+            get => listPostponeIntervention;
+            set => SetProperty(ref listPostponeIntervention, value, nameof(ListPostponeIntervention), () => OnPropertyChanged(nameof(ShowPostponeList), nameof(ShowEmptyPostponeList)));
+        }
+
+        public bool ShowPostponeList => ListPostponeIntervention.Count > 0;
+
+        public bool ShowEmptyPostponeList => !ShowPostponeList;
+
         public bool IsOnlyDisplayToday => !AppSettings.DisplayPostponeInterventions;
 
-        public bool ToDayTabVisible => true;
+        public bool ToDayTabVisible => !PostponeTabVisible;
 
         /// <summary>
-        /// The postponed list is not offered yet, so its tab content stays hidden.
+        /// The postponed tab is chosen: its list shows instead of the day's.
         /// </summary>
-        public bool PostponeTabVisible => false;
+        private bool postponeTabVisible;
+        public bool PostponeTabVisible
+        {
+            get => postponeTabVisible;
+            set => SetProperty(ref postponeTabVisible, value, nameof(PostponeTabVisible), () => OnPropertyChanged(nameof(ToDayTabVisible),
+                nameof(ToDayTabBackgroundColor), nameof(ToDayTabTextColor), nameof(PostponeTabBackgroundColor), nameof(PostponeTabTextColor)));
+        }
 
         /// <summary>
         /// The "+" opens a new intervention for users who may create them (plain users only when
@@ -65,9 +85,16 @@ namespace Evrelor.ViewModels.Interventions
         public bool AllowCreateIntervention => Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Create)
             && (!AppSettings.IsUser || AppSettings.AllowInterventionCreationForNormalRole);
 
-        public Color ToDayTabBackgroundColor => Color.FromHex("#3a66c5");
+        /// <summary>
+        /// The chosen tab is blue with white text, the other white with black text.
+        /// </summary>
+        public Color ToDayTabBackgroundColor => ToDayTabVisible ? Color.FromHex("#3a66c5") : Color.White;
 
-        public Color ToDayTabTextColor => Color.White;
+        public Color ToDayTabTextColor => ToDayTabVisible ? Color.White : Color.Black;
+
+        public Color PostponeTabBackgroundColor => PostponeTabVisible ? Color.FromHex("#3a66c5") : Color.White;
+
+        public Color PostponeTabTextColor => PostponeTabVisible ? Color.White : Color.Black;
 
         public ICommand BeforeDayCommand { get; set; }
         public ICommand NextDayCommand { get; set; }
@@ -77,6 +104,8 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand SearchInterventionCommand { get; set; }
         public ICommand MapInterventionCommand { get; set; }
         public ICommand AddInterventionCommand { get; set; }
+        public ICommand ViewToDayTabCommand { get; set; }
+        public ICommand ViewPostponeTabCommand { get; set; }
 
         public InterventionsViewModel(IInterventionService interventionService)
         {
@@ -89,6 +118,8 @@ namespace Evrelor.ViewModels.Interventions
             SearchInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<SearchInterventionViewModel>());
             MapInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<InterventionMapViewViewModel>(new NavigationParameters { { Constants.ContentKey.LIST_INTERVENTION, ListIntervention } }));
             AddInterventionCommand = new Command(async () => await CoreMethods.PushViewModel<NewInterventionViewModel>());
+            ViewToDayTabCommand = new Command(() => PostponeTabVisible = false);
+            ViewPostponeTabCommand = new Command(() => PostponeTabVisible = true);
         }
 
         public override void InitAsync(NavigationParameters parameters)
@@ -98,6 +129,7 @@ namespace Evrelor.ViewModels.Interventions
             RegisterMessagingCenter<Services.SyncDataService>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
             RegisterMessagingCenter<InterventionDetailViewModel>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
             RegisterMessagingCenter<NewInterventionViewModel>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
+            RegisterMessagingCenter<SearchInterventionViewModel>(this, INTERVENTION_CHANGED, sender => GetInterventions(null));
             GetInterventions(null);
         }
 
@@ -121,11 +153,26 @@ namespace Evrelor.ViewModels.Interventions
             tcs.SetResult(true);
         }
 
+        /// <summary>
+        /// The day's interventions; with the postponed tab, the late ones go to that tab instead of
+        /// today's list.
+        /// </summary>
         private void GetInterventions(object sender)
         {
             IsRefreshingIntervention = true;
             var day = SelectedDate;
-            Task.Run(() => interventionService.GetInterventions(day, AppSettings.MobileShowNotDone, 0)).ContinueWith(task =>
+            var separated = AppSettings.DisplayPostponeInterventions;
+            if (separated)
+            {
+                Task.Run(() => interventionService.GetPostponeInterventions()).ContinueWith(task => Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (task.Status == TaskStatus.RanToCompletion)
+                    {
+                        ListPostponeIntervention = task.Result.ToObservableCollection();
+                    }
+                }));
+            }
+            Task.Run(() => interventionService.GetInterventions(day, AppSettings.MobileShowNotDone && !separated, 0)).ContinueWith(task =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {

@@ -54,6 +54,8 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand CancelSearchCommand { get; set; }
 
         public ICommand EditInterventionCommand { get; private set; }
+
+        public ICommand ChangeDoneCommand { get; private set; }
         #endregion
 
         public SearchInterventionViewModel(IInterventionService interventionService)
@@ -62,6 +64,7 @@ namespace Evrelor.ViewModels.Interventions
             EditInterventionCommand = new AwaitCommand<Intervention>(this.EditIntervention);
             CancelSearchCommand = new AwaitCommand(this.CancelSearch);
             ScanQRCommand = new AwaitCommand(this.ScanQR);
+            ChangeDoneCommand = new Command<Intervention>(this.ChangeDone);
 
         }
         public override void OnPageCreated()
@@ -232,6 +235,31 @@ namespace Evrelor.ViewModels.Interventions
                     tcs.TrySetResult(true);
                 });
             });
+        }
+
+        /// <summary>
+        /// A row's status box: not done becomes done (in progress first when the workspace shows
+        /// that status), done becomes not done; the change is kept for the next sync.
+        /// </summary>
+        private void ChangeDone(Intervention intervention)
+        {
+            switch ((TodoItemStatus)intervention.IsDone)
+            {
+                case TodoItemStatus.NotDone when AppSettings.MobileShowToggleProgress:
+                    intervention.IsDone = (int)TodoItemStatus.WillBeDone;
+                    break;
+                case TodoItemStatus.Done:
+                    intervention.IsDone = (int)TodoItemStatus.NotDone;
+                    break;
+                default:
+                    intervention.IsDone = (int)TodoItemStatus.Done;
+                    break;
+            }
+            intervention.EditDate = DateTime.Now;
+            intervention.IsToSync = true;
+            App.LocalDb.Update(intervention);
+            intervention.OnPropertyChanged(nameof(Intervention.IsDone));
+            MessagingCenter.Send(this, MessageKey.INTERVENTION_CHANGED);
         }
 
         private async void CancelSearch(object sender, TaskCompletionSource<bool> tcs)
