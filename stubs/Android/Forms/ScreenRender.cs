@@ -816,7 +816,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return System.IO.File.Exists(file.File) ? "" : " (missing)";
             }
-            var name = System.IO.Path.GetFileNameWithoutExtension(file.File);
+            // Android resource names are lower case.
+            var name = System.IO.Path.GetFileNameWithoutExtension(file.File).ToLowerInvariant();
             var resources = System.IO.Path.Combine(global::Android.Content.PM.PackageManager.AppDirectory, "Resources");
             return new[] { "drawable", "mipmap" }.Select(d => System.IO.Path.Combine(resources, d))
                 .Any(d => System.IO.Directory.Exists(d) && System.IO.Directory.EnumerateFiles(d, name + ".*").Any()) ? "" : " (missing)";
