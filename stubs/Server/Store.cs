@@ -55,12 +55,13 @@ namespace Evrelor.Server
 
         /// <summary>
         /// A row with owner fields is seen by its owners only, or by everyone while no owner is
-        /// set (e.g. a not-assigned intervention); a child row follows its parent.
+        /// set (e.g. a not-assigned intervention); an admin (rang 1) sees every user's absences;
+        /// a child row follows its parent.
         /// </summary>
         public bool Visible(User user, Schema schema, JsonObject row)
         {
             int[] owners = schema.Owners.Select(f => Store.Int(row[f])).ToArray();
-            if (owners.Any(id => id > 0) && !owners.Contains(user.Id))
+            if (owners.Any(id => id > 0) && !owners.Contains(user.Id) && !(schema.Code == "abs" && user.Rang == "1"))
             {
                 return false;
             }

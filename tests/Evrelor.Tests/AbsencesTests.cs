@@ -48,20 +48,23 @@ namespace Evrelor.Tests
         }
 
         [Fact]
-        public void TheUsersDemoRequestsAreListedAndCounted()
+        public void AnAdminsListHasEveryUsersDemoRequestsAndCountsThem()
         {
             using (var server = new ServerHost())
             using (var app = new AppHost())
             {
                 OpenRequests(app, server);
+                // tech1 is an admin: Julie Bernard's requests come too.
                 Assert.Equal(new[]
                 {
                     "N° 1 Thomas Martin | Start date | " + Day(10, "dd-MM-yyyy") + " | End date | " + Day(14, "dd-MM-yyyy") + " | Absence type | Congés payés | Status Accepted",
                     "N° 2 Thomas Martin | Start date | " + Day(6, "dd-MM-yyyy") + " 14:00 | End date | " + Day(6, "dd-MM-yyyy") + " 18:00 | Absence type | RTT | Status New",
+                    "N° 3 Julie Bernard | Start date | " + Day(5, "dd-MM-yyyy") + " | End date | " + Day(7, "dd-MM-yyyy") + " | Absence type | Congés payés | Status InProgress",
+                    "N° 4 Julie Bernard | Start date | " + Day(-10, "dd-MM-yyyy") + " | End date | " + Day(-9, "dd-MM-yyyy") + " | Absence type | Maladie | Status Accepted",
                 }, Rows(app));
 
                 app.Do("up", "tap Settings", "tap Support team");
-                app.WaitFor("row: Number of absences | 2");
+                app.WaitFor("row: Number of absences | 4");
             }
         }
 
@@ -122,7 +125,7 @@ namespace Evrelor.Tests
                 app.WaitFor("ALERT Error / Set end date error");
                 app.Do("answer OK");
                 Assert.Contains("[NewAbsenceRequestPage]", app.Screen);
-                Assert.Equal(2, App.LocalDb.Table<Absence>().Count());
+                Assert.Equal(4, App.LocalDb.Table<Absence>().Count());
             }
         }
 
@@ -136,7 +139,7 @@ namespace Evrelor.Tests
                 app.Do("tap ic_add_white", "tap Save");
                 app.WaitFor("ALERT Error / Set date error");
                 app.Do("answer OK");
-                Assert.Equal(2, App.LocalDb.Table<Absence>().Count());
+                Assert.Equal(4, App.LocalDb.Table<Absence>().Count());
             }
         }
 
@@ -173,7 +176,7 @@ namespace Evrelor.Tests
                 Device.BeginInvokeOnMainThread(() => MenuUtils.NavigateFromMenu(15));
                 app.WaitFor("[AbsencesPage]");
                 app.WaitFor("row: Thomas Martin | " + Day(6, "dd-MM-yyyy") + " 14:00");
-                Assert.Equal(2, Rows(app).Length);
+                Assert.Equal(4, Rows(app).Length);
 
                 app.Do("tap ic_scan_barcode", "scan 2");
                 app.WaitFor("search \"Search hint search\": 2");
