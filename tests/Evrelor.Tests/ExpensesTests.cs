@@ -170,6 +170,69 @@ namespace Evrelor.Tests
         }
 
         [Fact]
+        public void APhotoOfANewExpenseIsLinkedToItOnTheServerAfterOneSync()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenExpenses(app, server);
+                app.Do("tap ic_add_white", "pick Category Repas", "tap Save");
+                app.WaitFor("Catégorie : Repas | " + DateTime.Today.ToString("dd/MM/yyyy"));
+                app.Do("tap Catégorie : Repas | " + DateTime.Today.ToString("dd/MM/yyyy"));
+                app.WaitFor("[ExpenseDetailPage]");
+                app.Do("photo " + File(app, "receipt.png", Picture), "tap Camera");
+                app.WaitFor("button \"Media settings\"");
+
+                app.Do("back", "tap ic_sync_white.png");
+                app.WaitFor("TOAST: Sync completed", 30000);
+                var expense = ServerExpenses(server).Expenses.Single(e => e.GetProperty("2").GetString() == "1004");
+                var photo = App.LocalDb.Table<Evrelor.Models.MediaLink>().ToList().Single(l => l.FkColumnAppliId.ToString() == expense.GetProperty("k").GetString());
+                var data = server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0");
+                var link = JsonDocument.Parse(data).RootElement.GetProperty("media_links").EnumerateArray().Select(l => l.GetProperty("v"))
+                    .Single(l => l.GetProperty("k").GetString() == photo.Id.ToString());
+                Assert.Equal(expense.GetProperty("1").GetInt32(), link.GetProperty("3").GetInt32());
+            }
+        }
+
+        [Fact]
+        public void ALegendChangedOnAnExpensesFileReachesTheServer()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenExpense1001(app, server);
+                app.Do("tap Ticket");
+                app.WaitFor("image: 4-ticket-peage.png");
+                app.Do("type 3 Ticket autoroute A4", "tap Save");
+                app.WaitFor("tap: Ticket autoroute A4");
+
+                app.Do("back", "tap ic_sync_white.png");
+                app.WaitFor("TOAST: Sync completed", 30000);
+                Assert.Contains("\"5\":\"Ticket autoroute A4\"", server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0"));
+            }
+        }
+
+        [Fact]
+        public void PullToRefreshReadsTheListAgainAndStops()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenExpenses(app, server);
+                WaitForRows(app, 2);
+                // A change the list was not told of, as a sync from another page makes.
+                var expense = App.LocalDb.Table<Evrelor.Models.Expense>().ToList().Single(e => e.ExNumber == "1002");
+                expense.StatusIndex = 2;
+                App.LocalDb.Update(expense);
+
+                app.Do("refresh");
+                app.WaitFor("#1002 | " + DateTime.Today.AddDays(-5).ToString("dd/MM/yyyy") + " | Status Accepted Payer");
+                Assert.Equal(2, WaitForRows(app, 2).Count);
+                Assert.DoesNotContain("(refreshing)", app.Screen);
+            }
+        }
+
+        [Fact]
         public void AFileOver10MiBIsRefusedWithItsAlert()
         {
             using (var server = new ServerHost())

@@ -26,7 +26,8 @@ namespace Evrelor.Services
     /// addresses, settings, interventions and their equipment and product links and Cerfa sheets,
     /// the bottles and refrigerants of the Cerfa 15497, media and media links) and
     /// the terminology first, then every module's engine with the same method
-    /// (1 = full, 2 = since Settings.LastSync). One sync runs at a time.
+    /// (1 = full, 2 = since Settings.LastSync), then what the engines flagged of the main data
+    /// (the file links of a new expense). One sync runs at a time.
     /// </summary>
     public class SyncDataService : BaseService, ISyncDataService, ISyncService
     {
@@ -114,6 +115,8 @@ namespace Evrelor.Services
                         StorageHelper.SaveLogToDevice("CRASH sync " + type.Name + ":" + ex);
                     }
                 }
+                // The file links an engine pointed at its new row's server id (an expense's).
+                await SyncToServer(method);
                 AppSettings.ReloadSetting();
                 OnMainThread(() =>
                 {

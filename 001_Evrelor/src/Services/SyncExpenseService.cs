@@ -407,6 +407,7 @@ namespace Evrelor.Services
                                 foreach (var mDi in invMediaLink)
                                 {
                                     mDi.FkColumnServerId = invResponse.ServerId;
+                                    mDi.IsToSync = true;
                                     App.LocalDb.Update(mDi);
                                 }
                             }

@@ -279,8 +279,8 @@ namespace Evrelor.ViewModels.Expenses
 
         /// <summary>
         /// Handles a MediaDetail save in one of three cases. An edited image is stored as a new
-        /// attachment and the old link retired. A deletion removes the link. Anything else just
-        /// stamps EditDate and persists the change.
+        /// attachment and the old link retired. A deletion removes the link. Anything else (a new
+        /// legend) stamps EditDate and stores the change for the next sync.
         /// </summary>
         private async void OnMediaSaved(object sender, MediaLink mediaLink)
         {
@@ -363,6 +363,7 @@ namespace Evrelor.ViewModels.Expenses
                 {
                     mediaLink.Media.EditDate = DateTime.UtcNow;
                     mediaLink.EditDate = DateTime.UtcNow;
+                    mediaLink.Media.IsToSync = true;
 
                     App.LocalDb.Update(mediaLink.Media);
                     App.LocalDb.Update(mediaLink);

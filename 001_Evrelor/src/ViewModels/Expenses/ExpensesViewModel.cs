@@ -136,7 +136,17 @@ namespace Evrelor.ViewModels.Expenses
 
         void RefreshExpense()
         {
-            LoadMoreExpense();
+            // The list (or the search) is read again from the start; the pull's spinner stops.
+            ListExpense.Clear();
+            if (string.IsNullOrWhiteSpace(SearchText))
+            {
+                LoadMoreExpense();
+            }
+            else
+            {
+                SearchExpense(SearchText);
+            }
+            IsBusy = false;
         }
 
         void LoadMoreExpense()
