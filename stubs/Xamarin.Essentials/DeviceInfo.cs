@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using StandIns;
 
 namespace Xamarin.Essentials
@@ -20,7 +21,18 @@ namespace Xamarin.Essentials
         public static string Name =>
             AppAssembly?.GetCustomAttribute<AssemblyTitleAttribute>()?.Title ?? AppAssembly?.GetName().Name;
 
-        public static string PackageName => AppAssembly?.GetName().Name;
+        /// <summary>
+        /// The package of the AndroidManifest.xml the Android head puts beside the app's assemblies
+        /// (the assembly's name without one).
+        /// </summary>
+        public static string PackageName
+        {
+            get
+            {
+                var manifest = AppAssembly == null ? null : Path.Combine(Path.GetDirectoryName(AppAssembly.Location), "AndroidManifest.xml");
+                return manifest != null && File.Exists(manifest) ? (string)XDocument.Load(manifest).Root.Attribute("package") : AppAssembly?.GetName().Name;
+            }
+        }
 
         public static string VersionString
         {

@@ -190,7 +190,7 @@ namespace Evrelor.Tests
 
                 var bar = Regex.Match(app.Screen, @"\[(\d+)\] rating 0/5").Groups[1].Value;
                 app.Do("set " + bar + " 5", "tap Vote");
-                app.WaitFor("OPENED: https://play.google.com/store/apps/details?id=");
+                app.WaitFor("OPENED: https://play.google.com/store/apps/details?id=com.evrelor.v3");
                 Assert.False(PromptShows(app));
                 Assert.True(Settings.IsRated);
 

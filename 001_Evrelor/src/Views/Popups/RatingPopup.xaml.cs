@@ -31,7 +31,7 @@ namespace Evrelor.Views.Popups
                     // Every platform other than Android takes the iOS store URI.
                     if (Device.RuntimePlatform == "Android")
                     {
-                        uri = new Uri("https://play.google.com/store/apps/details?id=YOUR_PACKAGE_NAME");
+                        uri = new Uri("https://play.google.com/store/apps/details?id=" + AppInfo.PackageName);
                         // If no app can handle the URI, nothing opens and no error is logged. The
                         // popup still closes.
                         var supported = await Launcher.CanOpenAsync(uri);
