@@ -109,13 +109,6 @@ namespace Syncfusion.SfBarcode.XForms
     }
 }
 
-namespace Syncfusion.SfImageEditor.XForms
-{
-    static class NamespaceMarker
-    {
-    }
-}
-
 namespace Syncfusion.XForms.Buttons
 {
     static class NamespaceMarker

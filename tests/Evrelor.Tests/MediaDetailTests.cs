@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Net.Http;
 using Evrelor.Models;
 using Xunit;
 
@@ -31,6 +33,44 @@ namespace Evrelor.Tests
 
                 app.Do("back", "tap ic_sync_white.png");
                 Assert.Contains("Compteur gaz relevé 4521", server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0"));
+            }
+        }
+
+        [Fact]
+        public void ModifyDrawsOnThePictureWhoseNewFileShowsAndGoesWithTheNextSync()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                LoginTests.SignIn(app, server, "tech1", "secret1");
+                app.WaitFor("N° 501 - Entretien chaudière");
+                app.Do("tap N° 501");
+                app.WaitFor("[InterventionDetailPage]");
+                app.Do("tap Compteur gaz");
+                app.WaitFor("image: 5-compteur-gaz.png");
+                var path = App.LocalDb.Table<Media>().ToList().Single(m => m.ServerId == 5).FilePathStorage;
+                var before = File.ReadAllBytes(path);
+
+                // Going back from the editor leaves the picture as it was.
+                app.Do("tap Modifier");
+                Assert.Contains("image editor: 5-compteur-gaz.png, 0 stroke(s)", app.Screen);
+                app.Do("sign", "back");
+                Assert.Contains("[MediaDetailPage]", app.Screen);
+                Assert.Equal(before, File.ReadAllBytes(path));
+
+                app.Do("tap Modifier", "sign", "tap Save");
+                Assert.Contains("[MediaDetailPage]", app.Screen);
+                var after = File.ReadAllBytes(path);
+                Assert.NotEqual(before, after);
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, after.Take(4));
+                Assert.Contains(after.Length + " B", app.Screen);
+                Assert.True(App.LocalDb.Table<Media>().ToList().Single(m => m.ServerId == 5).IsToSync);
+
+                app.Do("back", "back", "tap ic_sync_white.png");
+                using (var client = new HttpClient())
+                {
+                    Assert.Equal(after, client.GetByteArrayAsync(server.Url + "/demo/api/get-media-file?login=tech1&password=secret1&id=5").Result);
+                }
             }
         }
     }

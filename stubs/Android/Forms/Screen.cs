@@ -48,7 +48,7 @@ namespace Xamarin.Forms.Platform.Android
             "photo <path>            the picture the camera takes at the app's next capture\n" +
             "sign <n>                sign on the signature pad [n]\n" +
             "scan <text>             the open scanner reads a code with that text\n" +
-            "sign [n] [x,y x,y ...]  draw a stroke on the signature pad through the points (else a zigzag)\n" +
+            "sign [n] [x,y x,y ...]  draw a stroke on the signature pad or image editor through the points (else a zigzag)\n" +
             "back                    the back button;  up: the toolbar's back arrow (or a root page's icon)\n" +
             "wait <text> [seconds]   wait until the screen shows text\n" +
             DeviceHelp + "\n" +

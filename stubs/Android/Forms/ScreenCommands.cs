@@ -197,8 +197,8 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// "sign [n] [x,y x,y …]": a stroke of the finger on the signature pad [n] (the first one),
-        /// through the points given, else a zigzag across the pad.
+        /// "sign [n] [x,y x,y …]": a stroke of the finger on the signature pad or image editor [n]
+        /// (the first one), through the points given, else a zigzag across it.
         /// </summary>
         static void Sign(string rest)
         {
@@ -217,6 +217,11 @@ namespace Xamarin.Forms.Platform.Android
             }
             NoDialog();
             EnsureEnabled(target);
+            if (target.Element is Syncfusion.SfImageEditor.XForms.SfImageEditor imageEditor)
+            {
+                imageEditor.Draw(points);
+                return;
+            }
             ((SignaturePad.Forms.SignaturePadView)target.Element).Draw(points);
         }
 

@@ -320,6 +320,13 @@ namespace Xamarin.Forms.Platform.Android
                         w.Line("[" + t.Index + "] signature: " + signature.Strokes.Count() + " stroke(s)" + Disabled(signature));
                         return;
                     }
+                case Syncfusion.SfImageEditor.XForms.SfImageEditor imageEditor:
+                    {
+                        // The image editor takes the screen's sign as the signature pad does.
+                        var t = w.Add(Kind.Signature, imageEditor, "image editor");
+                        w.Line("[" + t.Index + "] image editor: " + System.IO.Path.GetFileName(ImageName(imageEditor.Source)) + ", " + imageEditor.Strokes.Count() + " stroke(s)" + Disabled(imageEditor));
+                        return;
+                    }
                 case Maps.Map map:
                     {
                         // A map shows as its pins, each a line that a tap raises Clicked on.

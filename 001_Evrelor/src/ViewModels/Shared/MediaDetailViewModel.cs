@@ -6,6 +6,7 @@ using Acr.UserDialogs;
 using Evrelor.Constants;
 using Evrelor.Helpers;
 using Evrelor.Models;
+using Evrelor.Views.Shared;
 using TinyMVVM;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -119,11 +120,28 @@ namespace Evrelor.ViewModels.Shared
         }
 
         /// <summary>
-        /// Modify opens the image editor, which is not in this build (Syncfusion's SfImageEditor):
-        /// the image stays as it is.
+        /// Modify opens the image editor on the file. The edited picture replaces the file and the
+        /// copy goes to the caller (MEDIA_SAVED), which stores it for the next sync; the page shows
+        /// the new picture.
         /// </summary>
-        private void EditMedia(object sender, TaskCompletionSource<bool> tcs)
+        private async void EditMedia(object sender, TaskCompletionSource<bool> tcs)
         {
+            var media = MediaLink.Media;
+            if (!string.IsNullOrEmpty(media.FilePathStorage) && File.Exists(media.FilePathStorage))
+            {
+                var editor = new ImageEditorPage(media.FilePathStorage) { Title = media.FileName };
+                editor.ContentSaved += (s, content) =>
+                {
+                    using (var file = File.Create(media.FilePathStorage))
+                    {
+                        content.CopyTo(file);
+                    }
+                    media.IsToSync = true;
+                    MessagingCenter.Send<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED, MediaLink);
+                    Show(MediaLink);
+                };
+                await CoreMethods.PushPage(editor);
+            }
             tcs.SetResult(true);
         }
 

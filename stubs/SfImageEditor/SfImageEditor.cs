@@ -1,0 +1,241 @@
+// Stand-in for Syncfusion.SfImageEditor.XForms (not served here): the image editor the media page's
+// Modify opens, with only the members its page calls. It shows the picture of Source (a file), takes
+// strokes of the finger (the screen's `sign`, through Draw) and Save gives the picture with the
+// strokes drawn on it in red, as a PNG. It reads 8-bit PNG pictures (grey, grey and alpha, RGB,
+// RGBA); any other picture (a JPEG, …) starts from a white canvas of the view's size.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Xamarin.Forms;
+
+namespace Syncfusion.SfImageEditor.XForms
+{
+    /// <summary>
+    /// Shows a picture and draws over it.
+    /// </summary>
+    public class SfImageEditor : View
+    {
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(SfImageEditor), null);
+
+        readonly List<Point[]> strokes = new List<Point[]>();
+
+        /// <summary>
+        /// The picture to edit (a file).
+        /// </summary>
+        public ImageSource Source
+        {
+            get => (ImageSource)GetValue(SourceProperty);
+            set => SetValue(SourceProperty, value);
+        }
+
+        /// <summary>
+        /// The strokes drawn, each the points the finger went through, in the view's units.
+        /// </summary>
+        public IEnumerable<IEnumerable<Point>> Strokes => strokes;
+
+        /// <summary>
+        /// A stroke of the finger through the points (the screen's sign command).
+        /// </summary>
+        public void Draw(IEnumerable<Point> points)
+        {
+            strokes.Add(points.ToArray());
+        }
+
+        /// <summary>
+        /// The picture with the strokes, as a PNG. The picture fills the view's requested size
+        /// (keeping its proportions), so a point of a stroke is at point / scale in the picture,
+        /// and the pen, 3 units wide, covers about 3 / scale of its pixels.
+        /// </summary>
+        public Stream Save()
+        {
+            var file = (Source as FileImageSource)?.File;
+            if (file == null || !File.Exists(file) || !Png.TryRead(File.ReadAllBytes(file), out var width, out var height, out var pixels))
+            {
+                width = Math.Max(1, (int)WidthRequest);
+                height = Math.Max(1, (int)HeightRequest);
+                pixels = Enumerable.Repeat((byte)255, width * height * 4).ToArray();
+            }
+            var scale = Math.Min(WidthRequest > 0 ? WidthRequest / width : 1, HeightRequest > 0 ? HeightRequest / height : 1);
+            var pen = (int)(1.5 / scale);
+            foreach (var stroke in strokes)
+            {
+                for (var i = 0; i < stroke.Length; i++)
+                {
+                    var from = stroke[Math.Max(0, i - 1)];
+                    var to = stroke[i];
+                    var steps = (int)Math.Max(1, Math.Max(Math.Abs(to.X - from.X), Math.Abs(to.Y - from.Y)) / scale);
+                    for (var step = 0; step <= steps; step++)
+                    {
+                        var x = (int)((from.X + (to.X - from.X) * step / steps) / scale);
+                        var y = (int)((from.Y + (to.Y - from.Y) * step / steps) / scale);
+                        for (var py = Math.Max(0, y - pen); py <= Math.Min(height - 1, y + pen); py++)
+                        {
+                            for (var px = Math.Max(0, x - pen); px <= Math.Min(width - 1, x + pen); px++)
+                            {
+                                var at = (py * width + px) * 4;
+                                pixels[at] = 255;
+                                pixels[at + 1] = 0;
+                                pixels[at + 2] = 0;
+                                pixels[at + 3] = 255;
+                            }
+                        }
+                    }
+                }
+            }
+            return new MemoryStream(Png.Write(width, height, pixels));
+        }
+    }
+
+    /// <summary>
+    /// Reads 8-bit, non-interlaced PNG pictures into RGBA pixels and writes RGBA pixels as a PNG.
+    /// </summary>
+    static class Png
+    {
+        static readonly uint[] CrcTable = Enumerable.Range(0, 256).Select(n =>
+        {
+            var c = (uint)n;
+            for (var k = 0; k < 8; k++)
+            {
+                c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+            }
+            return c;
+        }).ToArray();
+
+        public static bool TryRead(byte[] data, out int width, out int height, out byte[] rgba)
+        {
+            width = height = 0;
+            rgba = null;
+            if (data.Length < 33 || data[0] != 0x89 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G')
+            {
+                return false;
+            }
+            int depth = 0, colour = 0, interlace = 0;
+            var compressed = new MemoryStream();
+            for (var i = 8; i + 8 <= data.Length; i += 12 + (int)ReadInt(data, i))
+            {
+                var type = Encoding.ASCII.GetString(data, i + 4, 4);
+                if (type == "IHDR")
+                {
+                    width = (int)ReadInt(data, i + 8);
+                    height = (int)ReadInt(data, i + 12);
+                    depth = data[i + 16];
+                    colour = data[i + 17];
+                    interlace = data[i + 20];
+                }
+                else if (type == "IDAT")
+                {
+                    compressed.Write(data, i + 8, (int)ReadInt(data, i));
+                }
+            }
+            var channels = colour == 0 ? 1 : colour == 4 ? 2 : colour == 2 ? 3 : colour == 6 ? 4 : 0;
+            if (depth != 8 || channels == 0 || interlace != 0 || compressed.Length < 2)
+            {
+                return false;
+            }
+            // The zlib stream's two header bytes come before the deflate data.
+            compressed.Position = 2;
+            var raw = new MemoryStream();
+            using (var inflate = new DeflateStream(compressed, CompressionMode.Decompress))
+            {
+                inflate.CopyTo(raw);
+            }
+            var bytes = raw.ToArray();
+            var stride = width * channels;
+            if (bytes.Length < height * (stride + 1))
+            {
+                return false;
+            }
+            rgba = new byte[width * height * 4];
+            var previous = new byte[stride];
+            for (var y = 0; y < height; y++)
+            {
+                var filter = bytes[y * (stride + 1)];
+                var line = new byte[stride];
+                Array.Copy(bytes, y * (stride + 1) + 1, line, 0, stride);
+                for (var x = 0; x < stride; x++)
+                {
+                    int a = x >= channels ? line[x - channels] : 0, b = previous[x], c = x >= channels ? previous[x - channels] : 0;
+                    int pa = Math.Abs(b - c), pb = Math.Abs(a - c), pc = Math.Abs(a + b - 2 * c);
+                    var paeth = pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
+                    line[x] = (byte)(line[x] + (filter == 1 ? a : filter == 2 ? b : filter == 3 ? (a + b) / 2 : filter == 4 ? paeth : 0));
+                }
+                for (var x = 0; x < width; x++)
+                {
+                    var from = x * channels;
+                    var to = (y * width + x) * 4;
+                    rgba[to] = line[from];
+                    rgba[to + 1] = line[channels >= 3 ? from + 1 : from];
+                    rgba[to + 2] = line[channels >= 3 ? from + 2 : from];
+                    rgba[to + 3] = channels % 2 == 0 ? line[from + channels - 1] : (byte)255;
+                }
+                previous = line;
+            }
+            return true;
+        }
+
+        public static byte[] Write(int width, int height, byte[] rgba)
+        {
+            var raw = new MemoryStream();
+            for (var y = 0; y < height; y++)
+            {
+                raw.WriteByte(0);
+                raw.Write(rgba, y * width * 4, width * 4);
+            }
+            var data = raw.ToArray();
+            var zlib = new MemoryStream();
+            zlib.WriteByte(0x78);
+            zlib.WriteByte(0x9C);
+            using (var deflate = new DeflateStream(zlib, CompressionLevel.Optimal, true))
+            {
+                deflate.Write(data, 0, data.Length);
+            }
+            uint a = 1, b = 0;
+            foreach (var value in data)
+            {
+                a = (a + value) % 65521;
+                b = (b + a) % 65521;
+            }
+            WriteInt(zlib, (b << 16) | a);
+
+            var png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            var header = new MemoryStream();
+            WriteInt(header, (uint)width);
+            WriteInt(header, (uint)height);
+            header.Write(new byte[] { 8, 6, 0, 0, 0 }, 0, 5);
+            Chunk(png, "IHDR", header.ToArray());
+            Chunk(png, "IDAT", zlib.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void Chunk(Stream png, string type, byte[] data)
+        {
+            WriteInt(png, (uint)data.Length);
+            var typed = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            png.Write(typed, 0, typed.Length);
+            var crc = 0xFFFFFFFFu;
+            foreach (var value in typed)
+            {
+                crc = CrcTable[(crc ^ value) & 0xFF] ^ (crc >> 8);
+            }
+            WriteInt(png, crc ^ 0xFFFFFFFFu);
+        }
+
+        static uint ReadInt(byte[] data, int at)
+        {
+            return (uint)(data[at] << 24 | data[at + 1] << 16 | data[at + 2] << 8 | data[at + 3]);
+        }
+
+        static void WriteInt(Stream stream, uint value)
+        {
+            stream.WriteByte((byte)(value >> 24));
+            stream.WriteByte((byte)(value >> 16));
+            stream.WriteByte((byte)(value >> 8));
+            stream.WriteByte((byte)value);
+        }
+    }
+}
