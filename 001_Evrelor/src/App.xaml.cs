@@ -32,14 +32,15 @@ namespace Evrelor
         static readonly Type[] Tables =
         {
             typeof(Absence), typeof(AbsenceType), typeof(Address), typeof(Bottle), typeof(Category), typeof(Cerfa15497), typeof(Cerfa15497New), typeof(Cerfa15497NatureR),
-            typeof(CerfaBottle), typeof(Client), typeof(Equipment), typeof(EquipmentCategory),
-            typeof(Expense), typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme),
-            typeof(Intervention), typeof(Invoice), typeof(InvoiceLine), typeof(Issue), typeof(IssueReply), typeof(LinkEquipmentGamme),
-            typeof(LinkInterventionEquipment), typeof(LinkInterventionProduct), typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
+            typeof(CerfaBottle), typeof(Client), typeof(Contract), typeof(Equipment), typeof(EquipmentCategory),
+            typeof(Expense), typeof(ExpenseCategory), typeof(ExpenseProduct), typeof(Filiale), typeof(Gamme), typeof(GroupMember),
+            typeof(Intervention), typeof(InterventionTask), typeof(Invoice), typeof(InvoiceLine), typeof(Issue), typeof(IssueReply), typeof(LinkEquipmentGamme),
+            typeof(LinkInterventionEquipment), typeof(LinkInterventionIssue), typeof(LinkInterventionProduct), typeof(LinkInterventionTask), typeof(LinkInterventionVehicle),
+            typeof(LinkIssueEquipment), typeof(Media), typeof(MediaLink),
             typeof(Message), typeof(Product), typeof(Ratings), typeof(Setting), typeof(SettingItem),
             typeof(Tracking), typeof(TrackingCategory),
             typeof(Unite), typeof(UniteItem), typeof(UniteLink), typeof(UniversalMg), typeof(UniversalMi),
-            typeof(User),
+            typeof(User), typeof(Vehicle),
         };
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Evrelor.Models.Response;
 using Newtonsoft.Json;
@@ -52,6 +53,12 @@ namespace Evrelor.Models
 
         [Ignore, JsonIgnore]
         public ObservableCollection<MediaLink> MediaLinks { get; set; } = new ObservableCollection<MediaLink>();
+
+        /// <summary>
+        /// The group's team, its leader first; filled by InterventionService.GetIntervention.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public List<GroupMember> Members { get; set; }
 
         public Category()
         {

@@ -53,6 +53,13 @@ namespace Evrelor.Models
 
         public string Comment { get; set; }
 
+        /// <summary>
+        /// Server ids of the users who work for the customer, and of its managers: "11,12".
+        /// </summary>
+        public string IntervenantIds { get; set; }
+
+        public string ManagerIds { get; set; }
+
         public int IsActif { get; set; } = 1;
 
         public DateTime? AddDate { get; set; }
@@ -127,6 +134,8 @@ namespace Evrelor.Models
             PhonePro = response.PhonePro;
             Fax = response.Fax;
             Comment = response.Comment;
+            IntervenantIds = response.IntervenantIds;
+            ManagerIds = response.ManagerIds;
             IsActif = response.IsActif;
             AddDate = response.AddDate;
             EditDate = response.EditDate;

@@ -96,7 +96,10 @@ namespace Evrelor.Models
 
         public decimal TotalAmountOfTax { get; set; }
 
-        public string Contract { get; set; }
+        /// <summary>
+        /// Server id of the contract (Contract); 0 = none.
+        /// </summary>
+        public int FkContractServerId { get; set; }
 
         public int IsActif { get; set; } = 1;
 
@@ -121,6 +124,9 @@ namespace Evrelor.Models
         public Category Category { get; set; }
 
         [Ignore, JsonIgnore]
+        public Contract Contract { get; set; }
+
+        [Ignore, JsonIgnore]
         public ObservableCollection<MediaLink> MediaLinks { get; set; } = new ObservableCollection<MediaLink>();
 
         /// <summary>
@@ -141,6 +147,15 @@ namespace Evrelor.Models
 
         [Ignore, JsonIgnore]
         public List<LinkInterventionProduct> LinkInterventionProducts { get; set; }
+
+        /// <summary>
+        /// The vehicles used and the issues linked; filled by InterventionService.GetIntervention.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public List<LinkInterventionVehicle> VehicleLinks { get; set; }
+
+        [Ignore, JsonIgnore]
+        public List<LinkInterventionIssue> IssuesList { get; set; }
 
         /// <summary>
         /// The Cerfa 15497 sheets and the Cerfa 1301 rows and check lists; filled by
@@ -331,7 +346,7 @@ namespace Evrelor.Models
             DoneComment = response.DoneComment;
             TotalTTC = response.TotalTTC;
             TotalAmountOfTax = response.TotalAmountOfTax;
-            Contract = response.Contract;
+            FkContractServerId = response.FkContractServerId;
             IsActif = response.IsActif;
             AddDate = response.AddDate;
             EditDate = response.EditDate;

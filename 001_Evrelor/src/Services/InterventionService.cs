@@ -89,7 +89,8 @@ namespace Evrelor.Services
 
         /// <summary>
         /// Sets the intervention's active custom field values (with their field, in field order),
-        /// linked equipment and products, and its Cerfa sheets; gives the same object.
+        /// linked equipment, products, vehicles and issues, its contract, its group's members and
+        /// its Cerfa sheets; gives the same object.
         /// </summary>
         Intervention FillDetail(Intervention i)
         {
@@ -122,6 +123,38 @@ namespace Evrelor.Services
                     return l;
                 })
                 .ToList();
+            var vehicles = App.LocalDb.Table<Vehicle>().Where(v => v.UserId == userId).ToList();
+            i.VehicleLinks = App.LocalDb.Table<LinkInterventionVehicle>().Where(l => l.UserId == userId && l.IsActif == 1).ToList()
+                .Where(l => (i.ServerId > 0 && l.FkInterventionServerId == i.ServerId) || l.FkInterventionAppliId == i.Id)
+                .Select(l =>
+                {
+                    l.Vehicle = vehicles.FirstOrDefault(v => v.ServerId == l.FkVehicleServerId);
+                    return l;
+                })
+                .ToList();
+            var issues = App.LocalDb.Table<Issue>().Where(s => s.UserId == userId).ToList();
+            i.IssuesList = App.LocalDb.Table<LinkInterventionIssue>().Where(l => l.UserId == userId && l.IsActif == 1).ToList()
+                .Where(l => i.ServerId > 0 && l.FkInterventionServerId == i.ServerId)
+                .Select(l =>
+                {
+                    l.Issue = issues.FirstOrDefault(s => s.ServerId == l.FkIssueServerId);
+                    return l;
+                })
+                .Where(l => l.Issue != null)
+                .ToList();
+            i.Contract = i.FkContractServerId > 0 ? App.LocalDb.Table<Contract>().FirstOrDefault(c => c.UserId == userId && c.ServerId == i.FkContractServerId) : null;
+            if (i.Category != null)
+            {
+                var users = App.LocalDb.Table<User>().Where(u => u.UserId == userId).ToList();
+                i.Category.Members = App.LocalDb.Table<GroupMember>().Where(m => m.UserId == userId && m.IsActif == 1 && m.FkCategoryServerId == i.Category.ServerId).ToList()
+                    .Select(m =>
+                    {
+                        m.User = users.FirstOrDefault(u => u.ServerId == m.FkUserServerId);
+                        return m;
+                    })
+                    .OrderByDescending(m => m.IsLeader)
+                    .ToList();
+            }
             return FillCerfa(i);
         }
 

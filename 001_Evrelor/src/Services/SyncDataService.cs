@@ -23,8 +23,9 @@ namespace Evrelor.Services
 {
     /// <summary>
     /// The whole sync. The main data (get-data / set-data: users, branches, groups, customers,
-    /// addresses, settings, interventions and their equipment and product links and Cerfa sheets,
-    /// the bottles and refrigerants of the Cerfa 15497, media and media links) and
+    /// addresses, settings, interventions and their equipment, product, vehicle, task and issue
+    /// links and Cerfa sheets, the contracts, vehicles and tasks they pick from, the groups'
+    /// members, the bottles and refrigerants of the Cerfa 15497, media and media links) and
     /// the terminology first, then every module's engine with the same method
     /// (1 = full, 2 = since Settings.LastSync). One sync runs at a time.
     /// </summary>
@@ -256,6 +257,27 @@ namespace Evrelor.Services
                     case "lip":
                         Save<LinkInterventionProductResponse, LinkInterventionProduct>(item.V, r => r.ServerId, r => new LinkInterventionProduct(r), (m, r) => m.UpdateFromResponse(r));
                         break;
+                    case "con":
+                        Save<ContractResponse, Contract>(item.V, r => r.ServerId, r => new Contract(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "veh":
+                        Save<VehicleResponse, Vehicle>(item.V, r => r.ServerId, r => new Vehicle(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "liv":
+                        Save<LinkInterventionVehicleResponse, LinkInterventionVehicle>(item.V, r => r.ServerId, r => new LinkInterventionVehicle(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "tsk":
+                        Save<InterventionTaskResponse, InterventionTask>(item.V, r => r.ServerId, r => new InterventionTask(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "lit":
+                        Save<LinkInterventionTaskResponse, LinkInterventionTask>(item.V, r => r.ServerId, r => new LinkInterventionTask(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "lii":
+                        Save<LinkInterventionIssueResponse, LinkInterventionIssue>(item.V, r => r.ServerId, r => new LinkInterventionIssue(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
+                    case "grm":
+                        Save<GroupMemberResponse, GroupMember>(item.V, r => r.ServerId, r => new GroupMember(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
                     case "bo":
                         Save<BottleResponse, Bottle>(item.V, r => r.ServerId, r => new Bottle(r), (m, r) => m.UpdateFromResponse(r));
                         break;
@@ -338,8 +360,8 @@ namespace Evrelor.Services
         }
 
         /// <summary>
-        /// Posts the user's flagged customers, addresses, interventions, equipment and product
-        /// links, Cerfa sheets, values and bottle lines, files and file links to set-data, then
+        /// Posts the user's flagged customers, addresses, interventions, equipment, product,
+        /// vehicle and task links, Cerfa sheets, values and bottle lines, files and file links to set-data, then
         /// gives each its server id and number, points the rows that referred to it by Guid at
         /// that id, and clears the flags.
         /// </summary>
@@ -351,6 +373,8 @@ namespace Evrelor.Services
             var interventions = App.LocalDb.Table<Intervention>().Where(i => i.UserId == userId && i.IsToSync).ToList();
             var links = App.LocalDb.Table<LinkInterventionEquipment>().Where(l => l.UserId == userId && l.IsToSync).ToList();
             var productLinks = App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.UserId == userId && l.IsToSync).ToList();
+            var vehicleLinks = App.LocalDb.Table<LinkInterventionVehicle>().Where(l => l.UserId == userId && l.IsToSync).ToList();
+            var taskLinks = App.LocalDb.Table<LinkInterventionTask>().Where(l => l.UserId == userId && l.IsToSync).ToList();
             var sheets = App.LocalDb.Table<Cerfa15497New>().Where(c => c.UserId == userId && c.IsToSync).ToList();
             var cerfaValues = App.LocalDb.Table<Cerfa15497>().Where(c => c.UserId == userId && c.IsToSync).ToList();
             var cerfaBottles = App.LocalDb.Table<CerfaBottle>().Where(b => b.UserId == userId && b.IsToSync).ToList();
@@ -367,6 +391,8 @@ namespace Evrelor.Services
             AddList(body, "interventions", interventions);
             AddList(body, "link_intervention_equipments", links);
             AddList(body, "link_intervention_products", productLinks);
+            AddList(body, "link_intervention_vehicles", vehicleLinks);
+            AddList(body, "link_intervention_tasks", taskLinks);
             AddList(body, "cerfa15497_sheets", sheets);
             AddList(body, "cerfa15497_values", cerfaValues);
             AddList(body, "cerfa_bottles", cerfaBottles);
@@ -426,6 +452,8 @@ namespace Evrelor.Services
                             intervention.Code = int.TryParse(row.Code, out var code) ? code : intervention.Code;
                             Execute("UPDATE \"LinkInterventionEquipment\" SET FkInterventionServerId = ? WHERE FkInterventionAppliId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
                             Execute("UPDATE \"LinkInterventionProduct\" SET FkInterventionServerId = ? WHERE FkInterventionAppliId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
+                            Execute("UPDATE \"LinkInterventionVehicle\" SET FkInterventionServerId = ? WHERE FkInterventionAppliId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
+                            Execute("UPDATE \"LinkInterventionTask\" SET FkInterventionServerId = ? WHERE FkInterventionAppliId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
                             Execute("UPDATE \"Cerfa15497New\" SET FkInterventionServerId = ? WHERE FkInterventionAppId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
                             Execute("UPDATE \"Cerfa15497\" SET FkInterventionServerId = ? WHERE FkInterventionAppId = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
                             Execute("UPDATE \"CerfaBottle\" SET FkInterventionServerId = ? WHERE FkInterventionServerUUID = ? AND UserId = ?", row.ServerId, intervention.Id, userId);
@@ -450,6 +478,20 @@ namespace Evrelor.Services
                     foreach (var link in productLinks)
                     {
                         link.ServerId = Match(reply.LinkInterventionProducts, link.Id, link.ServerId)?.ServerId ?? link.ServerId;
+                        link.FkInterventionServerId = interventionId(link.FkInterventionAppliId, link.FkInterventionServerId);
+                        link.IsToSync = false;
+                        App.LocalDb.Update(link);
+                    }
+                    foreach (var link in vehicleLinks)
+                    {
+                        link.ServerId = Match(reply.LinkInterventionVehicles, link.Id, link.ServerId)?.ServerId ?? link.ServerId;
+                        link.FkInterventionServerId = interventionId(link.FkInterventionAppliId, link.FkInterventionServerId);
+                        link.IsToSync = false;
+                        App.LocalDb.Update(link);
+                    }
+                    foreach (var link in taskLinks)
+                    {
+                        link.ServerId = Match(reply.LinkInterventionTasks, link.Id, link.ServerId)?.ServerId ?? link.ServerId;
                         link.FkInterventionServerId = interventionId(link.FkInterventionAppliId, link.FkInterventionServerId);
                         link.IsToSync = false;
                         App.LocalDb.Update(link);

@@ -23,6 +23,8 @@ namespace Evrelor.Models.Response
         [JsonProperty("13")] public int IsActif { get; set; }
         [JsonProperty("14")] public DateTime? AddDate { get; set; }
         [JsonProperty("15")] public DateTime? EditDate { get; set; }
+        [JsonProperty("16")] public string IntervenantIds { get; set; }
+        [JsonProperty("17")] public string ManagerIds { get; set; }
         [JsonProperty("k")] public string K { get; set; }
     }
 }

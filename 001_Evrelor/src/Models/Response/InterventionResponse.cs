@@ -36,7 +36,7 @@ namespace Evrelor.Models.Response
         [JsonProperty("26")] public DateTime? AddDate { get; set; }
         [JsonProperty("27")] public DateTime? EditDate { get; set; }
         [JsonProperty("28")] public int FkParentServerId { get; set; }
-        [JsonProperty("29")] public string Contract { get; set; }
+        [JsonProperty("29")] public int FkContractServerId { get; set; }
         [JsonProperty("k")] public string K { get; set; }
     }
 }

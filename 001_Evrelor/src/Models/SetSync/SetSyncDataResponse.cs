@@ -14,6 +14,8 @@ namespace Evrelor.Models.SetSync
         [JsonProperty("interventions")] public List<SetSyncRowResponse> Interventions { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("link_intervention_equipments")] public List<SetSyncRowResponse> LinkInterventionEquipments { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("link_intervention_products")] public List<SetSyncRowResponse> LinkInterventionProducts { get; set; } = new List<SetSyncRowResponse>();
+        [JsonProperty("link_intervention_vehicles")] public List<SetSyncRowResponse> LinkInterventionVehicles { get; set; } = new List<SetSyncRowResponse>();
+        [JsonProperty("link_intervention_tasks")] public List<SetSyncRowResponse> LinkInterventionTasks { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("cerfa15497_sheets")] public List<SetSyncRowResponse> Cerfa15497Sheets { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("cerfa15497_values")] public List<SetSyncRowResponse> Cerfa15497Values { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("cerfa_bottles")] public List<SetSyncRowResponse> CerfaBottles { get; set; } = new List<SetSyncRowResponse>();
