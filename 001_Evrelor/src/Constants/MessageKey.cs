@@ -29,5 +29,6 @@ namespace Evrelor.Constants
         public const string INVOICE_CHANGED = "INVOICE_CHANGED";
         public const string PRODUCT_LINE_SAVED = "PRODUCT_LINE_SAVED";
         public const string EQUIPMENT_SELECTED = "EQUIPMENT_SELECTED";
+        public const string CONTRACT_SELECTED = "CONTRACT_SELECTED";
     }
 }

@@ -21,8 +21,9 @@ namespace Evrelor.ViewModels.Customers
 {
     /// <summary>
     /// One customer: its contact lines (a tap on the e-mail writes to it, on a phone dials it), its
-    /// addresses and its interventions on the device (a tap opens the intervention). Read again
-    /// each time the page shows, so an edit or a new address shows on return.
+    /// technicians and managers, its addresses, its interventions on the device and those among
+    /// them assigned to the user (a tap opens the intervention). Read again each time the page
+    /// shows, so an edit or a new address shows on return.
     /// </summary>
     public class CustomerDetailViewModel : BaseViewModel
     {
@@ -41,15 +42,28 @@ namespace Evrelor.ViewModels.Customers
         public Client Client
         {
             get => client;
-            set => SetProperty(ref client, value);
+            set => SetProperty(ref client, value, onChanged: () => OnPropertyChanged(nameof(Intervenants), nameof(Managers)));
         }
 
         private ObservableCollection<Intervention> listIntervention = new ObservableCollection<Intervention>();
         public ObservableCollection<Intervention> ListIntervention
         {
             get => listIntervention;
-            set => SetProperty(ref listIntervention, value);
+            set => SetProperty(ref listIntervention, value, onChanged: () => OnPropertyChanged(nameof(ListMesIntervention)));
         }
+
+        /// <summary>
+        /// The interventions read that are assigned to the user ("My interventions").
+        /// </summary>
+        public List<Intervention> ListMesIntervention => ListIntervention.Where(i => i.FkUserServerlId == CurrentUser.Id || i.FkUserAppId == CurrentUser.Uuid).ToList();
+
+        public string IntervenantsDesc => Settings.Terminology.GetUserName;
+
+        public string Intervenants => UserNames(Client?.IntervenantIds);
+
+        public string ManagerDesc => "label_text_managers".GetValue();
+
+        public string Managers => UserNames(Client?.ManagerIds);
 
         public bool AllowCreateEditClient => Settings.HasPermission(MODULE_ROLE.Client, USER_PERMISSION.Edit_All)
             || Settings.HasPermission(MODULE_ROLE.Client, USER_PERMISSION.Edit_Created)
@@ -157,10 +171,23 @@ namespace Evrelor.ViewModels.Customers
                         {
                             ListIntervention.Add(intervention);
                         }
+                        OnPropertyChanged(nameof(ListMesIntervention));
                     }
                     isLoadingMore = false;
                 });
             });
+        }
+
+        /// <summary>
+        /// The names of the users whose server ids the text lists ("11,12"), in that order.
+        /// </summary>
+        private string UserNames(string ids)
+        {
+            var userId = CurrentUser.Id;
+            var users = App.LocalDb.Table<User>().Where(u => u.UserId == userId).ToList();
+            return string.Join(", ", (ids ?? "").Split(',')
+                .Select(id => users.FirstOrDefault(u => u.ServerId.ToString() == id.Trim())?.FullName)
+                .Where(name => !string.IsNullOrEmpty(name)));
         }
 
         private async void EditClient(object sender, TaskCompletionSource<bool> tcs)

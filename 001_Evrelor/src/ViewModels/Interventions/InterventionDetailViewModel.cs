@@ -219,9 +219,17 @@ namespace Evrelor.ViewModels.Interventions
             tcs.SetResult(true);
         }
 
-        private async void ViewIssue(object issue, TaskCompletionSource<bool> tcs)
+        /// <summary>
+        /// A linked issue opens its page, read with all it shows.
+        /// </summary>
+        private async void ViewIssue(object sender, TaskCompletionSource<bool> tcs)
         {
-            await CoreMethods.PushViewModel<Issues.IssueDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_ISSUE, issue } });
+            var link = sender as LinkInterventionIssue;
+            var issue = link == null ? null : await TinyMVVM.IoC.TinyIOC.Container.Resolve<IIssueService>().GetIssue(link.Issue.Id);
+            if (issue != null)
+            {
+                await CoreMethods.PushViewModel<Issues.IssueDetailViewModel>(new NavigationParameters { { ContentKey.SELECTED_ISSUE, issue } });
+            }
             tcs.SetResult(true);
         }
 

@@ -22,13 +22,13 @@ namespace Evrelor.ViewModels.Interventions
 {
     /// <summary>
     /// The intervention form, in sections: title, customer and site (look-ups), the assigned
-    /// technician, the planned and done day and hours, the Cerfa 15497 sheets and Cerfa 1301 rows,
-    /// the group, the custom fields, the equipment (look-up), the products (the line form) and
-    /// the files (gallery, signature). It opens on a new intervention (from the list, a customer,
-    /// a site or an equipment), or on the given one (SELECTED_INTERVENTION) to edit, duplicate or
-    /// start a quick new one at the same place (INTERVENTION_MODE). Save needs a customer; it
-    /// stores the intervention and its links flagged for the next sync, tells the screens
-    /// (INTERVENTION_CHANGED) and goes back.
+    /// technician, the planned and done day, hours and tasks, the Cerfa 15497 sheets and Cerfa 1301
+    /// rows, the group, the contract (look-up), the vehicles, the custom fields, the equipment
+    /// (look-up), the products (the line form) and the files (gallery, signature). It opens on a
+    /// new intervention (from the list, a customer, a site or an equipment), or on the given one
+    /// (SELECTED_INTERVENTION) to edit, duplicate or start a quick new one at the same place
+    /// (INTERVENTION_MODE). Save needs a customer; it stores the intervention and its links
+    /// flagged for the next sync, tells the screens (INTERVENTION_CHANGED) and goes back.
     /// </summary>
     public class NewInterventionViewModel : BaseViewModel
     {
@@ -114,16 +114,21 @@ namespace Evrelor.ViewModels.Interventions
         public bool AllowChangGroupOrFiliale => true;
 
         /// <summary>
-        /// No intervention category, contract, vehicle or task list is kept on the device, so
-        /// those sections stay hidden.
+        /// No intervention category is kept on the device, so that section stays hidden.
         /// </summary>
         public bool IsShowInterventionCategory => false;
 
-        public bool IsShowContract => false;
+        public bool IsShowContract => Settings.HasPermission(MODULE_ROLE.Contract, USER_PERMISSION.Read_All);
 
-        public bool IsShowVehicle => false;
+        /// <summary>
+        /// The vehicles used, read only: a new intervention's are those the technician drives.
+        /// </summary>
+        public bool IsShowVehicle => Intervention?.VehicleLinks?.Count > 0;
 
-        public bool IsShowAction => false;
+        /// <summary>
+        /// The planned and done tasks, when the workspace has tasks.
+        /// </summary>
+        public bool IsShowAction => PlanListTask.Count > 0;
 
         public bool IsShowCustomFields => ListUnite.Count > 0;
 
@@ -164,6 +169,10 @@ namespace Evrelor.ViewModels.Interventions
         public string TextFiliale => Settings.Terminology.GetFilialeSingularName;
 
         public string LabelTextInterventionGroup => Settings.Terminology.GetInterventionGroupSingularName;
+
+        public string TextContract => Settings.Terminology.GetContractSingularName;
+
+        public string EntryHintContract => Settings.Terminology.GetContractSingularName;
 
         public string TextEquipment => Settings.Terminology.GetEquipmentName;
 
@@ -213,6 +222,24 @@ namespace Evrelor.ViewModels.Interventions
         }
 
         // Planning and execution
+
+        /// <summary>
+        /// One row per task of the workspace, ticked when planned (PlanListTask) or done
+        /// (ListTask), with its minutes.
+        /// </summary>
+        private List<LinkInterventionTask> planListTask = new List<LinkInterventionTask>();
+        public List<LinkInterventionTask> PlanListTask
+        {
+            get => planListTask;
+            set => SetProperty(ref planListTask, value);
+        }
+
+        private List<LinkInterventionTask> listTask = new List<LinkInterventionTask>();
+        public List<LinkInterventionTask> ListTask
+        {
+            get => listTask;
+            set => SetProperty(ref listTask, value);
+        }
 
         private bool isVisiblePlanV = true;
         public bool IsVisiblePlanV
@@ -309,6 +336,10 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand OnClientFocusedCommand { get; }
         public ICommand OnAddresseFocusedCommand { get; }
         public ICommand OnGroupFocusedCommand { get; }
+        public ICommand OnContractFocusedCommand { get; }
+        public ICommand SelectPlanTaskCommand { get; }
+        public ICommand SelectTaskCommand { get; }
+        public ICommand TaskClickedCommand { get; }
         public ICommand FilialeSelectedCommand { get; }
         public ICommand ViewPlanCommand { get; }
         public ICommand ViewDoneCommand { get; }
@@ -331,6 +362,14 @@ namespace Evrelor.ViewModels.Interventions
             OnClientFocusedCommand = new AwaitCommand(OnClientFocused);
             OnAddresseFocusedCommand = new AwaitCommand(OnAddressFocused);
             OnGroupFocusedCommand = new AwaitCommand(OnGroupFocused);
+            OnContractFocusedCommand = new AwaitCommand(OnContractFocused);
+            SelectPlanTaskCommand = new Command<LinkInterventionTask>(SelectTask);
+            SelectTaskCommand = new Command<LinkInterventionTask>(SelectTask);
+            TaskClickedCommand = new Command<LinkInterventionTask>(task =>
+            {
+                task.Selected = !task.Selected;
+                SelectTask(task);
+            });
             FilialeSelectedCommand = new Command<Filiale>(filiale => Intervention.FkFilialeServerId = filiale.ServerId);
             ViewPlanCommand = new Command(() => ViewPlan(null, null));
             ViewDoneCommand = new Command(() => ViewDone(null, null));
@@ -362,6 +401,7 @@ namespace Evrelor.ViewModels.Interventions
                 Title = Settings.Terminology.GetTitleEditIntervention;
                 MarkStored(Intervention.LinkInterventionEquipments.Select(l => l.Id));
                 MarkStored(Intervention.LinkInterventionProducts.Select(l => l.Id));
+                MarkStored(Intervention.VehicleLinks.Select(l => l.Id));
                 MarkStored(Intervention.ListCerfa15497.Select(c => c.Id));
                 MarkStored(Intervention.ListCerfa15497.SelectMany(c => c.ListCerfaBottles).Where(b => App.LocalDb.Find<CerfaBottle>(b.Id) != null).Select(b => b.Id));
             }
@@ -374,6 +414,8 @@ namespace Evrelor.ViewModels.Interventions
                 .FirstOrDefault(u => u.ServerId == Intervention.FkUserServerlId)?.FullName ?? (IsAssignHimself ? CurrentUser.FullName : "");
             SelectedFiliale = ListFiliale.FindIndex(f => f.ServerId == Intervention.FkFilialeServerId);
             ListUnite = ReadUniteLinks(!isNew ? Intervention : mode == FormMode.Duplicate ? source : null);
+            PlanListTask = ReadTasks(0);
+            ListTask = ReadTasks(1);
             ListCerfa1301 = InterventionService.Cerfa1301Keys
                 .Select(key => Intervention.Cerfa1301.FirstOrDefault(c => c.KeyName == key) ?? new Cerfa15497 { Id = Guid.NewGuid(), UserId = CurrentUser.Id, KeyName = key, IsActif = 1, IsEdit = true })
                 .ToList();
@@ -381,6 +423,7 @@ namespace Evrelor.ViewModels.Interventions
             ViewCerfa(null, null);
             ListSection = Sections();
             OnPropertyChanged(nameof(IsShowTypeOfActivity), nameof(IsShowCustomFields), nameof(IsAssignHimself));
+            OnPropertyChanged(nameof(IsShowVehicle), nameof(IsShowAction));
         }
 
         public override void OnPushed(NavigationParameters parameters)
@@ -390,6 +433,7 @@ namespace Evrelor.ViewModels.Interventions
             MessagingCenter.Subscribe<ClientLookUpViewModel, Client>(this, MessageKey.CLIENT_SELECTED, OnClientSelected);
             MessagingCenter.Subscribe<AddressLookUpViewModel, Address>(this, MessageKey.ADDRESS_SELECTED, OnAddressSelected);
             MessagingCenter.Subscribe<GroupLookUpViewModel, Category>(this, MessageKey.GROUP_SELECTED, OnGroupSelected);
+            MessagingCenter.Subscribe<ContractLookUpViewModel, Contract>(this, MessageKey.CONTRACT_SELECTED, OnContractSelected);
             MessagingCenter.Subscribe<EquipmentLookUpViewModel, Equipment>(this, MessageKey.EQUIPMENT_SELECTED, OnEquipmentSelected);
             MessagingCenter.Subscribe<AddProductViewModel, InvoiceLine>(this, MessageKey.PRODUCT_LINE_SAVED, OnProductLineSaved);
             MessagingCenter.Subscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED, OnMediaSaved);
@@ -401,15 +445,17 @@ namespace Evrelor.ViewModels.Interventions
             MessagingCenter.Unsubscribe<ClientLookUpViewModel, Client>(this, MessageKey.CLIENT_SELECTED);
             MessagingCenter.Unsubscribe<AddressLookUpViewModel, Address>(this, MessageKey.ADDRESS_SELECTED);
             MessagingCenter.Unsubscribe<GroupLookUpViewModel, Category>(this, MessageKey.GROUP_SELECTED);
+            MessagingCenter.Unsubscribe<ContractLookUpViewModel, Contract>(this, MessageKey.CONTRACT_SELECTED);
             MessagingCenter.Unsubscribe<EquipmentLookUpViewModel, Equipment>(this, MessageKey.EQUIPMENT_SELECTED);
             MessagingCenter.Unsubscribe<AddProductViewModel, InvoiceLine>(this, MessageKey.PRODUCT_LINE_SAVED);
             MessagingCenter.Unsubscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED);
         }
 
         /// <summary>
-        /// A new intervention assigned to the user, planned today: for the customer, site or
-        /// equipment given, or at the given intervention's place (quick new), or a copy of it with
-        /// its equipment, products and custom field values (duplicate).
+        /// A new intervention assigned to the user, planned today, with the vehicles the user
+        /// drives: for the customer, site or equipment given, or at the given intervention's place
+        /// and contract (quick new), or a copy of it with its equipment, products and custom field
+        /// values (duplicate).
         /// </summary>
         private Intervention NewIntervention(FormMode mode, Intervention source, NavigationParameters parameters)
         {
@@ -423,6 +469,9 @@ namespace Evrelor.ViewModels.Interventions
                 LinkInterventionEquipments = new List<LinkInterventionEquipment>(),
                 LinkInterventionProducts = new List<LinkInterventionProduct>(),
             };
+            item.VehicleLinks = App.LocalDb.Table<Vehicle>().Where(v => v.UserId == CurrentUser.Id && v.IsActif == 1 && v.FkUserServerId == CurrentUser.Id).ToList()
+                .Select(v => new LinkInterventionVehicle { Id = Guid.NewGuid(), UserId = CurrentUser.Id, FkInterventionAppliId = item.Id, FkVehicleServerId = v.ServerId, Vehicle = v })
+                .ToList();
             var equipment = parameters?.GetValue<Equipment>(ContentKey.SELECTED_EQUIPMENT);
             var client = parameters?.GetValue<Client>(ContentKey.SELECTED_CUSTOMER) ?? equipment?.Client;
             var address = parameters?.GetValue<Address>(ContentKey.SELECTED_ADDRESS) ?? equipment?.Address;
@@ -433,6 +482,8 @@ namespace Evrelor.ViewModels.Interventions
                 item.Category = source.Category;
                 item.FkCategoryServerId = source.FkCategoryServerId;
                 item.FkFilialeServerId = source.FkFilialeServerId;
+                item.Contract = source.Contract;
+                item.FkContractServerId = source.FkContractServerId;
             }
             if (address != null && client == null)
             {
@@ -519,6 +570,14 @@ namespace Evrelor.ViewModels.Interventions
             {
                 sections.Add(new CustomSection(LabelTextInterventionGroup, "InterventionGroupV"));
             }
+            if (IsShowContract)
+            {
+                sections.Add(new CustomSection(TextContract, "ContractV"));
+            }
+            if (IsShowVehicle)
+            {
+                sections.Add(new CustomSection("text_vehicles".GetValue(), "VehicleV"));
+            }
             if (IsShowCustomFields)
             {
                 sections.Add(new CustomSection("label_text_further_infomations".GetValue(), "CustomFieldsV"));
@@ -561,6 +620,45 @@ namespace Evrelor.ViewModels.Interventions
                 links.Add(link);
             }
             return links;
+        }
+
+        /// <summary>
+        /// One row per task of the workspace for the planned (isDone 0) or done (1) tasks: the
+        /// intervention's stored one when edited, else a new unticked one.
+        /// </summary>
+        private List<LinkInterventionTask> ReadTasks(int isDone)
+        {
+            var userId = CurrentUser.Id;
+            var item = Intervention;
+            var stored = isNew ? new List<LinkInterventionTask>() : App.LocalDb.Table<LinkInterventionTask>().Where(l => l.UserId == userId && l.IsDone == isDone).ToList()
+                .Where(l => (item.ServerId > 0 && l.FkInterventionServerId == item.ServerId) || l.FkInterventionAppliId == item.Id)
+                .ToList();
+            MarkStored(stored.Select(l => l.Id));
+            return App.LocalDb.Table<InterventionTask>().Where(t => t.UserId == userId && t.IsActif == 1).ToList()
+                .OrderBy(t => t.Nom)
+                .Select(task =>
+                {
+                    var link = stored.FirstOrDefault(l => l.FkTaskServerId == task.ServerId)
+                        ?? new LinkInterventionTask { Id = Guid.NewGuid(), UserId = userId, FkTaskServerId = task.ServerId, IsDone = isDone, IsActif = 0 };
+                    link.Task = task;
+                    return link;
+                })
+                .ToList();
+        }
+
+        /// <summary>
+        /// A task just ticked without minutes takes those it usually lasts; a done one those it was
+        /// planned for, when it was.
+        /// </summary>
+        private void SelectTask(LinkInterventionTask task)
+        {
+            if (task == null || !task.Selected || task.Minute > 0)
+            {
+                return;
+            }
+            var planned = task.IsDone == 1 ? PlanListTask.FirstOrDefault(p => p.Selected && p.FkTaskServerId == task.FkTaskServerId && p.Minute > 0) : null;
+            task.Minute = planned?.Minute ?? task.Task?.Minute ?? 0;
+            task.OnPropertyChanged(nameof(LinkInterventionTask.Minute));
         }
 
         /// <summary>
@@ -689,6 +787,12 @@ namespace Evrelor.ViewModels.Interventions
             tcs.TrySetResult(true);
         }
 
+        private async void OnContractFocused(object sender, TaskCompletionSource<bool> tcs)
+        {
+            await CoreMethods.PushViewModel<ContractLookUpViewModel>();
+            tcs.TrySetResult(true);
+        }
+
         /// <summary>
         /// Another customer drops a site that is not one of theirs.
         /// </summary>
@@ -715,6 +819,13 @@ namespace Evrelor.ViewModels.Interventions
             Intervention.Category = value;
             Intervention.FkCategoryServerId = value?.ServerId ?? 0;
             Intervention.OnPropertyChanged(nameof(Intervention.Category));
+        }
+
+        private void OnContractSelected(ContractLookUpViewModel sender, Contract value)
+        {
+            Intervention.Contract = value;
+            Intervention.FkContractServerId = value?.ServerId ?? 0;
+            Intervention.OnPropertyChanged(nameof(Intervention.Contract));
         }
 
         /// <summary>
@@ -1001,10 +1112,11 @@ namespace Evrelor.ViewModels.Interventions
         }
 
         /// <summary>
-        /// Stores the equipment and product links, the changed custom-field values, the files
-        /// added, the Cerfa 15497 sheets with their bottle lines and the filled Cerfa 1301 rows,
-        /// each linked to the intervention (Guid and server id) and flagged for the sync; a link
-        /// removed is stored inactive, one added and removed again not at all.
+        /// Stores the equipment, product, vehicle and task links, the changed custom-field values,
+        /// the files added, the Cerfa 15497 sheets with their bottle lines and the filled Cerfa
+        /// 1301 rows, each linked to the intervention (Guid and server id) and flagged for the
+        /// sync; a link removed (a task unticked) is stored inactive, one added and removed again
+        /// not at all; the vehicles are stored once.
         /// </summary>
         private void SaveLinks(Intervention item, DateTime now)
         {
@@ -1019,6 +1131,22 @@ namespace Evrelor.ViewModels.Interventions
             foreach (var link in item.LinkInterventionProducts.Where(l => l.IsActif == 1 || storedIds.Contains(l.Id)))
             {
                 link.UserId = CurrentUser.Id;
+                link.FkInterventionAppliId = item.Id;
+                link.FkInterventionServerId = item.ServerId;
+                link.EditDate = now;
+                link.IsToSync = true;
+                App.LocalDb.InsertOrReplace(link);
+            }
+            foreach (var link in item.VehicleLinks.Where(l => !storedIds.Contains(l.Id)))
+            {
+                link.FkInterventionAppliId = item.Id;
+                link.FkInterventionServerId = item.ServerId;
+                link.EditDate = now;
+                link.IsToSync = true;
+                App.LocalDb.InsertOrReplace(link);
+            }
+            foreach (var link in PlanListTask.Concat(ListTask).Where(l => l.Selected || storedIds.Contains(l.Id)))
+            {
                 link.FkInterventionAppliId = item.Id;
                 link.FkInterventionServerId = item.ServerId;
                 link.EditDate = now;

@@ -15,7 +15,7 @@ namespace Evrelor.Views.Customers
 		/// Builds a grey top line, then a framed panel holding the header, a black rule and the
 		/// tappable intervention list.
 		/// </summary>
-		private View CreateInterventionsTemplate()
+		private View CreateInterventionsTemplate(string itemsPath = "ListIntervention")
 		{
 			var container = new StackLayout { Spacing = 0 };
 
@@ -79,9 +79,9 @@ namespace Evrelor.Views.Customers
 				VerticalOptions = LayoutOptions.StartAndExpand
 			};
 			// Both bindings are relative to the page's BindingContext, which must expose
-			// ViewInterventionCommand and ListIntervention; tapping an item runs the command.
+			// ViewInterventionCommand and the list named by itemsPath; tapping an item runs the command.
 			interventions.SetBinding(RepeaterView.ItemTappedCommandProperty, new Binding("ViewInterventionCommand"));
-			interventions.SetBinding(RepeaterView.ItemsSourceProperty, new Binding("ListIntervention"));
+			interventions.SetBinding(RepeaterView.ItemsSourceProperty, new Binding(itemsPath));
 			// The template gets a factory rather than a view, so each intervention row gets its
 			// own view from CreateInterventionItem.
 			interventions.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(CreateInterventionItem));

@@ -38,6 +38,7 @@ namespace Evrelor.Views.Customers
             interventionView.HeaderTemplate = new DataTemplate(CreateInterventionsHeaderView);
             interventionView.ContentTemplate = new DataTemplate(CreateInterventionsContentView);
             messInterventionView.HeaderTemplate = CreateMesInterventionsHeaderTemplate();
+            messInterventionView.ContentTemplate = new DataTemplate(() => CreateInterventionsTemplate("ListMesIntervention"));
         }
     }
 }

@@ -104,6 +104,12 @@ namespace Evrelor.Views.Interventions
             endDateRow.Children.Add(endDateLabel);
             content.Children.Add(endDateRow);
 
+            // The group's team, its leader marked.
+            var members = new ExtendedStackLayout { Spacing = 0d };
+            members.SetBinding(ExtendedStackLayout.ItemsSourceProperty, new Binding("Intervention.Category.Members"));
+            members.SetValue(ExtendedStackLayout.ItemTemplateProperty, CreateGroupMemberTemplate());
+            content.Children.Add(members);
+
             var groupRow = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
