@@ -61,6 +61,10 @@ namespace Evrelor.Tests
                 Assert.Contains("#513 | Remplacement robinet | 5 avenue Daumesnil, 75012 Paris", screen);
                 // No pro phone for this customer.
                 Assert.DoesNotContain("Pro phone", screen);
+                // Its technicians and managers, and among its interventions the user's own.
+                Assert.Contains("Techniciens: Thomas Martin, Julie Bernard\nManagers: Claire Petit\n", screen);
+                var mine = screen.Substring(screen.IndexOf("tap: My interventions"));
+                Assert.Equal(new[] { "#523", "#502" }, Regex.Matches(mine, "tap: (#\\d+) \\|").Select(m => m.Groups[1].Value));
 
                 app.Do("tap Email: contact@boulangerie-dupont.example");
                 Assert.Contains("OPENED: mailto:contact@boulangerie-dupont.example", app.Screen);

@@ -39,15 +39,21 @@ namespace Evrelor.Tests
                 Assert.Contains("29.4€", screen);
                 Assert.Contains("Compteur gaz", screen);
                 Assert.Contains("Vote", screen);
-                // No vehicles, issues or Cerfa for this intervention.
-                Assert.DoesNotContain("Vehicles", screen);
-                Assert.DoesNotContain("Issue list", screen);
+                // Its group's team, its vehicles and its linked issue, which a tap opens.
+                Assert.Matches("tap: Thomas Martin \\| \\(Leader\\)\n\\[\\d+\\] tap: Julie Bernard\n", screen);
+                Assert.Matches("tap: - Trafic GH-789-JK\n\\[\\d+\\] tap: - Clio AB-123-CD\n", screen);
                 Assert.DoesNotContain("Cerfa", screen);
+                app.Do("tap N° 4 - Radiateur froid chambre 12");
+                app.WaitFor("[IssueDetailPage]");
+                Assert.Contains("2 quai de Saône, 69001 Lyon", app.Screen);
 
-                // 503 (tomorrow) has no group, no custom field, equipment, product or file.
-                app.Do("back", "tap 7", "tap N° 503");
+                // 503 (tomorrow) has no group, no custom field, equipment, product, vehicle, issue
+                // or file.
+                app.Do("back", "back", "tap 7", "tap N° 503");
                 app.WaitFor("N° 503 - Installation climatisation");
                 screen = app.Screen;
+                Assert.DoesNotContain("Vehicles", screen);
+                Assert.DoesNotContain("Issue list", screen);
                 Assert.DoesNotContain("See details", screen);
                 Assert.DoesNotContain("Category", screen);
                 Assert.DoesNotContain("Produits", screen);

@@ -159,6 +159,54 @@ namespace Evrelor.Tests
         }
 
         [Fact]
+        public void TheContractVehiclesAndTickedTasksOfANewInterventionReachTheServer()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenForm(app, server);
+                app.Do("type Title Contrôle chaufferie");
+                PickCustomerAndSite(app);
+                // The vehicles the user drives.
+                TapLast(app, "Vehicles");
+                Assert.Contains("\nClio AB-123-CD\nTrafic GH-789-JK\n", app.Screen);
+                Assert.DoesNotContain("Kangoo", app.Screen);
+
+                TapLast(app, "Contrat de service");
+                TapBoxOf(app, "Contrat de service");
+                app.WaitFor("[ContractLookUpPage]");
+                app.Do("type Search vincennes");
+                Assert.DoesNotContain("CT-2024-01", app.Screen);
+                app.Do("tap #3 CT-2025-01 Climatisation Mairie de Vincennes");
+                app.WaitFor("editor \"Contrat de service\": Climatisation Mairie de Vincennes");
+
+                // A ticked task takes the minutes it usually lasts, which may then be changed.
+                Func<string, string> row = task => "\\[(\\d+)\\] tap: \\(ic_(?:un)?checked_box_black\\)\n\\[\\d+\\] tap: " + task + "\n\\[(\\d+)\\] time: ";
+                app.Do("tap " + Regex.Match(app.Screen, row("Contrôle de combustion")).Groups[1].Value);
+                Assert.Matches(row("Contrôle de combustion") + "00:30\n", app.Screen);
+                Assert.Matches(row("Nettoyage du brûleur") + "00:00 \\(disabled\\)", app.Screen);
+                app.Do("pick " + Regex.Match(app.Screen, row("Contrôle de combustion")).Groups[2].Value + " 00:50");
+                // Done, a tap on its name: the minutes it was planned for.
+                TapLast(app, "Done");
+                TapLast(app, "Contrôle de combustion");
+                Assert.Matches(row("Contrôle de combustion") + "00:50\n", app.Screen);
+                app.Do("tap Save");
+                app.WaitFor("[InterventionsPage]");
+                app.Do("tap ic_sync_white.png");
+                app.WaitFor("N° 526 - Contrôle chaufferie");
+
+                var data = server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0");
+                var stored = App.LocalDb.Table<Intervention>().Single(i => i.Code == 526);
+                Assert.Equal(3, Row(data, "interventions", stored.Id).GetProperty("29").GetInt32());
+                Func<string, JsonElement[]> links = list => JsonDocument.Parse(data).RootElement.GetProperty(list).EnumerateArray()
+                    .Select(item => item.GetProperty("v")).Where(v => v.GetProperty("2").GetInt32() == 26).ToArray();
+                Assert.Equal(new[] { 1, 3 }, links("link_intervention_vehicles").Select(v => v.GetProperty("3").GetInt32()).OrderBy(v => v));
+                Assert.Equal(new[] { (1, 0, 50), (1, 1, 50) }, links("link_intervention_tasks")
+                    .Select(v => (v.GetProperty("3").GetInt32(), v.GetProperty("4").GetInt32(), v.GetProperty("5").GetInt32())).OrderBy(t => t));
+            }
+        }
+
+        [Fact]
         public void ADuplicateOfADemoInterventionIsListedWithTheSameContent()
         {
             using (var server = new ServerHost())
