@@ -83,7 +83,7 @@ namespace Evrelor.Tests
                     "Thomas Martin | Catégorie : Repas | #1002 | " + DateTime.Today.AddDays(-5).ToString("dd/MM/yyyy") + " | Status Paid | 28€",
                 }, WaitForRows(app, 2));
 
-                app.Do("type 2 1002");
+                app.Do("type 3 1002");
                 Assert.Contains("#1002", WaitForRows(app, 1).Single());
 
                 app.Do("tap ic_scan_barcode");
@@ -102,7 +102,7 @@ namespace Evrelor.Tests
             using (var app = new AppHost())
             {
                 OpenExpenses(app, server);
-                app.Do("pick 5 Status Accepted Payer");
+                app.Do("pick 6 Status Accepted Payer");
                 Assert.Contains("#1001 | " + DateTime.Today.AddDays(-1).ToString("dd/MM/yyyy") + " | Status Accepted Payer", app.Screen);
 
                 app.Do("tap ic_sync_white.png");
