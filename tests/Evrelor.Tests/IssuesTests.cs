@@ -86,7 +86,12 @@ namespace Evrelor.Tests
             using (var app = new AppHost())
             {
                 OpenIssues(app, server);
-                app.Do("tap Fuite sous l'évier", "tap Add a reply");
+                app.Do("tap Fuite sous l'évier");
+                app.WaitFor("[IssueDetailPage]");
+                // The page's messages registered again (as a second InitAsync does) still run once.
+                var detail = (IssueDetailViewModel)((NavigationPage)Application.Current.MainPage).CurrentPage.BindingContext;
+                detail.InitAsync(new TinyMVVM.NavigationParameters { { Constants.ContentKey.SELECTED_ISSUE, detail.Issue } });
+                app.Do("tap Add a reply");
                 app.WaitFor("[AddReplyPage]");
                 app.Do("type Detail Je passe demain à 8h.", "tap Ajouter");
                 app.WaitFor("[IssueDetailPage]");

@@ -130,6 +130,63 @@ namespace Evrelor.Tests
         }
 
         [Fact]
+        public void ACustomFieldValueTheNaturesOfASheetAndAnEditedProductLineReachTheServer()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                LoginTests.SignIn(app, server, "tech1", "secret1");
+                app.WaitFor("N° 501 - Entretien chaudière");
+                // 501's product line keeps its note when its quantity is edited.
+                app.Do("tap N° 501");
+                app.WaitFor("[InterventionDetailPage]");
+                app.Do("tap icon_modif.png");
+                app.WaitFor("[NewInterventionPage]");
+                TapLast(app, "Produits");
+                TapLast(app, "Filtre à air F7 (1)");
+                app.WaitFor("entry \"\": Filtre de rechange (disabled)");
+                app.Do("type 6 2", "tap Edit");
+                app.WaitFor("tap: Filtre à air F7 (2)");
+                app.Do("tap Save");
+                app.WaitFor("tap: 2 | Filtre de rechange");
+                app.Do("back");
+
+                // A new intervention with a custom field's value, and two natures ticked on its
+                // first Cerfa 15497 sheet, which stay ticked when a second sheet is added.
+                app.WaitFor("[InterventionsPage]");
+                app.Do("tap ic_add_white");
+                app.WaitFor("[NewInterventionPage]");
+                app.Do("type Title Contrôle propane", "pick Type de gaz Propane");
+                TapLast(app, "Cerfa");
+                app.Do("tap Ajouter un Cerfa 15497");
+                app.WaitFor("tap: Cerfa 15497 n°1");
+                string Box(string nature) => Regex.Match(app.Screen, "\\[(\\d+)\\] tap: \\(ic_unchecked_box_black\\)\n" + Regex.Escape(nature) + "\n").Groups[1].Value;
+                app.Do("tap " + Box("Mise en service de l'équipement"), "tap " + Box("Contrôle d'étanchéité périodique"));
+                app.Do("tap Ajouter un Cerfa 15497");
+                app.WaitFor("tap: Cerfa 15497 n°2");
+                var sheets = Regex.Split(app.Screen, "tap: Cerfa 15497 n°2");
+                Assert.Contains("(ic_checked_box_black)\nMise en service de l'équipement\n", sheets[0]);
+                Assert.Contains("(ic_checked_box_black)\nContrôle d'étanchéité périodique\n", sheets[0]);
+                Assert.DoesNotContain("ic_checked_box_black", sheets[1]);
+                PickCustomerAndSite(app);
+                app.Do("tap Save");
+                app.WaitFor("[InterventionsPage]");
+
+                app.Do("tap ic_sync_white.png");
+                app.WaitFor("N° 526 - Contrôle propane", 30000);
+                var values = server.Get("/demo/api/get-custom-field-values?login=tech1&password=secret1&method=1&last_sync=0&page=1&field=intervention");
+                Assert.Contains(JsonDocument.Parse(values).RootElement.GetProperty("unite_links").EnumerateArray().Select(item => item.GetProperty("v")),
+                    v => (v.GetProperty("2").GetInt32(), v.GetProperty("4").GetInt32(), v.GetProperty("5").GetString(), v.GetProperty("6").GetString()) == (2, 26, "2", "Propane"));
+                var data = JsonDocument.Parse(server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0")).RootElement;
+                var natures = data.GetProperty("cerfa15497_sheets").EnumerateArray().Select(item => item.GetProperty("v"))
+                    .Where(v => v.GetProperty("34").GetInt32() == 26).Select(v => v.TryGetProperty("8", out var nature) ? nature.GetString() : "").OrderBy(n => n);
+                Assert.Equal(new[] { "", "2,5" }, natures);
+                var line = data.GetProperty("link_intervention_products").EnumerateArray().Select(item => item.GetProperty("v")).Single(v => v.GetProperty("1").GetInt32() == 1);
+                Assert.Equal((2m, "Filtre de rechange"), (line.GetProperty("4").GetDecimal(), line.GetProperty("5").GetString()));
+            }
+        }
+
+        [Fact]
         public void AnEditedTitleAndDoneDateShowInTheDetail()
         {
             using (var server = new ServerHost())

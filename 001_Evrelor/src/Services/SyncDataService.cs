@@ -339,7 +339,8 @@ namespace Evrelor.Services
 
         /// <summary>
         /// Posts the user's flagged customers, addresses, interventions, equipment and product
-        /// links, Cerfa sheets, values and bottle lines, files and file links to set-data, then
+        /// links, Cerfa sheets, values and bottle lines, files and file links and the
+        /// interventions' custom-field values to set-data, then
         /// gives each its server id and number, points the rows that referred to it by Guid at
         /// that id, and clears the flags.
         /// </summary>
@@ -356,6 +357,7 @@ namespace Evrelor.Services
             var cerfaBottles = App.LocalDb.Table<CerfaBottle>().Where(b => b.UserId == userId && b.IsToSync).ToList();
             var medias = App.LocalDb.Table<Media>().Where(m => m.UserId == userId && m.IsToSync && m.FilePathStorage != null && m.FilePathStorage != "").ToList();
             var mediaLinks = App.LocalDb.Table<MediaLink>().Where(l => l.UserId == userId && l.IsToSync).ToList();
+            var uniteLinks = App.LocalDb.Table<UniteLink>().Where(l => l.UserId == userId && l.IsToSync && l.LinkTableName == "intervention").ToList();
             foreach (var media in medias.Where(m => File.Exists(m.FilePathStorage)))
             {
                 media.FileData = Convert.ToBase64String(File.ReadAllBytes(media.FilePathStorage));
@@ -372,6 +374,7 @@ namespace Evrelor.Services
             AddList(body, "cerfa_bottles", cerfaBottles);
             AddList(body, "medias", medias);
             AddList(body, "media_links", mediaLinks);
+            AddList(body, "unite_links", uniteLinks);
             if (body.Count == 0)
             {
                 return;
@@ -495,6 +498,13 @@ namespace Evrelor.Services
                         mediaLink.ServerId = Match(reply.MediaLinks, mediaLink.Id, mediaLink.ServerId)?.ServerId ?? mediaLink.ServerId;
                         mediaLink.IsToSync = false;
                         App.LocalDb.Update(mediaLink);
+                    }
+                    foreach (var uniteLink in uniteLinks)
+                    {
+                        uniteLink.ServerId = Match(reply.UniteLinks, uniteLink.Id, uniteLink.ServerId)?.ServerId ?? uniteLink.ServerId;
+                        uniteLink.FkLinkServerId = interventionId(uniteLink.FkLinkAppliId, uniteLink.FkLinkServerId);
+                        uniteLink.IsToSync = false;
+                        App.LocalDb.Update(uniteLink);
                     }
                 }
             }

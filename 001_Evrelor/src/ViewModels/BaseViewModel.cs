@@ -61,7 +61,7 @@ namespace Evrelor.ViewModels
         protected void RegisterMessagingCenter<TSender, TArgs>(object subscriber, string message,
         Action<TSender, TArgs> callback, TSender source = null) where TSender : class
         {
-            MessagingCenter.Unsubscribe<TSender>(subscriber, message);
+            MessagingCenter.Unsubscribe<TSender, TArgs>(subscriber, message);
             MessagingCenter.Subscribe(subscriber, message, callback, source);
         }
     }

@@ -19,6 +19,7 @@ namespace Evrelor.Models.SetSync
         [JsonProperty("cerfa_bottles")] public List<SetSyncRowResponse> CerfaBottles { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("medias")] public List<SetSyncRowResponse> Medias { get; set; } = new List<SetSyncRowResponse>();
         [JsonProperty("media_links")] public List<SetSyncRowResponse> MediaLinks { get; set; } = new List<SetSyncRowResponse>();
+        [JsonProperty("unite_links")] public List<SetSyncRowResponse> UniteLinks { get; set; } = new List<SetSyncRowResponse>();
     }
 
     /// <summary>

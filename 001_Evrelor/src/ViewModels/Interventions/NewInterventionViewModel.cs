@@ -640,6 +640,11 @@ namespace Evrelor.ViewModels.Interventions
         /// </summary>
         private void AddCerfa15497()
         {
+            // The list builds each sheet again from its Nature: the ticks are kept there first.
+            foreach (var each in Intervention.ListCerfa15497)
+            {
+                KeepNatures(each);
+            }
             var sheet = new Cerfa15497New
             {
                 Id = Guid.NewGuid(),
@@ -652,6 +657,14 @@ namespace Evrelor.ViewModels.Interventions
             Intervention.ListCerfa15497.Add(interventionService.FillCerfa15497(sheet));
             // The list shows once it has a sheet.
             Intervention.OnPropertyChanged(nameof(Intervention.ListCerfa15497));
+        }
+
+        /// <summary>
+        /// The ticked natures, as the sheet stores them: their ids plus one.
+        /// </summary>
+        private static void KeepNatures(Cerfa15497New sheet)
+        {
+            sheet.Nature = string.Join(",", sheet.ListCerfa15497_4_nature.Where(n => n.Selected).Select(n => (n.Id + 1).ToString(CultureInfo.InvariantCulture)));
         }
 
         private static void SetClient(Intervention item, Client client)
@@ -773,7 +786,7 @@ namespace Evrelor.ViewModels.Interventions
                 Id = link.Id,
                 FkProductServerId = link.FkProductServerId,
                 FkProductAppliId = link.FkProductAppliId,
-                Label = link.FullInfo,
+                Label = link.MoreInfo,
                 Quantity = link.Quantity,
                 PriceUnit = link.PriceUnit,
                 RateOfTax = link.RateOfTax,
@@ -784,15 +797,17 @@ namespace Evrelor.ViewModels.Interventions
 
         /// <summary>
         /// The line given by the line form becomes the intervention's product (the edited one, or
-        /// a new one); its text is the product's name or the line's label.
+        /// a new one); its text is the product's name or the line's label, its note the label.
         /// </summary>
         private void OnProductLineSaved(AddProductViewModel sender, InvoiceLine line)
         {
             var link = editedProduct ?? new LinkInterventionProduct { Id = Guid.NewGuid(), UserId = CurrentUser.Id };
+            var sameProduct = (line.FkProductServerId > 0 || line.FkProductAppliId != Guid.Empty)
+                && link.FkProductServerId == line.FkProductServerId && link.FkProductAppliId == line.FkProductAppliId;
             link.FkProductServerId = line.FkProductServerId;
             link.FkProductAppliId = line.FkProductAppliId;
             link.MoreInfo = line.Label;
-            link.FullInfo = line.Label;
+            link.FullInfo = sameProduct ? link.FullInfo : line.Label;
             link.Quantity = line.Quantity;
             link.PriceUnit = line.PriceUnit;
             link.RateOfTax = line.RateOfTax;
@@ -1032,7 +1047,8 @@ namespace Evrelor.ViewModels.Interventions
                 {
                     continue;
                 }
-                link.UniteValue = value;
+                // A choice keeps its id; a text is stored as shown.
+                link.UniteValue = link.UniteValue == link.UniteDisplay ? value : link.UniteValue;
                 link.UniteDisplay = value;
                 link.FkLinkAppliId = item.Id;
                 link.FkLinkServerId = item.ServerId;
@@ -1051,8 +1067,7 @@ namespace Evrelor.ViewModels.Interventions
             newMediaLinks.Clear();
             foreach (var sheet in item.ListCerfa15497)
             {
-                // The ticked natures, as the sheet stores them: their ids plus one.
-                sheet.Nature = string.Join(",", sheet.ListCerfa15497_4_nature.Where(n => n.Selected).Select(n => (n.Id + 1).ToString(CultureInfo.InvariantCulture)));
+                KeepNatures(sheet);
                 sheet.FkInterventionAppId = item.Id;
                 sheet.FkInterventionServerId = item.ServerId;
                 sheet.EditDate = now;
