@@ -55,14 +55,16 @@ namespace Evrelor.Server
 
         /// <summary>
         /// A row with owner fields is seen by its owners only, or by everyone while no owner is
-        /// set (e.g. a not-assigned intervention); a child row follows its parent.
+        /// set (e.g. a not-assigned intervention); a child row follows its parent. A technician
+        /// added to an intervention (an intervention with FkParentServerId) is seen by him and by
+        /// those who see the intervention.
         /// </summary>
         public bool Visible(User user, Schema schema, JsonObject row)
         {
             int[] owners = schema.Owners.Select(f => Store.Int(row[f])).ToArray();
             if (owners.Any(id => id > 0) && !owners.Contains(user.Id))
             {
-                return false;
+                return schema.Code == "int" && Find("int", Store.Int(row["FkParentServerId"])) is JsonObject main && Visible(user, schema, main);
             }
             if (schema.Code == "med")
             {
@@ -164,9 +166,11 @@ namespace Evrelor.Server
                 row = new JsonObject { ["_k"] = Guid.TryParse(appId, out Guid g) && g != Guid.Empty ? g.ToString() : Guid.NewGuid().ToString() };
                 id = id > 0 ? id : NextNumber(schema.Code, "ServerId");
                 Rows[schema.Code].Add(row);
+                // A new row is the poster's, unless it is an intervention that says whose it is
+                // (nobody's: 0).
                 foreach (string owner in new[] { "FkUserServerId", "FkUserId", "FkUserFromServerId" })
                 {
-                    if (schema.Has(owner) && Store.Int(fields.GetValueOrDefault(owner)) <= 0)
+                    if (schema.Has(owner) && Store.Int(fields.GetValueOrDefault(owner)) <= 0 && !(schema.Code == "int" && fields.ContainsKey(owner)))
                     {
                         fields[owner] = user.Id;
                     }

@@ -187,6 +187,87 @@ namespace Evrelor.Tests
         }
 
         [Fact]
+        public void APhotoACategoryAndASecondTechnicianAreSentAndKeptTheMoreCustomFieldsLoadAndTheUserUnassignsHimself()
+        {
+            using (var server = new ServerHost())
+            using (var app = new AppHost())
+            {
+                OpenForm(app, server);
+                app.Do("type Title Pompe à chaleur");
+                PickCustomerAndSite(app);
+                // Five custom fields first; "load more" shows the sixth and goes.
+                Assert.Contains("entry \"Étage\"", app.Screen);
+                Assert.DoesNotContain("entry \"Observations\"", app.Screen);
+                app.Do("tap Load more");
+                Assert.Contains("entry \"Observations\"", app.Screen);
+                Assert.DoesNotContain("Load more", app.Screen);
+
+                // The camera's picture joins the files; its tile opens it.
+                var photo = System.IO.Path.Combine(app.DataDir, "pompe.jpg");
+                System.IO.File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 });
+                app.Do("photo " + photo, "tap Camera");
+                app.WaitFor("jpg)");
+                app.Do("tap " + Regex.Match(app.Screen, "\\[(\\d+)\\] tap: \\([^\n]*IMG_\\d+\\.jpg\\)").Groups[1].Value);
+                app.WaitFor("[MediaDetailPage]");
+                app.Do("back");
+                app.WaitFor("[NewInterventionPage]");
+
+                TapLast(app, "Category");
+                app.Do("pick " + Regex.Matches(app.Screen, "\\[(\\d+)\\] picker \"Picker title select\"").Last().Groups[1].Value + " Dépannage");
+                // Two technicians added, the second taken off again.
+                app.Do("tap Add speaker");
+                app.WaitFor("[UserLookUpPage]");
+                app.Do("tap Julie Bernard");
+                app.WaitFor("tap: Julie Bernard");
+                app.Do("tap Add speaker");
+                app.WaitFor("[UserLookUpPage]");
+                app.Do("tap Claire Petit");
+                app.WaitFor("tap: Claire Petit");
+                app.Do("tap " + Regex.Match(app.Screen, "tap: Claire Petit\n\\s*\\[(\\d+)\\] imagebutton \"ico_cross_close\"").Groups[1].Value);
+                Assert.DoesNotContain("Claire Petit", app.Screen);
+                app.Do("tap Save");
+                app.WaitFor("[InterventionsPage]");
+
+                // 502: the user takes himself off; it joins the unassigned ones.
+                app.Do("tap N° 502");
+                app.WaitFor("[InterventionDetailPage]");
+                app.Do("tap icon_modif.png");
+                app.WaitFor("[NewInterventionPage]");
+                app.Do("tap " + Regex.Match(app.Screen, "Thomas Martin\n\\[(\\d+)\\] imagebutton \"ico_cross_close\"").Groups[1].Value);
+                Assert.DoesNotContain("Thomas Martin", app.Screen);
+                app.Do("tap Save");
+                app.WaitFor("[InterventionDetailPage]");
+                app.Do("back");
+                app.WaitFor("[InterventionsPage]");
+                app.Do("tap ic_sync_white.png");
+                app.WaitFor("N° 526 - Pompe à chaleur", 30000);
+                Assert.DoesNotContain("N° 502", app.Screen);
+
+                var data = JsonDocument.Parse(server.Get("/demo/api/get-data?login=tech1&password=secret1&method=1&last_sync=0")).RootElement;
+                var rows = data.GetProperty("interventions").EnumerateArray().Select(item => item.GetProperty("v")).ToList();
+                Assert.Equal(2, rows.Single(v => v.GetProperty("1").GetInt32() == 26).GetProperty("8").GetInt32());
+                Assert.Equal(12, rows.Single(v => v.TryGetProperty("28", out var parent) && parent.GetInt32() == 26).GetProperty("6").GetInt32());
+                Assert.Equal(0, rows.Single(v => v.GetProperty("1").GetInt32() == 2).GetProperty("6").GetInt32());
+                var link = data.GetProperty("media_links").EnumerateArray().Select(item => item.GetProperty("v")).Single(v => v.GetProperty("3").GetInt32() == 26);
+                var media = data.GetProperty("medias").EnumerateArray().Select(item => item.GetProperty("v")).Single(v => v.GetProperty("1").GetInt32() == link.GetProperty("2").GetInt32());
+                Assert.Matches("^IMG_\\d+\\.jpg$", media.GetProperty("2").GetString());
+
+                // After a restart: the photo in the detail, the category and the technician in
+                // its form.
+                app.Start(server.ApiRoot);
+                app.WaitFor("N° 526 - Pompe à chaleur");
+                app.Do("tap N° 526");
+                app.WaitFor("[InterventionDetailPage]");
+                Assert.Matches("tap: \\([^\n]*IMG_\\d+\\.jpg\\)", app.Screen);
+                app.Do("tap icon_modif.png");
+                app.WaitFor("[NewInterventionPage]");
+                TapLast(app, "Category");
+                Assert.Contains("picker \"Picker title select\": Dépannage", app.Screen);
+                Assert.Matches("Thomas Martin\n.*\n\\[\\d+\\] tap: Julie Bernard\n", app.Screen);
+            }
+        }
+
+        [Fact]
         public void AnEditedTitleAndDoneDateShowInTheDetail()
         {
             using (var server = new ServerHost())

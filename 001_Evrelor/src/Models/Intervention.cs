@@ -58,6 +58,11 @@ namespace Evrelor.Models
         public int FkParentServerId { get; set; }
 
         /// <summary>
+        /// The intervention made on the device whose added technician this one is (a child).
+        /// </summary>
+        public Guid FkParentAppId { get; set; }
+
+        /// <summary>
         /// 1 low … 5 immediate.
         /// </summary>
         public int Priority { get; set; }
@@ -163,6 +168,13 @@ namespace Evrelor.Models
         /// </summary>
         [Ignore, JsonIgnore]
         public string FullNameDisplay { get; set; }
+
+        /// <summary>
+        /// One intervention per technician added besides the assigned one, as the form lists them;
+        /// filled by InterventionService.GetIntervention.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public List<Intervention> ChildInterventions { get; set; } = new List<Intervention>();
 
         /// <summary>
         /// Colour of the intervention's category; none is kept on the device yet.

@@ -42,6 +42,18 @@ namespace Evrelor.Models
         [Ignore, JsonIgnore]
         public Unite Unite { get; set; }
 
+        private bool isVisible = true;
+
+        /// <summary>
+        /// Whether the intervention form shows the field yet (its "load more" shows the others).
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public bool IsVisible
+        {
+            get => isVisible;
+            set => SetProperty(ref isVisible, value);
+        }
+
         [Ignore, JsonIgnore]
         public string UniteTitle => Unite?.Title;
 

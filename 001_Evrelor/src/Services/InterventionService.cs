@@ -89,7 +89,8 @@ namespace Evrelor.Services
 
         /// <summary>
         /// Sets the intervention's active custom field values (with their field, in field order),
-        /// linked equipment and products, and its Cerfa sheets; gives the same object.
+        /// linked equipment and products, added technicians and its Cerfa sheets; gives the same
+        /// object.
         /// </summary>
         Intervention FillDetail(Intervention i)
         {
@@ -120,6 +121,15 @@ namespace Evrelor.Services
                 {
                     l.FullInfo = products.FirstOrDefault(p => l.FkProductServerId > 0 ? p.ServerId == l.FkProductServerId : l.FkProductAppliId != Guid.Empty && p.Id == l.FkProductAppliId)?.Nom ?? l.MoreInfo;
                     return l;
+                })
+                .ToList();
+            var users = App.LocalDb.Table<User>().Where(u => u.UserId == userId).ToList();
+            i.ChildInterventions = App.LocalDb.Table<Intervention>().Where(c => c.UserId == userId && c.IsActif == 1).ToList()
+                .Where(c => (i.ServerId > 0 && c.FkParentServerId == i.ServerId) || c.FkParentAppId == i.Id)
+                .Select(c =>
+                {
+                    c.FullNameDisplay = users.FirstOrDefault(u => u.ServerId == c.FkUserServerlId)?.FullName;
+                    return c;
                 })
                 .ToList();
             return FillCerfa(i);

@@ -235,6 +235,9 @@ namespace Evrelor.Services
                     case "fil":
                         Save<FilialeResponse, Filiale>(item.V, r => r.ServerId, r => new Filiale(r), (m, r) => m.UpdateFromResponse(r));
                         break;
+                    case "intc":
+                        Save<InterventionCategoryResponse, InterventionCategory>(item.V, r => r.ServerId, r => new InterventionCategory(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
                     case "cat":
                         Save<CategoryResponse, Category>(item.V, r => r.ServerId, r => new Category(r), (m, r) => m.UpdateFromResponse(r));
                         break;
@@ -349,7 +352,8 @@ namespace Evrelor.Services
             var userId = CurrentUser.Id;
             var clients = App.LocalDb.Table<Client>().Where(c => c.UserId == userId && c.IsToSync).ToList();
             var addresses = App.LocalDb.Table<Address>().Where(a => a.UserId == userId && a.IsToSync).ToList();
-            var interventions = App.LocalDb.Table<Intervention>().Where(i => i.UserId == userId && i.IsToSync).ToList();
+            // A technician added to an intervention (its child) is posted after it.
+            var interventions = App.LocalDb.Table<Intervention>().Where(i => i.UserId == userId && i.IsToSync).ToList().OrderBy(i => i.FkParentAppId != Guid.Empty).ToList();
             var links = App.LocalDb.Table<LinkInterventionEquipment>().Where(l => l.UserId == userId && l.IsToSync).ToList();
             var productLinks = App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.UserId == userId && l.IsToSync).ToList();
             var sheets = App.LocalDb.Table<Cerfa15497New>().Where(c => c.UserId == userId && c.IsToSync).ToList();
@@ -422,6 +426,7 @@ namespace Evrelor.Services
                     }
                     foreach (var intervention in interventions)
                     {
+                        intervention.FkParentServerId = intervention.FkParentServerId == 0 ? interventions.FirstOrDefault(p => p.Id == intervention.FkParentAppId)?.ServerId ?? 0 : intervention.FkParentServerId;
                         var row = Match(reply.Interventions, intervention.Id, intervention.ServerId);
                         if (row != null)
                         {

@@ -22,9 +22,10 @@ namespace Evrelor.ViewModels.Interventions
 {
     /// <summary>
     /// The intervention form, in sections: title, customer and site (look-ups), the assigned
-    /// technician, the planned and done day and hours, the Cerfa 15497 sheets and Cerfa 1301 rows,
-    /// the group, the custom fields, the equipment (look-up), the products (the line form) and
-    /// the files (gallery, signature). It opens on a new intervention (from the list, a customer,
+    /// technician and those added (user look-up), the planned and done day and hours, the Cerfa
+    /// 15497 sheets and Cerfa 1301 rows, the group, the category, the custom fields, the equipment
+    /// (look-up), the products (the line form) and the files (camera, gallery, signature). It
+    /// opens on a new intervention (from the list, a customer,
     /// a site or an equipment), or on the given one (SELECTED_INTERVENTION) to edit, duplicate or
     /// start a quick new one at the same place (INTERVENTION_MODE). Save needs a customer; it
     /// stores the intervention and its links flagged for the next sync, tells the screens
@@ -47,6 +48,11 @@ namespace Evrelor.ViewModels.Interventions
         /// The table name of the intervention's custom fields and files.
         /// </summary>
         private const string LinkTable = "intervention";
+
+        /// <summary>
+        /// The custom fields the form shows at first, and at each "load more".
+        /// </summary>
+        private const int CustomFieldsShown = 5;
 
         private static readonly Color SelectedTabColor = Color.FromHex("#233E77");
 
@@ -113,12 +119,12 @@ namespace Evrelor.ViewModels.Interventions
 
         public bool AllowChangGroupOrFiliale => true;
 
-        /// <summary>
-        /// No intervention category, contract, vehicle or task list is kept on the device, so
-        /// those sections stay hidden.
-        /// </summary>
-        public bool IsShowInterventionCategory => false;
+        public bool IsShowInterventionCategory => ListCategory.Count > 0;
 
+        /// <summary>
+        /// No contract, vehicle or task list is kept on the device, so those sections stay
+        /// hidden.
+        /// </summary>
         public bool IsShowContract => false;
 
         public bool IsShowVehicle => false;
@@ -127,7 +133,7 @@ namespace Evrelor.ViewModels.Interventions
 
         public bool IsShowCustomFields => ListUnite.Count > 0;
 
-        public bool IsVisibleLoadMoreCustomFieldButton => false;
+        public bool IsVisibleLoadMoreCustomFieldButton => ListUnite.Any(l => !l.IsVisible);
 
         public bool IsShowEquipment => AppSettings.EquipementIsActive;
 
@@ -136,22 +142,21 @@ namespace Evrelor.ViewModels.Interventions
         public bool IsShowCommentary => true;
 
         /// <summary>
-        /// The form shows the technician the intervention is assigned to; adding or removing
-        /// technicians is not offered.
+        /// The technician the intervention is assigned to and those added besides
+        /// (ChildInterventions): the user adds some when he may edit all interventions, removes
+        /// them when he may delete interventions, and takes himself off one assigned to him when
+        /// he may edit those.
         /// </summary>
         public bool IsAssignHimself => Intervention != null && (Intervention.FkUserServerlId > 0 || Intervention.FkUserAppId != Guid.Empty);
 
-        public bool AllowUserToUnassignHimself => false;
+        public bool AllowUserToUnassignHimself => Intervention != null && (Intervention.FkUserServerlId == CurrentUser.Id || Intervention.FkUserAppId == CurrentUser.Uuid)
+            && Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Edit_Assigned);
 
-        public bool CanEditUser => false;
+        public bool CanEditUser => Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Edit_All);
 
-        public bool CanEditDeleteUser => false;
+        public bool CanEditDeleteUser => Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Delete);
 
-        /// <summary>
-        /// The camera comes with the photo stand-in of a later module; the gallery and the
-        /// signature work here.
-        /// </summary>
-        public bool IsShowCameraButton => false;
+        public bool IsShowCameraButton => true;
 
         public bool IsShowGalleryButton => true;
 
@@ -189,6 +194,20 @@ namespace Evrelor.ViewModels.Interventions
         {
             get => selectedFiliale;
             set => SetProperty(ref selectedFiliale, value);
+        }
+
+        private List<InterventionCategory> listCategory = new List<InterventionCategory>();
+        public List<InterventionCategory> ListCategory
+        {
+            get => listCategory;
+            set => SetProperty(ref listCategory, value);
+        }
+
+        private int selectedCategory = -1;
+        public int SelectedCategory
+        {
+            get => selectedCategory;
+            set => SetProperty(ref selectedCategory, value);
         }
 
         /// <summary>
@@ -310,6 +329,11 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand OnAddresseFocusedCommand { get; }
         public ICommand OnGroupFocusedCommand { get; }
         public ICommand FilialeSelectedCommand { get; }
+        public ICommand CategorySelectedCommand { get; }
+        public ICommand LoadMoreCustomfieldCommand { get; }
+        public ICommand AddSpeakerCommand { get; }
+        public ICommand DeleteSpeakerCommand { get; }
+        public ICommand UnassignCommand { get; }
         public ICommand ViewPlanCommand { get; }
         public ICommand ViewDoneCommand { get; }
         public ICommand ViewCerfaCommand { get; }
@@ -320,6 +344,7 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand AddProductCommand { get; }
         public ICommand EditProductCommand { get; }
         public ICommand DeleteProductCommand { get; }
+        public ICommand TakePhotoCommand { get; }
         public ICommand PickPhotoCommand { get; }
         public ICommand SignatureCommand { get; }
         public ICommand ViewMediaCommand { get; }
@@ -332,6 +357,11 @@ namespace Evrelor.ViewModels.Interventions
             OnAddresseFocusedCommand = new AwaitCommand(OnAddressFocused);
             OnGroupFocusedCommand = new AwaitCommand(OnGroupFocused);
             FilialeSelectedCommand = new Command<Filiale>(filiale => Intervention.FkFilialeServerId = filiale.ServerId);
+            CategorySelectedCommand = new Command<InterventionCategory>(category => Intervention.FkInterventionCategoryServerId = category.ServerId);
+            LoadMoreCustomfieldCommand = new Command(LoadMoreCustomField);
+            AddSpeakerCommand = new AwaitCommand(AddSpeaker);
+            DeleteSpeakerCommand = new Command<Intervention>(DeleteSpeaker);
+            UnassignCommand = new Command(Unassign);
             ViewPlanCommand = new Command(() => ViewPlan(null, null));
             ViewDoneCommand = new Command(() => ViewDone(null, null));
             ViewCerfaCommand = new Command(() => ViewCerfa(null, null));
@@ -342,6 +372,7 @@ namespace Evrelor.ViewModels.Interventions
             AddProductCommand = new AwaitCommand(AddProduct);
             EditProductCommand = new AwaitCommand<LinkInterventionProduct>(EditProduct);
             DeleteProductCommand = new Command<LinkInterventionProduct>(DeleteProduct);
+            TakePhotoCommand = new AwaitCommand(TakePhoto);
             PickPhotoCommand = new AwaitCommand(PickPhoto);
             SignatureCommand = new AwaitCommand(Signature);
             ViewMediaCommand = new AwaitCommand<MediaLink>(ViewMedia);
@@ -355,6 +386,7 @@ namespace Evrelor.ViewModels.Interventions
             source = source == null ? null : interventionService.GetIntervention(source.Id).Result ?? source;
             isNew = mode != FormMode.Edit || source == null;
             ListFiliale = App.LocalDb.Table<Filiale>().Where(f => f.UserId == CurrentUser.Id && f.IsActif == 1).ToList().OrderBy(f => f.Nom).ToList();
+            ListCategory = App.LocalDb.Table<InterventionCategory>().Where(c => c.UserId == CurrentUser.Id && c.IsEnable == 1).ToList().OrderBy(c => c.Title).ToList();
 
             if (!isNew)
             {
@@ -362,6 +394,7 @@ namespace Evrelor.ViewModels.Interventions
                 Title = Settings.Terminology.GetTitleEditIntervention;
                 MarkStored(Intervention.LinkInterventionEquipments.Select(l => l.Id));
                 MarkStored(Intervention.LinkInterventionProducts.Select(l => l.Id));
+                MarkStored(Intervention.ChildInterventions.Select(c => c.Id));
                 MarkStored(Intervention.ListCerfa15497.Select(c => c.Id));
                 MarkStored(Intervention.ListCerfa15497.SelectMany(c => c.ListCerfaBottles).Where(b => App.LocalDb.Find<CerfaBottle>(b.Id) != null).Select(b => b.Id));
             }
@@ -373,6 +406,7 @@ namespace Evrelor.ViewModels.Interventions
             Intervention.FullNameDisplay = App.LocalDb.Table<User>().Where(u => u.UserId == CurrentUser.Id).ToList()
                 .FirstOrDefault(u => u.ServerId == Intervention.FkUserServerlId)?.FullName ?? (IsAssignHimself ? CurrentUser.FullName : "");
             SelectedFiliale = ListFiliale.FindIndex(f => f.ServerId == Intervention.FkFilialeServerId);
+            SelectedCategory = ListCategory.FindIndex(c => c.ServerId == Intervention.FkInterventionCategoryServerId);
             ListUnite = ReadUniteLinks(!isNew ? Intervention : mode == FormMode.Duplicate ? source : null);
             ListCerfa1301 = InterventionService.Cerfa1301Keys
                 .Select(key => Intervention.Cerfa1301.FirstOrDefault(c => c.KeyName == key) ?? new Cerfa15497 { Id = Guid.NewGuid(), UserId = CurrentUser.Id, KeyName = key, IsActif = 1, IsEdit = true })
@@ -380,7 +414,8 @@ namespace Evrelor.ViewModels.Interventions
             ReadTimes();
             ViewCerfa(null, null);
             ListSection = Sections();
-            OnPropertyChanged(nameof(IsShowTypeOfActivity), nameof(IsShowCustomFields), nameof(IsAssignHimself));
+            OnPropertyChanged(nameof(IsShowTypeOfActivity), nameof(IsShowInterventionCategory), nameof(IsShowCustomFields), nameof(IsVisibleLoadMoreCustomFieldButton),
+                nameof(IsAssignHimself), nameof(AllowUserToUnassignHimself));
         }
 
         public override void OnPushed(NavigationParameters parameters)
@@ -393,6 +428,7 @@ namespace Evrelor.ViewModels.Interventions
             MessagingCenter.Subscribe<EquipmentLookUpViewModel, Equipment>(this, MessageKey.EQUIPMENT_SELECTED, OnEquipmentSelected);
             MessagingCenter.Subscribe<AddProductViewModel, InvoiceLine>(this, MessageKey.PRODUCT_LINE_SAVED, OnProductLineSaved);
             MessagingCenter.Subscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED, OnMediaSaved);
+            MessagingCenter.Subscribe<UserLookUpViewModel, User>(this, MessageKey.USER_SELECTED, OnUserSelected);
         }
 
         public override void OnPopped()
@@ -404,6 +440,7 @@ namespace Evrelor.ViewModels.Interventions
             MessagingCenter.Unsubscribe<EquipmentLookUpViewModel, Equipment>(this, MessageKey.EQUIPMENT_SELECTED);
             MessagingCenter.Unsubscribe<AddProductViewModel, InvoiceLine>(this, MessageKey.PRODUCT_LINE_SAVED);
             MessagingCenter.Unsubscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED);
+            MessagingCenter.Unsubscribe<UserLookUpViewModel, User>(this, MessageKey.USER_SELECTED);
         }
 
         /// <summary>
@@ -433,6 +470,7 @@ namespace Evrelor.ViewModels.Interventions
                 item.Category = source.Category;
                 item.FkCategoryServerId = source.FkCategoryServerId;
                 item.FkFilialeServerId = source.FkFilialeServerId;
+                item.FkInterventionCategoryServerId = source.FkInterventionCategoryServerId;
             }
             if (address != null && client == null)
             {
@@ -519,6 +557,10 @@ namespace Evrelor.ViewModels.Interventions
             {
                 sections.Add(new CustomSection(LabelTextInterventionGroup, "InterventionGroupV"));
             }
+            if (IsShowInterventionCategory)
+            {
+                sections.Add(new CustomSection("label_text_category".GetValue(), "InterventionCategoryV"));
+            }
             if (IsShowCustomFields)
             {
                 sections.Add(new CustomSection("label_text_further_infomations".GetValue(), "CustomFieldsV"));
@@ -558,9 +600,22 @@ namespace Evrelor.ViewModels.Interventions
                     storedValues[link.Id] = link.UniteDisplay ?? "";
                 }
                 link.Unite = unite;
+                link.IsVisible = links.Count < CustomFieldsShown;
                 links.Add(link);
             }
             return links;
+        }
+
+        /// <summary>
+        /// The next custom fields the form did not show yet.
+        /// </summary>
+        private void LoadMoreCustomField()
+        {
+            foreach (var link in ListUnite.Where(l => !l.IsVisible).Take(CustomFieldsShown).ToList())
+            {
+                link.IsVisible = true;
+            }
+            OnPropertyChanged(nameof(IsVisibleLoadMoreCustomFieldButton));
         }
 
         /// <summary>
@@ -731,6 +786,52 @@ namespace Evrelor.ViewModels.Interventions
         }
 
         /// <summary>
+        /// The user takes himself off the intervention: it is saved assigned to nobody.
+        /// </summary>
+        private void Unassign()
+        {
+            Intervention.FkUserServerlId = 0;
+            Intervention.FkUserAppId = Guid.Empty;
+            OnPropertyChanged(nameof(IsAssignHimself), nameof(AllowUserToUnassignHimself));
+        }
+
+        private async void AddSpeaker(object sender, TaskCompletionSource<bool> tcs)
+        {
+            await CoreMethods.PushViewModel<UserLookUpViewModel>();
+            tcs.TrySetResult(true);
+        }
+
+        /// <summary>
+        /// The technician picked gets an intervention of his own under this one (a child, saved
+        /// and sent with it); one already on it is not added twice.
+        /// </summary>
+        private void OnUserSelected(UserLookUpViewModel sender, User user)
+        {
+            if (user.ServerId == Intervention.FkUserServerlId || Intervention.ChildInterventions.Any(c => c.IsActif == 1 && c.FkUserServerlId == user.ServerId))
+            {
+                return;
+            }
+            Intervention.ChildInterventions.Add(new Intervention
+            {
+                Id = Guid.NewGuid(),
+                UserId = CurrentUser.Id,
+                FkParentAppId = Intervention.Id,
+                FkParentServerId = Intervention.ServerId,
+                FkUserServerlId = user.ServerId,
+                FkUserAppId = user.Id,
+                FullNameDisplay = user.FullName,
+                AddDate = DateTime.Now,
+            });
+            RefreshLinks();
+        }
+
+        private void DeleteSpeaker(Intervention child)
+        {
+            child.IsActif = 0;
+            RefreshLinks();
+        }
+
+        /// <summary>
         /// The equipment look-up lists the customer's equipment (all without a customer).
         /// </summary>
         private async void AddEquipment(object sender, TaskCompletionSource<bool> tcs)
@@ -765,7 +866,8 @@ namespace Evrelor.ViewModels.Interventions
         {
             Intervention.LinkInterventionEquipments = Intervention.LinkInterventionEquipments.ToList();
             Intervention.LinkInterventionProducts = Intervention.LinkInterventionProducts.ToList();
-            Intervention.OnPropertyChanged(nameof(Intervention.LinkInterventionEquipments), nameof(Intervention.LinkInterventionProducts));
+            Intervention.ChildInterventions = Intervention.ChildInterventions.ToList();
+            Intervention.OnPropertyChanged(nameof(Intervention.LinkInterventionEquipments), nameof(Intervention.LinkInterventionProducts), nameof(Intervention.ChildInterventions));
         }
 
         /// <summary>
@@ -823,6 +925,26 @@ namespace Evrelor.ViewModels.Interventions
         {
             link.IsActif = 0;
             RefreshLinks();
+        }
+
+        /// <summary>
+        /// The picture the camera takes joins the intervention's files.
+        /// </summary>
+        private async void TakePhoto(object sender, TaskCompletionSource<bool> tcs)
+        {
+            try
+            {
+                var photo = await PhotoHelper.TakePhotoStreamAsync();
+                if (photo != null)
+                {
+                    await AddMedia(photo, "IMG_" + DateTime.Now.ToString("ddMMyyyyHHmmss", CultureInfo.InvariantCulture) + ".jpg", null);
+                }
+            }
+            catch (Exception ex)
+            {
+                StorageHelper.SaveLogToDevice("CRASH App:" + ex.StackTrace);
+            }
+            tcs.TrySetResult(true);
         }
 
         /// <summary>
@@ -1016,10 +1138,10 @@ namespace Evrelor.ViewModels.Interventions
         }
 
         /// <summary>
-        /// Stores the equipment and product links, the changed custom-field values, the files
-        /// added, the Cerfa 15497 sheets with their bottle lines and the filled Cerfa 1301 rows,
-        /// each linked to the intervention (Guid and server id) and flagged for the sync; a link
-        /// removed is stored inactive, one added and removed again not at all.
+        /// Stores the equipment and product links, the technicians added, the changed custom-field
+        /// values, the files added, the Cerfa 15497 sheets with their bottle lines and the filled
+        /// Cerfa 1301 rows, each linked to the intervention (Guid and server id) and flagged for
+        /// the sync; a link removed is stored inactive, one added and removed again not at all.
         /// </summary>
         private void SaveLinks(Intervention item, DateTime now)
         {
@@ -1039,6 +1161,14 @@ namespace Evrelor.ViewModels.Interventions
                 link.EditDate = now;
                 link.IsToSync = true;
                 App.LocalDb.InsertOrReplace(link);
+            }
+            foreach (var child in item.ChildInterventions.Where(c => c.IsActif == 1 || storedIds.Contains(c.Id)))
+            {
+                child.FkParentAppId = item.Id;
+                child.FkParentServerId = item.ServerId;
+                child.EditDate = now;
+                child.IsToSync = true;
+                App.LocalDb.InsertOrReplace(child);
             }
             foreach (var link in ListUnite)
             {
