@@ -98,8 +98,8 @@ namespace Evrelor.Services
 
         /// <summary>
         /// Sets the intervention's active custom field values (with their field, in field order),
-        /// linked equipment, products, vehicles and issues, its contract, its group's members and
-        /// its Cerfa sheets; gives the same object.
+        /// linked equipment, products, vehicles and issues, added technicians, its contract, its
+        /// group's members and its Cerfa sheets; gives the same object.
         /// </summary>
         Intervention FillDetail(Intervention i)
         {
@@ -152,9 +152,9 @@ namespace Evrelor.Services
                 .Where(l => l.Issue != null)
                 .ToList();
             i.Contract = i.FkContractServerId > 0 ? App.LocalDb.Table<Contract>().FirstOrDefault(c => c.UserId == userId && c.ServerId == i.FkContractServerId) : null;
+            var users = App.LocalDb.Table<User>().Where(u => u.UserId == userId).ToList();
             if (i.Category != null)
             {
-                var users = App.LocalDb.Table<User>().Where(u => u.UserId == userId).ToList();
                 i.Category.Members = App.LocalDb.Table<GroupMember>().Where(m => m.UserId == userId && m.IsActif == 1 && m.FkCategoryServerId == i.Category.ServerId).ToList()
                     .Select(m =>
                     {
@@ -164,6 +164,14 @@ namespace Evrelor.Services
                     .OrderByDescending(m => m.IsLeader)
                     .ToList();
             }
+            i.ChildInterventions = App.LocalDb.Table<Intervention>().Where(c => c.UserId == userId && c.IsActif == 1).ToList()
+                .Where(c => (i.ServerId > 0 && c.FkParentServerId == i.ServerId) || c.FkParentAppId == i.Id)
+                .Select(c =>
+                {
+                    c.FullNameDisplay = users.FirstOrDefault(u => u.ServerId == c.FkUserServerlId)?.FullName;
+                    return c;
+                })
+                .ToList();
             return FillCerfa(i);
         }
 

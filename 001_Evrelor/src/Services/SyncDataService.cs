@@ -239,6 +239,9 @@ namespace Evrelor.Services
                     case "fil":
                         Save<FilialeResponse, Filiale>(item.V, r => r.ServerId, r => new Filiale(r), (m, r) => m.UpdateFromResponse(r));
                         break;
+                    case "intc":
+                        Save<InterventionCategoryResponse, InterventionCategory>(item.V, r => r.ServerId, r => new InterventionCategory(r), (m, r) => m.UpdateFromResponse(r));
+                        break;
                     case "cat":
                         Save<CategoryResponse, Category>(item.V, r => r.ServerId, r => new Category(r), (m, r) => m.UpdateFromResponse(r));
                         break;
@@ -364,7 +367,8 @@ namespace Evrelor.Services
 
         /// <summary>
         /// Posts the user's flagged customers, addresses, interventions, equipment, product,
-        /// vehicle and task links, Cerfa sheets, values and bottle lines, files and file links to set-data, then
+        /// vehicle and task links, Cerfa sheets, values and bottle lines, files and file links and the
+        /// interventions' custom-field values to set-data, then
         /// gives each its server id and number, points the rows that referred to it by Guid at
         /// that id, and clears the flags.
         /// </summary>
@@ -373,7 +377,8 @@ namespace Evrelor.Services
             var userId = CurrentUser.Id;
             var clients = App.LocalDb.Table<Client>().Where(c => c.UserId == userId && c.IsToSync).ToList();
             var addresses = App.LocalDb.Table<Address>().Where(a => a.UserId == userId && a.IsToSync).ToList();
-            var interventions = App.LocalDb.Table<Intervention>().Where(i => i.UserId == userId && i.IsToSync).ToList();
+            // A technician added to an intervention (its child) is posted after it.
+            var interventions = App.LocalDb.Table<Intervention>().Where(i => i.UserId == userId && i.IsToSync).ToList().OrderBy(i => i.FkParentAppId != Guid.Empty).ToList();
             var links = App.LocalDb.Table<LinkInterventionEquipment>().Where(l => l.UserId == userId && l.IsToSync).ToList();
             var productLinks = App.LocalDb.Table<LinkInterventionProduct>().Where(l => l.UserId == userId && l.IsToSync).ToList();
             var vehicleLinks = App.LocalDb.Table<LinkInterventionVehicle>().Where(l => l.UserId == userId && l.IsToSync).ToList();
@@ -383,6 +388,7 @@ namespace Evrelor.Services
             var cerfaBottles = App.LocalDb.Table<CerfaBottle>().Where(b => b.UserId == userId && b.IsToSync).ToList();
             var medias = App.LocalDb.Table<Media>().Where(m => m.UserId == userId && m.IsToSync && m.FilePathStorage != null && m.FilePathStorage != "").ToList();
             var mediaLinks = App.LocalDb.Table<MediaLink>().Where(l => l.UserId == userId && l.IsToSync).ToList();
+            var uniteLinks = App.LocalDb.Table<UniteLink>().Where(l => l.UserId == userId && l.IsToSync && l.LinkTableName == "intervention").ToList();
             foreach (var media in medias.Where(m => File.Exists(m.FilePathStorage)))
             {
                 media.FileData = Convert.ToBase64String(File.ReadAllBytes(media.FilePathStorage));
@@ -401,6 +407,7 @@ namespace Evrelor.Services
             AddList(body, "cerfa_bottles", cerfaBottles);
             AddList(body, "medias", medias);
             AddList(body, "media_links", mediaLinks);
+            AddList(body, "unite_links", uniteLinks);
             if (body.Count == 0)
             {
                 return;
@@ -448,6 +455,7 @@ namespace Evrelor.Services
                     }
                     foreach (var intervention in interventions)
                     {
+                        intervention.FkParentServerId = intervention.FkParentServerId == 0 ? interventions.FirstOrDefault(p => p.Id == intervention.FkParentAppId)?.ServerId ?? 0 : intervention.FkParentServerId;
                         var row = Match(reply.Interventions, intervention.Id, intervention.ServerId);
                         if (row != null)
                         {
@@ -540,6 +548,13 @@ namespace Evrelor.Services
                         mediaLink.ServerId = Match(reply.MediaLinks, mediaLink.Id, mediaLink.ServerId)?.ServerId ?? mediaLink.ServerId;
                         mediaLink.IsToSync = false;
                         App.LocalDb.Update(mediaLink);
+                    }
+                    foreach (var uniteLink in uniteLinks)
+                    {
+                        uniteLink.ServerId = Match(reply.UniteLinks, uniteLink.Id, uniteLink.ServerId)?.ServerId ?? uniteLink.ServerId;
+                        uniteLink.FkLinkServerId = interventionId(uniteLink.FkLinkAppliId, uniteLink.FkLinkServerId);
+                        uniteLink.IsToSync = false;
+                        App.LocalDb.Update(uniteLink);
                     }
                 }
             }

@@ -22,13 +22,14 @@ namespace Evrelor.ViewModels.Interventions
 {
     /// <summary>
     /// The intervention form, in sections: title, customer and site (look-ups), the assigned
-    /// technician, the planned and done day, hours and tasks, the Cerfa 15497 sheets and Cerfa 1301
-    /// rows, the group, the contract (look-up), the vehicles, the custom fields, the equipment
-    /// (look-up), the products (the line form) and the files (gallery, signature). It opens on a
-    /// new intervention (from the list, a customer, a site or an equipment), or on the given one
-    /// (SELECTED_INTERVENTION) to edit, duplicate or start a quick new one at the same place
-    /// (INTERVENTION_MODE). Save needs a customer; it stores the intervention and its links
-    /// flagged for the next sync, tells the screens (INTERVENTION_CHANGED) and goes back.
+    /// technician and those added (user look-up), the planned and done day, hours and tasks, the
+    /// Cerfa 15497 sheets and Cerfa 1301 rows, the group, the category, the contract (look-up),
+    /// the vehicles, the custom fields, the equipment (look-up), the products (the line form) and
+    /// the files (camera, gallery, signature). It opens on a new intervention (from the list, a
+    /// customer, a site or an equipment), or on the given one (SELECTED_INTERVENTION) to edit,
+    /// duplicate or start a quick new one at the same place (INTERVENTION_MODE). Save needs a
+    /// customer; it stores the intervention and its links flagged for the next sync, tells the
+    /// screens (INTERVENTION_CHANGED) and goes back.
     /// </summary>
     public class NewInterventionViewModel : BaseViewModel
     {
@@ -47,6 +48,11 @@ namespace Evrelor.ViewModels.Interventions
         /// The table name of the intervention's custom fields and files.
         /// </summary>
         private const string LinkTable = "intervention";
+
+        /// <summary>
+        /// The custom fields the form shows at first, and at each "load more".
+        /// </summary>
+        private const int CustomFieldsShown = 5;
 
         private static readonly Color SelectedTabColor = Color.FromHex("#233E77");
 
@@ -113,10 +119,7 @@ namespace Evrelor.ViewModels.Interventions
 
         public bool AllowChangGroupOrFiliale => true;
 
-        /// <summary>
-        /// No intervention category is kept on the device, so that section stays hidden.
-        /// </summary>
-        public bool IsShowInterventionCategory => false;
+        public bool IsShowInterventionCategory => ListCategory.Count > 0;
 
         public bool IsShowContract => Settings.HasPermission(MODULE_ROLE.Contract, USER_PERMISSION.Read_All);
 
@@ -132,7 +135,7 @@ namespace Evrelor.ViewModels.Interventions
 
         public bool IsShowCustomFields => ListUnite.Count > 0;
 
-        public bool IsVisibleLoadMoreCustomFieldButton => false;
+        public bool IsVisibleLoadMoreCustomFieldButton => ListUnite.Any(l => !l.IsVisible);
 
         public bool IsShowEquipment => AppSettings.EquipementIsActive;
 
@@ -141,22 +144,21 @@ namespace Evrelor.ViewModels.Interventions
         public bool IsShowCommentary => true;
 
         /// <summary>
-        /// The form shows the technician the intervention is assigned to; adding or removing
-        /// technicians is not offered.
+        /// The technician the intervention is assigned to and those added besides
+        /// (ChildInterventions): the user adds some when he may edit all interventions, removes
+        /// them when he may delete interventions, and takes himself off one assigned to him when
+        /// he may edit those.
         /// </summary>
         public bool IsAssignHimself => Intervention != null && (Intervention.FkUserServerlId > 0 || Intervention.FkUserAppId != Guid.Empty);
 
-        public bool AllowUserToUnassignHimself => false;
+        public bool AllowUserToUnassignHimself => Intervention != null && (Intervention.FkUserServerlId == CurrentUser.Id || Intervention.FkUserAppId == CurrentUser.Uuid)
+            && Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Edit_Assigned);
 
-        public bool CanEditUser => false;
+        public bool CanEditUser => Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Edit_All);
 
-        public bool CanEditDeleteUser => false;
+        public bool CanEditDeleteUser => Settings.HasPermission(MODULE_ROLE.Intervention, USER_PERMISSION.Delete);
 
-        /// <summary>
-        /// The camera comes with the photo stand-in of a later module; the gallery and the
-        /// signature work here.
-        /// </summary>
-        public bool IsShowCameraButton => false;
+        public bool IsShowCameraButton => true;
 
         public bool IsShowGalleryButton => true;
 
@@ -198,6 +200,20 @@ namespace Evrelor.ViewModels.Interventions
         {
             get => selectedFiliale;
             set => SetProperty(ref selectedFiliale, value);
+        }
+
+        private List<InterventionCategory> listCategory = new List<InterventionCategory>();
+        public List<InterventionCategory> ListCategory
+        {
+            get => listCategory;
+            set => SetProperty(ref listCategory, value);
+        }
+
+        private int selectedCategory = -1;
+        public int SelectedCategory
+        {
+            get => selectedCategory;
+            set => SetProperty(ref selectedCategory, value);
         }
 
         /// <summary>
@@ -341,6 +357,11 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand SelectTaskCommand { get; }
         public ICommand TaskClickedCommand { get; }
         public ICommand FilialeSelectedCommand { get; }
+        public ICommand CategorySelectedCommand { get; }
+        public ICommand LoadMoreCustomfieldCommand { get; }
+        public ICommand AddSpeakerCommand { get; }
+        public ICommand DeleteSpeakerCommand { get; }
+        public ICommand UnassignCommand { get; }
         public ICommand ViewPlanCommand { get; }
         public ICommand ViewDoneCommand { get; }
         public ICommand ViewCerfaCommand { get; }
@@ -351,6 +372,7 @@ namespace Evrelor.ViewModels.Interventions
         public ICommand AddProductCommand { get; }
         public ICommand EditProductCommand { get; }
         public ICommand DeleteProductCommand { get; }
+        public ICommand TakePhotoCommand { get; }
         public ICommand PickPhotoCommand { get; }
         public ICommand SignatureCommand { get; }
         public ICommand ViewMediaCommand { get; }
@@ -371,6 +393,11 @@ namespace Evrelor.ViewModels.Interventions
                 SelectTask(task);
             });
             FilialeSelectedCommand = new Command<Filiale>(filiale => Intervention.FkFilialeServerId = filiale.ServerId);
+            CategorySelectedCommand = new Command<InterventionCategory>(category => Intervention.FkInterventionCategoryServerId = category.ServerId);
+            LoadMoreCustomfieldCommand = new Command(LoadMoreCustomField);
+            AddSpeakerCommand = new AwaitCommand(AddSpeaker);
+            DeleteSpeakerCommand = new Command<Intervention>(DeleteSpeaker);
+            UnassignCommand = new Command(Unassign);
             ViewPlanCommand = new Command(() => ViewPlan(null, null));
             ViewDoneCommand = new Command(() => ViewDone(null, null));
             ViewCerfaCommand = new Command(() => ViewCerfa(null, null));
@@ -381,6 +408,7 @@ namespace Evrelor.ViewModels.Interventions
             AddProductCommand = new AwaitCommand(AddProduct);
             EditProductCommand = new AwaitCommand<LinkInterventionProduct>(EditProduct);
             DeleteProductCommand = new Command<LinkInterventionProduct>(DeleteProduct);
+            TakePhotoCommand = new AwaitCommand(TakePhoto);
             PickPhotoCommand = new AwaitCommand(PickPhoto);
             SignatureCommand = new AwaitCommand(Signature);
             ViewMediaCommand = new AwaitCommand<MediaLink>(ViewMedia);
@@ -394,6 +422,7 @@ namespace Evrelor.ViewModels.Interventions
             source = source == null ? null : interventionService.GetIntervention(source.Id).Result ?? source;
             isNew = mode != FormMode.Edit || source == null;
             ListFiliale = App.LocalDb.Table<Filiale>().Where(f => f.UserId == CurrentUser.Id && f.IsActif == 1).ToList().OrderBy(f => f.Nom).ToList();
+            ListCategory = App.LocalDb.Table<InterventionCategory>().Where(c => c.UserId == CurrentUser.Id && c.IsEnable == 1).ToList().OrderBy(c => c.Title).ToList();
 
             if (!isNew)
             {
@@ -402,6 +431,7 @@ namespace Evrelor.ViewModels.Interventions
                 MarkStored(Intervention.LinkInterventionEquipments.Select(l => l.Id));
                 MarkStored(Intervention.LinkInterventionProducts.Select(l => l.Id));
                 MarkStored(Intervention.VehicleLinks.Select(l => l.Id));
+                MarkStored(Intervention.ChildInterventions.Select(c => c.Id));
                 MarkStored(Intervention.ListCerfa15497.Select(c => c.Id));
                 MarkStored(Intervention.ListCerfa15497.SelectMany(c => c.ListCerfaBottles).Where(b => App.LocalDb.Find<CerfaBottle>(b.Id) != null).Select(b => b.Id));
             }
@@ -413,6 +443,7 @@ namespace Evrelor.ViewModels.Interventions
             Intervention.FullNameDisplay = App.LocalDb.Table<User>().Where(u => u.UserId == CurrentUser.Id).ToList()
                 .FirstOrDefault(u => u.ServerId == Intervention.FkUserServerlId)?.FullName ?? (IsAssignHimself ? CurrentUser.FullName : "");
             SelectedFiliale = ListFiliale.FindIndex(f => f.ServerId == Intervention.FkFilialeServerId);
+            SelectedCategory = ListCategory.FindIndex(c => c.ServerId == Intervention.FkInterventionCategoryServerId);
             ListUnite = ReadUniteLinks(!isNew ? Intervention : mode == FormMode.Duplicate ? source : null);
             PlanListTask = ReadTasks(0);
             ListTask = ReadTasks(1);
@@ -422,8 +453,8 @@ namespace Evrelor.ViewModels.Interventions
             ReadTimes();
             ViewCerfa(null, null);
             ListSection = Sections();
-            OnPropertyChanged(nameof(IsShowTypeOfActivity), nameof(IsShowCustomFields), nameof(IsAssignHimself));
-            OnPropertyChanged(nameof(IsShowVehicle), nameof(IsShowAction));
+            OnPropertyChanged(nameof(IsShowTypeOfActivity), nameof(IsShowInterventionCategory), nameof(IsShowCustomFields), nameof(IsVisibleLoadMoreCustomFieldButton),
+                nameof(IsAssignHimself), nameof(AllowUserToUnassignHimself), nameof(IsShowVehicle), nameof(IsShowAction));
         }
 
         public override void OnPushed(NavigationParameters parameters)
@@ -437,6 +468,7 @@ namespace Evrelor.ViewModels.Interventions
             MessagingCenter.Subscribe<EquipmentLookUpViewModel, Equipment>(this, MessageKey.EQUIPMENT_SELECTED, OnEquipmentSelected);
             MessagingCenter.Subscribe<AddProductViewModel, InvoiceLine>(this, MessageKey.PRODUCT_LINE_SAVED, OnProductLineSaved);
             MessagingCenter.Subscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED, OnMediaSaved);
+            MessagingCenter.Subscribe<UserLookUpViewModel, User>(this, MessageKey.USER_SELECTED, OnUserSelected);
         }
 
         public override void OnPopped()
@@ -449,6 +481,7 @@ namespace Evrelor.ViewModels.Interventions
             MessagingCenter.Unsubscribe<EquipmentLookUpViewModel, Equipment>(this, MessageKey.EQUIPMENT_SELECTED);
             MessagingCenter.Unsubscribe<AddProductViewModel, InvoiceLine>(this, MessageKey.PRODUCT_LINE_SAVED);
             MessagingCenter.Unsubscribe<MediaDetailViewModel, MediaLink>(this, MessageKey.MEDIA_SAVED);
+            MessagingCenter.Unsubscribe<UserLookUpViewModel, User>(this, MessageKey.USER_SELECTED);
         }
 
         /// <summary>
@@ -484,6 +517,7 @@ namespace Evrelor.ViewModels.Interventions
                 item.FkFilialeServerId = source.FkFilialeServerId;
                 item.Contract = source.Contract;
                 item.FkContractServerId = source.FkContractServerId;
+                item.FkInterventionCategoryServerId = source.FkInterventionCategoryServerId;
             }
             if (address != null && client == null)
             {
@@ -570,6 +604,10 @@ namespace Evrelor.ViewModels.Interventions
             {
                 sections.Add(new CustomSection(LabelTextInterventionGroup, "InterventionGroupV"));
             }
+            if (IsShowInterventionCategory)
+            {
+                sections.Add(new CustomSection("label_text_category".GetValue(), "InterventionCategoryV"));
+            }
             if (IsShowContract)
             {
                 sections.Add(new CustomSection(TextContract, "ContractV"));
@@ -617,6 +655,7 @@ namespace Evrelor.ViewModels.Interventions
                     storedValues[link.Id] = link.UniteDisplay ?? "";
                 }
                 link.Unite = unite;
+                link.IsVisible = links.Count < CustomFieldsShown;
                 links.Add(link);
             }
             return links;
@@ -659,6 +698,18 @@ namespace Evrelor.ViewModels.Interventions
             var planned = task.IsDone == 1 ? PlanListTask.FirstOrDefault(p => p.Selected && p.FkTaskServerId == task.FkTaskServerId && p.Minute > 0) : null;
             task.Minute = planned?.Minute ?? task.Task?.Minute ?? 0;
             task.OnPropertyChanged(nameof(LinkInterventionTask.Minute));
+        }
+
+        /// <summary>
+        /// The next custom fields the form did not show yet.
+        /// </summary>
+        private void LoadMoreCustomField()
+        {
+            foreach (var link in ListUnite.Where(l => !l.IsVisible).Take(CustomFieldsShown).ToList())
+            {
+                link.IsVisible = true;
+            }
+            OnPropertyChanged(nameof(IsVisibleLoadMoreCustomFieldButton));
         }
 
         /// <summary>
@@ -738,6 +789,11 @@ namespace Evrelor.ViewModels.Interventions
         /// </summary>
         private void AddCerfa15497()
         {
+            // The list builds each sheet again from its Nature: the ticks are kept there first.
+            foreach (var each in Intervention.ListCerfa15497)
+            {
+                KeepNatures(each);
+            }
             var sheet = new Cerfa15497New
             {
                 Id = Guid.NewGuid(),
@@ -750,6 +806,14 @@ namespace Evrelor.ViewModels.Interventions
             Intervention.ListCerfa15497.Add(interventionService.FillCerfa15497(sheet));
             // The list shows once it has a sheet.
             Intervention.OnPropertyChanged(nameof(Intervention.ListCerfa15497));
+        }
+
+        /// <summary>
+        /// The ticked natures, as the sheet stores them: their ids plus one.
+        /// </summary>
+        private static void KeepNatures(Cerfa15497New sheet)
+        {
+            sheet.Nature = string.Join(",", sheet.ListCerfa15497_4_nature.Where(n => n.Selected).Select(n => (n.Id + 1).ToString(CultureInfo.InvariantCulture)));
         }
 
         private static void SetClient(Intervention item, Client client)
@@ -829,6 +893,52 @@ namespace Evrelor.ViewModels.Interventions
         }
 
         /// <summary>
+        /// The user takes himself off the intervention: it is saved assigned to nobody.
+        /// </summary>
+        private void Unassign()
+        {
+            Intervention.FkUserServerlId = 0;
+            Intervention.FkUserAppId = Guid.Empty;
+            OnPropertyChanged(nameof(IsAssignHimself), nameof(AllowUserToUnassignHimself));
+        }
+
+        private async void AddSpeaker(object sender, TaskCompletionSource<bool> tcs)
+        {
+            await CoreMethods.PushViewModel<UserLookUpViewModel>();
+            tcs.TrySetResult(true);
+        }
+
+        /// <summary>
+        /// The technician picked gets an intervention of his own under this one (a child, saved
+        /// and sent with it); one already on it is not added twice.
+        /// </summary>
+        private void OnUserSelected(UserLookUpViewModel sender, User user)
+        {
+            if (user.ServerId == Intervention.FkUserServerlId || Intervention.ChildInterventions.Any(c => c.IsActif == 1 && c.FkUserServerlId == user.ServerId))
+            {
+                return;
+            }
+            Intervention.ChildInterventions.Add(new Intervention
+            {
+                Id = Guid.NewGuid(),
+                UserId = CurrentUser.Id,
+                FkParentAppId = Intervention.Id,
+                FkParentServerId = Intervention.ServerId,
+                FkUserServerlId = user.ServerId,
+                FkUserAppId = user.Id,
+                FullNameDisplay = user.FullName,
+                AddDate = DateTime.Now,
+            });
+            RefreshLinks();
+        }
+
+        private void DeleteSpeaker(Intervention child)
+        {
+            child.IsActif = 0;
+            RefreshLinks();
+        }
+
+        /// <summary>
         /// The equipment look-up lists the customer's equipment (all without a customer).
         /// </summary>
         private async void AddEquipment(object sender, TaskCompletionSource<bool> tcs)
@@ -863,7 +973,8 @@ namespace Evrelor.ViewModels.Interventions
         {
             Intervention.LinkInterventionEquipments = Intervention.LinkInterventionEquipments.ToList();
             Intervention.LinkInterventionProducts = Intervention.LinkInterventionProducts.ToList();
-            Intervention.OnPropertyChanged(nameof(Intervention.LinkInterventionEquipments), nameof(Intervention.LinkInterventionProducts));
+            Intervention.ChildInterventions = Intervention.ChildInterventions.ToList();
+            Intervention.OnPropertyChanged(nameof(Intervention.LinkInterventionEquipments), nameof(Intervention.LinkInterventionProducts), nameof(Intervention.ChildInterventions));
         }
 
         /// <summary>
@@ -884,7 +995,7 @@ namespace Evrelor.ViewModels.Interventions
                 Id = link.Id,
                 FkProductServerId = link.FkProductServerId,
                 FkProductAppliId = link.FkProductAppliId,
-                Label = link.FullInfo,
+                Label = link.MoreInfo,
                 Quantity = link.Quantity,
                 PriceUnit = link.PriceUnit,
                 RateOfTax = link.RateOfTax,
@@ -895,15 +1006,17 @@ namespace Evrelor.ViewModels.Interventions
 
         /// <summary>
         /// The line given by the line form becomes the intervention's product (the edited one, or
-        /// a new one); its text is the product's name or the line's label.
+        /// a new one); its text is the product's name or the line's label, its note the label.
         /// </summary>
         private void OnProductLineSaved(AddProductViewModel sender, InvoiceLine line)
         {
             var link = editedProduct ?? new LinkInterventionProduct { Id = Guid.NewGuid(), UserId = CurrentUser.Id };
+            var sameProduct = (line.FkProductServerId > 0 || line.FkProductAppliId != Guid.Empty)
+                && link.FkProductServerId == line.FkProductServerId && link.FkProductAppliId == line.FkProductAppliId;
             link.FkProductServerId = line.FkProductServerId;
             link.FkProductAppliId = line.FkProductAppliId;
             link.MoreInfo = line.Label;
-            link.FullInfo = line.Label;
+            link.FullInfo = sameProduct ? link.FullInfo : line.Label;
             link.Quantity = line.Quantity;
             link.PriceUnit = line.PriceUnit;
             link.RateOfTax = line.RateOfTax;
@@ -919,6 +1032,26 @@ namespace Evrelor.ViewModels.Interventions
         {
             link.IsActif = 0;
             RefreshLinks();
+        }
+
+        /// <summary>
+        /// The picture the camera takes joins the intervention's files.
+        /// </summary>
+        private async void TakePhoto(object sender, TaskCompletionSource<bool> tcs)
+        {
+            try
+            {
+                var photo = await PhotoHelper.TakePhotoStreamAsync();
+                if (photo != null)
+                {
+                    await AddMedia(photo, "IMG_" + DateTime.Now.ToString("ddMMyyyyHHmmss", CultureInfo.InvariantCulture) + ".jpg", null);
+                }
+            }
+            catch (Exception ex)
+            {
+                StorageHelper.SaveLogToDevice("CRASH App:" + ex.StackTrace);
+            }
+            tcs.TrySetResult(true);
         }
 
         /// <summary>
@@ -1112,11 +1245,11 @@ namespace Evrelor.ViewModels.Interventions
         }
 
         /// <summary>
-        /// Stores the equipment, product, vehicle and task links, the changed custom-field values,
-        /// the files added, the Cerfa 15497 sheets with their bottle lines and the filled Cerfa
-        /// 1301 rows, each linked to the intervention (Guid and server id) and flagged for the
-        /// sync; a link removed (a task unticked) is stored inactive, one added and removed again
-        /// not at all; the vehicles are stored once.
+        /// Stores the equipment, product, vehicle and task links, the technicians added, the changed
+        /// custom-field values, the files added, the Cerfa 15497 sheets with their bottle lines and
+        /// the filled Cerfa 1301 rows, each linked to the intervention (Guid and server id) and
+        /// flagged for the sync; a link removed (a task unticked) is stored inactive, one added and
+        /// removed again not at all; the vehicles are stored once.
         /// </summary>
         private void SaveLinks(Intervention item, DateTime now)
         {
@@ -1153,6 +1286,14 @@ namespace Evrelor.ViewModels.Interventions
                 link.IsToSync = true;
                 App.LocalDb.InsertOrReplace(link);
             }
+            foreach (var child in item.ChildInterventions.Where(c => c.IsActif == 1 || storedIds.Contains(c.Id)))
+            {
+                child.FkParentAppId = item.Id;
+                child.FkParentServerId = item.ServerId;
+                child.EditDate = now;
+                child.IsToSync = true;
+                App.LocalDb.InsertOrReplace(child);
+            }
             foreach (var link in ListUnite)
             {
                 var value = (link.UniteDisplay ?? "").Trim();
@@ -1160,7 +1301,8 @@ namespace Evrelor.ViewModels.Interventions
                 {
                     continue;
                 }
-                link.UniteValue = value;
+                // A choice keeps its id; a text is stored as shown.
+                link.UniteValue = link.UniteValue == link.UniteDisplay ? value : link.UniteValue;
                 link.UniteDisplay = value;
                 link.FkLinkAppliId = item.Id;
                 link.FkLinkServerId = item.ServerId;
@@ -1179,8 +1321,7 @@ namespace Evrelor.ViewModels.Interventions
             newMediaLinks.Clear();
             foreach (var sheet in item.ListCerfa15497)
             {
-                // The ticked natures, as the sheet stores them: their ids plus one.
-                sheet.Nature = string.Join(",", sheet.ListCerfa15497_4_nature.Where(n => n.Selected).Select(n => (n.Id + 1).ToString(CultureInfo.InvariantCulture)));
+                KeepNatures(sheet);
                 sheet.FkInterventionAppId = item.Id;
                 sheet.FkInterventionServerId = item.ServerId;
                 sheet.EditDate = now;
