@@ -252,13 +252,14 @@ namespace Evrelor.Tests
                 var media = data.GetProperty("medias").EnumerateArray().Select(item => item.GetProperty("v")).Single(v => v.GetProperty("1").GetInt32() == link.GetProperty("2").GetInt32());
                 Assert.Matches("^IMG_\\d+\\.jpg$", media.GetProperty("2").GetString());
 
-                // After a restart: the photo in the detail, the category and the technician in
-                // its form.
+                // After a restart: the photo and the category in the detail, the category and the
+                // technician in its form.
                 app.Start(server.ApiRoot);
                 app.WaitFor("N° 526 - Pompe à chaleur");
                 app.Do("tap N° 526");
                 app.WaitFor("[InterventionDetailPage]");
                 Assert.Matches("tap: \\([^\n]*IMG_\\d+\\.jpg\\)", app.Screen);
+                Assert.Contains("- Dépannage", app.Screen);
                 app.Do("tap icon_modif.png");
                 app.WaitFor("[NewInterventionPage]");
                 TapLast(app, "Category");

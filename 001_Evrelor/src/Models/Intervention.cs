@@ -131,6 +131,12 @@ namespace Evrelor.Models
         [Ignore, JsonIgnore]
         public Contract Contract { get; set; }
 
+        /// <summary>
+        /// Its category (FkInterventionCategoryServerId), shown in the detail.
+        /// </summary>
+        [Ignore, JsonIgnore]
+        public InterventionCategory interventionCategory { get; set; }
+
         [Ignore, JsonIgnore]
         public ObservableCollection<MediaLink> MediaLinks { get; set; } = new ObservableCollection<MediaLink>();
 

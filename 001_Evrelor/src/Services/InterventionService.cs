@@ -98,8 +98,8 @@ namespace Evrelor.Services
 
         /// <summary>
         /// Sets the intervention's active custom field values (with their field, in field order),
-        /// linked equipment, products, vehicles and issues, added technicians, its contract, its
-        /// group's members and its Cerfa sheets; gives the same object.
+        /// linked equipment, products, vehicles and issues, added technicians, its contract and
+        /// category, its group's members and its Cerfa sheets; gives the same object.
         /// </summary>
         Intervention FillDetail(Intervention i)
         {
@@ -152,6 +152,7 @@ namespace Evrelor.Services
                 .Where(l => l.Issue != null)
                 .ToList();
             i.Contract = i.FkContractServerId > 0 ? App.LocalDb.Table<Contract>().FirstOrDefault(c => c.UserId == userId && c.ServerId == i.FkContractServerId) : null;
+            i.interventionCategory = i.FkInterventionCategoryServerId > 0 ? App.LocalDb.Table<InterventionCategory>().FirstOrDefault(c => c.UserId == userId && c.ServerId == i.FkInterventionCategoryServerId) : null;
             var users = App.LocalDb.Table<User>().Where(u => u.UserId == userId).ToList();
             if (i.Category != null)
             {

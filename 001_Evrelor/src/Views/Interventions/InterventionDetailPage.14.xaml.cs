@@ -17,6 +17,7 @@ namespace Evrelor.Views.Interventions
 			InitializeComponent();
 			categoryView.HeaderTemplate = new DataTemplate(CreateCategoryHeaderView);
 			categoryView.ContentTemplate = new DataTemplate(LoadCategoryTemplate);
+			interventionCategoryView.Content = (View)CreateInterventionCategoryTemplate().CreateContent();
 			unitesView.HeaderTemplate = CreateFurtherInformationsHeaderTemplate();
 			vehicleView.HeaderTemplate = CreateVehicleHeaderTemplate();
 			vehicleView.ContentTemplate = CreateVehicleLinksTemplate();

@@ -2,24 +2,15 @@ using System.Dynamic;
 using Xamarin.Forms;
 using Xamarin.Forms.Controls;
 using Xamarin.Forms.Xaml;
-using Syncfusion.SfListView.XForms;
 using Xamarin.Essentials;
-using Evrelor.DataObjects;
 using Evrelor.Services;
 using Evrelor.Helpers;
-using Evrelor.Views.Contacts;
 using Evrelor.Views.Interventions;
 
 namespace Evrelor.Views.Interventions
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class InterventionDetailPage : ContentPage
 	{
-		public InterventionDetailPage()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Prefers the page's own resource, falling back to the application-wide one; that indexer
 		/// throws if neither defines "HasDataConverter".
