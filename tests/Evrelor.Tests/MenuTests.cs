@@ -51,12 +51,16 @@ namespace Evrelor.Tests
                 app.Do("up");
                 Assert.Contains("[MenuNewPage]", app.Screen);
 
+                Assert.DoesNotContain("(missing)", app.Screen);
+
                 // Every module's page opens the menu from its icon.
                 foreach (var module in new[] { "Produits|[ProductsPage]", "Équipement|[EquipmentsPage]", "Tickets|[IssuesPage]", "Expenses|[ExpensesPage]", "Tracking|[TrackingPage]", "Calendar|[CalendarPage]", "Messages|[MessagesPage]" })
                 {
                     var parts = module.Split('|');
                     app.Do("tap " + parts[0]);
                     Assert.Contains(parts[1], app.Screen);
+                    // Every picture the page names is one the app holds.
+                    Assert.DoesNotContain("(missing)", app.Screen);
                     app.Do("up");
                     Assert.Contains("[MenuNewPage]", app.Screen);
                 }
