@@ -1,14 +1,15 @@
 // Stand-in for Syncfusion.SfImageEditor.XForms (not served here): the image editor the media page's
 // Modify opens, with only the members its page calls. It shows the picture of Source (a file), takes
 // strokes of the finger (the screen's `sign`, through Draw) and Save gives the picture with the
-// strokes drawn on it in red, as a PNG. It reads 8-bit PNG pictures (grey, grey and alpha, RGB,
-// RGBA); any other picture (a JPEG, …) starts from a white canvas of the view's size.
+// strokes drawn on it in red, as a PNG of the picture's size. The picture (PNG, JPEG, …) is read
+// through StbImageSharp; with no picture it starts from a white canvas of the view's size.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using StbImageSharp;
 using Xamarin.Forms;
 
 namespace Syncfusion.SfImageEditor.XForms
@@ -52,12 +53,10 @@ namespace Syncfusion.SfImageEditor.XForms
         public Stream Save()
         {
             var file = (Source as FileImageSource)?.File;
-            if (file == null || !File.Exists(file) || !Png.TryRead(File.ReadAllBytes(file), out var width, out var height, out var pixels))
-            {
-                width = Math.Max(1, (int)WidthRequest);
-                height = Math.Max(1, (int)HeightRequest);
-                pixels = Enumerable.Repeat((byte)255, width * height * 4).ToArray();
-            }
+            var picture = file != null && File.Exists(file) ? ImageResult.FromMemory(File.ReadAllBytes(file), ColorComponents.RedGreenBlueAlpha) : null;
+            var width = picture?.Width ?? Math.Max(1, (int)WidthRequest);
+            var height = picture?.Height ?? Math.Max(1, (int)HeightRequest);
+            var pixels = picture?.Data ?? Enumerable.Repeat((byte)255, width * height * 4).ToArray();
             var scale = Math.Min(WidthRequest > 0 ? WidthRequest / width : 1, HeightRequest > 0 ? HeightRequest / height : 1);
             var pen = (int)(1.5 / scale);
             foreach (var stroke in strokes)
@@ -90,7 +89,7 @@ namespace Syncfusion.SfImageEditor.XForms
     }
 
     /// <summary>
-    /// Reads 8-bit, non-interlaced PNG pictures into RGBA pixels and writes RGBA pixels as a PNG.
+    /// Writes RGBA pixels as a PNG.
     /// </summary>
     static class Png
     {
@@ -103,78 +102,6 @@ namespace Syncfusion.SfImageEditor.XForms
             }
             return c;
         }).ToArray();
-
-        public static bool TryRead(byte[] data, out int width, out int height, out byte[] rgba)
-        {
-            width = height = 0;
-            rgba = null;
-            if (data.Length < 33 || data[0] != 0x89 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G')
-            {
-                return false;
-            }
-            int depth = 0, colour = 0, interlace = 0;
-            var compressed = new MemoryStream();
-            for (var i = 8; i + 8 <= data.Length; i += 12 + (int)ReadInt(data, i))
-            {
-                var type = Encoding.ASCII.GetString(data, i + 4, 4);
-                if (type == "IHDR")
-                {
-                    width = (int)ReadInt(data, i + 8);
-                    height = (int)ReadInt(data, i + 12);
-                    depth = data[i + 16];
-                    colour = data[i + 17];
-                    interlace = data[i + 20];
-                }
-                else if (type == "IDAT")
-                {
-                    compressed.Write(data, i + 8, (int)ReadInt(data, i));
-                }
-            }
-            var channels = colour == 0 ? 1 : colour == 4 ? 2 : colour == 2 ? 3 : colour == 6 ? 4 : 0;
-            if (depth != 8 || channels == 0 || interlace != 0 || compressed.Length < 2)
-            {
-                return false;
-            }
-            // The zlib stream's two header bytes come before the deflate data.
-            compressed.Position = 2;
-            var raw = new MemoryStream();
-            using (var inflate = new DeflateStream(compressed, CompressionMode.Decompress))
-            {
-                inflate.CopyTo(raw);
-            }
-            var bytes = raw.ToArray();
-            var stride = width * channels;
-            if (bytes.Length < height * (stride + 1))
-            {
-                return false;
-            }
-            rgba = new byte[width * height * 4];
-            var previous = new byte[stride];
-            for (var y = 0; y < height; y++)
-            {
-                var filter = bytes[y * (stride + 1)];
-                var line = new byte[stride];
-                Array.Copy(bytes, y * (stride + 1) + 1, line, 0, stride);
-                for (var x = 0; x < stride; x++)
-                {
-                    int a = x >= channels ? line[x - channels] : 0, b = previous[x], c = x >= channels ? previous[x - channels] : 0;
-                    int pa = Math.Abs(b - c), pb = Math.Abs(a - c), pc = Math.Abs(a + b - 2 * c);
-                    var paeth = pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
-                    line[x] = (byte)(line[x] + (filter == 1 ? a : filter == 2 ? b : filter == 3 ? (a + b) / 2 : filter == 4 ? paeth : 0));
-                }
-                for (var x = 0; x < width; x++)
-                {
-                    var from = x * channels;
-                    var to = (y * width + x) * 4;
-                    rgba[to] = line[from];
-                    rgba[to + 1] = line[channels >= 3 ? from + 1 : from];
-                    rgba[to + 2] = line[channels >= 3 ? from + 2 : from];
-                    rgba[to + 3] = channels % 2 == 0 ? line[from + channels - 1] : (byte)255;
-                }
-                previous = line;
-            }
-            return true;
-        }
 
         public static byte[] Write(int width, int height, byte[] rgba)
         {
@@ -223,11 +150,6 @@ namespace Syncfusion.SfImageEditor.XForms
                 crc = CrcTable[(crc ^ value) & 0xFF] ^ (crc >> 8);
             }
             WriteInt(png, crc ^ 0xFFFFFFFFu);
-        }
-
-        static uint ReadInt(byte[] data, int at)
-        {
-            return (uint)(data[at] << 24 | data[at + 1] << 16 | data[at + 2] << 8 | data[at + 3]);
         }
 
         static void WriteInt(Stream stream, uint value)

@@ -1,7 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Evrelor.Models;
+using StbImageSharp;
 using Xunit;
 
 namespace Evrelor.Tests
@@ -71,6 +74,23 @@ namespace Evrelor.Tests
                 {
                     Assert.Equal(after, client.GetByteArrayAsync(server.Url + "/demo/api/get-media-file?login=tech1&password=secret1&id=5").Result);
                 }
+
+                // A camera photo (a JPEG) keeps its size and its pixels away from the stroke.
+                app.Do("tap ic_add_white");
+                app.WaitFor("[NewInterventionPage]");
+                var photo = Path.Combine(AppContext.BaseDirectory, "Data", "photo.jpg");
+                app.Do("photo " + photo, "tap Camera");
+                app.WaitFor("jpg)");
+                app.Do("tap " + Regex.Match(app.Screen, "\\[(\\d+)\\] tap: \\([^\n]*IMG_\\d+\\.jpg\\)").Groups[1].Value);
+                app.WaitFor("[MediaDetailPage]");
+                app.Do("tap Modifier", "sign", "tap Save");
+                Assert.Contains("Image height:\n16\nImage width:\n24", app.Screen);
+                var edited = ImageResult.FromMemory(File.ReadAllBytes(Directory.GetFiles(app.DataDir, "IMG_*.jpg", SearchOption.AllDirectories).Single()), ColorComponents.RedGreenBlueAlpha);
+                var original = ImageResult.FromMemory(File.ReadAllBytes(photo), ColorComponents.RedGreenBlueAlpha);
+                Assert.Equal((24, 16), (edited.Width, edited.Height));
+                // The zigzag reaches row 5 of the picture; the rows below it are the photo's.
+                Assert.Equal(original.Data.Skip(24 * 8 * 4), edited.Data.Skip(24 * 8 * 4));
+                Assert.NotEqual(original.Data.Take(24 * 8 * 4), edited.Data.Take(24 * 8 * 4));
             }
         }
     }
