@@ -51,10 +51,10 @@ namespace Evrelor.Tests
                 app.Do("swipe left");
                 app.WaitFor("N° 523");
                 var screen = app.Screen;
-                Assert.Equal("Tue " + Day(8), DayOf(screen, "appointment: 09:00-11:00 | N° 523 - Boulangerie Dupont"));
+                Assert.Equal("Tue " + Day(8), DayOf(screen, "appointment: 09:00-11:00 | N° 523 - Boulangerie Dupont bg=#2E86C1"));
                 Assert.Equal("Wed " + Day(9), DayOf(screen, "appointment: 10:00-11:30 | Trafic GH-789-JK - contrôle technique - V-3 bg=Violet"));
-                Assert.Equal("Thu " + Day(10), DayOf(screen, "appointment: 14:00-16:30 | N° 524 - Mairie de Vincennes"));
-                // Other users' items are not there.
+                Assert.Equal("Thu " + Day(10), DayOf(screen, "appointment: 14:00-16:30 | N° 524 - Mairie de Vincennes bg=#27AE60"));
+                // Each intervention in its category's colour; other users' items are not there.
                 Assert.DoesNotContain("Kangoo", screen);
             }
         }
@@ -137,7 +137,7 @@ namespace Evrelor.Tests
             using (var server = new ServerHost())
             using (var app = new AppHost())
             {
-                // tech2 works from 7 to 16 (its START_WORKING_HOUR and END_WORKING_HOUR).
+                // tech2 works from 7 to 16 (its START_WORKING_HOUR and END_WORKING_HOUR); with no category, the default colour.
                 server.Post("/demo/api/set-data?login=manager&password=secret3&method=2",
                     "{\"interventions\":["
                     + "{\"Nom\":\"Fait\",\"FkClientServerId\":1,\"FkUserServerId\":12,\"IsDone\":1,\"PlanningDateStart\":\"" + Day(8) + "\",\"PlanningDateEnd\":\"" + Day(8) + "\",\"PlanningHourStart\":\"08:00\",\"PlanningHourEnd\":\"09:00\",\"DoneDateStart\":\"" + Day(9) + "\",\"DoneDateEnd\":\"" + Day(9) + "\",\"DoneHourStart\":\"08:15\",\"DoneHourEnd\":\"09:40\"},"
@@ -146,7 +146,7 @@ namespace Evrelor.Tests
                 app.Do("swipe left");
                 app.WaitFor("Garage Leroy");
                 var screen = app.Screen;
-                Assert.Equal("Wed " + Day(9), DayOf(screen, "appointment: 08:15-09:40 | N° 526 - Boulangerie Dupont"));
+                Assert.Equal("Wed " + Day(9), DayOf(screen, "appointment: 08:15-09:40 | N° 526 - Boulangerie Dupont bg=#72A8C3"));
                 Assert.Equal("Thu " + Day(10), DayOf(screen, "appointment: 07:00-16:00 | N° 527 - Garage Leroy"));
                 Assert.DoesNotContain("08:00-09:00", screen);
             }

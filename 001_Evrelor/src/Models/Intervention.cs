@@ -198,7 +198,8 @@ namespace Evrelor.Models
         public List<Intervention> ChildInterventions { get; set; } = new List<Intervention>();
 
         /// <summary>
-        /// Colour of the intervention's category; none is kept on the device yet.
+        /// Colour of the intervention's category (InterventionCategory.ColorHex), filled by
+        /// InterventionService; transparent without one.
         /// </summary>
         [Ignore, JsonIgnore]
         public Color CategoryColor { get; set; } = Color.Transparent;

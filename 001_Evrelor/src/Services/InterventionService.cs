@@ -455,8 +455,8 @@ namespace Evrelor.Services
         }
 
         /// <summary>
-        /// Sets Client, Address, Category and MediaLinks (with their Media) of each intervention;
-        /// a relation is found by server id, or by Guid for rows made on the device.
+        /// Sets Client, Address, Category, CategoryColor (its intervention category's colour) and
+        /// MediaLinks (with their Media) of each intervention; a relation is found by server id, or by Guid for rows made on the device.
         /// </summary>
         List<Intervention> Fill(List<Intervention> interventions)
         {
@@ -468,12 +468,15 @@ namespace Evrelor.Services
             var clients = App.LocalDb.Table<Client>().Where(c => c.UserId == userId).ToList();
             var addresses = App.LocalDb.Table<Address>().Where(a => a.UserId == userId).ToList();
             var categories = App.LocalDb.Table<Category>().Where(c => c.UserId == userId).ToList();
+            var interventionCategories = App.LocalDb.Table<InterventionCategory>().Where(c => c.UserId == userId).ToList();
             var links = MediaLinks(l => l.LinkTable == "intervention");
             foreach (var i in interventions)
             {
                 i.Client = clients.FirstOrDefault(c => i.FkClientServerId > 0 ? c.ServerId == i.FkClientServerId : i.FkClientAppId != Guid.Empty && c.Id == i.FkClientAppId);
                 i.Address = addresses.FirstOrDefault(a => i.FkAddressServerId > 0 ? a.ServerId == i.FkAddressServerId : i.FkAddressAppId != Guid.Empty && a.Id == i.FkAddressAppId);
                 i.Category = i.FkCategoryServerId > 0 ? categories.FirstOrDefault(c => c.ServerId == i.FkCategoryServerId) : null;
+                var colorHex = i.FkInterventionCategoryServerId > 0 ? interventionCategories.FirstOrDefault(c => c.ServerId == i.FkInterventionCategoryServerId)?.ColorHex : null;
+                i.CategoryColor = string.IsNullOrEmpty(colorHex) ? Xamarin.Forms.Color.Transparent : Xamarin.Forms.Color.FromHex(colorHex);
                 i.MediaLinks = links.Where(l => (i.ServerId > 0 && l.FkColumnServerId == i.ServerId) || l.FkColumnAppliId == i.Id).ToObservableCollection();
             }
             return interventions;
