@@ -2,13 +2,12 @@
 // Modify opens, with only the members its page calls. It shows the picture of Source (a file), takes
 // strokes of the finger (the screen's `sign`, through Draw) and Save gives the picture with the
 // strokes drawn on it in red, as a PNG of the picture's size. The picture (PNG, JPEG, …) is read
-// through StbImageSharp; with no picture it starts from a white canvas of the view's size.
+// through StbImageSharp and written through StbImageWriteSharp; with no picture it starts from a
+// white canvas of the view's size.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using StbImageSharp;
 using Xamarin.Forms;
 
@@ -84,80 +83,10 @@ namespace Syncfusion.SfImageEditor.XForms
                     }
                 }
             }
-            return new MemoryStream(Png.Write(width, height, pixels));
-        }
-    }
-
-    /// <summary>
-    /// Writes RGBA pixels as a PNG.
-    /// </summary>
-    static class Png
-    {
-        static readonly uint[] CrcTable = Enumerable.Range(0, 256).Select(n =>
-        {
-            var c = (uint)n;
-            for (var k = 0; k < 8; k++)
-            {
-                c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
-            }
-            return c;
-        }).ToArray();
-
-        public static byte[] Write(int width, int height, byte[] rgba)
-        {
-            var raw = new MemoryStream();
-            for (var y = 0; y < height; y++)
-            {
-                raw.WriteByte(0);
-                raw.Write(rgba, y * width * 4, width * 4);
-            }
-            var data = raw.ToArray();
-            var zlib = new MemoryStream();
-            zlib.WriteByte(0x78);
-            zlib.WriteByte(0x9C);
-            using (var deflate = new DeflateStream(zlib, CompressionLevel.Optimal, true))
-            {
-                deflate.Write(data, 0, data.Length);
-            }
-            uint a = 1, b = 0;
-            foreach (var value in data)
-            {
-                a = (a + value) % 65521;
-                b = (b + a) % 65521;
-            }
-            WriteInt(zlib, (b << 16) | a);
-
             var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-            var header = new MemoryStream();
-            WriteInt(header, (uint)width);
-            WriteInt(header, (uint)height);
-            header.Write(new byte[] { 8, 6, 0, 0, 0 }, 0, 5);
-            Chunk(png, "IHDR", header.ToArray());
-            Chunk(png, "IDAT", zlib.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static void Chunk(Stream png, string type, byte[] data)
-        {
-            WriteInt(png, (uint)data.Length);
-            var typed = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-            png.Write(typed, 0, typed.Length);
-            var crc = 0xFFFFFFFFu;
-            foreach (var value in typed)
-            {
-                crc = CrcTable[(crc ^ value) & 0xFF] ^ (crc >> 8);
-            }
-            WriteInt(png, crc ^ 0xFFFFFFFFu);
-        }
-
-        static void WriteInt(Stream stream, uint value)
-        {
-            stream.WriteByte((byte)(value >> 24));
-            stream.WriteByte((byte)(value >> 16));
-            stream.WriteByte((byte)(value >> 8));
-            stream.WriteByte((byte)value);
+            new StbImageWriteSharp.ImageWriter().WritePng(pixels, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, png);
+            png.Position = 0;
+            return png;
         }
     }
 }
