@@ -98,8 +98,8 @@ namespace Evrelor.Services
 
         /// <summary>
         /// Sets the intervention's active custom field values (with their field, in field order),
-        /// linked equipment, products, vehicles and issues, added technicians, its contract and
-        /// category, its group's members and its Cerfa sheets; gives the same object.
+        /// linked equipment, products, vehicles and issues, added technicians, its contract, its
+        /// group's members and its Cerfa sheets; gives the same object.
         /// </summary>
         Intervention FillDetail(Intervention i)
         {
@@ -152,7 +152,6 @@ namespace Evrelor.Services
                 .Where(l => l.Issue != null)
                 .ToList();
             i.Contract = i.FkContractServerId > 0 ? App.LocalDb.Table<Contract>().FirstOrDefault(c => c.UserId == userId && c.ServerId == i.FkContractServerId) : null;
-            i.interventionCategory = i.FkInterventionCategoryServerId > 0 ? App.LocalDb.Table<InterventionCategory>().FirstOrDefault(c => c.UserId == userId && c.ServerId == i.FkInterventionCategoryServerId) : null;
             var users = App.LocalDb.Table<User>().Where(u => u.UserId == userId).ToList();
             if (i.Category != null)
             {
@@ -455,8 +454,8 @@ namespace Evrelor.Services
         }
 
         /// <summary>
-        /// Sets Client, Address, Category, CategoryColor (its intervention category's colour) and
-        /// MediaLinks (with their Media) of each intervention; a relation is found by server id, or by Guid for rows made on the device.
+        /// Sets Client, Address, Category, its intervention category and that category's colour
+        /// (CategoryColor), and MediaLinks (with their Media) of each intervention; a relation is found by server id, or by Guid for rows made on the device.
         /// </summary>
         List<Intervention> Fill(List<Intervention> interventions)
         {
@@ -475,8 +474,8 @@ namespace Evrelor.Services
                 i.Client = clients.FirstOrDefault(c => i.FkClientServerId > 0 ? c.ServerId == i.FkClientServerId : i.FkClientAppId != Guid.Empty && c.Id == i.FkClientAppId);
                 i.Address = addresses.FirstOrDefault(a => i.FkAddressServerId > 0 ? a.ServerId == i.FkAddressServerId : i.FkAddressAppId != Guid.Empty && a.Id == i.FkAddressAppId);
                 i.Category = i.FkCategoryServerId > 0 ? categories.FirstOrDefault(c => c.ServerId == i.FkCategoryServerId) : null;
-                var colorHex = i.FkInterventionCategoryServerId > 0 ? interventionCategories.FirstOrDefault(c => c.ServerId == i.FkInterventionCategoryServerId)?.ColorHex : null;
-                i.CategoryColor = string.IsNullOrEmpty(colorHex) ? Xamarin.Forms.Color.Transparent : Xamarin.Forms.Color.FromHex(colorHex);
+                i.interventionCategory = i.FkInterventionCategoryServerId > 0 ? interventionCategories.FirstOrDefault(c => c.ServerId == i.FkInterventionCategoryServerId) : null;
+                i.CategoryColor = string.IsNullOrEmpty(i.interventionCategory?.ColorHex) ? Xamarin.Forms.Color.Transparent : Xamarin.Forms.Color.FromHex(i.interventionCategory.ColorHex);
                 i.MediaLinks = links.Where(l => (i.ServerId > 0 && l.FkColumnServerId == i.ServerId) || l.FkColumnAppliId == i.Id).ToObservableCollection();
             }
             return interventions;
