@@ -468,7 +468,7 @@ namespace Evrelor.Models
         /// response without a valid K yields a different key each time. The server's
         /// AbsenceServerId is stored in AbsenceType.
         /// </summary>
-        public Absence(Evrelor.Models.Response.AbsenceResponse response)
+        public Absence(Evrelor.Models.Response.AbsenceResponse response) : this()
         {
             // Id
             if (!string.IsNullOrWhiteSpace(response.K) && Guid.TryParse(response.K, out var id))
