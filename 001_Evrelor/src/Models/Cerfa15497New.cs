@@ -630,7 +630,7 @@ namespace Evrelor.Models
                         // an unparsable CerfaValue or an overflow of the product all end in the
                         // catch and show "0".
                         var qte = int.Parse(TeChargeeTotale);
-                        return (0, qte * gwp).ToString();
+                        return (qte * gwp).ToString();
                     }
                     // With no matching refrigerant there is no multiplier, so the total shows "0"
                     // rather than an empty string.
