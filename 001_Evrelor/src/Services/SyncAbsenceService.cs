@@ -103,7 +103,10 @@ namespace Evrelor.Services
             {
                 StorageHelper.SaveLogToDevice("get-absences response:" + response);
                 oldResponse = response;
-                ProcessData(response);
+                lock (syncLock)
+                {
+                    ProcessData(response);
+                }
                 return true;
             }
             NeedToSync = false;
@@ -111,6 +114,7 @@ namespace Evrelor.Services
             return false;
         }
 
+        private readonly object syncLock = new object();
         private List<object> updateObjects = new List<object>();
         private List<object> insertObjects = new List<object>();
 
@@ -171,7 +175,10 @@ namespace Evrelor.Services
             Dictionary<string, List<SyncData>> syncDatas = SyncData.FromJson(response);
             if (syncDatas != null)
             {
-                DoSync(syncDatas);
+                if (!DoSync(syncDatas).Result)
+                {
+                    throw new Exception("get-absences process data failed");
+                }
                 return;
             }
         }
