@@ -22,6 +22,7 @@ namespace Evrelor.Services
         private int totalRowInserted = 0;
         private int totalRowUpdated = 0;
         bool isSecondSync;
+        private bool syncFailed;
 
         private async Task<bool> buildSyncTask(int method)
         {
@@ -47,8 +48,12 @@ namespace Evrelor.Services
             totalRowInserted = 0;
             totalRowUpdated = 0;
             isSecondSync = !Settings.LastSyncCustomField.Equals("0");
+            syncFailed = false;
             await buildSyncTask(method);
-            SetLastSyncCustomField();
+            if (!syncFailed)
+            {
+                SetLastSyncCustomField();
+            }
             return await Task.FromResult<bool>(true);
         }
 
@@ -125,6 +130,7 @@ namespace Evrelor.Services
             {
                 App.LocalDb.Rollback();
                 totalRowInserted = 0;
+                syncFailed = true;
                 StorageHelper.SaveLogToDevice("CRASH get-custom-fields when process data:" + ex.StackTrace);
                 return false;
             }
