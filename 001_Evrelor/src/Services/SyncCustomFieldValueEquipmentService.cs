@@ -27,6 +27,8 @@ namespace Evrelor.Services
         string oldResponse;
         private const int BATCH_SIZE = 10;
         private bool isSecondSync;
+        private readonly object syncLock = new object();
+        private bool syncFailed;
 
         private async Task<bool> buildSyncTask(int currentPage, int method)
         {
@@ -37,16 +39,18 @@ namespace Evrelor.Services
 
             var response = result;
 
-
-            if (!string.IsNullOrWhiteSpace(response) && !response.Equals("[]") && !response.Contains("SUCCESS\":\"No result") && !response.Equals("{\"SUCCESS\":\"No result\"}") && !response.Equals(oldResponse))
+            lock (syncLock)
             {
-                StorageHelper.SaveLogToDevice("get-Custom field values response:" + response);
-                oldResponse = response;
-                ProcessData(response);
-                return true;
+                if (!string.IsNullOrWhiteSpace(response) && !response.Equals("[]") && !response.Contains("SUCCESS\":\"No result") && !response.Equals("{\"SUCCESS\":\"No result\"}") && !response.Equals(oldResponse))
+                {
+                    StorageHelper.SaveLogToDevice("get-Custom field values response:" + response);
+                    oldResponse = response;
+                    ProcessData(response);
+                    return true;
+                }
+                NeedToSync = false;
+                return false;
             }
-            NeedToSync = false;
-            return false;
         }
         async Task loopSync(int page, int method)
         {
@@ -86,8 +90,12 @@ namespace Evrelor.Services
             string lastSync = Settings.LastSyncCustomFieldValueEquipment;
             isSecondSync = !Settings.LastSyncCustomFieldValueEquipment.Equals("0");
             NeedToSync = true;
+            syncFailed = false;
             await loopSync(1, method);
-            SetLastSyncCustomFieldValue();
+            if (!syncFailed)
+            {
+                SetLastSyncCustomFieldValue();
+            }
 
             if (lastSync.Equals("0"))
             {
@@ -148,6 +156,7 @@ namespace Evrelor.Services
             catch (Exception ex)
             {
                 App.LocalDb.Rollback();
+                syncFailed = true;
                 totalRowInserted = 0;
                 StorageHelper.SaveLogToDevice("CRASH get-Custom field values when process ata:" + ex.StackTrace);
                 return false;
