@@ -20,10 +20,12 @@ namespace Evrelor.Services
         int totalRowUpdated = 0;
         bool NeedToSync = false;
         string oldResponse;
+        readonly object syncLock = new object();
         List<object> updateObjects = new List<object>();
         List<object> insertObjects = new List<object>();
         const int BATCH_SIZE = 10;
         bool isSecondSync;
+        bool syncFailed;
         private async Task<bool> buildSyncTask(int currentPage, int method)
         {
             // WARNING The call to server is now filtered by field : intervention
@@ -32,7 +34,10 @@ namespace Evrelor.Services
             {
                 StorageHelper.SaveLogToDevice("get-Custom field values response:" + response);
                 oldResponse = response;
-                ProcessData(response);
+                lock (syncLock)
+                {
+                    ProcessData(response);
+                }
                 return true;
             }
             else
@@ -78,7 +83,12 @@ namespace Evrelor.Services
             var lastSync = Settings.LastSyncCustomFieldValueIntervention;
             isSecondSync = !Settings.LastSyncCustomFieldValueIntervention.Equals("0");
             NeedToSync = true;
+            syncFailed = false;
             await loopSync(1, method);
+            if (syncFailed)
+            {
+                return false;
+            }
 
             SetLastSyncCustomFieldValue();
             if (lastSync.Equals("0"))
@@ -135,6 +145,7 @@ namespace Evrelor.Services
             catch (Exception ex)
             {
                 App.LocalDb.Rollback();
+                syncFailed = true;
                 totalRowInserted = 0;
                 StorageHelper.SaveLogToDevice("CRASH get-Custom field values when process ata:" + ex.StackTrace);
                 return false;
