@@ -21,10 +21,12 @@ namespace Evrelor.Services
         int totalRowUpdated = 0;
         bool NeedToSync = false;
         string oldResponse;
+        readonly object syncLock = new object();
         List<object> updateObjects = new List<object>();
         List<object> insertObjects = new List<object>();
         const int BATCH_SIZE = 10;
         bool isSecondSync;
+        bool syncFailed;
         private async Task<bool> buildSyncTask(int currentPage, int method)
         {
             // WARNING The call to server is now filtered by field : invoice
@@ -33,7 +35,10 @@ namespace Evrelor.Services
             {
                 StorageHelper.SaveLogToDevice("get-Custom field values response:" + response);
                 oldResponse = response;
-                ProcessData(response);
+                lock (syncLock)
+                {
+                    ProcessData(response);
+                }
                 return true;
             }
             else
@@ -79,14 +84,18 @@ namespace Evrelor.Services
             var lastSync = Settings.LastSyncCustomFieldValueInvoice;
             isSecondSync = !Settings.LastSyncCustomFieldValueInvoice.Equals("0");
             NeedToSync = true;
+            syncFailed = false;
             await loopSync(1, method);
 
-            SetLastSyncCustomFieldValue();
+            if (!syncFailed)
+            {
+                SetLastSyncCustomFieldValue();
+            }
             if (lastSync.Equals("0"))
             {
                 Settings.SendSyncTime("Custom field value", totalRowInserted, (DateTime.Now.Subtract(timeStart).TotalSeconds));
             }
-            return await Task.FromResult(true);
+            return await Task.FromResult(!syncFailed);
         }
 
         private void ProcessData(string response)
@@ -94,7 +103,11 @@ namespace Evrelor.Services
             var data = SyncData.FromJson(response);
             if (null != data)
             {
-                DoSync(data);
+                if (!DoSync(data).Result)
+                {
+                    syncFailed = true;
+                    NeedToSync = false;
+                }
             }
         }
 
