@@ -22,6 +22,8 @@ namespace Evrelor.Services
 		string oldResponse;
 		const int BATCH_SIZE = 10;
 		bool isSecondSync = false;
+		bool syncFailed = false;
+		readonly object syncLock = new object();
 		List<object> updateObjects = new List<object>();
 		List<object> insertObjects = new List<object>();
 		async Task<bool> buildSyncTask(int currentPage, int method)
@@ -36,7 +38,10 @@ namespace Evrelor.Services
 			{
 				StorageHelper.SaveLogToDevice("get-Custom field values response:" + response);
 				oldResponse = response;
-                ProcessData(response);
+                lock (syncLock)
+                {
+                    ProcessData(response);
+                }
                 return true;
 			}
 			NeedToSync = false;
@@ -78,7 +83,10 @@ namespace Evrelor.Services
 			var lastSync = Settings.LastSyncCustomFieldValueIssue;
 			isSecondSync = !Settings.LastSyncCustomFieldValueIssue.Equals("0");
 			NeedToSync = true;
+            syncFailed = false;
             await loopSync(1, method);
+            if (syncFailed)
+                return false;
 
 			SetLastSyncCustomFieldValue();
 			if (lastSync.Equals("0"))
@@ -92,7 +100,8 @@ namespace Evrelor.Services
             var syncDatas = SyncData.FromJson(response);
             if (syncDatas != null)
             {
-                DoSync(syncDatas);
+                if (!DoSync(syncDatas).GetAwaiter().GetResult())
+                    syncFailed = true;
             }
         }
 		void SetLastSyncCustomFieldValue()
