@@ -150,10 +150,11 @@ namespace Evrelor.Services
 
             var response = await restClient.GetStringAsync(url);
             var result = response;
+            var ok = true;
             if (!string.IsNullOrWhiteSpace(result) && !result.Equals("[]"))
             {
                 StorageHelper.SaveLogToDevice("get-equipements response:" + result);
-                ProcessData(result);
+                ok = await ProcessData(result);
             }
             else
             {
@@ -162,11 +163,11 @@ namespace Evrelor.Services
 
 
 
-            return await Task.FromResult(true);
+            return ok;
 
         }
 
-        private async void ProcessData(string response)
+        private async Task<bool> ProcessData(string response)
         {
             Dictionary<string, List<SyncData>> responseData = SyncData.FromJson(response);
             if (responseData != null)
@@ -178,7 +179,9 @@ namespace Evrelor.Services
                     SetLastSyncEquipmnet();
 
                 }
+                return ok;
             }
+            return false;
         }
 
         private void SetLastSyncEquipmnet()
@@ -704,7 +707,7 @@ namespace Evrelor.Services
                                 break;
                             }
                             var temp1 = item.Trim();
-                            var item2 = App.LocalDb.Table<UniteItem>().FirstOrDefault(e => e.Value == temp1);
+                            var item2 = App.LocalDb.Table<UniteItem>().FirstOrDefault(e => e.Value == temp1 && e.UniteServerId == unite.FkUniteServerId);
                             if (item2 != null)
                             {
                                 if (j > 0)
@@ -807,16 +810,14 @@ namespace Evrelor.Services
 
 
                                         //mettre a jour les liens au interventions                      
-                                        LinkInterventionEquipment lkiinv = App.LocalDb.Table<LinkInterventionEquipment>().FirstOrDefault(linkP => linkP.FkEquipmentAppliId == inv.Id);
-                                        if (lkiinv != null)
+                                        foreach (LinkInterventionEquipment lkiinv in App.LocalDb.Table<LinkInterventionEquipment>().Where(linkP => linkP.FkEquipmentAppliId == inv.Id).ToList())
                                         {
                                             lkiinv.FkEquipmentServerId = result.ServerId;
                                             App.LocalDb.Update(lkiinv);
                                         }
 
                                         //mettre a jour les issues  
-                                        LinkIssueEquipment lkiequip = App.LocalDb.Table<LinkIssueEquipment>().FirstOrDefault(linkP => linkP.FkEquipmentAppliId == inv.Id);
-                                        if (lkiequip != null)
+                                        foreach (LinkIssueEquipment lkiequip in App.LocalDb.Table<LinkIssueEquipment>().Where(linkP => linkP.FkEquipmentAppliId == inv.Id).ToList())
                                         {
                                             lkiequip.FkEquipmentServerId = result.ServerId;
                                             App.LocalDb.Update(lkiequip);
