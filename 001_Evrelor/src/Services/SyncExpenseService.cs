@@ -129,7 +129,10 @@ namespace Evrelor.Services
             if (!string.IsNullOrWhiteSpace(responseContent) && !responseContent.Equals("[]"))
             {
                 StorageHelper.SaveLogToDevice("get-expenses response:" + responseContent);
-                ProcessData(responseContent);
+                if (!await ProcessData(responseContent))
+                {
+                    return false;
+                }
             }
             else
             {
@@ -139,7 +142,7 @@ namespace Evrelor.Services
             return await Task.FromResult(true);
         }
 
-        private async void ProcessData(string response)
+        private async Task<bool> ProcessData(string response)
         {
             var syncDatas = SyncData.FromJson(response);
 
@@ -151,7 +154,11 @@ namespace Evrelor.Services
                 {
                     SetLastSyncExpense();
                 }
+
+                return result;
             }
+
+            return false;
         }
 
         private void SetLastSyncExpense()
