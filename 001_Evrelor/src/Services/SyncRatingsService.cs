@@ -18,6 +18,7 @@ namespace Evrelor.Services
 {
     public class SyncRatingsService : BaseService, ISyncRatingsService
     {
+        private readonly object syncLock = new object();
         private List<object> updateObjects = new List<object>();
         private List<object> insertObjects = new List<object>();
         private DateTime timeStart;
@@ -26,6 +27,7 @@ namespace Evrelor.Services
         private bool NeedToSync;
         private string oldResponse;
         private bool isSecondSync;
+        private bool syncFailed;
         private const int BATCH_SIZE = 10;
 
         private async Task<bool> buildSyncTask(int currentPage, int method)
@@ -35,7 +37,10 @@ namespace Evrelor.Services
             {
                 StorageHelper.SaveLogToDevice("get-ratings response:" + result);
                 oldResponse = result;
-                ProcessData(result);
+                lock (syncLock)
+                {
+                    ProcessData(result);
+                }
                 return true;
             }
             else
@@ -87,7 +92,12 @@ namespace Evrelor.Services
 
             isSecondSync = !Settings.LastSyncRatings.Equals("0");
             NeedToSync = true;
+            syncFailed = false;
             await loopSync(0, method);
+            if (syncFailed)
+            {
+                return false;
+            }
             SetLastSyncRatings();
             return await Task.FromResult(true);
         }
@@ -146,6 +156,7 @@ namespace Evrelor.Services
             catch (Exception ep)
             {
                 App.LocalDb.Rollback();
+                syncFailed = true;
                 totalRowInserted = 0;
                 StorageHelper.SaveLogToDevice("CRASH get-ratings when process ata:" + ep.StackTrace);
                 return false;
