@@ -40,20 +40,24 @@ namespace Evrelor.Services
             if (!string.IsNullOrWhiteSpace(result) && !result.Equals("[]"))
             {
                 StorageHelper.SaveLogToDevice("get-universals response:" + result);
-                ProcessData(result);
+                if (!await ProcessData(result))
+                {
+                    return false;
+                }
             }
             SetLastSyncUniversal();
 
             return await Task.FromResult(true);
         }
 
-        private void ProcessData(string response)
+        private async Task<bool> ProcessData(string response)
         {
             var result = SyncData.FromJson(response);
             if (result != null)
             {
-                DoSync(result);
+                return await DoSync(result);
             }
+            return true;
         }
 
         private void SetLastSyncUniversal()
