@@ -164,10 +164,10 @@ namespace Evrelor.ViewModels.Absences
             Task.Run(async () => {
                 await Task.Delay(250, token);
 
-                // An empty query returns the first 20 absences for everyone, while a search
-                // returns up to 100 matches.
+                // An empty query returns the first 20 absences, limited to own requests for
+                // non-administrators as in paging, while a search returns up to 100 matches.
                 if (string.IsNullOrWhiteSpace(newValue))
-                    return await absenceService.GetAbsences(0, 20); 
+                    return AppSettings.IsAdmin ? await absenceService.GetAbsences(0, 20) : await absenceService.GetAbsencesRequest(0, 20); 
                 else
                     return await absenceService.SearchAbsences(newValue, 100);
             }, token).ContinueWith(task =>
