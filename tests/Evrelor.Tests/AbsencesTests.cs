@@ -130,13 +130,19 @@ namespace Evrelor.Tests
         }
 
         [Fact]
-        public void NoDatesShowsItsAlert()
+        public void AMissingDateShowsItsAlert()
         {
             using (var server = new ServerHost())
             using (var app = new AppHost())
             {
                 OpenRequests(app, server);
                 app.Do("tap ic_add_white", "tap Save");
+                app.WaitFor("ALERT Error / Set date error");
+                app.Do("answer OK");
+                Assert.Equal(4, App.LocalDb.Table<Absence>().Count());
+
+                // An end date alone leaves the start unset.
+                app.Do("pick 4 " + Day(21, "yyyy-MM-dd"), "tap Save");
                 app.WaitFor("ALERT Error / Set date error");
                 app.Do("answer OK");
                 Assert.Equal(4, App.LocalDb.Table<Absence>().Count());

@@ -283,9 +283,8 @@ namespace Evrelor.ViewModels.Absences
 
             try
             {
-                // Rejected only when both dates are empty; with one date set, the other parses to
-                // DateTime.MinValue below.
-                if (string.IsNullOrEmpty(Absence.DateStart) && string.IsNullOrEmpty(Absence.DateEnd))
+                // Rejected when either date is empty.
+                if (string.IsNullOrEmpty(Absence.DateStart) || string.IsNullOrEmpty(Absence.DateEnd))
                 {
                     await CoreMethods.DisplayAlert("error".GetValue(), "alert_message_set_date_error".GetValue(), "ok".GetValue());
                     tcs.TrySetResult(false);
