@@ -111,6 +111,15 @@ namespace Evrelor.Tests
                 var absence = App.LocalDb.Table<Absence>().Single(a => a.Code == 1);
                 Assert.Equal(2, absence.AbsenceType);
                 Assert.True(absence.IsToSync);
+
+                // A single day with its morning alone takes the morning in the calendar.
+                var monday = -(((int)DateTime.Today.DayOfWeek + 6) % 7);
+                app.Do("tap N° 1");
+                app.WaitFor("N° 1 Thomas Martin [NewAbsenceRequestPage]");
+                app.Do("pick 2 " + Day(monday, "yyyy-MM-dd"), "pick 4 " + Day(monday, "yyyy-MM-dd"), "toggle 5", "tap Save");
+                app.WaitFor("row: N° 1 Thomas Martin | Start date | " + Day(monday, "dd-MM-yyyy") + " | End date | " + Day(monday, "dd-MM-yyyy"));
+                app.Do("up", "tap Calendar");
+                app.WaitFor("appointment: 08:00-12:00 | N° 1 RTT");
             }
         }
 

@@ -196,7 +196,7 @@ namespace Evrelor.ViewModels.Calendar
                                         if (absenceStart == absenceEnd &&
                                             absence.IncludingMorning != absence.IncludingAfternoon)
                                         {
-                                            if (absence.IncludingMorning == 0)
+                                            if (absence.IncludingMorning != 0)
                                             {
                                                 absenceStart = absenceStart.AddHours(AppSettings.StartWorkingHour);
                                                 absenceEnd = absenceEnd.AddHours(12);
@@ -586,14 +586,14 @@ namespace Evrelor.ViewModels.Calendar
                 }, ct).ContinueWith(task =>
                     Device.BeginInvokeOnMainThread(() =>
                     {
-
+                        if (ct.IsCancellationRequested) return;
                         if (task.Status == TaskStatus.RanToCompletion)
                         {
                             // A null result becomes an empty list, so the rebuild clears the
                             // intervention entries instead of failing in its loop.
                             ListIntervention = task.Result ?? new List<Intervention>();
                         }
-                        // This runs for every outcome, including a cancelled or faulted load. The
+                        // This runs for every outcome of the latest load, including a faulted one. The
                         // loader is hidden and the refresh flag cleared, while ListIntervention
                         // keeps its previous value.
                         UserDialogs.Instance.Loading().Hide();
