@@ -89,8 +89,15 @@ namespace Evrelor.ViewModels.Equipments
             LoadMoreEquipmentCommand = new Command(LoadMoreEquipment);
         }
 
+        bool isLoadingMore;
+
         void LoadMoreEquipment()
         {
+            if (isLoadingMore)
+            {
+                return;
+            }
+            isLoadingMore = true;
             Task<List<Equipment>>.Run(async () =>
             {
                 if (!string.IsNullOrWhiteSpace(SearchKey)
@@ -120,6 +127,7 @@ namespace Evrelor.ViewModels.Equipments
                     }
                     // IsBusy is cleared whatever the outcome, including an empty or failed page.
                     IsBusy = false;
+                    isLoadingMore = false;
                 });
             });
         }
@@ -284,8 +292,8 @@ namespace Evrelor.ViewModels.Equipments
                 return;
             }
 
-            // Cancelling only stops a search that is still in its 500 ms wait. A search already
-            // past the wait still finishes, and its result is still applied.
+            // Cancelling stops a search that is still in its 500 ms wait. A search already
+            // past the wait still finishes, but its result is not applied.
             if (cts != null)
             {
                 cts.Cancel();
@@ -320,7 +328,7 @@ namespace Evrelor.ViewModels.Equipments
             {
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (task.Status == TaskStatus.RanToCompletion)
+                    if (task.Status == TaskStatus.RanToCompletion && !token.IsCancellationRequested)
                     {
                         // The whole collection is replaced rather than filled, and the change is
                         // raised explicitly so the bound list redraws.
