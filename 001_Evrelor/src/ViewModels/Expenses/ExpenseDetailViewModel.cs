@@ -369,11 +369,15 @@ namespace Evrelor.ViewModels.Expenses
                     App.LocalDb.Update(mediaLink);
                 }
 
-                // For the edited and updated cases, the list entry is replaced with the instance
-                // returned by the detail page. A removed link is no longer found, so nothing is
-                // replaced.
+                // For the updated case, the list entry is replaced with the instance returned by
+                // the detail page. For the edited case, the retired link is removed from the list.
+                // A removed link is no longer found, so nothing is replaced.
                 var matchingmediaLink = Expense.MediaLinks.FirstOrDefault(m => m.Id == mediaLink.Id);
-                if (matchingmediaLink != null)
+                if (matchingmediaLink != null && mediaLink.IsEdited)
+                {
+                    Expense.MediaLinks.Remove(matchingmediaLink);
+                }
+                else if (matchingmediaLink != null)
                 {
                     Expense.MediaLinks[Expense.MediaLinks.IndexOf(matchingmediaLink)] = mediaLink;
                 }
@@ -769,9 +773,9 @@ namespace Evrelor.ViewModels.Expenses
                     media.FileMime = media.FileName;
                 }
 
-                // The link is added to the list before the rows are written, so a database failure
-                // leaves an unsaved entry in the list until the next reload.
-                this.Expense.MediaLinks.Add(mediaLink);
+                // The link is added to the list on the main thread whether or not the rows are
+                // written, so a database failure leaves an unsaved entry in the list until the next reload.
+                Device.BeginInvokeOnMainThread(() => this.Expense.MediaLinks.Add(mediaLink));
 
                 App.LocalDb.InsertOrReplace(media);
                 App.LocalDb.InsertOrReplace(mediaLink);
@@ -779,8 +783,8 @@ namespace Evrelor.ViewModels.Expenses
                 this.Expense.IsToSync = true;
 
                 // Raising MediaLinks marks the expense for sync through Expense_PropertyChanged.
-                // This method runs inside Task.Run, so the event fires off the UI thread.
-                this.Expense.OnPropertyChanged("MediaLinks");
+                // This method runs inside Task.Run, so the event is raised on the main thread.
+                Device.BeginInvokeOnMainThread(() => this.Expense.OnPropertyChanged("MediaLinks"));
 
                 return await Task.FromResult(true);
             }
@@ -1038,10 +1042,10 @@ namespace Evrelor.ViewModels.Expenses
                     mediaLink.Media.IsToSync = true;
                     App.LocalDb.Update(mediaLink.Media);
                 }
-                else
+                else if (mediaLink.Media != null)
                 {
                     // Media that has no ServerId is deleted locally even while the link is kept
-                    // for the server. This Delete also runs when Media is null.
+                    // for the server.
                     App.LocalDb.Delete(mediaLink.Media);
                 }
 
