@@ -271,7 +271,16 @@ namespace Evrelor.ViewModels.Interventions
                 // With PhotoLimitProtection on, the downloads are awaited only on Wi-Fi. With it
                 // off, they are always awaited.
                 if (!AppSettings.PhotoLimitProtection || (AppSettings.PhotoLimitProtection & networkWifi))
-                    await Task.WhenAll(tasks.ToArray());
+                {
+                    try
+                    {
+                        await Task.WhenAll(tasks.ToArray());
+                    }
+                    catch (Exception exception)
+                    {
+                        StorageHelper.SaveLogToDevice("CRASH App:" + exception.StackTrace);
+                    }
+                }
                 UserDialogs.Instance.Loading().Hide();
             }
 
@@ -396,8 +405,13 @@ namespace Evrelor.ViewModels.Interventions
         {
             // When offline, nothing is requested, no dialog appears and CanLoadMore keeps its
             // value.
-            if (!ConnectivityHelper.IsNetworkAvailable(true)) return;
+            if (!ConnectivityHelper.IsNetworkAvailable(true))
+            {
+                if (CurrentPage > 1) CurrentPage--;
+                return;
+            }
             UserDialogs.Instance.Loading("alert_message_get_intervention_group".GetValue()).Show();
+            var requestedPage = CurrentPage;
             // The service calls run off the UI thread. Their result is applied in the
             // continuation.
             Task.Run(async () =>
@@ -405,7 +419,7 @@ namespace Evrelor.ViewModels.Interventions
                     // The category relation is refreshed on every page load, and MediaLinks is
                     // read from it after the load.
                     intervention.Category = interventionService.GetCategoryRelation(intervention.Category);
-                    var result = await interventionService.GetInterventionByGroupId(interventionGroupId, CurrentPage);
+                    var result = await interventionService.GetInterventionByGroupId(interventionGroupId, requestedPage);
                     return result;
                 })
                 .ContinueWith(task =>
@@ -466,6 +480,7 @@ namespace Evrelor.ViewModels.Interventions
                             // On a fault, the innermost exception's message is shown. Without a
                             // message nothing is displayed and CanLoadMore is left unchanged. A
                             // cancelled task falls into neither branch.
+                            if (requestedPage > 1) CurrentPage = requestedPage - 1;
                             var message = task.Exception?.GetBaseException().Message;
                             if (message != null)
                             {
