@@ -136,7 +136,7 @@ namespace Evrelor.ViewModels.Login
                 // Represents CultureInfo in fr-FR to translate with correct language
             }
             TranslateExtension.CurrentCultureInfo = selectedCultureInfo;
-            LanguageSelected = ListLanguage[1];
+            LanguageSelected = spref == "en_US" ? ListLanguage[0] : ListLanguage[1];
 		}
 	}
 
