@@ -17,7 +17,7 @@ namespace Evrelor.Views.Addresses
         private AddressDetailViewModel ViewModel;
         private bool HasAppear;
 
-        public AddressDetailPage() : this(null) { }
+        public AddressDetailPage() : this((Address)null) { }
 
         public AddressDetailPage(Address _address)
         {
