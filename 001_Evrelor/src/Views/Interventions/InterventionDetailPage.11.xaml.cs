@@ -19,9 +19,8 @@ namespace Evrelor.Views.Interventions
         #region IsNav
         /// <summary>
         /// Set before pushing a child page, so that OnDisappearing keeps the widget image
-        /// subscription alive while the child is on top. It is never reset in this page, so once
-        /// any child page was opened the subscription is not removed on later disappearances
-        /// either.
+        /// subscription alive while the child is on top. It is reset when the page appears again,
+        /// so later disappearances without navigation remove the subscription.
         /// </summary>
         private bool IsNav { get; set; }
         #endregion
@@ -65,6 +64,8 @@ namespace Evrelor.Views.Interventions
                 WidgetNotificationCenter.AddImageClicked += WidgetNotificationCenter_AddImageClicked;
                 #endregion
             }
+
+            IsNav = false;
 
             #region OnAppearing Methods
 
