@@ -26,6 +26,7 @@ namespace Evrelor.Views.Interventions
         /// so one swipe allows at most one delete.
         /// </summary>
         bool deletingAvailable = false;
+        Intervention swipedItem;
         bool currentPageType = false;
 
         public InterventionsPage()
@@ -103,9 +104,8 @@ namespace Evrelor.Views.Interventions
 
         void SwipeButton_Clicked(object sender, EventArgs e)
         {
-            // The selected item is passed as it stands; if nothing is selected, the delete command
-            // receives null.
-            var item = InterventionsListView.SelectedItem as Intervention;
+            // The row whose left swipe armed delete is passed, whatever item is selected.
+            var item = swipedItem;
             if (deletingAvailable)
             {
                 (BindingContext as InterventionsViewModel).DeleteCommand.Execute(item);
@@ -129,7 +129,10 @@ namespace Evrelor.Views.Interventions
             // Only exact offsets of plus or minus 150 count as a completed swipe; any other end
             // position neither arms delete nor opens the status page.
             if (e.SwipeOffset == -150)
+            {
+                swipedItem = e.ItemData as Intervention;
                 deletingAvailable = true;
+            }
             else if (e.SwipeOffset == 150)
                 Navigation.PushAsync(new ChangeStatusPage(e.ItemData as Intervention));
 
