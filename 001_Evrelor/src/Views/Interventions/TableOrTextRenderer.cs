@@ -238,10 +238,6 @@ namespace Evrelor.Views.Interventions
                     // which log line is written.
                     await Launcher.OpenAsync(uri);
                 }
-                catch (UriFormatException u)
-                {
-                    StorageHelper.SaveLogToDevice("ActionFromVisu: OpenLink: " + UniteLink.UniteDisplay + " CRASH App:" + u.StackTrace);
-                }
                 catch (Exception ee)
                 {
                     StorageHelper.SaveLogToDevice("ActionFromVisu: OpenLink: " + UniteLink.UniteDisplay + " CRASH App:" + ee.StackTrace);
@@ -353,6 +349,7 @@ namespace Evrelor.Views.Interventions
             {
                 if (word.Contains("http"))
                 {
+                    list.Add(new StringSection() { Text = " " });
                     list.Add(new StringSection() { Text = word, DataType = TypeCommand.WEB_LINK });
                 }
                 else
