@@ -24,7 +24,7 @@ namespace Evrelor.Views.Quotes
 
         public void EditProduct(object sender, ItemTappedEventArgs e)
         {
-            ((NewQuoteViewModel)BindingContext).EditRowCommand.Execute(((Xamarin.Forms.StackLayout)sender).BindingContext);
+            ((NewQuoteViewModel)BindingContext).EditRowCommand.Execute(e.Item);
         }
     }
 }
