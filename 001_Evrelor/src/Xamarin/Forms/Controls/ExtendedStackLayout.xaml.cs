@@ -140,6 +140,7 @@ namespace Xamarin.Forms.Controls
                     if (newItems == null)
                         return;
 
+                    var insertIndex = e.NewStartingIndex;
                     foreach (var item in newItems)
                     {
                         var view = ViewFor(item);
@@ -150,7 +151,10 @@ namespace Xamarin.Forms.Controls
 
                             view.GestureRecognizers.Add(tapper);
 
-                            Children.Add(view);
+                            if (insertIndex >= 0 && insertIndex <= Children.Count)
+                                Children.Insert(insertIndex++, view);
+                            else
+                                Children.Add(view);
                         }
                     }
                 }
