@@ -34,10 +34,10 @@ namespace Xamarin.Forms.Controls
 
 			// The Contains checks keep repeated changes from adding the item twice. The list
 			// change itself is queued to the main thread.
-			if ((bool)newvalue && !toolbarItems.Contains(item))
-				Device.BeginInvokeOnMainThread(() => toolbarItems.Add(item));
-			else if (!(bool)newvalue && toolbarItems.Contains(item))
-				Device.BeginInvokeOnMainThread(() => toolbarItems.Remove(item));          
+			if ((bool)newvalue)
+				Device.BeginInvokeOnMainThread(() => { if (item.IsVisible && !toolbarItems.Contains(item)) toolbarItems.Add(item); });
+			else
+				Device.BeginInvokeOnMainThread(() => { if (!item.IsVisible && toolbarItems.Contains(item)) toolbarItems.Remove(item); });          
         }
     }
 }
