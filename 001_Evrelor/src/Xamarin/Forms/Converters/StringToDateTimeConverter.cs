@@ -8,8 +8,9 @@ namespace Xamarin.Forms.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The cast throws for non-string values. Null parses as a failure and yields null.
-            // Parsing uses the current culture.
-            if (DateTime.TryParse((string) value, out DateTime date))
+            // The day-first format written by ConvertBack is tried first; otherwise parsing uses the current culture.
+            if (DateTime.TryParseExact((string) value, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime date)
+                || DateTime.TryParse((string) value, out date))
             {
                 return date;
             }
