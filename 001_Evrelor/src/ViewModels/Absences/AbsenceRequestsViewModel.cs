@@ -109,15 +109,19 @@ namespace Evrelor.ViewModels.Absences
             });
         }
 
+        private bool isLoadingMore;
+
         private void LoadMoreAbsence(object sender)
         {
             // A null sender means a fresh load from the start; otherwise the next page of 20 is
             // appended using the current count as offset, e.g. 40 loaded fetches items 40 to 59.
             if(sender == null)
                 ListAbsence.Clear();
-            // The list's own load-more adds nothing to a search's results.
-            else if (!string.IsNullOrWhiteSpace(SearchText))
+            // The list's own load-more adds nothing to a search's results, nor while the page
+            // before, which takes the same offset, is on its way.
+            else if (!string.IsNullOrWhiteSpace(SearchText) || isLoadingMore)
                 return;
+            isLoadingMore = true;
 
             // Administrators page through all absences, other users only their own requests;
             // failed or cancelled loads add nothing.
@@ -129,6 +133,7 @@ namespace Evrelor.ViewModels.Absences
                      {
                          ListAbsence.AddRange(task.Result);
                      }
+                     isLoadingMore = false;
                  });
              }
             );

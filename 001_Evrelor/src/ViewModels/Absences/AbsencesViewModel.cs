@@ -115,11 +115,15 @@ namespace Evrelor.ViewModels.Absences
         /// Appends the next page of up to 100 absences, starting at the number already loaded, e.g.
         /// 100 rows shown means offset 100.
         /// </summary>
+        private bool isLoadingMore;
+
         private void LoadMoreAbsence(object sender)
         {
-            // The list's own load-more (a row as sender) adds nothing to a search's results.
-            if (sender != null && !string.IsNullOrWhiteSpace(SearchText))
+            // The list's own load-more (a row as sender) adds nothing to a search's results, nor
+            // while the page before, which takes the same offset, is on its way.
+            if (sender != null && (!string.IsNullOrWhiteSpace(SearchText) || isLoadingMore))
                 return;
+            isLoadingMore = true;
 
             Task.Run(async () =>
             {
@@ -135,6 +139,7 @@ namespace Evrelor.ViewModels.Absences
                     {
                         ListAbsence.AddRange(task.Result);
                     }
+                    isLoadingMore = false;
                 });
             });
 

@@ -89,7 +89,8 @@ namespace Evrelor.ViewModels.Expenses
             AddExpenseCommand = new AwaitCommand(AddExpense);
             ViewExpenseCommand = new AwaitCommand<Expense>(ViewExpense);
             SearchExpenseCommand = new Command<string>(SearchExpense);
-            LoadMoreExpenseCommand = new Command(LoadMoreExpense);
+            // The list's load-more waits for the page before it, which would take the same offset.
+            LoadMoreExpenseCommand = new Command(() => { if (!isLoadingMore) LoadMoreExpense(); });
             ScanQRCommand = new AwaitCommand(ScanQR);
         }
         #endregion
@@ -149,6 +150,8 @@ namespace Evrelor.ViewModels.Expenses
             IsBusy = false;
         }
 
+        bool isLoadingMore;
+
         void LoadMoreExpense()
         {
             // A search result is not a page of the list: the next page would add rows that do not
@@ -157,6 +160,7 @@ namespace Evrelor.ViewModels.Expenses
             {
                 return;
             }
+            isLoadingMore = true;
             Task.Run(async () =>
             {
                 // ListExpense.Count is the offset, so each call fetches the next 100 after the
@@ -174,6 +178,7 @@ namespace Evrelor.ViewModels.Expenses
                     {
                         ListExpense.AddRange(task.Result);
                     }
+                    isLoadingMore = false;
                 });
             });
         }
