@@ -179,7 +179,7 @@ namespace Evrelor.ViewModels.Absences
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (task.Status == TaskStatus.RanToCompletion)
+                    if (task.Status == TaskStatus.RanToCompletion && !token.IsCancellationRequested)
                     {
                         // Replaces the collection instead of adding; a later scroll adds nothing
                         // while the search text stays.

@@ -195,7 +195,7 @@ namespace Evrelor.ViewModels.Absences
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (task.Status == TaskStatus.RanToCompletion)
+                    if (task.Status == TaskStatus.RanToCompletion && !token.IsCancellationRequested)
                     {
                         // Replaces the whole collection rather than appending, so search results
                         // never mix with paged rows.

@@ -230,7 +230,7 @@ namespace Evrelor.ViewModels.Expenses
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (task.Status == TaskStatus.RanToCompletion)
+                    if (task.Status == TaskStatus.RanToCompletion && !token.IsCancellationRequested)
                     {
                         // Replaces the whole collection rather than appending. A later
                         // LoadMoreExpense then pages from this list's count.

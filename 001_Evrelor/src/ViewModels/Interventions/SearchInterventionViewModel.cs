@@ -183,7 +183,7 @@ namespace Evrelor.ViewModels.Interventions
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (task.Status == TaskStatus.RanToCompletion)
+                    if (task.Status == TaskStatus.RanToCompletion && !token.IsCancellationRequested)
                     {
                         ListIntervention = task.Result.ToObservableCollection();
                         OnPropertyChanged("ListIntervention");
