@@ -1,7 +1,7 @@
 namespace Evrelor.Views.Equipments
 {
     /// <summary>
-    /// What the pieces .2 (the file tile) and .7 (the address rows) take from the XAML compiler's
+    /// What the pieces .MediaTile.cs and .AddressCard.cs (the address rows) take from the XAML compiler's
     /// output they were cut from: the parent values their templates look the page and its
     /// resources up in.
     /// </summary>

@@ -6,7 +6,7 @@ using Xamarin.Forms.Extensions;
 namespace Evrelor.Views.Expenses
 {
     /// <summary>
-    /// The two row templates that InitializeComponent (.2) loads. Their content comes from the
+    /// The two row templates that InitializeComponent (ExpenseDetailPage.Layout.cs) loads. Their content comes from the
     /// pieces kept out of the build: the product line grid of .4 (ExpenseListView's template) and
     /// the media tile of .5 (CreateMediaTemplate).
     /// </summary>

@@ -16,7 +16,7 @@ namespace Evrelor.Views.Expenses
         public NewExpensePage()
         {
             InitializeComponent();
-            // The lines' and the files' templates are built in code (.2 and .3).
+            // The lines' and the files' templates are built in code (NewExpensePage.ProductTemplate.cs and .MediaTemplate.cs).
             BindableLayout.SetItemTemplate(ProductsLayout, CreateProductTemplate());
             LoadDataTemplate();
 

@@ -4,7 +4,7 @@ namespace Evrelor.Views.Interventions
 {
     /// <summary>
     /// The glue of the detail's Cerfa sections: the content of a Cerfa 15497 sheet and the item
-    /// loaders the Cerfa 1301 list (.19) calls; all read only.
+    /// loaders the Cerfa 1301 list (InterventionDetailPage.Cerfa1301Template.cs) calls; all read only.
     /// </summary>
     public partial class InterventionDetailPage : ContentPage
     {

@@ -5,7 +5,7 @@ namespace Evrelor.Views.Issues
 {
     /// <summary>
     /// What IssueDetailPage's pieces call and no piece holds: the parents of the address body
-    /// (.3's fh) and the card of one linked equipment (.4's list), whose content is the first
+    /// (IssueDetailPage.AddressCard.cs's fh) and the card of one linked equipment (IssueDetailPage.EquipmentsSection.cs's list), whose content is the first
     /// commit's IssueDetailPage.xaml, kept out of the build.
     /// </summary>
     public partial class IssueDetailPage : ContentPage

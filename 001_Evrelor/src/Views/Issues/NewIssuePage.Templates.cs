@@ -2,7 +2,7 @@ namespace Evrelor.Views.Issues
 {
     /// <summary>
     /// What NewIssuePage's pieces call and no piece holds: the parents of the equipment header
-    /// (.4), where it finds EquipmentV and its resources.
+    /// (NewIssuePage.EquipmentHeader.cs), where it finds EquipmentV and its resources.
     /// </summary>
     public partial class NewIssuePage : Xamarin.Forms.Controls.ExtendContentPage
     {

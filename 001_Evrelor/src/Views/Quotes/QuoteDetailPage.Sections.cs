@@ -5,8 +5,8 @@ namespace Evrelor.Views.Quotes
 	public partial class QuoteDetailPage : ContentPage
 	{
 		/// <summary>
-		/// One custom field's row for the section's list (.2): the row that CreateUniteTemplate
-		/// (.3) builds.
+		/// One custom field's row for the section's list (QuoteDetailPage.UnitsSection.cs): the row that
+		/// CreateUniteTemplate (QuoteDetailPage.UnitRow.cs) builds.
 		/// </summary>
 		private object CreateUniteLinkItemView()
 		{
