@@ -6,10 +6,12 @@ namespace Evrelor.Views.Addresses
 {
     /// <summary>
     /// What AddressDetailPage's XAML would have generated and its pieces call: the named views that
-    /// InitializeComponent (AddressDetailPage.Layout.cs) sets, and the four section templates it loads. Their content comes
-    /// from the pieces kept out of the build: the customer header of .3, the customer list of .4
-    /// (its rows are AddressDetailPage.ClientRow.cs's mr.mt), the interventions header of AddressDetailPage.xaml and the
-    /// interventions table of AddressDetailPage.2.xaml (its rows are AddressDetailPage.InterventionRow.cs's LoadDataTemplate).
+    /// InitializeComponent (AddressDetailPage.Layout.cs) sets, and the four section templates it
+    /// loads. Their content comes from the pieces kept out of the build: the customer header of
+    /// .ExpandableClientVersion.cs, the customer list of .ClientListVersion.cs (its rows are
+    /// .ClientRow.cs's mr.mt), the interventions header of AddressDetailPage.xaml and the
+    /// interventions table of .InterventionsTableFragment.xaml (its rows are
+    /// .InterventionRow.cs's LoadDataTemplate).
     /// </summary>
     public partial class AddressDetailPage : ContentPage
     {

@@ -5,9 +5,10 @@ namespace Evrelor.Views.Customers
 {
     /// <summary>
     /// The addresses and interventions sections, built in code from the fragments kept out of
-    /// the build: the address table of .4's md (rows from CustomerDetailPage.AddressRow.cs), the
-    /// interventions header (.2.xaml), the add-intervention button of the footer (.3.xaml) and
-    /// the intervention row (.4.xaml). Their bindings resolve against the page's view model.
+    /// the build: the address table of .DialogNavigationVersion.cs's md (rows from
+    /// .AddressRow.cs), the interventions header (.InterventionsHeaderFragment.xaml), the
+    /// add-intervention button of the footer (.InterventionsFooterFragment.xaml) and the
+    /// intervention row (.InterventionRowFragment.xaml). Their bindings resolve against the page's view model.
     /// </summary>
     public partial class CustomerDetailPage : ContentPage
     {

@@ -7,8 +7,8 @@ namespace Evrelor.Views.Expenses
 {
     /// <summary>
     /// The two row templates that InitializeComponent (ExpenseDetailPage.Layout.cs) loads. Their content comes from the
-    /// pieces kept out of the build: the product line grid of .4 (ExpenseListView's template) and
-    /// the media tile of .5 (CreateMediaTemplate).
+    /// pieces kept out of the build: the product line grid of .ProductLineVersion.cs
+    /// (ExpenseListView's template) and the media tile of .MediaTileVersion.cs (CreateMediaTemplate).
     /// </summary>
     public partial class ExpenseDetailPage : ContentPage
     {
