@@ -7,9 +7,9 @@ namespace Evrelor.Views.Addresses
 {
     public partial class AddressDetailPage : ContentPage
     {
-        private sealed partial class mr
+        private sealed partial class ClientListTemplate
         {
-            internal sealed partial class mt
+            internal sealed partial class ClientRowTemplate
             {
                 /// <summary>
                 /// Builds one entry of the address list in code: a title row with a button that

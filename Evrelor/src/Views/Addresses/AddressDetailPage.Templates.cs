@@ -9,9 +9,9 @@ namespace Evrelor.Views.Addresses
     /// InitializeComponent (AddressDetailPage.Layout.cs) sets, and the four section templates it
     /// loads. Their content comes from the pieces kept out of the build: the customer header of
     /// .ExpandableClientVersion.cs, the customer list of .ClientListVersion.cs (its rows are
-    /// .ClientRow.cs's mr.mt), the interventions header of AddressDetailPage.xaml and the
-    /// interventions table of .InterventionsTableFragment.xaml (its rows are
-    /// .InterventionRow.cs's LoadDataTemplate).
+    /// .ClientRow.cs's ClientListTemplate.ClientRowTemplate), the interventions header of
+    /// AddressDetailPage.xaml and the interventions table of .InterventionsTableFragment.xaml (its
+    /// rows are .InterventionRow.cs's LoadDataTemplate).
     /// </summary>
     public partial class AddressDetailPage : ContentPage
     {
@@ -19,9 +19,9 @@ namespace Evrelor.Views.Addresses
         ExpandableView clientView;
         ExpandableView interventionView;
 
-        private sealed partial class mr
+        private sealed partial class ClientListTemplate
         {
-            internal sealed partial class mt
+            internal sealed partial class ClientRowTemplate
             {
                 internal object[] parentValues;
             }
@@ -60,7 +60,7 @@ namespace Evrelor.Views.Addresses
                     VerticalOptions = LayoutOptions.StartAndExpand
                 };
                 repeater.SetBinding(RepeaterView.ItemsSourceProperty, new Binding("ListClient"));
-                var row = new mr.mt { parentValues = parentValues };
+                var row = new ClientListTemplate.ClientRowTemplate { parentValues = parentValues };
                 repeater.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(row.LoadDataTemplate));
                 layout.Children.Add(repeater);
                 return layout;

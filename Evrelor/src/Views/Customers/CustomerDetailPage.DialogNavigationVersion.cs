@@ -82,7 +82,7 @@ namespace Evrelor.Views.Customers
             }
         }
 
-        private sealed partial class md
+        private sealed partial class AddressTableTemplate
         {
             internal object LoadDataTemplate()
             {

@@ -5,10 +5,11 @@ namespace Evrelor.Views.Customers
 {
     /// <summary>
     /// The addresses and interventions sections, built in code from the fragments kept out of
-    /// the build: the address table of .DialogNavigationVersion.cs's md (rows from
-    /// .AddressRow.cs), the interventions header (.InterventionsHeaderFragment.xaml), the
+    /// the build: the address table of .DialogNavigationVersion.cs's AddressTableTemplate (rows
+    /// from .AddressRow.cs), the interventions header (.InterventionsHeaderFragment.xaml), the
     /// add-intervention button of the footer (.InterventionsFooterFragment.xaml) and the
-    /// intervention row (.InterventionRowFragment.xaml). Their bindings resolve against the page's view model.
+    /// intervention row (.InterventionRowFragment.xaml). Their bindings resolve against the
+    /// page's view model.
     /// </summary>
     public partial class CustomerDetailPage : ContentPage
     {

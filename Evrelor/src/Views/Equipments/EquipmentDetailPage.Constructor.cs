@@ -19,7 +19,7 @@ namespace Evrelor.Views.Equipments
             clientView.ContentTemplate = new DataTemplate(CreateClientTemplate);
             addressView.HeaderTemplate = new DataTemplate(new AddressHeaderTemplate { root = this }.LoadDataTemplate);
             addressView.ContentTemplate = new DataTemplate(new AddressDataTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
-            gameView.HeaderTemplate = new DataTemplate(new li { root = this }.LoadDataTemplate);
+            gameView.HeaderTemplate = new DataTemplate(new RangesHeaderTemplate { root = this }.LoadDataTemplate);
             unitesView.HeaderTemplate = CreateFurtherInformationsHeaderTemplate();
             unitesView.ContentTemplate = CreateUniteLinksTemplate();
             mediaView.ItemTemplate = new DataTemplate(new MediaTemplate { parentValues = new object[] { this } }.LoadDataTemplate);

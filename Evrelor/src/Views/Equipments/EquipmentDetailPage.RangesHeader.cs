@@ -6,7 +6,7 @@ namespace Evrelor.Views.Equipments
 {
     public partial class EquipmentDetailPage : ContentPage
     {
-        private sealed class li
+        private sealed class RangesHeaderTemplate
         {
             internal object[] parentValues;
 

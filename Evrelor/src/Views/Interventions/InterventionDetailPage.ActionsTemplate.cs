@@ -13,7 +13,7 @@ namespace Evrelor.Views.Interventions {
     /// </summary>
     public partial class InterventionDetailPage : global::Xamarin.Forms.ContentPage {
 
-        private sealed partial class hj {
+        private sealed partial class ActionsTemplate {
 
             internal object[] parentValues;
 

@@ -27,9 +27,9 @@ namespace Evrelor.Views.Interventions
             });
         }
 
-        private sealed partial class he
+        private sealed partial class Cerfa1301Template
         {
-            internal sealed partial class hf
+            internal sealed partial class Cerfa1301RowTemplate
             {
                 /// <summary>
                 /// One Cerfa 1301 row, not editable.
@@ -45,7 +45,7 @@ namespace Evrelor.Views.Interventions
             /// <summary>
             /// The ticked boxes of the two check lists.
             /// </summary>
-            internal sealed class hg
+            internal sealed class NatureOfWorkItemTemplate
             {
                 internal object[] parentValues;
                 internal InterventionDetailPage root;
@@ -53,7 +53,7 @@ namespace Evrelor.Views.Interventions
                 internal object LoadDataTemplate() => CreateCheckItemTemplate().CreateContent();
             }
 
-            internal sealed class hh
+            internal sealed class ElementsItemTemplate
             {
                 internal object[] parentValues;
                 internal InterventionDetailPage root;

@@ -6,7 +6,7 @@ namespace Evrelor.Views.Interventions
 {
     public partial class InterventionDetailPage : ContentPage
     {
-        private sealed partial class he
+        private sealed partial class Cerfa1301Template
         {
             /// <summary>
             /// Prefix passed to each nested loader: that loader's own template, list and layout
@@ -55,7 +55,7 @@ namespace Evrelor.Views.Interventions
                 cerfaList.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
                 cerfaList.SetBinding(ExtendedStackLayout.ItemsSourceProperty, new Binding("Intervention.Cerfa1301"));
                 cerfaList.SetValue(StackLayout.SpacingProperty, 0d);
-                var cerfaLoader = new hf();
+                var cerfaLoader = new Cerfa1301RowTemplate();
                 // The template keeps a delegate to the loader, so the assignments below still
                 // reach it. They only need to happen before the list first renders an item.
                 var cerfaTemplate = new DataTemplate(cerfaLoader.LoadDataTemplate);
@@ -91,7 +91,7 @@ namespace Evrelor.Views.Interventions
                 // The checklist is sized by the outer page and never scrolls on its own, so its
                 // scrollbar is hidden.
                 natureList.SetValue(ScrollView.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Never);
-                var natureLoader = new hg();
+                var natureLoader = new NatureOfWorkItemTemplate();
                 var natureTemplate = new DataTemplate(natureLoader.LoadDataTemplate);
                 natureLoader.parentValues = new object[] { natureTemplate, natureList, layout }.Concat(parentValues).ToArray();
                 natureLoader.root = root;
@@ -115,7 +115,7 @@ namespace Evrelor.Views.Interventions
                 elementsList.SetValue(RepeaterView.SpacingProperty, 8d);
                 elementsList.SetValue(View.VerticalOptionsProperty, LayoutOptions.Start);
                 elementsList.SetValue(ScrollView.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Never);
-                var elementsLoader = new hh();
+                var elementsLoader = new ElementsItemTemplate();
                 var elementsTemplate = new DataTemplate(elementsLoader.LoadDataTemplate);
                 elementsLoader.parentValues = new object[] { elementsTemplate, elementsList, layout }.Concat(parentValues).ToArray();
                 elementsLoader.root = root;
@@ -125,7 +125,7 @@ namespace Evrelor.Views.Interventions
                 return layout;
             }
 
-            internal sealed partial class hf
+            internal sealed partial class Cerfa1301RowTemplate
             {
                 internal object[] parentValues;
                 internal InterventionDetailPage root;

@@ -29,8 +29,8 @@ namespace Evrelor.Views.Interventions
 			cerfaView.HeaderTemplate = new DataTemplate(new CerfaHeaderTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 			cerfaView.ContentTemplate = CreateCerfa15497Template();
 			cerfa1301View.HeaderTemplate = CreateCerfa1301HeaderTemplate();
-			cerfa1301View.ContentTemplate = new DataTemplate(new he { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
-			historyView.ContentTemplate = new DataTemplate(new hj { parentValues = new object[] { this } }.LoadDataTemplate);
+			cerfa1301View.ContentTemplate = new DataTemplate(new Cerfa1301Template { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+			historyView.ContentTemplate = new DataTemplate(new ActionsTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 		}
 
 		void Edit_Clicked(object sender, EventArgs e)

@@ -17,7 +17,7 @@ namespace Evrelor.Views.Interventions
             InitializeComponent();
             // The three panels' templates are methods of the page, which XAML cannot call.
             clientView.HeaderTemplate = ClientHeaderTemplate;
-            clientView.ContentTemplate = new DataTemplate(new hp().LoadDataTemplate);
+            clientView.ContentTemplate = new DataTemplate(new ClientTemplate().LoadDataTemplate);
             contactView.HeaderTemplate = CreateContactHeaderTemplate();
             contactView.ContentTemplate = new DataTemplate(CreateContactView);
             siteView.HeaderTemplate = CreateSiteHeaderTemplate();

@@ -6,7 +6,7 @@ namespace Evrelor.Views.Interventions
 {
     public partial class InterventionGroupPage : ContentPage
     {
-        private sealed partial class hp
+        private sealed partial class ClientTemplate
         {
             internal object LoadDataTemplate()
             {

@@ -4,7 +4,7 @@ using Xamarin.Forms.Internals;
 
 namespace Evrelor.Views.Interventions {
     public partial class InterventionsPage : ContentPage {
-        private sealed partial class hz {
+        private sealed partial class RowTemplate {
             /// <summary>
             /// Builds one list row as a ViewCell over a five-row, three-column grid: a 6-unit
             /// colour bar, a star-sized text column and a 40-unit status column. Each call returns

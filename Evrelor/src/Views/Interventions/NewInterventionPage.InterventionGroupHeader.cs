@@ -7,7 +7,7 @@ namespace Evrelor.Views.Interventions
 
     public partial class NewInterventionPage : global::Xamarin.Forms.Controls.ExtendContentPage
     {
-        private sealed partial class jq
+        private sealed partial class InterventionGroupHeaderTemplate
         {
             /// <summary>
             /// Builds one group header: a 1-unit top line, a 38-high title row and a 1-unit bottom

@@ -17,7 +17,7 @@ namespace Evrelor.Views.Interventions
         /// </summary>
         ExpandableView actionsPlanV, commentPlanV, actionDoneV, commentDoneV;
 
-        private sealed partial class jq
+        private sealed partial class InterventionGroupHeaderTemplate
         {
             internal object[] parentValues;
             internal NewInterventionPage root;
@@ -59,7 +59,7 @@ namespace Evrelor.Views.Interventions
             TypeOfActivityV.ContentTemplate = CreateFilialeTemplate();
             PlanV.ContentTemplate = new DataTemplate(CreatePlanView);
             cerfa_view.HeaderTemplate = new DataTemplate(LoadCerfaHeaderTemplate);
-            var groupHeader = new jq { parentValues = new object[] { this }, root = this };
+            var groupHeader = new InterventionGroupHeaderTemplate { parentValues = new object[] { this }, root = this };
             InterventionGroupV.HeaderTemplate = new DataTemplate(groupHeader.LoadDataTemplate);
             InterventionGroupV.ContentTemplate = CreateInterventionGroupTemplate();
             InterventionCategoryV.HeaderTemplate = CreateCategoryHeaderTemplate();

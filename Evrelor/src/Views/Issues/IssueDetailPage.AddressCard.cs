@@ -6,7 +6,7 @@ namespace Evrelor.Views.Issues
 {
     public partial class IssueDetailPage : ContentPage
     {
-        private sealed partial class fh
+        private sealed partial class AddressTemplate
         {
             internal object LoadDataTemplate()
             {

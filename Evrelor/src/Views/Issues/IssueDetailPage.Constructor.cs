@@ -21,7 +21,7 @@ namespace Evrelor.Views.Issues
             // The sections' templates are methods of the page, which XAML cannot call.
             clientView.HeaderTemplate = CreateClientHeaderTemplate();
             addressView.HeaderTemplate = CreateAddressHeaderTemplate();
-            addressView.ContentTemplate = new DataTemplate(new fh { parentValues = new object[] { addressView, this } }.LoadDataTemplate);
+            addressView.ContentTemplate = new DataTemplate(new AddressTemplate { parentValues = new object[] { addressView, this } }.LoadDataTemplate);
             equipmentsView.HeaderTemplate = CreateEquipmentsHeaderTemplate();
             equipmentsView.ContentTemplate = CreateEquipmentsContentTemplate();
             unitesView.HeaderTemplate = new DataTemplate(LoadFurtherInformationsHeader);

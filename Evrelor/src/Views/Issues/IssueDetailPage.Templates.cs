@@ -5,12 +5,13 @@ namespace Evrelor.Views.Issues
 {
     /// <summary>
     /// What IssueDetailPage's pieces call and no piece holds: the parents of the address body
-    /// (IssueDetailPage.AddressCard.cs's fh) and the card of one linked equipment (IssueDetailPage.EquipmentsSection.cs's list), whose content is the first
-    /// commit's IssueDetailPage.xaml, kept out of the build.
+    /// (IssueDetailPage.AddressCard.cs's AddressTemplate) and the card of one linked equipment
+    /// (IssueDetailPage.EquipmentsSection.cs's list), whose content is the first commit's
+    /// IssueDetailPage.xaml, kept out of the build.
     /// </summary>
     public partial class IssueDetailPage : ContentPage
     {
-        private sealed partial class fh
+        private sealed partial class AddressTemplate
         {
             internal object[] parentValues;
         }
