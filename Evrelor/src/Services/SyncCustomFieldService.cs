@@ -26,11 +26,7 @@ namespace Evrelor.Services
 
         private async Task<bool> buildSyncTask(int method)
         {
-            var requestTask = restClient.GetStringAsync(ApiURI.URL_BASE(CurrentAccount) + ApiURI.URL_GET_CUSTOM_FIELD(CurrentUserName, Settings.CurrentPassword, method, Settings.LastSyncCustomField));
-
-            var result = await requestTask;
-
-            var response = result;
+            var response = await restClient.GetStringAsync(ApiURI.URL_BASE(CurrentAccount) + ApiURI.URL_GET_CUSTOM_FIELD(CurrentUserName, Settings.CurrentPassword, method, Settings.LastSyncCustomField));
 
 
             if (!string.IsNullOrWhiteSpace(response) && !response.Equals("[]") && !response.Contains("SUCCESS\":\"No result") && !response.Equals("{\"SUCCESS\":\"No result\"}"))

@@ -33,11 +33,7 @@ namespace Evrelor.Services
         private async Task<bool> buildSyncTask(int currentPage, int method)
         {
 
-            var requestTask = restClient.GetStringAsync(ApiURI.URL_BASE(CurrentAccount) + ApiURI.URL_GET_CUSTOM_FIELD_VALUE(CurrentUserName, Settings.CurrentPassword, method, Settings.LastSyncCustomFieldValueEquipment, currentPage, "equipment"));
-
-            var result = await requestTask;
-
-            var response = result;
+            var response = await restClient.GetStringAsync(ApiURI.URL_BASE(CurrentAccount) + ApiURI.URL_GET_CUSTOM_FIELD_VALUE(CurrentUserName, Settings.CurrentPassword, method, Settings.LastSyncCustomFieldValueEquipment, currentPage, "equipment"));
 
             lock (syncLock)
             {

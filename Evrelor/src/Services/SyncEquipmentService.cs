@@ -148,8 +148,7 @@ namespace Evrelor.Services
 
             var url = ApiURI.URL_BASE(CurrentAccount) + ApiURI.URL_GET_EQUIPMENT(CurrentUserName, Settings.CurrentPassword, method, Settings.LastSyncEquipment);
 
-            var response = await restClient.GetStringAsync(url);
-            var result = response;
+            var result = await restClient.GetStringAsync(url);
             var ok = true;
             if (!string.IsNullOrWhiteSpace(result) && !result.Equals("[]"))
             {
@@ -762,14 +761,12 @@ namespace Evrelor.Services
                         ApiURI.URL_BASE(CurrentAccount) + ApiURI.URL_SET_EQUIPMENT(CurrentUserName, Settings.CurrentPassword, method),
                         data);
 
-                    var responseMessage = response;
-                    var content = await responseMessage.Content.ReadAsStringAsync();
-                    var responseText = content;
+                    var responseText = await response.Content.ReadAsStringAsync();
 
                     StorageHelper.SaveLogToDevice("set-equipement content:" + data.ToString());
                     StorageHelper.SaveLogToDevice("set-equipement response:" + responseText);
 
-                    if (responseMessage.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
                         SetSyncEquipment setSync = JsonConvert.DeserializeObject<SetSyncEquipment>(responseText, App.DefaultDeserializeSettings);
 

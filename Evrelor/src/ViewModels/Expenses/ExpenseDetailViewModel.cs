@@ -845,8 +845,7 @@ namespace Evrelor.ViewModels.Expenses
 
                 // content is read before the null check below, so a null stream throws here and is
                 // caught as a failure.
-                var base64String = await content.ToBase64();
-                var dataImageBase64 = base64String;
+                var dataImageBase64 = await content.ToBase64();
                 if (content != null)
                 {
                     content.Dispose();
