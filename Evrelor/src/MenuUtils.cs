@@ -1,5 +1,6 @@
 using Acr.UserDialogs;
 using Evrelor.Helpers;
+using Evrelor.Models;
 using Evrelor.ViewModels.Absences;
 using Evrelor.ViewModels.About;
 using Evrelor.ViewModels.Addresses;
@@ -55,73 +56,73 @@ namespace Evrelor
                 {
                     // Only some modules send a tracking event; adding one here changes reported
                     // module use.
-                    case 0: //Interventions WS
+                    case (int)MenuItemType.Interventions: //Interventions WS
                         Settings.SendTrackingEvent("Module Intervention Clicked");
                         page = ViewModelResolver.ResolveViewModel<InterventionsViewModel>();
                         break;
                     case 1: //Intervention Map View
                         page = ViewModelResolver.ResolveViewModel<InterventionMapViewViewModel>();
                         break;
-                    case 2: //Interventions not assigned
+                    case (int)MenuItemType.InterventionsNotAssigned: //Interventions not assigned
                         page = ViewModelResolver.ResolveViewModel<InterventionsNotAssignedViewModel>();
                         break;
-                    case 3: //Calendar
+                    case (int)MenuItemType.Calendar: //Calendar
                         page = ViewModelResolver.ResolveViewModel<CalendarViewModel>();
                         break;
-                    case 5: //Quotes
+                    case (int)MenuItemType.Quote: //Quotes
                         Settings.SendTrackingEvent("Module Quote Clicked");
                         page = ViewModelResolver.ResolveViewModel<QuotesViewModel>();
                         break;
-                    case 6: //Invoice
+                    case (int)MenuItemType.Invoice: //Invoice
                         Settings.SendTrackingEvent("Module Invoice Clicked");
                         page = ViewModelResolver.ResolveViewModel<InvoicesViewModel>();
                         break;
-                    case 7: //Issues
+                    case (int)MenuItemType.Issue: //Issues
                         Settings.SendTrackingEvent("Module Issue Clicked");
                         page = ViewModelResolver.ResolveViewModel<IssuesViewModel>();
                         break;
-                    case 4: //Messages
+                    case (int)MenuItemType.Messages: //Messages
                         Settings.SendTrackingEvent("Module Messages Clicked");
                         page = ViewModelResolver.ResolveViewModel<MessagesViewModel>();
                         break;
-                    case 8: //Customers
+                    case (int)MenuItemType.Customers: //Customers
                         Settings.SendTrackingEvent("Module Customers Clicked");
                         page = ViewModelResolver.ResolveViewModel<CustomersViewModel>();
                         break;
-                    case 9: //Addresses
+                    case (int)MenuItemType.Addresses: //Addresses
                         Settings.SendTrackingEvent("Module Addresses Clicked");
                         page = ViewModelResolver.ResolveViewModel<AddressesViewModel>();
                         break;
-                    case 10: //Equipments
+                    case (int)MenuItemType.Equipment: //Equipments
                         Settings.SendTrackingEvent("Module Equipment Clicked");
                         page = ViewModelResolver.ResolveViewModel<EquipmentsViewModel>();
                         break;
-                    case 11: //Products
+                    case (int)MenuItemType.Products: //Products
                         Settings.SendTrackingEvent("Module Products Clicked");
                         page = ViewModelResolver.ResolveViewModel<ProductsViewModel>();
                         break;
-                    case 12: //Track
+                    case (int)MenuItemType.Tracking: //Track
                         Settings.SendTrackingEvent("Module Tracking Clicked");
                         page = ViewModelResolver.ResolveViewModel<TrackingViewModel>();
                         break;
-                    case 13: //Settings
+                    case (int)MenuItemType.Settings: //Settings
                         page = ViewModelResolver.ResolveViewModel<SettingsViewModel>();
                         break;
-                    case 14: //About
+                    case (int)MenuItemType.About: //About
                         page = ViewModelResolver.ResolveViewModel<AboutViewModel>();
                         break;
                     case 15: //Absences
                         page = ViewModelResolver.ResolveViewModel<AbsencesViewModel>();
                         break;
-                    case 16: //Absences Requests
+                    case (int)MenuItemType.AbsenceRequest: //Absences Requests
                         page = ViewModelResolver.ResolveViewModel<AbsenceRequestsViewModel>();
                         break;
-                    case 17: //Expenses
+                    case (int)MenuItemType.Expense: //Expenses
                         page = ViewModelResolver.ResolveViewModel<ExpensesViewModel>();
                         break;
                     // Log out leaves page null, so the current page is kept and lastPageId is
                     // unchanged; LogOut runs without being awaited.
-                    case 18: //Log out
+                    case (int)MenuItemType.LogOut: //Log out
                         LogOut();
                         break;
                     default:

@@ -465,10 +465,10 @@ namespace Evrelor.ViewModels.Calendar
                     string endPlanningHour = intervent.PlanningHourEnd;
                     string startDoneHour = intervent.DoneHourStart;
                     string endDoneHour = intervent.DoneHourEnd;
-                    DateTime displayStart = (intervent.IsDone == 1 ? startDoneDate : startPlanningDate);
-                    DateTime displayEnd = (intervent.IsDone == 1 ? endDoneDate : endPlanningDate);
-                    string[] tempSplittedStart = string.IsNullOrEmpty(intervent.IsDone == 1 ? startDoneHour : startPlanningHour) ? AppSettings.starthourString.Split(':') : (intervent.IsDone == 1 ? startDoneHour : startPlanningHour).Split(':');
-                    string[] tempSplittedEnd = string.IsNullOrEmpty(intervent.IsDone == 1 ? endDoneHour : endPlanningHour) ? AppSettings.endhourString.Split(':') : (intervent.IsDone == 1 ? endDoneHour : endPlanningHour).Split(':');
+                    DateTime displayStart = (intervent.IsDone == (int)TodoItemStatus.Done ? startDoneDate : startPlanningDate);
+                    DateTime displayEnd = (intervent.IsDone == (int)TodoItemStatus.Done ? endDoneDate : endPlanningDate);
+                    string[] tempSplittedStart = string.IsNullOrEmpty(intervent.IsDone == (int)TodoItemStatus.Done ? startDoneHour : startPlanningHour) ? AppSettings.starthourString.Split(':') : (intervent.IsDone == (int)TodoItemStatus.Done ? startDoneHour : startPlanningHour).Split(':');
+                    string[] tempSplittedEnd = string.IsNullOrEmpty(intervent.IsDone == (int)TodoItemStatus.Done ? endDoneHour : endPlanningHour) ? AppSettings.endhourString.Split(':') : (intervent.IsDone == (int)TodoItemStatus.Done ? endDoneHour : endPlanningHour).Split(':');
                     int HStart = 0;
                     int MStart = 0;
                     int HEnd = 0;
