@@ -111,6 +111,12 @@ namespace Evrelor.ViewModels.Absences
 
         private bool isLoadingMore;
 
+        /// <summary>
+        /// A page of 20 from offset: administrators page through all absences, other users only
+        /// their own requests.
+        /// </summary>
+        private Task<List<Absence>> GetRequests(int offset) => AppSettings.IsAdmin ? absenceService.GetAbsences(offset, 20) : absenceService.GetAbsencesRequest(offset, 20);
+
         private void LoadMoreAbsence(object sender)
         {
             // A null sender means a fresh load from the start; otherwise the next page of 20 is
@@ -123,9 +129,8 @@ namespace Evrelor.ViewModels.Absences
                 return;
             isLoadingMore = true;
 
-            // Administrators page through all absences, other users only their own requests;
-            // failed or cancelled loads add nothing.
-            Task.Run(async () => AppSettings.IsAdmin ? await absenceService.GetAbsences(ListAbsence.Count, 20) : await absenceService.GetAbsencesRequest(ListAbsence.Count, 20)).ContinueWith(task =>
+            // Failed or cancelled loads add nothing.
+            Task.Run(() => GetRequests(ListAbsence.Count)).ContinueWith(task =>
              {
                  Device.BeginInvokeOnMainThread(() =>
                  {
@@ -172,7 +177,7 @@ namespace Evrelor.ViewModels.Absences
                 // An empty query returns the first 20 absences, limited to own requests for
                 // non-administrators as in paging, while a search returns up to 100 matches.
                 if (string.IsNullOrWhiteSpace(newValue))
-                    return AppSettings.IsAdmin ? await absenceService.GetAbsences(0, 20) : await absenceService.GetAbsencesRequest(0, 20); 
+                    return await GetRequests(0);
                 else
                     return await absenceService.SearchAbsences(newValue, 100);
             }, token).ContinueWith(task =>
