@@ -23,6 +23,26 @@ namespace Evrelor.Tests
             return Regex.Matches(app.Screen, @"\] row: (.+)").Select(m => m.Groups[1].Value.Trim()).ToArray();
         }
 
+        /// <summary>
+        /// Taps the list's sync and waits until it has ended and the list (or its search, 250 ms
+        /// later) is read again.
+        /// </summary>
+        static void Sync(AppHost app)
+        {
+            var before = Settings.LastSyncAbsence;
+            app.Do("tap ic_sync_white.png");
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (Settings.LastSyncAbsence == before && watch.ElapsedMilliseconds < 10000)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            for (var i = 0; i < 10; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                app.Do("settle");
+            }
+        }
+
         static string Day(int days, string format)
         {
             return DateTime.Today.AddDays(days).ToString(format);
@@ -62,6 +82,12 @@ namespace Evrelor.Tests
                     "N° 3 Julie Bernard | Start date | " + Day(5, "dd-MM-yyyy") + " | End date | " + Day(7, "dd-MM-yyyy") + " | Absence type | Congés payés | Status InProgress",
                     "N° 4 Julie Bernard | Start date | " + Day(-10, "dd-MM-yyyy") + " | End date | " + Day(-9, "dd-MM-yyyy") + " | Absence type | Maladie | Status Accepted",
                 }, Rows(app));
+
+                // A sync with a search shown reads the search again, not the whole list.
+                app.Do("type 3 Julie");
+                app.WaitFor("row: N° 4 Julie Bernard");
+                Sync(app);
+                Assert.Equal(new[] { "N° 3 Julie Bernard", "N° 4 Julie Bernard" }, Rows(app).Select(r => r.Substring(0, r.IndexOf(" |"))));
 
                 app.Do("up", "tap Settings", "tap Support team");
                 app.WaitFor("row: Number of absences | 4");
@@ -201,6 +227,17 @@ namespace Evrelor.Tests
                     app.Do("settle");
                 }
                 Assert.Equal(new[] { "Thomas Martin | " + Day(6, "dd-MM-yyyy") + " 14:00 | " + Day(6, "dd-MM-yyyy") + " 18:00" }, Rows(app));
+                // Back from the search's request, saved, the search is read again.
+                app.Do("tap Thomas Martin");
+                app.WaitFor("[NewAbsenceRequestPage]");
+                app.Do("tap Save");
+                app.WaitFor("[AbsencesPage]");
+                for (var i = 0; i < 10; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    app.Do("settle");
+                }
+                Assert.Single(Rows(app));
 
                 app.Do("pick Status Decline");
                 var absence = App.LocalDb.Table<Absence>().Single(a => a.Code == 2);

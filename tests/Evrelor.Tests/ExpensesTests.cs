@@ -85,6 +85,16 @@ namespace Evrelor.Tests
 
                 app.Do("type 3 1002");
                 Assert.Contains("#1002", WaitForRows(app, 1).Single());
+                // Back from a change to the search's expense, the search is read again.
+                app.Do("tap #1002");
+                app.WaitFor("Expense detail N° 1002 [ExpenseDetailPage]");
+                app.Do("tap ic_edit_white.png");
+                app.WaitFor("[NewExpensePage]");
+                app.Do("tap Save");
+                app.WaitFor("[ExpenseDetailPage]");
+                app.Do("back");
+                app.WaitFor("[ExpensesPage]");
+                Assert.Contains("#1002", WaitForRows(app, 1).Single());
 
                 app.Do("tap ic_scan_barcode");
                 app.WaitFor("[ZXingScannerPage]");

@@ -26,7 +26,7 @@ namespace Evrelor.Models
         [JsonProperty("boUserId")]
         public int UserId { get; set; }
 
-        [JsonProperty("boCode")]
+        [JsonProperty("boCodeNumber")]
         public int CodeNumber { get; set; }
 
         private string title;

@@ -119,8 +119,14 @@ namespace Evrelor.ViewModels.Absences
 
         private void LoadMoreAbsence(object sender)
         {
-            // A null sender means a fresh load from the start; otherwise the next page of 20 is
-            // appended using the current count as offset, e.g. 40 loaded fetches items 40 to 59.
+            // A null sender means a fresh load from the start (the search's, when one is shown);
+            // otherwise the next page of 20 is appended using the current count as offset, e.g. 40
+            // loaded fetches items 40 to 59.
+            if (sender == null && !string.IsNullOrWhiteSpace(SearchText))
+            {
+                SearchAbsence(SearchText);
+                return;
+            }
             if(sender == null)
                 ListAbsence.Clear();
             // The list's own load-more adds nothing to a search's results, nor while the page
@@ -128,13 +134,15 @@ namespace Evrelor.ViewModels.Absences
             else if (!string.IsNullOrWhiteSpace(SearchText) || isLoadingMore)
                 return;
             isLoadingMore = true;
+            var offset = ListAbsence.Count;
 
-            // Failed or cancelled loads add nothing.
-            Task.Run(() => GetRequests(ListAbsence.Count)).ContinueWith(task =>
+            // Failed or cancelled loads add nothing, nor does a page read for rows since cleared
+            // or replaced.
+            Task.Run(() => GetRequests(offset)).ContinueWith(task =>
              {
                  Device.BeginInvokeOnMainThread(() =>
                  {
-                     if (task.Status == TaskStatus.RanToCompletion)
+                     if (task.Status == TaskStatus.RanToCompletion && ListAbsence.Count == offset)
                      {
                          ListAbsence.AddRange(task.Result);
                      }

@@ -123,19 +123,28 @@ namespace Evrelor.ViewModels.Absences
             // while the page before, which takes the same offset, is on its way.
             if (sender != null && (!string.IsNullOrWhiteSpace(SearchText) || isLoadingMore))
                 return;
+            // A load without a sender (after a change or a sync) with a search shown reads the
+            // search again.
+            if (sender == null && !string.IsNullOrWhiteSpace(SearchText))
+            {
+                SearchAbsence(SearchText);
+                return;
+            }
             isLoadingMore = true;
+            var offset = ListAbsence.Count;
 
             Task.Run(async () =>
             {
-                var result = await absenceService.GetAbsences(ListAbsence.Count, 100);
+                var result = await absenceService.GetAbsences(offset, 100);
                 return result;
             }).ContinueWith((task) =>
             {
                 // The collection is bound to the UI, so it is changed only on the main thread; a
-                // faulted or cancelled fetch adds nothing.
+                // faulted or cancelled fetch adds nothing, nor does a page read for rows since
+                // cleared or replaced.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (task.Status == TaskStatus.RanToCompletion)
+                    if (task.Status == TaskStatus.RanToCompletion && ListAbsence.Count == offset)
                     {
                         ListAbsence.AddRange(task.Result);
                     }

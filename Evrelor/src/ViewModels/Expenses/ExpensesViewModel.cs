@@ -101,10 +101,8 @@ namespace Evrelor.ViewModels.Expenses
             base.ViewIsAppearing(sender, e);
             if (isExpenseChanged)
             {
-                // Clears before loading so the offset in LoadMoreExpense starts at zero and the
-                // first page is not appended after stale items.
-                ListExpense.Clear();
-                LoadMoreExpense();
+                // The list (or the search) is read again from the start.
+                RefreshExpense();
                 isExpenseChanged = false;
             }
         }
@@ -161,20 +159,21 @@ namespace Evrelor.ViewModels.Expenses
                 return;
             }
             isLoadingMore = true;
+            // The offset is the count shown, so each call fetches the next 100 after the items
+            // already shown. Clearing the list first makes the load start again from zero.
+            var offset = ListExpense.Count;
             Task.Run(async () =>
             {
-                // ListExpense.Count is the offset, so each call fetches the next 100 after the
-                // items already shown. Clearing the list first makes the load start again from
-                // zero.
-                var result = await expenseService.GetExpenses(ListExpense.Count,
+                var result = await expenseService.GetExpenses(offset,
                                                               100);
                 return result;
             }).ContinueWith((task) =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    // Faulted or cancelled fetches add nothing, and no error is shown.
-                    if (task.Status == TaskStatus.RanToCompletion)
+                    // Faulted or cancelled fetches add nothing, and no error is shown; nor does a
+                    // page read for rows since cleared or replaced.
+                    if (task.Status == TaskStatus.RanToCompletion && ListExpense.Count == offset)
                     {
                         ListExpense.AddRange(task.Result);
                     }
