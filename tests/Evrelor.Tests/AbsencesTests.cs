@@ -24,8 +24,19 @@ namespace Evrelor.Tests
         }
 
         /// <summary>
-        /// Taps the list's sync and waits until it has ended and the list (or its search, 250 ms
-        /// later) is read again.
+        /// Waits a second, long enough for the list (or its search, 250 ms later) to be read again.
+        /// </summary>
+        static void WaitForReload(AppHost app)
+        {
+            for (var i = 0; i < 10; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                app.Do("settle");
+            }
+        }
+
+        /// <summary>
+        /// Taps the list's sync and waits until it has ended and the list is read again.
         /// </summary>
         static void Sync(AppHost app)
         {
@@ -36,11 +47,7 @@ namespace Evrelor.Tests
             {
                 System.Threading.Thread.Sleep(100);
             }
-            for (var i = 0; i < 10; i++)
-            {
-                System.Threading.Thread.Sleep(100);
-                app.Do("settle");
-            }
+            WaitForReload(app);
         }
 
         static string Day(int days, string format)
@@ -232,11 +239,7 @@ namespace Evrelor.Tests
                 app.WaitFor("[NewAbsenceRequestPage]");
                 app.Do("tap Save");
                 app.WaitFor("[AbsencesPage]");
-                for (var i = 0; i < 10; i++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                    app.Do("settle");
-                }
+                WaitForReload(app);
                 Assert.Single(Rows(app));
 
                 app.Do("pick Status Decline");
